@@ -1,0 +1,12 @@
+using System.Windows.Controls;
+
+namespace GuiElements.Common
+{
+    public partial class DragDropContent : ContentPresenter
+    {
+        public DragDropContent()
+        {
+            InitializeComponent();
+        }
+    }
+}

@@ -1,0 +1,11 @@
+namespace GuiResources
+{
+    /// <summary>
+    /// Multiline is zero and so the default layout.
+    /// </summary>
+    public enum RibbonTypeEnum
+    {
+        Multiline,
+        Linear
+    }
+}

@@ -1,0 +1,4 @@
+namespace GuiElements.MessageFeed.Model
+{
+	public delegate void CancelClickDelegate();
+}

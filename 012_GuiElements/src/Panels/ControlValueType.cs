@@ -1,0 +1,11 @@
+namespace GuiElements.Panels
+{
+	public enum ControlValueType
+	{
+		Undefined,
+		Int,
+		Double,
+		String,
+		UInt32
+	}
+}

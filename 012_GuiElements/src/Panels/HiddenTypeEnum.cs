@@ -1,0 +1,8 @@
+namespace GuiElements.Panels
+{
+	public enum HiddenTypeEnum
+	{
+		Hidden,
+		Collapsed
+	}
+}

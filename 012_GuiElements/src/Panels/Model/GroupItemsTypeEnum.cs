@@ -1,0 +1,9 @@
+namespace GuiElements.Panels.Model
+{
+	public enum GroupItemsTypeEnum
+	{
+		properties,
+		parameters,
+		undef
+	}
+}

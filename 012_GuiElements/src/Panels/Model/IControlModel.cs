@@ -1,0 +1,17 @@
+namespace GuiElements.Panels.Model
+{
+    public enum ProcPanelButtons
+    {
+        checkIcon,
+        floppyIcon,
+        newInputIcon,
+        applyIcon
+    }
+
+    public enum MultiButtonMessageEnum
+    {
+        Application,
+        Process,
+        WmCommand
+    }
+}

@@ -1,0 +1,9 @@
+namespace GuiElements.Panels.Model
+{
+	public interface IPropertyControlModel
+	{
+		void SetValue(object value);
+		object GetValue();
+		void ClearValue();
+	}
+}

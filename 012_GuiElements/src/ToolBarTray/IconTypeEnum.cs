@@ -1,0 +1,9 @@
+namespace GuiElements.ToolBarTray
+{
+	public enum IconTypeEnum
+	{
+		Monochrome,
+		Color,
+		Undefined
+	}
+}

@@ -1,0 +1,9 @@
+namespace GuiElements.ToolBarTray.Model
+{
+	public enum SetSelectorPositionEnum
+	{
+		Ribbon,
+		Left,
+		Right
+	}
+}

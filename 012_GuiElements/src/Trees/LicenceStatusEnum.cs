@@ -1,0 +1,11 @@
+namespace GuiElements.Trees
+{
+	public enum LicenceStatusEnum
+	{
+		NoStatus,
+		Connected,
+		Disconnected,
+		Missing,
+		Error
+	}
+}

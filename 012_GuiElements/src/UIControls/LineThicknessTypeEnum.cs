@@ -1,0 +1,10 @@
+namespace GuiElements.UIControls
+{
+	public enum LineThicknessTypeEnum
+	{
+		UserDefined,
+		Normal,
+		Thin,
+		Thick
+	}
+}

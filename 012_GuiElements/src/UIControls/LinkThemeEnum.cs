@@ -1,0 +1,10 @@
+namespace GuiElements.UIControls
+{
+	public enum LinkThemeEnum
+	{
+		Red,
+		Green,
+		Blue,
+		ResetValue
+	}
+}

@@ -1,0 +1,8 @@
+namespace GuiElements.UIControls
+{
+	public enum StyleLibItemTypeEnum
+	{
+		LineStyle,
+		HatchStyle
+	}
+}

@@ -1,0 +1,39 @@
+using System.Windows.Data;
+
+namespace GuiElements.UIControls.UltraCombo
+{
+    /// <summary>
+    /// Compares CollectionViewGroups whose Name is an UltraComboItemModel, ordering them by Header.
+    /// </summary>
+    public class UltraComboComparer : System.Collections.IComparer
+    {
+        public int Compare(object x, object y)
+        {
+            CollectionViewGroup xgroup = x as CollectionViewGroup;
+            CollectionViewGroup ygroup = y as CollectionViewGroup;
+            if (xgroup != null && ygroup != null)
+            {
+                UltraComboItemModel xtag = xgroup.Name as UltraComboItemModel;
+                UltraComboItemModel ytag = ygroup.Name as UltraComboItemModel;
+                if (xtag != null && ytag != null)
+                {
+                    // Only y's DoNotSort flag is checked, so the result depends on argument order
+                    // and is not symmetric.
+                    if (!ytag.DoNotSort)
+                    {
+                        return xtag.Header.CompareTo(ytag.Header);
+                    }
+                    else
+                    {
+                        return 1;
+                    }
+                    
+                }
+            }
+
+
+            // Anything that is not a pair of model-named groups compares as equal.
+            return 0;
+        }
+    }
+}

@@ -1,0 +1,19 @@
+using System.ComponentModel;
+
+namespace GuiThemes
+{
+	public enum ScaleModeEnum
+	{
+		[Description("Default")]
+		Default,
+		[Description("Middle")]
+		Middle,
+		[Description("Large")]
+		Large,
+        /// <summary>
+        /// Undefined is positional; members inserted before it shift its number.
+        /// </summary>
+        [Description("Undefined")]
+        Undefined
+    }
+}

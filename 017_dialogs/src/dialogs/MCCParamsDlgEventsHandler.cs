@@ -1,0 +1,33 @@
+using System.Windows.Controls;
+using cli;
+using GuiElements.Commands;
+using GuiUtils;
+using GuiWindow;
+
+namespace dialogs
+{
+	internal class MCCParamsDlgEventsHandler
+	{
+		MCCParamsDlgWPF.MCCParamsDlgWPF owner_;
+
+		/// <summary>
+		/// Button handlers for the MCC parameters dialog; none acts on its owner yet.
+		/// </summary>
+		private void RecalcMCCButtonClick()
+		{
+		}
+		private void DensityFromBookButtonClick()
+		{
+		}
+		private void MaterialFromBookButtonClick()
+		{
+		}
+		private void MaterialFromListButtonClick()
+		{
+		}
+		public MCCParamsDlgEventsHandler()
+		{
+		}
+	};
+
+}

@@ -1,0 +1,36 @@
+using System.Windows.Controls;
+using cli;
+using GuiElements.Commands;
+using GuiUtils;
+using GuiWindow;
+
+namespace dialogs
+{
+	internal class SaveToRasterDialogEventsHandler
+	{
+		SaveToRasterDlgWPF.SaveToRasterDlgWPF owner_;
+
+
+		/// <summary>
+		/// The raster dialog's handlers take the new index or value with its text, but currently
+		/// act on neither.
+		/// </summary>
+		private void ChromaticityChanged(int newIndex, string unis)
+		{
+		}
+		private void ColorTypeChanged(int newIndex, string type)
+		{
+		}
+		private void ResolutionChanged(double newValue)
+		{
+		}
+		private void OnlyThinLinesChanged(bool newValue)
+		{
+		}
+
+		public SaveToRasterDialogEventsHandler()
+		{
+		}
+	};
+
+}
