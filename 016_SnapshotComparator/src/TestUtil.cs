@@ -102,7 +102,7 @@ namespace SnapshotComparator
                 RedirectStandardOutput = true,
                 RedirectStandardInput = true,
                 RedirectStandardError = true,
-                FileName = "pythonw",
+                FileName = Environment.OSVersion.Platform == PlatformID.Unix ? "python" : "pythonw",
                 Arguments = $"\"{EscapeArgument(basicScript)}\" --rules=\"{EscapeArgument(rulesFile)}\"",
                 UseShellExecute = false
             };
@@ -237,7 +237,7 @@ namespace SnapshotComparator
             var stopIndex = source.FindIndex(startIndex + 1, s => stopRegex.IsMatch(s));
 
             if (stopIndex == -1)
-                stopIndex = source.Count - 1;
+                stopIndex = source.Count;
 
             acc.AddRange(source.Skip(startIndex).Take(stopIndex - startIndex));
 
