@@ -100,7 +100,7 @@ namespace Welletec.KDPackageBuilder
                 throw new SystemException(e.Message);
             }
 
-            message.Cast(MessageType.StartController_execution);
+            message.Cast(MessageType.BraverioRpcController_try_create_KServer);
             ReportProgress(1, message.XmlString);
 
             //
@@ -116,7 +116,7 @@ namespace Welletec.KDPackageBuilder
                                             buildParams.BraverioRPC_WaitExitTimeoutInSec,
                                             buildParams.EnabledUITester))
             {
-                message.Cast(MessageType.ErrorMessage);
+                message.Cast(MessageType.BraverioRpcServer_complete_abnormally);
                 message["str_What"] = kController.LastErrorMessageText;
                 ReportProgress(2, message.XmlString);
                 log.Close();
@@ -163,7 +163,7 @@ namespace Welletec.KDPackageBuilder
             }
             catch (Exception e)
             {
-                message.Cast(MessageType.ErrorMessage);
+                message.Cast(MessageType.KDPackageBuilder_complete_abnormally);
                 message["str_What"] = e.Message;
                 ReportProgress(2, message.XmlString);
                 log.Close();
@@ -189,7 +189,7 @@ namespace Welletec.KDPackageBuilder
                     kController.SendCancellationMessage();
 
                     // Waiting loop for "normal exit" message or "abnormal exit" message
-                    message.Cast(MessageType.Cancel_message_has_been_sent);
+                    message.Cast(MessageType.BackgroundKDPackageBuilder_cancel_build_start);
                     message["uint_remaining_time"] = buildParams.BraverioRPC_WaitExitTimeoutInSec.ToString();
                     ReportProgress(2, message.XmlString);
                     // After the cancel request, the server gets up to
@@ -197,7 +197,7 @@ namespace Welletec.KDPackageBuilder
                     // a 30 s timeout and 12 s elapsed, 18 is reported as remaining.
                     var startTime = DateTime.Now;
                     var waitMessage = true;
-                    var remainigTimeMessage = new XMessage(MessageType.Wait_message_Normal_or_Abnormal_exit);
+                    var remainigTimeMessage = new XMessage(MessageType.BackgroundKDPackageBuilder_cancel_build_wait);
                     var elapsed = DateTime.Now - startTime;
                     while (waitMessage && elapsed.TotalSeconds <= buildParams.BraverioRPC_WaitExitTimeoutInSec)
                     {
@@ -218,7 +218,7 @@ namespace Welletec.KDPackageBuilder
                     }
 
                     // Creating message about canceling by user and console output
-                    message.Cast(MessageType.ErrorMessage);
+                    message.Cast(MessageType.KDPackageBuilder_complete_abnormally);
                     message["str_What"] = "CanceledByUser";
                     
                     // No exit message within the timeout means the server is forcibly terminated
@@ -235,7 +235,7 @@ namespace Welletec.KDPackageBuilder
                 }
 	            catch (Exception e)
 	            {
-	                message.Cast(MessageType.ErrorMessage);
+	                message.Cast(MessageType.KDPackageBuilder_complete_abnormally);
 	                message["str_What"] = e.Message;
 	                ReportProgress(2, message.XmlString);
 	                throw new SystemException("");
@@ -257,7 +257,7 @@ namespace Welletec.KDPackageBuilder
                 //
                 // Creates the html report (transform the log xml file with xslt file)
                 //
-                message.Cast(MessageType.Generate_html_report_has_begun);
+                message.Cast(MessageType.KDPackageBuilder_build_report);
                 ReportProgress(3, message.XmlString);
                 if (File.Exists(buildParams.LogPathname))
                 {
@@ -285,7 +285,7 @@ namespace Welletec.KDPackageBuilder
                     foreach (XElement xe in xmlDoc.Element("KDPackageBuilderLog").Elements("KDPackageBuilder_NotKDocFile_processing_complete"))
                         pathnameSet.Add(xe.Element("str_PackageFilePathname").Value);
 
-                    message.Cast(MessageType.Start_archiving);
+                    message.Cast(MessageType.KDPackageBuilder_archive_start);
                     message["uint_Number_of_files"] = pathnameSet.Count.ToString();
                     ReportProgress(4, message.XmlString);
 
@@ -296,7 +296,7 @@ namespace Welletec.KDPackageBuilder
                     var ind = basedDirectoryPathname.Length + 1;
                     using (var archive = ZipFile.Open(buildParams.ArchivePathname, ZipArchiveMode.Create))
                     {
-                        message.Cast(MessageType.Archiving_has_begun);
+                        message.Cast(MessageType.KDPackageBuilder_archive_continue);
 
                         var i = pathnameSet.Count;
                         foreach (string pathname in pathnameSet)
@@ -318,7 +318,7 @@ namespace Welletec.KDPackageBuilder
             }
             catch (Exception e)
             {
-                message.Cast(MessageType.ErrorMessage);
+                message.Cast(MessageType.KDPackageBuilder_complete_abnormally);
                 message["str_What"] = e.Message;
                 ReportProgress(2, message.XmlString);
                 throw new SystemException("");

@@ -112,10 +112,10 @@ namespace Welletec.KDPackageBuilder
                        && value.Contains(structureTypesTitles[TypeId.Title]))
                 {
                     int i;
-                    if (value.StartsWith(structureTypesTitles[TypeId.Identifier]))
+                    if (value.IndexOf(structureTypesTitles[TypeId.Identifier]) < value.IndexOf(structureTypesTitles[TypeId.Title]))
                     {
                         this.Type = TypeId.Identifier_Title;
-                        i = structureTypesTitles[TypeId.Identifier].Length;
+                        i = value.IndexOf(structureTypesTitles[TypeId.Identifier]) + structureTypesTitles[TypeId.Identifier].Length;
                         // The delimiter is the text between the two names. Example: "Identifier _
                         // Title" gives " _ ".
                         this.Delimiter = value.Substring(i, value.IndexOf(structureTypesTitles[TypeId.Title]) - i);
@@ -123,7 +123,7 @@ namespace Welletec.KDPackageBuilder
                     else
                     {
                         this.Type = TypeId.Title_Identifier;
-                        i = structureTypesTitles[TypeId.Title].Length;
+                        i = value.IndexOf(structureTypesTitles[TypeId.Title]) + structureTypesTitles[TypeId.Title].Length;
                         this.Delimiter = value.Substring(i, value.IndexOf(structureTypesTitles[TypeId.Identifier]) - i);
                     }
                 }

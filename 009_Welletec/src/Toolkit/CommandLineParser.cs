@@ -21,7 +21,7 @@ namespace Welletec.Toolkit
     /// cmdParser.GetValue("-OutputFolder")       return 'X:\KDocsPackages'
     /// cmdParser.GetValue("-ArchiveKDPackage")   return empty string
     /// </example>
-    internal class CommandLineParser
+    public class CommandLineParser
     {
         /// <summary>
         /// StringDictionary compares keys case-insensitively, so "-outputfolder" and

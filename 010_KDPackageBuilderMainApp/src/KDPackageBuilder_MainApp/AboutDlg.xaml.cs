@@ -10,9 +10,9 @@ namespace KDPackageBuilder_MainApp
     {
       this.InitializeComponent();
       string empty = "64";
-      // Format placeholder {0} receives the executing assembly's version and {1} the "64" bitness;
+      // Placeholder {VER} receives the executing assembly's version and {PBIT} the "64" bitness;
       // the localized About_Text_Product_Version string must keep both placeholders.
-      this.appTitleAndVersion.Text = string.Format(((App) System.Windows.Application.Current).Localizer.TranslateString(KDPackageBuilder_MainApp.Properties.Resources.About_Text_Product_Version), (object) System.Reflection.Assembly.GetExecutingAssembly().GetName().Version.ToString(), (object) empty);
+      this.appTitleAndVersion.Text = ((App) System.Windows.Application.Current).Localizer.TranslateString(KDPackageBuilder_MainApp.Properties.Resources.About_Text_Product_Version).Replace("{VER}", System.Reflection.Assembly.GetExecutingAssembly().GetName().Version.ToString()).Replace("{PBIT}", empty);
     }
 
     /// <summary>

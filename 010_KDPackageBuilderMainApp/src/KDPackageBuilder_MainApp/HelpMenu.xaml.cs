@@ -20,6 +20,14 @@ namespace KDPackageBuilder_MainApp
             {
                 InitializeComponent();
 
+                // The item texts are the resource texts, translated like every other text of the program.
+                var localizer = (Application.Current as App).Localizer;
+                help.Header = localizer.TranslateString(Properties.Resources.Menu_Help);
+                about.Header = localizer.TranslateString(Properties.Resources.Menu_About);
+                enableTracer.Header = localizer.TranslateString(Properties.Resources.Menu_EnableTracer);
+                enableTraceBufferingMode.Header = localizer.TranslateString(Properties.Resources.Menu_EnableTraceBufferingMode);
+                saveBuilderJobData.Header = localizer.TranslateString(Properties.Resources.Menu_SaveBuilderJobData);
+
                 // The tracer items and their separator are hidden until a caller turns the debug
                 // menu on.
                 ShowDebugMenu = false;

@@ -335,7 +335,11 @@ namespace KDPackageBuilder_MainApp
 			dlg.CheckPathExists = true;
 			dlg.FileName = String.Empty;
 			dlg.FilterIndex = KDPackageBuilder_MainApp.Properties.Settings.Default.Index_LastKDocTypeFilter;
-			dlg.Filter = (Application.Current as App).Localizer.TranslateString(Properties.Resources.Filter_KDocs);
+			// Filter_KDocs is the caption; the patterns come from KDocExtension: all documents first,
+			// then one entry per document type.
+			var patterns = Settings.Default.KDocExtension.Split(new[] { '.' }, StringSplitOptions.RemoveEmptyEntries).Select(ext => "*." + ext).ToArray();
+			dlg.Filter = (Application.Current as App).Localizer.TranslateString(Properties.Resources.Filter_KDocs) + "|" + string.Join(";", patterns)
+				+ string.Concat(patterns.Select(pattern => "|" + pattern + "|" + pattern));
 			if (dlg.ShowDialog(this) == true)
 			{
 				// The dialog already checks that the file exists, and the list adds only paths
@@ -553,7 +557,7 @@ namespace KDPackageBuilder_MainApp
 			if (Directory.Exists(Settings.Default.LastPackageFolder))
 				Process.Start("explorer", "\"" + Settings.Default.LastPackageFolder + "\"");
 			else
-				MessageBox.Show( (Application.Current as App).Localizer.TranslateString(Properties.Resources.Mess_FolderNotFound) + " \"" + Settings.Default.LastPackageFolder + "\"", Title, MessageBoxButton.OK, MessageBoxImage.Error);
+				MessageBox.Show( (Application.Current as App).Localizer.TranslateString(Properties.Resources.Mess_FolderNotFound).Replace("{FOLDERNAME}", "\"" + Settings.Default.LastPackageFolder + "\""), Title, MessageBoxButton.OK, MessageBoxImage.Error);
 		}
 
 		private void OpenKDPackageBuilderLog_Click(object sender, RoutedEventArgs e)
@@ -563,7 +567,7 @@ namespace KDPackageBuilder_MainApp
 			if (File.Exists(htmlReportPathname))
 				Process.Start("explorer", "\"" + htmlReportPathname + "\"");
 			else
-				MessageBox.Show((Application.Current as App).Localizer.TranslateString(Properties.Resources.Mess_FileNotFound) + " \"" + htmlReportPathname + "\"", Title, MessageBoxButton.OK, MessageBoxImage.Error);
+				MessageBox.Show((Application.Current as App).Localizer.TranslateString(Properties.Resources.Mess_FileNotFound).Replace("{FILENAME}", "\"" + htmlReportPathname + "\""), Title, MessageBoxButton.OK, MessageBoxImage.Error);
 		}
 	}
 }

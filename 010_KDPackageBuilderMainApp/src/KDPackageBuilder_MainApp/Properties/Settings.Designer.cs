@@ -184,9 +184,9 @@ namespace KDPackageBuilder_MainApp.Properties {
         [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
         [global::System.Configuration.DefaultSettingValueAttribute("<?xml version=\"1.0\" encoding=\"utf-16\"?>\r\n<ArrayOfString xmlns:xsi=\"http://www.w3.org/200" +
             "1/XMLSchema-instance\" xmlns:xsd=\"http://www.w3.org/2001/XMLSchema\" />")]
-        public global::FoldersList PackageFoldersList {
+        public global::KDPackageBuilder_MainApp.FoldersList PackageFoldersList {
             get {
-                return ((global::FoldersList)(this["PackageFoldersList"]));
+                return ((global::KDPackageBuilder_MainApp.FoldersList)(this["PackageFoldersList"]));
             }
             set {
                 this["PackageFoldersList"] = value;
