@@ -407,7 +407,7 @@ namespace SDInfoMini
             return false;
         }
 
-        public XmlDocument GetDXDiag()
+        public virtual XmlDocument GetDXDiag()
         {
             XmlDocument xmldoc = new XmlDocument();
             string tmpFile = "";

@@ -27,7 +27,7 @@ namespace Welletec.GARVANEX.DiagnosticService
         List<DateTime> logEntriProcessed = new List<DateTime>();
         DateTime dayNow = DateTime.Now.Date;
 
-        public string[] WelletecProcesses;
+        public static string[] WelletecProcesses;
 
         public DiagnosticEventWatcher()
         {
@@ -158,6 +158,9 @@ namespace Welletec.GARVANEX.DiagnosticService
 
                 string reason = "Получен запрос на создание минидампов и сбор информации";
                 DiagnosticServiceSystem.Logger.Info(reason);
+                // Both describe the request being served, not an earlier one.
+                IsProcessBRAVERIO = false;
+                IsSDInfoComplete = false;
 
                 using (GARVANEXMiniDump dumpCreator = new GARVANEXMiniDump())
                 {
@@ -194,6 +197,12 @@ namespace Welletec.GARVANEX.DiagnosticService
                         dumpCreator.ProcessesInfo.ForEach(p =>
                         {
                             CreateReportInstace(new CreateReport(Convert.ToInt32(p[0]), p[1].ToString(), p[2].ToString()));
+                            // A process without a creator never completes, so it is not counted.
+                            if (Context.Child($"Creator{p[0]}").IsNobody())
+                            {
+                                ProcessesCount--;
+                                return;
+                            }
                             System.Threading.Thread.Sleep(1000); // Time
                             DiagnosticServiceSystem.actorSystem.SendMessageWithLogging($"/user/DiagnosticSupervisor/DiagnosticEventWatcher/Creator{p[0]}", new Go()
                             {
@@ -204,6 +213,9 @@ namespace Welletec.GARVANEX.DiagnosticService
 
                             step++;
                         });
+
+                        if (ProcessesCount == 0)
+                            SendReport("", "Запрос", "Запрос", "Нет запущенных приложений АСКОН", true, null);
                     }
                     else
                     {
@@ -243,7 +255,7 @@ namespace Welletec.GARVANEX.DiagnosticService
                         ReportTime = DateTime.Now;
 
                     DirectoryInfo dirCommonReport = new DirectoryInfo(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData),
-                                                                      "WELLETEC\\ApplicationCrashReports\\CommonReports", ReportTime.ToString("yyyy-MM-dd HH-mm-ss")));
+                                                                      "WELLETEC", "ApplicationCrashReports", "CommonReports", ReportTime.ToString("yyyy-MM-dd HH-mm-ss")));
                     if (!dirCommonReport.Exists)
                         dirCommonReport.Create();
                     ReportTime = new DateTime();
@@ -293,7 +305,7 @@ namespace Welletec.GARVANEX.DiagnosticService
                             DirectoryInfo ksUser = new DirectoryInfo(Path.Combine(c.UserAppdataPath.FullName, "Welletec", "BRAVERIO-3D"));
 
                             CreateFromDirectory(ksUser.FullName, Path.Combine(dirCommonReport.FullName, "WELLETEC.zip"), CompressionLevel.Optimal, true,
-                                (fileName) => (!fileName.Contains(@"\SHAFT\")));
+                                (fileName) => (!fileName.Contains(Path.DirectorySeparatorChar + "SHAFT" + Path.DirectorySeparatorChar)));
 
                         }
                         catch (Exception ex)
@@ -447,7 +459,7 @@ namespace Welletec.GARVANEX.DiagnosticService
 
             try
             {
-                int.TryParse(RegistryData.GetLocalMachineReadOnly("DestinationType", "DiagnosticSettings").ToString(), out destinationType);
+                int.TryParse(RegistryData.GetLocalMachineReadOnly("DestinationType", "DiagnosticSettings")?.ToString(), out destinationType);
 
                 if (string.IsNullOrEmpty(CurrentReportDir))
                 {
@@ -470,7 +482,7 @@ namespace Welletec.GARVANEX.DiagnosticService
                             break;
                         case 1:
 
-                            string strPath = RegistryData.GetLocalMachineReadOnly("ReportsPath", "DiagnosticSettings").ToString();
+                            string strPath = RegistryData.GetLocalMachineReadOnly("ReportsPath", "DiagnosticSettings")?.ToString();
                             if (string.IsNullOrEmpty(strPath) || !Directory.Exists(strPath))
                             {
                                 string defaultReportPath = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), "WELLETEC",

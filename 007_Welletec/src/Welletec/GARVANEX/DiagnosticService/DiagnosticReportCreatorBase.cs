@@ -152,7 +152,16 @@ namespace Welletec.GARVANEX.DiagnosticService
                 // folder.
                 if (IsOnce)
                 {
-                    CollectEventLogs();
+                    // A failed export must not skip CollectSDInfo, which sets the flag the
+                    // finally block waits for.
+                    try
+                    {
+                        CollectEventLogs();
+                    }
+                    catch (Exception ex)
+                    {
+                        DiagnosticServiceSystem.Logger.Error("Ошибка экспорта журналов: " + ex.Message + "\n\r" + ex.StackTrace);
+                    }
                     CollectSDInfo();                    
                 }
                 CollectLogs();
@@ -265,6 +274,10 @@ namespace Welletec.GARVANEX.DiagnosticService
 
             }
             catch { }
+            // Without the owner's TEMP (WMI failed or found nothing), the service's own temp
+            // folder is used.
+            if (string.IsNullOrEmpty(TempPath))
+                TempPath = Path.GetTempPath();
             // Only %USERPROFILE% is expanded; any other variable in the value stays as literal
             // text.
             if (TempPath.Contains(@"%USERPROFILE%"))
@@ -277,7 +290,7 @@ namespace Welletec.GARVANEX.DiagnosticService
             }
             // Roaming AppData is built from the profile folder, not read from the user's
             // environment.
-            UserAppdataPath = new DirectoryInfo(Path.Combine(UserPath, @"AppData\Roaming"));
+            UserAppdataPath = new DirectoryInfo(Path.Combine(UserPath, "AppData", "Roaming"));
         }
 
         /// <summary>
@@ -311,11 +324,10 @@ namespace Welletec.GARVANEX.DiagnosticService
                 {
                     windowsIdentity = new WindowsIdentity(WindowsIdentity.GetCurrent(false).Token);                
                 }
-                using (WindowsImpersonationContext impersonated = windowsIdentity.Impersonate())
+                WindowsIdentity.RunImpersonated(windowsIdentity.AccessToken, () =>
                 {
                     XmlReport.CreateReport(ReportExternal.GetReport(true, true, true, true, true, false, false, null, Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), "WELLETEC", "DiagnosticService", "SD_Info_dxdiag.xml")), Path.Combine(SDDir.FullName, "SDInfoReport.xml"), true, true, true, true, true, true, true);
-                    impersonated.Undo();
-                }
+                });
             }
             catch (SecurityException ex)
             {

@@ -39,7 +39,7 @@ namespace Welletec.GARVANEX.DiagnosticService
 
             // Logs sit directly in the LOODSMAN folder. Only files written in the last 2 days are
             // copied, and subfolders are not searched.
-            var LogsHostDir = new DirectoryInfo(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), @"WELLETEC\LOODSMAN"));
+            var LogsHostDir = new DirectoryInfo(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), "WELLETEC", "LOODSMAN"));
             if (LogsHostDir.Exists)
             {
                 Directory.CreateDirectory(Path.Combine(TempDir.FullName, "Logs"));
@@ -56,7 +56,7 @@ namespace Welletec.GARVANEX.DiagnosticService
 
         public override void CollectDumps()
         {
-            var DumpsDir = new DirectoryInfo(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), @"WELLETEC\LOODSMAN\Dumps"));
+            var DumpsDir = new DirectoryInfo(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), "WELLETEC", "LOODSMAN", "Dumps"));
             // Same wait as the other creators: up to 2 minutes for a file matching *.*.<pid>.dmp.
             WaitForDumps(DumpsDir, "*.*." + ProcessId.ToString() + ".dmp");
 
@@ -88,10 +88,18 @@ namespace Welletec.GARVANEX.DiagnosticService
                             // Output is redirected so no console appears; it is never read.
                             AeDebug.StartInfo.RedirectStandardOutput = true;
                             AeDebug.StartInfo.RedirectStandardError = true;
-                            AeDebug.Start();
-                            // Waits at most 30 seconds. After that the code moves on without
-                            // stopping the tool, and the .txt may be missing or incomplete.
-                            AeDebug.WaitForExit(30000);
+                            // Without the tool the dump is still copied, with no analysis.
+                            try
+                            {
+                                AeDebug.Start();
+                                // Waits at most 30 seconds. After that the code moves on without
+                                // stopping the tool, and the .txt may be missing or incomplete.
+                                AeDebug.WaitForExit(30000);
+                            }
+                            catch (Exception ex)
+                            {
+                                DiagnosticServiceSystem.Logger.Warn("Не удалось запустить AeDebug4D.exe: " + ex.Message);
+                            }
                         }
                         if (!FileCopy(dump.FullName, Path.Combine(TmpDumpsDir.FullName, dump.Name)))
                         {

@@ -61,7 +61,7 @@ namespace Welletec.GARVANEX.DiagnosticService
         {
             // Dump files carry the pid before .dmp; for example, pid 1234 matches a.b.1234.dmp.
             // Only the top level of the folder is searched.
-            var DumpsDir = new DirectoryInfo(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), @"WELLETEC\Polynom\Dumps"));
+            var DumpsDir = new DirectoryInfo(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), "WELLETEC", "Polynom", "Dumps"));
             DiagnosticServiceSystem.Logger.Info("Polinom CollectDumps: Файлы дампов собираются из: " + DumpsDir.FullName + "/n" + String.Format("данная папка существует? - {0}", DumpsDir.Exists));
             // Waits up to 2 minutes for a dump to appear, then copies whatever is present.
             WaitForDumps(DumpsDir, "*.*." + ProcessId.ToString() + ".dmp");
