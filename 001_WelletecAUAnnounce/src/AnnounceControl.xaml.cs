@@ -217,14 +217,14 @@ namespace Welletec.AU.Announce
             // Таймер срабатывает каждые 3 минуты и проверяет, нужно ли показывать новость
             timerShowNews.Tick += (e, eventArgs) =>
             {
-                // When toasts remain, this shows the first item, lowers and stores the count, then
-                // stops the timer. Nothing shown here restarts the timer, so this path raises at
-                // most one toast.
-                if (localEventCounter !=0)
+                // When toasts remain and content has been loaded, this shows the first item, lowers
+                // and stores the count, then stops the timer. Nothing shown here restarts the
+                // timer, so this path raises at most one toast.
+                if (localEventCounter !=0 && Content != null && Content.LocalContent.Count != 0)
                 {
                     localEventCounter--;
                     ShowMessage(Content.LocalContent[0].Title, Content.LocalContent[0].Body,
-                        TimeSpan.FromSeconds(30), Welletec.AU.PluginConnector.ToastNotificationType.Info);
+                        TimeSpan.FromSeconds(30), Welletec.AU.PluginConnector.ToastNotificationType.Information);
                     TrySerialize(localEventCounter, true, false);
                     timerShowNews.Stop();
                 }
@@ -349,6 +349,7 @@ namespace Welletec.AU.Announce
             {
                 // New content selects its first item and replaces the list.
                 SelectedRadioButtonValue = Content.LocalContent[0].FileName;
+                counterNews = 0;
                 CollectionsAnnounce = Content.LocalContent;
             }
             
@@ -360,7 +361,7 @@ namespace Welletec.AU.Announce
                 if (Content.IsUpdateContent)
                 {
                     ShowMessage(Content.LocalContent[0].Title, Content.LocalContent[0].Body,
-                       TimeSpan.FromSeconds(30), Welletec.AU.PluginConnector.ToastNotificationType.Info);
+                       TimeSpan.FromSeconds(30), Welletec.AU.PluginConnector.ToastNotificationType.Information);
                     return true;
                 }
                 else
@@ -479,7 +480,7 @@ namespace Welletec.AU.Announce
                 && Uri.TryCreate(RelevantContent.Link, UriKind.Absolute, out Uri linkUri)
                 && (linkUri.Scheme == Uri.UriSchemeHttp || linkUri.Scheme == Uri.UriSchemeHttps))
             {
-                Process.Start(RelevantContent.Link);
+                Process.Start(new ProcessStartInfo(RelevantContent.Link) { UseShellExecute = true });
             }
         }
         /// <summary>

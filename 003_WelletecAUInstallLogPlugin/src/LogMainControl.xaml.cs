@@ -94,6 +94,11 @@ namespace Welletec.AU.InstallLogPlugin
 					ProductCollection.Remove(log);
 			}
 			ProductFilter = searchInfo.KitProduct;
+			// The bindings were read in the constructor, before the filter and the saved list
+			// existed, so they are read again; the first filter entry ("-", all logs) is chosen.
+			DataContext = null;
+			DataContext = this;
+			CollectionsProducts.SelectedIndex = 0;
 			// Setting the dates raises Date_SelectedDateChanged, which refreshes the view.
 			dateTo.SelectedDate = DateTime.Today;
 			dateFrom.SelectedDate = DateTime.Today.AddMonths(-1);

@@ -437,7 +437,7 @@ namespace Welletec.AU.InstallLogPlugin
             // Contains throws.
             if (!String.IsNullOrEmpty(matchingString2))
             {
-                if (Status.Contains("Установка обновления") || Status.Contains("Удаление обновления"))
+                if (Status.Contains("Installing the update") || Status.Contains("Removing an update"))
                 {
                     Version = matchingString ?? "";
                 }

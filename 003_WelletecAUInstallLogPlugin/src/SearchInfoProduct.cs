@@ -88,10 +88,10 @@ namespace Welletec.AU.InstallLogPlugin
 			{
 				await Task.Run(() =>
 				{
-					// All eight searches run at the same time on the same product object and the
-					// same text.
+					// SearchVersion reads Status, so SearchStatus runs first. The other searches run
+					// at the same time on the same product object and the same text.
+					foundProduct.SearchStatus(allText);
 					Parallel.Invoke(
-										() => foundProduct.SearchStatus(allText),
 										() => foundProduct.SearchErrorMessages(allText),
 										() => foundProduct.SearchFinalState(allText),
 										() => foundProduct.SearchName(allText, KitProduct),

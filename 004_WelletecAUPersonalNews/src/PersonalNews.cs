@@ -15,24 +15,25 @@ namespace Welletec.AU.PersonalNews {
                 return title;
             }
             set {
-                // Throws on a null title. A leading caret hides the message and is stripped:
-                // "^Update" becomes "Update", unpublished.
-                ispublished = !value.StartsWith("^");//признак публикации, если заголовок сообщения начинается с карета(^), значит сообщение не публикуется.
-                title = ispublished ? value : value.Substring(1);
+                // Throws on a null title. A leading caret hides the message whatever its date and is
+                // stripped: "^Update" becomes "Update", unpublished.
+                ishidden = value.StartsWith("^");//признак публикации, если заголовок сообщения начинается с карета(^), значит сообщение не публикуется.
+                ispublished = !ishidden && creationtime <= DateTime.Now;
+                title = ishidden ? value.Substring(1) : value;
                 NotifyPropertyChanged();
             }
         }
         private string title;
+        private bool ishidden;
 
         public DateTime CreationTime {
             get {
                 return creationtime;
             }
             set {
-                // Writes the same flag as Title, so whichever setter runs last decides
-                // IsPublished. A future date keeps the message hidden until a load after that
-                // date.
-                ispublished = value <= DateTime.Now;//если дата публикации больше текущей, значит сообщение не публикуется.
+                // A future date keeps the message hidden until a load after that date; a caret in
+                // the title keeps it hidden in any case.
+                ispublished = !ishidden && value <= DateTime.Now;//если дата публикации больше текущей, значит сообщение не публикуется.
                 creationtime = value;
                 NotifyPropertyChanged();
             }
@@ -106,7 +107,6 @@ namespace Welletec.AU.PersonalNews {
 
         public PersonalNews GetPersonalNews(string Title, DateTime CreationTime, NewsContentType ContentType, string Body, string Link) {
             this.Title = Title;
-            // CreationTime is set after Title here, so the date check replaces the caret result.
             this.CreationTime = CreationTime;
             this.ContentType = ContentType;
             this.Body = Body;

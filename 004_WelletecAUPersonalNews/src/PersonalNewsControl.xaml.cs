@@ -93,7 +93,7 @@ namespace Welletec.AU.PersonalNews {
             // Only absolute http and https links are handed to the shell; any other scheme or a
             // relative link is ignored.
             if (e.Uri != null && e.Uri.IsAbsoluteUri && (e.Uri.Scheme == Uri.UriSchemeHttp || e.Uri.Scheme == Uri.UriSchemeHttps)) {
-                Process.Start(new ProcessStartInfo(e.Uri.AbsoluteUri));
+                Process.Start(new ProcessStartInfo(e.Uri.AbsoluteUri) { UseShellExecute = true });
             }
             // Marked handled in every case so the Hyperlink never tries to navigate on its own
             // inside the control.

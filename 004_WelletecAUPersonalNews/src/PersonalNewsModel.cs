@@ -156,6 +156,9 @@ namespace Welletec.AU.PersonalNews {
                 }
 
                 PersonalNewsModel model = new PersonalNewsModel();
+                // Ude may name a code page (windows-1251 and the like) that .NET offers only
+                // through this provider.
+                Encoding.RegisterProvider(CodePagesEncodingProvider.Instance);
 
                 // Stays null when the key or value is missing, and the requests then send an empty
                 // AgentID.

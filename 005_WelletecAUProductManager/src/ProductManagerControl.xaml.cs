@@ -226,7 +226,7 @@ namespace Welletec.AU.ProductManager
         {
             get
             {
-                OnPropertyChanged(nameof(CurrentModifyProduct));
+                OnPropertyChanged(nameof(CurrentModulesProduct));
                 return m_currentModulesProduct;
             }
             set
@@ -335,7 +335,7 @@ namespace Welletec.AU.ProductManager
             set
             {
                 m_isCancelFurtherInstallations = value;
-                OnPropertyChanged("IsCancel");
+                OnPropertyChanged("IsCancelFurtherInstallations");
             }
         }
         bool m_isCancelFurtherInstallations = false;

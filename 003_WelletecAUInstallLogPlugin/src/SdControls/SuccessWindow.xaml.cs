@@ -76,7 +76,7 @@ namespace Welletec.AU.InstallLogPlugin.SdControls
 		private void Hyperlink_RequestNavigate(object sender, RequestNavigateEventArgs e)
 		{
 			// Opens the link with the shell's default handler.
-			Process.Start(RecomendationLink);
+			Process.Start(new ProcessStartInfo(RecomendationLink) { UseShellExecute = true });
 		}
 	}
 }
