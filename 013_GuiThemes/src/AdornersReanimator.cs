@@ -8,15 +8,15 @@ namespace GuiThemes
 {
 	/// <summary>
 	/// Re-attaches cached adorners to their elements the first time each element becomes visible
-	/// again. RemoveAdorner and AddAdorner must be assigned before any such change fires; the
-	/// handler calls them without a null check.
+	/// again. RemoveAdorner and AddAdorner work on the element's adorner layer unless the
+	/// application assigns its own.
 	/// </summary>
 	public class AdornersReanimator
 	{
 		private List<Adorner> _cachedAdorners;
 
-		public static Action<UIElement, Adorner> RemoveAdorner { get; set; }
-		public static Action<UIElement, Adorner> AddAdorner { get; set; }
+		public static Action<UIElement, Adorner> RemoveAdorner { get; set; } = (element, adorner) => AdornerLayer.GetAdornerLayer(element)?.Remove(adorner);
+		public static Action<UIElement, Adorner> AddAdorner { get; set; } = (element, adorner) => AdornerLayer.GetAdornerLayer(element)?.Add(adorner);
 
 		internal AdornersReanimator()
 		{

@@ -16,6 +16,13 @@ namespace GuiThemes
         /// Members number implicitly from 0, so adding a colour before Undefined renumbers it.
         /// </summary>
         [Description("Undefined")]
-        Undefined
+        Undefined,
+        /// <summary>
+        /// Appended after Undefined so that stored numbers keep their meaning.
+        /// </summary>
+        [Description("White")]
+        White,
+        [Description("Standard")]
+        Standard
     }
 }

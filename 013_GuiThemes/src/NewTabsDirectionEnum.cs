@@ -11,5 +11,15 @@ namespace GuiThemes
         Left,
         [Description("Right")]
         Right,
+        /// <summary>
+        /// Names the callers use: new tabs on top are the left ones, on the bottom the right ones;
+        /// Window (a new window) is appended.
+        /// </summary>
+        [Description("OnTop")]
+        OnTop = Left,
+        [Description("OnBottom")]
+        OnBottom = Right,
+        [Description("Window")]
+        Window = 2,
     }
 }

@@ -14,6 +14,11 @@ namespace GuiThemes
         /// Undefined is positional; members inserted before it shift its number.
         /// </summary>
         [Description("Undefined")]
-        Undefined
+        Undefined,
+        /// <summary>
+        /// Appended after Undefined so that stored numbers keep their meaning.
+        /// </summary>
+        [Description("scale_150")]
+        scale_150
     }
 }

@@ -13,5 +13,15 @@ namespace GuiThemes
 		/// </summary>
 		[Description("Auto")]
         Auto,
+		/// <summary>
+		/// Names the callers use, appended so that stored numbers keep their meaning: System
+		/// follows the system setting, like Auto.
+		/// </summary>
+		[Description("System")]
+		System = Auto,
+		[Description("Default")]
+		Default,
+		[Description("Blue")]
+		Blue,
     }
 }

@@ -209,9 +209,11 @@ namespace SnapshotComparator
 
             for (int i = 0; i < fileStrings.Count; i++)
             {
-                // A memory-leak block starts at a scenario header immediately followed by a leak
-                // line and ends at the next snapshot or scenario header.
-                if (fileStrings[i].Contains("Ошибки сценария") && i + 1 < fileStrings.Count && fileStrings[i + 1].Contains("Утечки памяти"))
+                // A memory-leak block starts at the leak header that LogErrors writes (or at a
+                // scenario header immediately followed by a leak line) and ends at the next
+                // snapshot or scenario header.
+                if (fileStrings[i] == "Утечки памяти"
+                    || (fileStrings[i].Contains("Ошибки сценария") && i + 1 < fileStrings.Count && fileStrings[i + 1].Contains("Утечки памяти")))
                 {
                     isMemleakScriptStarted = true;
                 }

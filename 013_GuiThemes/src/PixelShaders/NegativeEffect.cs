@@ -16,11 +16,11 @@ namespace GuiThemes.PixelShaders
         /// </summary>
         public static readonly DependencyProperty InputProperty = RegisterPixelShaderSamplerProperty("Input", typeof(NegativeEffect), 0);
 
-        public System.Drawing.Brush Input
+        public Brush Input
         {
             get
             {
-                return (System.Drawing.Brush)GetValue(InputProperty);
+                return (Brush)GetValue(InputProperty);
             }
             set
             {

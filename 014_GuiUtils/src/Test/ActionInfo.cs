@@ -1,3 +1,5 @@
+using System.Xml;
+
 namespace GuiUtils.Test
 {
     /// <summary>
@@ -5,10 +7,34 @@ namespace GuiUtils.Test
     /// </summary>
     public class ActionInfo
     {
+        public ActionInfo()
+        {
+        }
+
+        /// <summary>
+        /// Keeps the scenario element the action was read from or will be written as.
+        /// </summary>
+        public ActionInfo(XmlNode actionNode)
+        {
+            ActionNode = actionNode;
+        }
+
+        /// <summary>
+        /// Parses one element given as XML text, e.g. "&lt;MouseAction Uid=\"a\" /&gt;".
+        /// </summary>
+        public ActionInfo(string xml)
+        {
+            var doc = new XmlDocument();
+            doc.LoadXml(xml);
+            ActionNode = doc.DocumentElement;
+        }
+
         /// <summary>
         /// Marks the action the slow-motion player will play next; TestableWindow looks it up to
         /// replace it.
         /// </summary>
         public bool IsPlayNext { get; set; }
+
+        public XmlNode ActionNode { get; private set; }
     }
 }

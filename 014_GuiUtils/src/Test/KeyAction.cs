@@ -66,6 +66,10 @@ namespace GuiUtils.Test
         {            
             KeyAction ka1 = action1 as KeyAction;
             KeyAction ka2 = action2 as KeyAction;
+            if (!IsDoppelGanger(ka1, ka2))
+            {
+                return null;
+            }
             XmlDocument xmlDoc = new XmlDocument();            
             XmlNode xmlNode = xmlDoc.CreateNode(XmlNodeType.Element, "KeyPressAction", string.Empty);
             XmlAttribute xmlAttr = xmlDoc.CreateAttribute("Uid");
@@ -74,10 +78,6 @@ namespace GuiUtils.Test
             xmlAttr.Value = ka1.Info?.ActionNode?.Attributes["Key"].Value;
             xmlNode.Attributes.Append(xmlAttr);
 
-            if (!IsDoppelGanger(ka1, ka2))
-            {
-                return null;
-            }
             KeyPressAction kPressedAction = new KeyPressAction(ka1, ka2)
             {
                 Info = new ActionInfo(xmlNode)

@@ -17,8 +17,8 @@ namespace GuiUtils.Test
             _action = action;
             _hint = hint;
             // The Hint attribute is only emitted when a hint is given, matching AddToXml.
-            string hintAttr = string.IsNullOrEmpty(_hint) ? string.Empty : " Hint =\"" + _hint + "\"";
-            Info = new ActionInfo("<" + GetType().Name + " Uid=\"" + _uid +  "\" MouseActionType=\"" + _action.ToString() + "\"" + hintAttr + " />");
+            string hintAttr = string.IsNullOrEmpty(_hint) ? string.Empty : " Hint =\"" + System.Security.SecurityElement.Escape(_hint) + "\"";
+            Info = new ActionInfo("<" + GetType().Name + " Uid=\"" + System.Security.SecurityElement.Escape(_uid) +  "\" MouseActionType=\"" + _action.ToString() + "\"" + hintAttr + " />");
         }
 
         #region IAction Members
@@ -198,7 +198,7 @@ namespace GuiUtils.Test
                 XmlAttribute xmlAttr = xmlDoc.CreateAttribute("Uid");
                 xmlAttr.Value = ma1.Info?.ActionNode?.Attributes["Uid"].Value;
                 xmlNode.Attributes.Append(xmlAttr);
-                return new ClickAction(ma1, ma2);
+                return new ClickAction(ma1, ma2) { Info = new ActionInfo(xmlNode) };
             }
             return null;
         }

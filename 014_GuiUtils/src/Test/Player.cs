@@ -438,6 +438,9 @@ namespace GuiUtils.Test
         private void FinitApp()
         {
             CheckTestState();
+            // The rules file a RunWithRulesAction set starts the rules process, unless one runs.
+            if (_rulesProcess == null && !string.IsNullOrEmpty(_test.Options.RulesFile))
+                StartBasicRulesProcess(_test.Options.RulesFile);
             // Rules are applied to the log before Terminate stops the rules process.
             SnapshotComparator.TestUtil.ApplyRules(_rulesProcess, LogFile);
             Terminate();
@@ -451,11 +454,11 @@ namespace GuiUtils.Test
 
             _timer.Stop();
 
-            // Loops until neither native nor foreign dialogs remain.
-            // CloseActiveForeignDialogCallback must be assigned or this call throws.
-            if (CloseActiveNativeDialog() || CloseActiveForeignDialogCallback())
+            // Loops until neither native nor foreign dialogs remain; without a host callback there
+            // are no foreign dialogs.
+            if (CloseActiveNativeDialog() || CloseActiveForeignDialogCallback?.Invoke() == true)
             {
-                while (CloseActiveNativeDialog() || CloseActiveForeignDialogCallback()) { };
+                while (CloseActiveNativeDialog() || CloseActiveForeignDialogCallback?.Invoke() == true) { };
                 MainWindow.Activate();
                 // Gives the reactivated window 2 s to settle, then closes it back on the UI thread
                 // because the continuation runs on a pool thread.
@@ -496,7 +499,7 @@ namespace GuiUtils.Test
             _timer.Stop();
             _test.SaveAppInfo();
             DeleteErrorScreenshots();
-            PlayingFinished(_test.CaseName, _test.SnapshotsDir, _test.GetReportSnapshotsDir(_reportDir));
+            PlayingFinished?.Invoke(_test.CaseName, _test.SnapshotsDir, _test.GetReportSnapshotsDir(_reportDir));
             MainWindow.Close();
         }
 
@@ -517,9 +520,16 @@ namespace GuiUtils.Test
             }
         }
 
+        /// <summary>
+        /// Marks the log of a run that reached the end of its steps; a log without the marker
+        /// belongs to a run that broke off.
+        /// </summary>
         private void CheckTestState()
         {
+            File.AppendAllLines(LogFile, new[] { TestFinishedMarker });
         }
+
+        private const string TestFinishedMarker = "[ТЕСТ ЗАВЕРШЕН БЕЗ СБОЯ]";
 
         private void MarkAsError()
         {
@@ -551,7 +561,7 @@ namespace GuiUtils.Test
 
             // The case report folder must exist before the Player.log listener opens its file
             // there.
-            Directory.CreateDirectory(_reportDir + @"\" + _test.CaseName);
+            Directory.CreateDirectory(Path.Combine(_reportDir, _test.CaseName));
             // Appends, and AutoFlush keeps the log complete if the process ends abruptly.
             var logListener = new TextWriterTraceListener(new StreamWriter(Path.Combine(ReportDir, _test.CaseName, "Player.log"), true) { AutoFlush = true }) { Filter = new EventTypeFilter(SourceLevels.All) };
 			Debug.Logger.Player.Listeners.Add(logListener);
@@ -570,9 +580,7 @@ namespace GuiUtils.Test
             // Removes only subfolders of the snapshot directory; loose files stay.
             ClearSnapshotsFolder(recDir);
 
-            // Throws if PlayingStarted has no subscriber, since it is invoked without a null
-            // check.
-            PlayingStarted(testCase.CaseName, testCase.SnapshotsDir, recDir);
+            PlayingStarted?.Invoke(testCase.CaseName, testCase.SnapshotsDir, recDir);
         }
 
         public List<string> TestableFeatures { get; private set; }

@@ -91,7 +91,8 @@ namespace GuiUtils.Test
                     // список сообщений об ошибках, которые вернет скрипт
                     var groups = ParseStandardOutput(process.StandardOutput.ReadToEnd());
                     HandleProcessResult(groups);
-                    Player.Instance.Resume();
+                    // Playback resumes on the UI thread, like the termination below.
+                    Application.Current.Dispatcher.Invoke(new Action(() => { Player.Instance.Resume(); }));
                 }
                 // если код возврата не ноль, считываем поток ошибок, логируем их и завершаем тест
                 else
@@ -108,8 +109,8 @@ namespace GuiUtils.Test
         }
 
         /// <summary>
-        /// Each non-empty line is parsed as a JSON array of ErrorsGroup, and the result of the last
-        /// line that parses is returned. Lines that fail to parse are logged as raw text. Empty
+        /// Each non-empty line is parsed as a JSON array of ErrorsGroup, and the groups of all lines
+        /// that parse are returned. Lines that fail to parse are logged as raw text. Empty
         /// output is logged, and then an empty list is returned.
         /// </summary>
         private List<ErrorsGroup> ParseStandardOutput(string processOutput)
@@ -130,9 +131,7 @@ namespace GuiUtils.Test
                 // пытаемся проинициализировать сообщение об ошибке из десериализованного объекта
                 try
                 {
-                    // Assigning rather than appending means that when the script prints several
-                    // JSON lines, the earlier results are dropped.
-                    groups = JsonConvert.DeserializeObject<List<ErrorsGroup>>(line);
+                    groups.AddRange(JsonConvert.DeserializeObject<List<ErrorsGroup>>(line));
                 }
                 // если что-то пошло не так, обрабатываем как ошибку
                 catch (Exception)
@@ -205,12 +204,10 @@ namespace GuiUtils.Test
 
         private void HandleProcessResult(List<ErrorsGroup> groups)
         {
-            // заполняем сообщения об ошибках
-            List<ErrorMessage> errorsForPass = new List<ErrorMessage>();
-            // errorsForPass is not cleared between groups, so each group's log also repeats the
-            // errors of earlier groups.
             foreach (var group in groups)
             {
+                // заполняем сообщения об ошибках
+                List<ErrorMessage> errorsForPass = new List<ErrorMessage>();
                 foreach (var error in group.Errors)
                 {
                     if (error.Status != "OK")

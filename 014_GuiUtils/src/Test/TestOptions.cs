@@ -24,6 +24,11 @@ namespace GuiUtils.Test {
         public List<string> TestableFeatures { get; set; }
         public string Scale { get; set; }
 
+        /// <summary>
+        /// Rules file the log is checked against at the end of the run; set by RunWithRulesAction.
+        /// </summary>
+        public string RulesFile { get; set; }
+
         public TestOptions(List<string> uiPartNames, List<string> testableFeatures = null) {
             _allowedNames = uiPartNames;
             TestableFeatures = testableFeatures;

@@ -40,6 +40,8 @@ namespace GuiUtils.Test
     {
         private string _rulesFile;
 
+        public ActionInfo Info { get; set; }
+
         /// <summary>
         /// Writes nothing, so this action never appears in a saved case.
         /// </summary>
