@@ -48,7 +48,7 @@ namespace Welletec.AU.DiagnosticNotificationPlugin
         /// <param name="Query">Строка запроса</param>
         /// <param name="QueryParameters">Параметры запроса</param>
         /// <returns>Количество затронутых строк</returns>
-        public int ExecuteNonQuery(string Query, SQLiteParameter[] QueryParameters = null)
+        public int ExecuteNonQuery(string Query, params SQLiteParameter[] QueryParameters)
         {
             // Every call opens its own connection, and REGEXP is bound again because a binding
             // belongs to a single connection.
@@ -76,7 +76,7 @@ namespace Welletec.AU.DiagnosticNotificationPlugin
         /// </summary>
         /// <param name="Query">Строка запроса</param>
         /// <param name="QueryParameters">Параметры запроса</param>
-        public DataTable ExecuteReader(string Query, SQLiteParameter[] QueryParameters = null)
+        public DataTable ExecuteReader(string Query, params SQLiteParameter[] QueryParameters)
         {
             // Same connection setup as ExecuteNonQuery.
             using (var cnn = new SQLiteConnection(DatabaseConnectionString))
@@ -110,7 +110,7 @@ namespace Welletec.AU.DiagnosticNotificationPlugin
         /// </summary>
         /// <param name="Query">Строка запроса</param>
         /// <param name="QueryParameters">Параметры запроса</param>
-        public object ExecuteScalar(string Query, SQLiteParameter[] QueryParameters = null)
+        public object ExecuteScalar(string Query, params SQLiteParameter[] QueryParameters)
         {
             // Same connection setup as ExecuteNonQuery.
             using (var cnn = new SQLiteConnection(DatabaseConnectionString))

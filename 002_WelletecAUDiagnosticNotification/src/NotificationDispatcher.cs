@@ -30,21 +30,21 @@ namespace Welletec.AU.DiagnosticNotificationPlugin
 
                 Application.Current.Dispatcher.BeginInvoke(new System.Action(() =>
                 {
-                    // Icon 1 is always shown as info; other values are parsed into the enum, and
-                    // any value that fails to parse falls back to info.
+                    // Icon 1 is always shown as Information; other values are parsed into the enum, and
+                    // any value that fails to parse falls back to Information.
                     ToastNotificationType tnt;
                     try
                     {
                         if (sbm.Icon == 1)
                         {
-                            tnt = ToastNotificationType.info;
+                            tnt = ToastNotificationType.Information;
                         }
                         else
                             tnt = (ToastNotificationType)Enum.Parse(typeof(ToastNotificationType), sbm.Icon.ToString());
                     }
                     catch
                     {
-                        tnt = ToastNotificationType.info;
+                        tnt = ToastNotificationType.Information;
                     }
 
                     try

@@ -41,8 +41,9 @@ namespace Welletec.AU.DiagnosticNotificationPlugin
                     catch { }
                 }
 
-                // ServerType true maps to Mf and false to Welletec; CollectionType true means Auto.
-                // The same flag also picks which window is shown below.
+                // ServerType true (server destination) maps to Ftp and false to Local; CollectionType
+                // is the service's IsUponRequest, so true means Manual. ServerType also picks which
+                // window is shown below.
                 DiagnosticReportContainer drc = new DiagnosticReportContainer
                 {
                     IsCollected = srd.IsReportCollected,
@@ -50,8 +51,8 @@ namespace Welletec.AU.DiagnosticNotificationPlugin
                     ReportDateTime = srd.CollectionTime,
                     ReportInformation = srd.InterfaceMessage,
                     ReportPath = srd.ReportPath,
-                    ServerType = srd.ServerType ? DiagnosticServerType.Mf : DiagnosticServerType.Welletec,
-                    CollectionType = srd.CollectionType ? DiagnosticCollectionType.Auto : DiagnosticCollectionType.Request,
+                    ServerType = srd.ServerType ? DiagnosticServerType.Ftp : DiagnosticServerType.Local,
+                    CollectionType = srd.CollectionType ? DiagnosticCollectionType.Manual : DiagnosticCollectionType.Automatic,
                     ProcessName = srd.ProcessName,
                     IsNew = true,
                     ErrorID = ErrorCode
@@ -79,8 +80,8 @@ namespace Welletec.AU.DiagnosticNotificationPlugin
                     }
                 }));
 
-                // The sending window is shown only for Mf reports that were actually collected; an
-                // uncollected Mf report is stored and nothing more.
+                // The sending window is shown only for Ftp reports that were actually collected; an
+                // uncollected Ftp report is stored and nothing more.
                 if ((srd.ServerType && srd.IsReportCollected))
                 {
                     // Если отчёт собрался, показываем окно отправки отчёта
@@ -92,7 +93,7 @@ namespace Welletec.AU.DiagnosticNotificationPlugin
                 }
                 else if (!srd.ServerType)
                 {
-                    // Only Welletec reports with a recognised error get the quick-fix window.
+                    // Only Local reports with a recognised error get the quick-fix window.
                     if (ErrorCode != 0)
                     {
                         // When the quiet-mode registry key is set, the report is still stored but

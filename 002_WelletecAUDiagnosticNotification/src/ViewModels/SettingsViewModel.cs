@@ -65,7 +65,20 @@ namespace Welletec.AU.DiagnosticNotificationPlugin.ViewModels
                 OnPropertyChanged("IsDisk");
             }
         }
-        public bool AutoStart { get; set; }
+        /// <summary>
+        /// The setter saves at once, so the autostart check box reaches the service.
+        /// </summary>
+        private bool autostart;
+        public bool AutoStart
+        {
+            get => autostart;
+            set
+            {
+                autostart = value;
+                Save();
+                OnPropertyChanged("AutoStart");
+            }
+        }
 
         private string localPath { get; set; }
         public string LocalPath
@@ -97,6 +110,12 @@ namespace Welletec.AU.DiagnosticNotificationPlugin.ViewModels
         public SettingsViewModel(SettingsControl Parent)
         {
             this.Parent = Parent;
+            //Автозапуск компонента
+            // Read before the Saves below, which send this value to the service. True when the
+            // machine's Run key holds the value the service writes,
+            // Welletec.GARVANEX.AgentNotification.
+            RegistryKey rk = Registry.LocalMachine.OpenSubKey(@"SOFTWARE\Microsoft\Windows\CurrentVersion\Run", false);
+            autostart = rk.GetValue("Welletec.GARVANEX.AgentNotification") != null;
             object typeInReg = RegistryData.GetLocalMachineReadOnly("DestinationType", "DiagnosticSettings");
             // A missing DestinationType means 0, the server option.
             ServerType = typeInReg == null ? 0 : Convert.ToInt32(typeInReg);
@@ -105,11 +124,6 @@ namespace Welletec.AU.DiagnosticNotificationPlugin.ViewModels
             // the common application data folder.
             LocalPath = idobj == null || idobj?.ToString() == "" ? Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), @"WELLETEC\ApplicationCrashReports") : idobj.ToString();
             Save();
-            //Автозапуск компонента
-            RegistryKey rk = Registry.LocalMachine.OpenSubKey(@"SOFTWARE\Microsoft\Windows\CurrentVersion\Run", false);
-            // True when the machine's Run key holds a value named
-            // Welletec.GARVANEX.DiagnosticNotification.
-            AutoStart = rk.GetValue("Welletec.GARVANEX.DiagnosticNotification") != null;
 
             // IsFtp and IsDisk are derived from ServerType only here; later ServerType changes do
             // not update them.
