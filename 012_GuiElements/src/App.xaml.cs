@@ -33,6 +33,8 @@ namespace GuiElements
 			// explicitly.
 			ShutdownMode = ShutdownMode.OnExplicitShutdown;
 			AppDomain.CurrentDomain.AssemblyResolve += CustomResolve;
+			AppDomain.CurrentDomain.UnhandledException += CurrentDomain_UnhandledException;
+			DispatcherUnhandledException += App_DispatcherUnhandledException;
 			Microsoft.Win32.SystemEvents.UserPreferenceChanged += SystemEvents_UserPreferenceChanged;
 			ThemesHelper.SubscribeOnThemeChanged(ForceUpdateHighlight);
 			var timer = new DispatcherTimer();

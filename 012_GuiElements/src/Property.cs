@@ -24,7 +24,7 @@ using GuiElements.DocumentTree.PropertiesTree.Models;
 using GuiElements.GuiSettings;
 using GuiElements.Properties;
 using GuiElements.UIControls;
-using GuiElements.UIControls.ToolTip;
+using MenuItem = System.Windows.Controls.MenuItem;
 using GuiElements.Utils;
 using GuiThemes;
 using GuiUtils;

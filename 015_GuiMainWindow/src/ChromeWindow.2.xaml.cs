@@ -29,13 +29,18 @@ using GuiUtils;
 using GuiUtils.Debug;
 using GuiUtils.Test;
 using GuiUtils.TestModels;
-using GuiUtils.UI;
-using GuiUtils.ViewSettings;
 
 namespace GuiMainWindow
 {
 	public partial class ChromeWindow : TestableWindow, IWindow, IWindowWithOverlay
 	{
+    // Win32: the longest path DragQueryFile fills, and the WM_SYSCOMMAND codes WndProc blocks under
+    // the overlay.
+    private const int MAX_PATH = 260;
+    private const int SC_SIZE = 0xF000;
+    private const int SC_MOVE = 0xF010;
+    private const int SC_MAXIMIZE = 0xF030;
+
     /// <summary>
     /// Replays the start of a tree-node drag for UI tests. The uid must match an element in some
     /// application window; otherwise element stays null and the type checks throw.
@@ -549,7 +554,7 @@ namespace GuiMainWindow
         {
           Player.Instance.IsResumeRecord = data.IsResumeRecord;
           Player.Instance.PlayingStopForResumeRecord += Player_PlayingStopForResumeRecord;
-          string tempReportDir = Path.Combine(Path.GetTempPath(), Resources.TempReportDir);
+          string tempReportDir = Path.Combine(Path.GetTempPath(), Properties.Resources.TempReportDir);
           Player.Instance.Play(TestCase.Load(data.TestLocation), tempReportDir);
         }
         else

@@ -6,8 +6,6 @@ using GuiElements;
 using GuiElements.Commands;
 using GuiElements.Common;
 using GuiElements.Common.Models;
-using GuiElements.Common.Primitives;
-using GuiElements.Common.Settings;
 using GuiElements.Common.Shortcuts;
 using GuiElements.Common.Types;
 using GuiElements.ContextPanel;
@@ -15,25 +13,17 @@ using GuiElements.DocumentTree;
 using GuiElements.DocumentTree.PropertiesTree;
 using GuiElements.GuiSettings;
 using GuiElements.LayoutManager;
-using GuiElements.PanelManagement;
-using GuiElements.Public;
 using GuiElements.UICustomization;
 using GuiElements.VarTree;
 using GuiMainWindow.Properties;
 using GuiResources;
 using GuiThemes;
 using GuiUtils;
-using GuiUtils.Common;
-using GuidesFsm;
 using GuiUtils.Test;
 using GuiElements.TreeBasements;
 using SnapshotComparator;
 using GuiUtils.TestModels;
 using System.IO.Compression;
-using GuiElements.Common.Projections;
-using GuiElements.TextFSM;
-using GuiElements.PublicUtils;
-using GuiElements.PreviewWindow;
 
 namespace GuiMainWindow
 {
@@ -166,7 +156,7 @@ namespace GuiMainWindow
         /// </summary>
         private void Instance_RerecordFinished()
         {
-            var outDir = Path.Combine(Path.GetTempPath(), Resources.TempReportDir);
+            var outDir = Path.Combine(Path.GetTempPath(), Properties.Resources.TempReportDir);
             // The directory may not exist if no report was written; the check avoids the exception
             // Directory.Delete throws for a missing path.
             if (Directory.Exists(outDir))

@@ -16,7 +16,7 @@ namespace GuiMainWindow {
     using GuiUtils;
     using GuiUtils.Debug;
     using GuiUtils.Test;
-    using GuiUtils.Test.VisualTree;
+    using static GuiUtils.Test.VisualTree;
     using GuiUtils.TestModels;
 
     using System;
@@ -38,6 +38,7 @@ namespace GuiMainWindow {
     using System.Xml;
 
     using Application = System.Windows.Application;
+    using GuiSettings = GuiElements.GuiSettings;
     using Clipboard = System.Windows.Clipboard;
     using DataFormats = System.Windows.Forms.DataFormats;
     using DragDropEffects = System.Windows.DragDropEffects;

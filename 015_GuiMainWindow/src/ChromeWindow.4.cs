@@ -1,8 +1,6 @@
-using Aga.Controls.Tree;
 using System;
 using GuiUtils;
 using GuiUtils.Debug;
-using GuiUtils.MessageBoxControl;
 using GuiUtils.TestModels;
 using GuiUtils.Test;
 using System.Diagnostics;
@@ -13,33 +11,17 @@ using GuiElements;
 using GuiElements.Commands;
 using GuiElements.Common;
 using GuiElements.ToolBarTray;
-using GuiElements.ToolBarWindow;
 using GuiElements.LayoutManager;
-using GuiElements.Main;
-using GuiElements.MDI;
 using GuiElements.Panels;
 using GuiElements.TreeBasements;
 using GuiElements.Utils;
 using GuiElements.ApplicationModels;
 using GuiElements.ContextPanel;
-using Plugin;
-using GuiElements.ToolBarWindow.Model;
-using GuiElements.ToolBarElements.Model;
 using GuiElements.DocumentTree;
-using GuiElements.Notifications;
-using GuiElements.Notifications.Collections;
 using GuiMainWindow;
-using GuiUtils.UpdateServer;
 using GuiElements.UIControls;
-using Label = GuiElements.Common.Label;
-using GuiElements.Modularity;
-using Works = GuiElements.Common.Works;
 using GuiElements.DocumentTree.PropertiesTree;
-using SerializeGraph = Plugin.Topology.SerializeGraph;
-using GuiElements.MDIHost;
 using GuiElements.ToolBarTray.Model;
-using GuiElements.ToolBarWindow.Model;
-using GuiUtils.Auxiliary;
 
 namespace GuiMainWindow
 {
@@ -138,6 +120,32 @@ namespace GuiMainWindow
                 Logger.Instance.Log(TraceEventType.Error, string.Format("Привязка команд: ошибка исполнения команды." +
                     "Исключение: {0}", exception.Message));
             }
+        }
+
+        /// <summary>
+        /// Answers the host's request (window message 0x0052) to show where a command sits: the
+        /// first button of the visible ribbon bound to the command (application id and command
+        /// number) is brought into view and marked with the Abc adorner. A command with no button
+        /// there is reported in the message feed.
+        /// </summary>
+        private void WalkToToolButton(string command, uint id)
+        {
+            var ribbon = _contextPresenter.LayoutPresenter.Ribbon;
+            if (ribbon.IsVisible)
+            {
+                foreach (var button in ribbon.GetChildren<ToolButton>())
+                {
+                    var cp = (CommandParams)button.GetValue(GuiElements.Property.CommandProperty) ?? (button.DataContext as IStateAware)?.Command;
+                    if (cp != null && cp.WParam == id && string.CompareOrdinal(cp.SParam, command) == 0)
+                    {
+                        button.BringIntoView();
+                        AdornerAbc.ChooseAbcAdorner(button);
+                        return;
+                    }
+                }
+            }
+
+            ShowCommandNotFoundMessage();
         }
 
         /// <summary>

@@ -1,11 +1,8 @@
 using System.Windows;
 using GuiElements.Common.Types;
-using Platform;
 using GuiElements.Common;
 using GuiUtils;
 using GuiUtils.Test;
-using GuiUtils.Utils;
-using GuiUtils.Windows;
 using GuiElements.Docking;
 
 using GuiElements.VarTree;
@@ -13,11 +10,8 @@ using GuiElements.DocumentTree;
 using GuiElements.DocumentTree.PropertiesTree;
 using GuiElements.RecentList;
 using GuiElements.DocumentTabControl;
-using GuiElements.Graphs.RDoc;
 using GuiElements.Common.Models;
-using GuiElements.LogPanel;
 
-using GuiElements.BaseComponents;
 using System.Windows.Forms;
 using GuiElements.ComponentGroupsPanel;
 

@@ -19,9 +19,7 @@ using GuiElements.VarTree;
 using GuiElements.DocumentTree;
 using GuiElements.ComponentGroupsPanel;
 using GuiElements.DocumentTree.PropertiesTree;
-using GuiElements.MultiDocumentTree;
 
-using CommonMenus;
 
 namespace GuiMainWindow
 {

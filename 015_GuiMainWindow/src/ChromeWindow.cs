@@ -6,38 +6,23 @@ using System.Windows.Input;
 using System.Windows.Interop;
 using System.Windows.Media;
 using System.Windows.Threading;
-using GuiElements.ApplicationModels.Search;
 using GuiElements.Commands;
-using GuiElements.Commands.Invokers;
-using GuiElements.Commands.Token;
 using GuiElements.ContextPanel;
 using GuiElements.DocumentTree;
 using GuiElements.Common;
-using GuiElements.Common.Constants;
-using GuiElements.Common.Dragging;
 using GuiElements.Common.Models;
-using GuiElements.Common.Resources;
 using GuiElements.Common.Types;
 using GuiElements.ComponentGroupsPanel;
-using GuiElements.DocumentTree.DraftsTree;
-using GuiElements.DocumentTree.ExplorersTree;
 using GuiElements.DocumentTree.PropertiesTree;
-using GuiElements.DocumentTree.WorkAreaTree;
-using GuiElements.Menus;
 using GuiElements.VarTree;
-using GuiElements.Common.Visitors;
 using GuiElements.LayoutManager;
-using GuiElements.ApplicationModels.Search.Trees;
 using GuiElements.TreeBasements;
-using GuiElements.ApplicationModels.Environments;
-using GuiElements.ApplicationModels.SharedProperty;
 using GuiResources;
 using GuiUtils;
 using GuiUtils.Test;
 using SolidColorBrush = System.Windows.Media.SolidColorBrush;
 using Point = System.Windows.Point;
 using System.Windows.Automation.Peers;
-using GuiUtils.Notifications;
 
 namespace GuiMainWindow
 {

@@ -12,28 +12,25 @@ namespace GuiMainWindow {
     using GuiElements;
     using GuiElements.Commands;
     using GuiElements.Common;
-    using GuiElements.Common.Auxiliary;
     using GuiElements.Common.Models;
     using GuiElements.Common.Serialization;
     using GuiElements.Common.Types;
-    using GuiElements.DocumentPreview;
     using GuiElements.DocumentTree;
     using GuiElements.LayoutManager;
     using GuiElements.MessageFeed.Model;
-    using GuiElements.PropertyTree;
     using GuiElements.ToolBarElements;
     using GuiElements.ToolBarTray;
     using GuiElements.ToolBarTray.Model;
     using GuiElements.UIControls;
     using GuiElements.UIControls.ComboBoxSearch;
     using GuiElements.UIControls.Popups;
-    using GuiElements.Variables;
     using GuiUtils;
-    using GuiUtils.Localization;
     using GuiUtils.Test;
     using System.Windows.Controls.Primitives;
-    using GuiElements.Common.TaskPane;
     using VisualTreeHelper = System.Windows.Media.VisualTreeHelper;
+    using GuiSettings = GuiElements.GuiSettings;
+    using MenuItem = System.Windows.Controls.MenuItem;
+    using Property = GuiElements.Property;
 
     /// <summary>
     /// Логика взаимодействия для ChromeWindow.xaml
@@ -54,7 +51,6 @@ namespace GuiMainWindow {
         private ToolButton _uiChangesButton;
         private PopupEmbedded _uiChangesPopup;
         private ComboBoxSearch _globalSearch;
-        private ContextPresenter _contextPresenter;
         private TextBlock _testInfoTextBlock;
         private Button _minimizeButton;
         private Button _restoreButton;

@@ -13,7 +13,6 @@ using System.Windows.Threading;
 using GuiElements;
 using GuiElements.ApplicationCommands;
 using GuiElements.ApplicationModels;
-using GuiElements.Controller;
 using GuiElements.Commands;
 using GuiElements.Common;
 using GuiElements.Common.Models;
@@ -29,6 +28,7 @@ using GuiThemes;
 using GuiUtils.Test;
 
 using GuiSettings = GuiElements.GuiSettings;
+using Property = GuiElements.Property;
 using ToolBarTray = GuiElements.ToolBarTray;
 
 namespace GuiMainWindow

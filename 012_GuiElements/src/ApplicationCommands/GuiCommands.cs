@@ -6,6 +6,7 @@ using GuiElements.Commands;
 using GuiElements.ContextPanel;
 using GuiElements.DocumentTree;
 using GuiElements.DocumentTree.PropertiesTree;
+using GuiElements.UICustomization;
 using System;
 using System.Windows;
 using System.Windows.Input;
@@ -477,6 +478,16 @@ namespace GuiElements.ApplicationCommands
 
 
         public static ICommand MainWindowLocationChanged { get { return GetCommand(CommandId.MainWindowLocationChanged); } }
+
+        /// <summary>
+        /// WParam values of the CMUN_UI_CUSTOMIZATION commands sent by the customization tool bar;
+        /// UICustomization.CommandExecuted reads them back as UICustomizeEnum.
+        /// </summary>
+        public const UICustomizeEnum EscapeCustomizationMenuCmd = UICustomizeEnum.Exit;
+        public const UICustomizeEnum ApplyCustomizationMenuCmd = UICustomizeEnum.ApplyAndExit;
+        public const UICustomizeEnum UndoLastCustomizationMenuCmd = UICustomizeEnum.Undo;
+        public const UICustomizeEnum RedoLastCustomizationMenuCmd = UICustomizeEnum.Redo;
+        public const UICustomizeEnum SetRibbonBasementModeMenuCmd = UICustomizeEnum.ExpandBasement;
 
 
         /// <summary>

@@ -11,7 +11,11 @@ namespace GuiElements.ApplicationCommands
         HID_BASE_PROMPT = 0x030000,
         HID_BASE_NCAREAS = 0x040000,
         HID_BASE_CONTROL = 0x050000,
-        HID_BASE_DISPATCH = 0x060000
+        HID_BASE_DISPATCH = 0x060000,
+        /// <summary>
+        /// Help of a dialog: its resource id on the resource base.
+        /// </summary>
+        USER_HELP_MASK = HID_BASE_RESOURCE
     };
 
 

@@ -59,5 +59,19 @@ namespace GuiElements.ApplicationCommands
         /// use of it.
         /// </summary>
         public static readonly string CMUN_CUSTOMIZING_TOOLBAR_SET               = "CMUN_CUSTOMIZING_TOOLBAR_SET";
+
+        /// <summary>
+        /// Context menu codes of a document tab (WParam of its WPF commands).
+        /// </summary>
+        public enum DocumentTabItemCommands
+        {
+            Close = 1,
+            CloseAll,
+            CloseOthersDocumentWindow,
+            NewDocWindow,
+            MoveToNewWin,
+            OpenFolderWithFile,
+            CopyFullPath
+        }
     }
 }

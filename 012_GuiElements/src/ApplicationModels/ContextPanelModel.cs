@@ -510,14 +510,14 @@ namespace GuiElements.ApplicationModels
 			_gearMenuItems.Add(new MenuItem()
 				{
 					Command = new WpfCommandParams(0u, 0L, UILayerCommands.CMUN_CUSTOMIZE_CONTEXT_PANEL),
-					Text = Utils.LocText(Properties.Resources.Segment_ContextMenuUICustomize),
+					Text = Localization.Provider.Utils.LocText(Properties.Resources.Segment_ContextMenuUICustomize),
 					CheckStyle = MenuItemStyleEnum.PlainStyle,
 				});
 
 			_gearMenuItems.Add(new MenuItem()
 				{
 					Command = new WpfCommandParams(0u, 0L, UILayerCommands.CMUN_CONTEXT_PANEL_RESET),
-					Text = Utils.LocText(Properties.Resources.MenuItem_ResetUIConfiguration),
+					Text = Localization.Provider.Utils.LocText(Properties.Resources.MenuItem_ResetUIConfiguration),
 					CheckStyle = MenuItemStyleEnum.PlainStyle
 				});
 		}
@@ -528,7 +528,7 @@ namespace GuiElements.ApplicationModels
 		{
 			menuItems.Add(new MenuItem()
 			{
-				Text = Utils.LocText(Properties.Resources.ContextPanel_RemoveItem),
+				Text = Localization.Provider.Utils.LocText(Properties.Resources.ContextPanel_RemoveItem),
 				Command = new WpfCommandParams(0u, 0L, UILayerCommands.CMUN_CONTEXT_PANEL_REMOVE_ITEM) { OParam = item }
 			});
 
@@ -543,7 +543,7 @@ namespace GuiElements.ApplicationModels
 				bool beginGroupChecked = FindSeparator(item) != null;
 				menuItems.Add(new MenuItem()
 				{
-					Text = Utils.LocText(Properties.Resources.ContextPanel_BeginGroup),
+					Text = Localization.Provider.Utils.LocText(Properties.Resources.ContextPanel_BeginGroup),
 					CheckStyle = MenuItemStyleEnum.Checkable,
 					IsChecked = beginGroupChecked,
 					Command = new WpfCommandParams(0u, 0L, UILayerCommands.CMUN_CONTEXT_PANEL_BEGIN_GROUP) { OParam = item }

@@ -7,9 +7,7 @@ using System.Windows.Data;
 using GuiElements.Commands;
 using GuiElements.Common;
 using GuiElements.Common.Models;
-using GuiElements.ExpressionTreePanel.View;
 using GuiElements.Localization.Provider;
-using GuiElements.Resources;
 using GuiElements.Trees;
 
 

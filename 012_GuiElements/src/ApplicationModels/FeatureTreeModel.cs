@@ -100,7 +100,7 @@ namespace GuiElements.ApplicationModels
                 menuLoadType = new MenuItem()
                 {
                     Command = new WpfCommandParams(MENU_ID_LOAD_TYPE, 0, ""),
-                    Text = Utils.LocText(Resources.FeatureTree_MenuAttrLoadType, "Braverio"),
+                    Text = Localization.Provider.Utils.LocText(Resources.FeatureTree_MenuAttrLoadType, "Braverio"),
                     CheckStyle = MenuItemStyleEnum.Checkable,
                     IsChecked = isLoadTypeEnabled,
                 };
@@ -108,7 +108,7 @@ namespace GuiElements.ApplicationModels
                 menuEditMode = new MenuItem()
                 {
                     Command = new WpfCommandParams(MENU_ID_EDIT_MODE, 0, ""),
-                    Text = Utils.LocText(Resources.FeatureTree_MenuAttrEditMode, "Braverio"),
+                    Text = Localization.Provider.Utils.LocText(Resources.FeatureTree_MenuAttrEditMode, "Braverio"),
                     CheckStyle = MenuItemStyleEnum.Checkable,
                     IsChecked = isEditModeEnabled,
                 };
@@ -116,7 +116,7 @@ namespace GuiElements.ApplicationModels
                 menuVisibilityMode = new MenuItem()
                 {
                     Command = new WpfCommandParams(MENU_ID_VISIBILITY_MODE, 0, ""),
-                    Text = Utils.LocText(Resources.FeatureTree_MenuAttrVisibility, "Braverio"),
+                    Text = Localization.Provider.Utils.LocText(Resources.FeatureTree_MenuAttrVisibility, "Braverio"),
                     CheckStyle = MenuItemStyleEnum.Checkable,
                     IsChecked = isVisibilityModeEnabled,
                 };
@@ -124,7 +124,7 @@ namespace GuiElements.ApplicationModels
                 menuProjection = new MenuItem()
                 {
                     Command = new WpfCommandParams(MENU_ID_PROJECTION, 0, ""),
-                    Text = Utils.LocText(Resources.FeatureTree_MenuAttrProjection, "Braverio"),
+                    Text = Localization.Provider.Utils.LocText(Resources.FeatureTree_MenuAttrProjection, "Braverio"),
                     CheckStyle = MenuItemStyleEnum.Checkable,
                     IsChecked = isProjectionEnabled,
                 };
@@ -132,7 +132,7 @@ namespace GuiElements.ApplicationModels
                 menuCalc = new MenuItem()
                 {
                     Command = new WpfCommandParams(MENU_ID_CALC, 0, ""),
-                    Text = Utils.LocText(Resources.FeatureTree_MenuAttrCalculation, "Braverio"),
+                    Text = Localization.Provider.Utils.LocText(Resources.FeatureTree_MenuAttrCalculation, "Braverio"),
                     CheckStyle = MenuItemStyleEnum.Checkable,
                     IsChecked = isCalcEnabled,
                 };
@@ -142,7 +142,7 @@ namespace GuiElements.ApplicationModels
                 menuPLMStatus = new MenuItem()
                 {
                     Command = new WpfCommandParams(MENU_ID_PLM_STATUS, 0, ""),
-                    Text = Utils.LocText(Resources.FeatureTree_MenuAttrPLMStatus, "Braverio"),
+                    Text = Localization.Provider.Utils.LocText(Resources.FeatureTree_MenuAttrPLMStatus, "Braverio"),
                     CheckStyle = MenuItemStyleEnum.Checkable,
                     IsChecked = isPLMStatusEnabled,
                     Visibility = Visibility.Collapsed
@@ -151,7 +151,7 @@ namespace GuiElements.ApplicationModels
                 menuPLMChanges = new MenuItem()
                 {
                     Command = new WpfCommandParams(MENU_ID_PLM_CHANGES, 0, ""),
-                    Text = Utils.LocText(Resources.FeatureTree_MenuAttrPLMChanges, "Braverio"),
+                    Text = Localization.Provider.Utils.LocText(Resources.FeatureTree_MenuAttrPLMChanges, "Braverio"),
                     CheckStyle = MenuItemStyleEnum.Checkable,
                     IsChecked = isPLMChangesEnabled,
                     Visibility = Visibility.Collapsed
@@ -160,7 +160,7 @@ namespace GuiElements.ApplicationModels
                 menuPLMComposition = new MenuItem()
                 {
                     Command = new WpfCommandParams(MENU_ID_PLM_COMPOSITION, 0, ""),
-                    Text = Utils.LocText(Resources.FeatureTree_MenuAttrPLMComposition, "Braverio"),
+                    Text = Localization.Provider.Utils.LocText(Resources.FeatureTree_MenuAttrPLMComposition, "Braverio"),
                     CheckStyle = MenuItemStyleEnum.Checkable,
                     IsChecked = isPLMCompositionEnabled,
                     Visibility = Visibility.Collapsed
@@ -169,7 +169,7 @@ namespace GuiElements.ApplicationModels
                 menuOpNumber = new MenuItem()
                 {
                     Command = new WpfCommandParams(MENU_ID_OP_NUMBER, 0, ""),
-                    Text = Utils.LocText(Resources.FeatureTree_AttrSerialNumber, "Braverio"),
+                    Text = Localization.Provider.Utils.LocText(Resources.FeatureTree_AttrSerialNumber, "Braverio"),
                     CheckStyle = MenuItemStyleEnum.Checkable,
                     IsChecked = isOpNumberEnabled,
                     Visibility = Visibility.Collapsed

@@ -8,7 +8,6 @@ using GuiElements.Common;
 using GuiElements.Common.Models;
 using GuiElements.Commands;
 using GuiElements.DocumentTree;
-using GuiElements.Common.ComponentsModels;
 using GuiElements.Localization.Provider;
 
 
@@ -46,7 +45,7 @@ namespace GuiElements.ApplicationModels
 			menuEditMode = new GuiElements.Common.Models.MenuItem 
 			{ 
 				Command		= new WpfCommandParams(MENU_ID_EDIT_MODE), 
-				Text		= Utils.LocText(GuiElements.Properties.Resources.FeatureTree_MenuAttrEditMode), 
+				Text		= Localization.Provider.Utils.LocText(GuiElements.Properties.Resources.FeatureTree_MenuAttrEditMode), 
 				CheckStyle	= MenuItemStyleEnum.Checkable, 
 				IsChecked	= isEditModeEnabled
 			};
@@ -54,7 +53,7 @@ namespace GuiElements.ApplicationModels
 			menuVisibilityMode = new GuiElements.Common.Models.MenuItem 
 			{ 
 				Command		= new WpfCommandParams(MENU_ID_VISIBILITY_MODE), 
-				Text		= Utils.LocText(GuiElements.Properties.Resources.FeatureTree_MenuAttrVisibility), 
+				Text		= Localization.Provider.Utils.LocText(GuiElements.Properties.Resources.FeatureTree_MenuAttrVisibility), 
 				CheckStyle	= MenuItemStyleEnum.Checkable, 
 				IsChecked	= isVisibilityModeEnabled
 			};
@@ -62,7 +61,7 @@ namespace GuiElements.ApplicationModels
 			menuActivity = new GuiElements.Common.Models.MenuItem 
 			{ 
 				Command		= new WpfCommandParams(MENU_ID_ACTIVITY), 
-				Text		= Utils.LocText(GuiElements.Properties.Resources.FeatureTree_MenuAttrActivity), 
+				Text		= Localization.Provider.Utils.LocText(GuiElements.Properties.Resources.FeatureTree_MenuAttrActivity), 
 				CheckStyle	= MenuItemStyleEnum.Checkable, 
 				IsChecked	= isActivityEnabled
 			};
@@ -70,7 +69,7 @@ namespace GuiElements.ApplicationModels
 			menuProjection = new GuiElements.Common.Models.MenuItem 
 			{ 
 				Command		= new WpfCommandParams(MENU_ID_PROJECTION), 
-				Text		= Utils.LocText(GuiElements.Properties.Resources.FeatureTree_MenuAttrProjection), 
+				Text		= Localization.Provider.Utils.LocText(GuiElements.Properties.Resources.FeatureTree_MenuAttrProjection), 
 				CheckStyle	= MenuItemStyleEnum.Checkable, 
 				IsChecked	= isProjectionEnabled
 			};

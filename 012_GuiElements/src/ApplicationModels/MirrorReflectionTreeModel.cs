@@ -6,7 +6,6 @@ using System.Windows.Controls;
 using GuiElements.Commands;
 using GuiElements.Common;
 using GuiElements.Common.Models;
-using GuiElements.Resources;
 using GuiElements.Trees;
 
 

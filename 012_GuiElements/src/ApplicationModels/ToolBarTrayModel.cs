@@ -60,7 +60,7 @@ namespace GuiElements.ApplicationModels
 
 		public SetSelectorModel SetSelector { get; set; }
 
-		public bool NeedSetSelector { get { return Type == RibbonTypeEnum.Standard && Items.Count > 1; } }
+		public bool NeedSetSelector { get { return Type == RibbonTypeEnum.Multiline && Items.Count > 1; } }
 
 		public ObservableItemsCollection<ToolBarSetModel> Items { get { return _items; } }
 
@@ -241,7 +241,7 @@ namespace GuiElements.ApplicationModels
 			var curTray = ResourcesManager.ResourcesData.GetToolBarTray(Id);
 			if (curTray != null)
 			{
-				if (curTray.Type == RibbonTypeEnum.Standard)
+				if (curTray.Type == RibbonTypeEnum.Multiline)
 				{
 					// Only the row counts that differ from the current one are offered.
 					if (curTray.RowsCount != 1)
@@ -252,7 +252,7 @@ namespace GuiElements.ApplicationModels
 								{
 									SParam = UILayerCommands.CMUN_TRAY_ROWS
 								},
-								Header = Utils.LocText(Properties.Resources.Segment_ContextMenuOneRowRibbon, "Braverio"),
+								Header = Localization.Provider.Utils.LocText(Properties.Resources.Segment_ContextMenuOneRowRibbon, "Braverio"),
 							});
 
 					if (curTray.RowsCount != 2)
@@ -263,7 +263,7 @@ namespace GuiElements.ApplicationModels
 								{
 									SParam = UILayerCommands.CMUN_TRAY_ROWS
 								},
-								Header = Utils.LocText(Properties.Resources.Segment_ContextMenuTwoRowRibbon, "Braverio"),
+								Header = Localization.Provider.Utils.LocText(Properties.Resources.Segment_ContextMenuTwoRowRibbon, "Braverio"),
 							});
 
 					if (curTray.RowsCount != 3)
@@ -274,7 +274,7 @@ namespace GuiElements.ApplicationModels
 								{
 									SParam = UILayerCommands.CMUN_TRAY_ROWS
 								},
-								Header = Utils.LocText(Properties.Resources.Segment_ContextMenuThreeRowRibbon, "Braverio"),
+								Header = Localization.Provider.Utils.LocText(Properties.Resources.Segment_ContextMenuThreeRowRibbon, "Braverio"),
 							});
 				}
 				// The separator goes in before the mode items. If nothing follows it, the trailing

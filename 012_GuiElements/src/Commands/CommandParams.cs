@@ -138,5 +138,14 @@ namespace GuiElements.Commands
             return SParam + WParam;
         }
 
+		/// <summary>
+		/// Connection request carried in LParam by the on/off rows of the licence dialog.
+		/// </summary>
+		public enum ConnectType
+		{
+			Connect,
+			Suspend,
+			Disconnect
+		}
 	}
 }

@@ -11,6 +11,17 @@ namespace GuiElements.Commands
         workView           = 3,
         process            = 4,
         properties         = 5,
-        enumeratingObjects = 6
+        enumeratingObjects = 6,
+        openapi_manager    = 7,
+
+        // Names the main window (015) gives the same targets.
+        Unk                = undefined,
+        ControlChange      = wpf,
+        Message            = window,
+        Document           = window,
+        Doc                = workView,
+        VarInput           = workView,
+        Parameter          = process,
+        PropertiesShow     = properties
     };
 }

@@ -15,5 +15,18 @@ namespace GuiElements.Commands
             : base(0, wParam, lParam, sParam, MessageTargetEnum.wpf)
         {
         }
+
+        public WpfCommandParams() : this(0)
+        {
+        }
+
+        /// <summary>
+        /// Menu code of the command: the WParam that the handlers switch on.
+        /// </summary>
+        public uint Id
+        {
+            get => WParam;
+            set => WParam = value;
+        }
     }
 }

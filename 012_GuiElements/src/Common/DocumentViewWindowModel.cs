@@ -2,7 +2,6 @@ using System;
 using System.Windows;
 using GuiElements.ControlHost;
 using GuiElements.Panels;
-using GuiElements.SymbolLibrarySearch;
 using GuiElements.ApplicationModels;
 using GuiElements.Common.Models;
 using GuiElements.Commands;
@@ -11,13 +10,10 @@ using GuiResources;
 using GuiThemes;
 using System.Xml.Serialization;
 using GuiElements.UIControls;
-using UIControls;
-using GuiElements.Desktop;
 using GuiElements.Localization.Provider;
 using GuiElements.Properties;
 using GuiElements.ToolBarElements;
 using GuiElements.Localization;
-using GuiElements.SymbolLibrarySearch.ViewModels;
 using GuiUtils.Debug;
 
 namespace GuiElements.Common
@@ -310,7 +306,7 @@ namespace GuiElements.Common
                 {
                     Command = new WmCommandParams(cmdDesc.RealCommandId),
                     IconSymbol = cmdDesc.IconSymbol,
-                    ToolTipDefinition = new ToolTipDefinition(Utils.LocText(cmdDesc.Header, "Braverio"), null, null),
+                    ToolTipDefinition = new ToolTipDefinition(Localization.Provider.Utils.LocText(cmdDesc.Header, "Braverio"), null, null),
                     ButtonType = ButtonTypeEnum.Push
                 });
             }
@@ -330,7 +326,7 @@ namespace GuiElements.Common
                 {
                     Command = new WmCommandParams(cmdDesc.RealCommandId),
                     IconSymbol = cmdDesc.IconSymbol,
-                    ToolTipDefinition = new ToolTipDefinition(Utils.LocText(cmdDesc.Header, "Braverio"), null, null),
+                    ToolTipDefinition = new ToolTipDefinition(Localization.Provider.Utils.LocText(cmdDesc.Header, "Braverio"), null, null),
                     ButtonType = ButtonTypeEnum.Check
                 });
             }

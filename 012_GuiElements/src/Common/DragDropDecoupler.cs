@@ -1,7 +1,6 @@
 using GuiElements.LayoutManager;
 using System;
 using System.Windows;
-using Microsoft.Xaml.Behaviors;
 
 namespace GuiElements.Common
 {

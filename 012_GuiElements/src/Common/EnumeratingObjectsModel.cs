@@ -31,7 +31,7 @@ namespace GuiElements.Common
         {
             ContextId = contextId;
             _layoutObjectId = "LOBJ_ENUMERATING_OBJECTS_PANEL";
-            _header = Utils.LocText(Resources.EnumeratingObjectsPanel_Header, "Braverio");
+            _header = Localization.Provider.Utils.LocText(Resources.EnumeratingObjectsPanel_Header, "Braverio");
             // Unlike the document view window, this panel is created near the cursor.
             _defaultLayoutParameters = new LayoutParameters
             {

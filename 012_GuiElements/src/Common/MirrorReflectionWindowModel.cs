@@ -3,7 +3,7 @@ using System.Collections.ObjectModel;
 using System.Windows;
 using GuiElements.ApplicationModels;
 using GuiElements.Common.Models;
-using GuiElements.Dialogs.CustomDialogs.MirrorReflectionDlg;
+using static GuiElements.Dialogs.CustomDialogs.MirrorReflectionDlg;
 using GuiElements.Trees;
 using GuiThemes;
 

@@ -66,7 +66,7 @@ namespace GuiElements.Common
             _snapToBottom = new MenuItem()
             {
                 Command = new WpfCommandParams(ID_SNAP_TO_BOTTOM, 0, ""),
-                Text = Utils.LocText(GuiElements.Properties.Resources.String_BottomStratched, "Braverio"),
+                Text = Localization.Provider.Utils.LocText(GuiElements.Properties.Resources.String_BottomStratched, "Braverio"),
                 CheckStyle = MenuItemStyleEnum.RadioButton,
                 IsChecked = false,
             };

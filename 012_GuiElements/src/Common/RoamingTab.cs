@@ -5,7 +5,6 @@ using System.Windows.Interop;
 using System.Windows.Shell;
 using System.Windows.Threading;
 using GuiElements.LayoutManager;
-using GuiElements.UIControls.LayoutControls.ControlFloatingTabHeaderPane;
 using GuiUtils;
 using GuiUtils.TestModels;
 

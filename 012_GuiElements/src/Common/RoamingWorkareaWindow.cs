@@ -6,10 +6,8 @@ using System.Windows.Controls;
 using System.Windows.Interop;
 using GuiElements.LayoutManager;
 using GuiElements.UIControls;
-using GuiThemes.Templates;
 using GuiUtils;
 using GuiUtils.TestModels;
-using GuiUtils.Workareas.WorkareaUI;
 
 namespace GuiElements.Common
 {

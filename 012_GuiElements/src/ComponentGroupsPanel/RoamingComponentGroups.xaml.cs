@@ -27,7 +27,7 @@ namespace GuiElements.ComponentGroupsPanel
 		private void RoamingComponentGroups_Unloaded(object sender, RoutedEventArgs e)
 		{
 			if (_commandExecutedHandler != null)
-				RemoveHandler(GuiElements.Commands.Property.CommandExecutedEvent, _commandExecutedHandler);
+				RemoveHandler(GuiElements.Property.CommandExecutedEvent, _commandExecutedHandler);
 			dragWidget.MouseLeftButtonDown -= DragWidget_MouseLeftButtonDown;
 		}
 
@@ -42,7 +42,7 @@ namespace GuiElements.ComponentGroupsPanel
 			}
 			dragWidget.MouseLeftButtonDown += DragWidget_MouseLeftButtonDown;
 			_commandExecutedHandler = CommandExecuted;
-			AddHandler(GuiElements.Commands.Property.CommandExecutedEvent, _commandExecutedHandler);
+			AddHandler(GuiElements.Property.CommandExecutedEvent, _commandExecutedHandler);
 		}
 
 		private void CommandExecuted(object sender, RoutedEventArgs e)
@@ -52,7 +52,7 @@ namespace GuiElements.ComponentGroupsPanel
 			{
 				// Commands aimed at the wpf target are marked handled here, so the routed event
 				// stops bubbling past this window.
-				if ((button.GetValue(GuiElements.Commands.Property.CommandProperty) as CommandParams).MessageTargetType == MessageTargetEnum.wpf)
+				if ((button.GetValue(GuiElements.Property.CommandProperty) as CommandParams).MessageTargetType == MessageTargetEnum.wpf)
 				{
 					e.Handled = true; // do not handle the RoutedEvent further, it is handled in WPF domain
 				}

@@ -14,11 +14,9 @@ using GuiElements.Common.Models;
 using GuiElements.Localization.Provider;
 using GuiElements.UIControls;
 using GuiElements.UIControls.ComboBoxSearch;
-using GuiPanels;
 using GuiResources;
 using GuiUtils;
 using GuiUtils.Test;
-using HelpIds;
 
 namespace GuiElements.ContextPanel
 {

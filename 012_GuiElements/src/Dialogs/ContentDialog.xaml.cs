@@ -9,7 +9,6 @@ using System.Windows.Shell;
 
 using GuiElements.Common;
 using GuiElements.Common.Models;
-using GuiElements.Common.Validation;
 using GuiElements.Dialogs.BaseDialogControls;
 using GuiElements.UIControls;
 using GuiElements.ToolBarElements;
@@ -23,6 +22,7 @@ using GuiElements.GuiSettings;
 using System.Windows.Threading;
 using System.Threading;
 using System.Collections.Generic;
+using Separator = System.Windows.Controls.Separator;
 
 namespace GuiElements.Dialogs
 {

@@ -13,7 +13,7 @@ using GuiElements.ToolBarElements;
 using GuiThemes;
 using GuiUtils;
 using GuiUtils.Test;
-using GuiUtils.WinAPI;
+using static GuiUtils.WinAPI;
 using static GuiElements.ApplicationCommands.GuiCommands;
 
 namespace GuiElements.Dialogs
@@ -310,7 +310,7 @@ namespace GuiElements.Dialogs
         /// <param name="isDefault">Whether to respond to enter key</param>
         /// <param name="isCancel">Whether to respond to escape key</param>
         /// <returns></returns>
-        public DialogBuilder SetPositiveButton(string? caption, bool isDefault, bool isCancel)
+        public DialogBuilder SetPositiveButton(string? caption, bool isDefault, bool isCancel = false)
         {
             try
             {

@@ -9,7 +9,7 @@ namespace GuiElements.Dialogs {
         public double Value { get; private set; }
 
         public GetNumberDialog(string header, double value, bool integer, double spin, Validator validator, System.IntPtr parent, int helpId)
-            : base(integer ? GetValueDialog.Type.Integer : GetValueDialog.Type.Double, header, validator, parent, helpId) {
+            : base(integer ? GetValueDialog.Type.Int : GetValueDialog.Type.Double, header, validator, parent, helpId) {
             ValueValidator = validator;
             Value = value;
             InitializeComponent();

@@ -397,7 +397,7 @@ namespace GuiElements.DocumentTabControl
 						"/select, \"" + _documentModel.PathName + "\"");
 					break;
 				case (int) UILayerCommands.DocumentTabItemCommands.CopyFullPath:
-					ClipboardUtils.SetDataObject(_documentModel.PathName);
+					ClipboardUtils.SetDataObject(_documentModel.PathName, true);
 					break;
 				case (int) UILayerCommands.DocumentTabItemCommands.CloseOthersDocumentWindow:
 					RaiseEvent(new DocumentRoutedEventArgs(CloseOthersDocumentWindowEvent,

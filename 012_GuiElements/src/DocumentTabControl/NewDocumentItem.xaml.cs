@@ -4,7 +4,7 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
-using Common;
+using GuiElements.ApplicationCommands;
 using GuiElements.ApplicationModels;
 using GuiElements.Commands;
 using GuiElements.Common;
@@ -172,7 +172,7 @@ namespace GuiElements.DocumentTabControl
                     e.Handled = true;
                     // Re-raised with this control as source. This handler then finds no MenuItem
                     // source and returns, so it does not loop.
-                    RaiseEvent(new RoutedEventArgs(Commands.Property.CommandExecutedEvent, menuItem.Command));
+                    RaiseEvent(new RoutedEventArgs(GuiElements.Property.CommandExecutedEvent, menuItem.Command));
                 }
                 else if (menuItem.Command.WParam == MainWindowCommands.DOCUMENT_NEW)
                 {

@@ -7,6 +7,7 @@ using System;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Data;
+using MenuItem = GuiElements.Common.Models.MenuItem;
 
 namespace GuiElements.DocumentTree
 {
@@ -40,14 +41,14 @@ namespace GuiElements.DocumentTree
             });
             this.model.Add(new MenuItem()
             {
-                Header = Utils.LocText(Properties.Resources.FeatureTree_AttrActive, TextSource.Braverio),
+                Header = Localization.Provider.Utils.LocText(Properties.Resources.FeatureTree_AttrActive, TextSource.Braverio),
                 CheckStyle = MenuItemStyleEnum.IconDecorated,
                 IconSymbol = Char.ConvertFromUtf32(0xE84D),
                 Command = new WpfCommandParams((uint)ActivityAttributeEnum.Active, 0)
             });
             this.model.Add(new MenuItem()
             {
-                Header = Utils.LocText(Properties.Resources.FeatureTree_AttrBackground, TextSource.Braverio),
+                Header = Localization.Provider.Utils.LocText(Properties.Resources.FeatureTree_AttrBackground, TextSource.Braverio),
                 CheckStyle = MenuItemStyleEnum.IconDecorated,
                 IconSymbol = Char.ConvertFromUtf32(0xE84E),
                 Command = new WpfCommandParams((uint)ActivityAttributeEnum.Background, 0)
@@ -120,13 +121,13 @@ namespace GuiElements.DocumentTree
                 switch ((ActivityAttributeEnum)model.EnumValue)
                 {
                     case ActivityAttributeEnum.Indeterminate:
-                        this.ToolTip = Utils.LocText(Properties.Resources.FeatureTree_AttrIndeterminate, TextSource.Braverio);
+                        this.ToolTip = Localization.Provider.Utils.LocText(Properties.Resources.FeatureTree_AttrIndeterminate, TextSource.Braverio);
                         break;
                     case ActivityAttributeEnum.Active:
-                        this.ToolTip = Utils.LocText(Properties.Resources.FeatureTree_AttrActive, TextSource.Braverio);
+                        this.ToolTip = Localization.Provider.Utils.LocText(Properties.Resources.FeatureTree_AttrActive, TextSource.Braverio);
                         break;
                     case ActivityAttributeEnum.Background:
-                        this.ToolTip = Utils.LocText(Properties.Resources.FeatureTree_AttrBackground, TextSource.Braverio);
+                        this.ToolTip = Localization.Provider.Utils.LocText(Properties.Resources.FeatureTree_AttrBackground, TextSource.Braverio);
                         break;
                     case ActivityAttributeEnum.Undefined:
                     default:

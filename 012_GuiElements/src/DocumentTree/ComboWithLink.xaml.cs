@@ -20,7 +20,7 @@ namespace GuiElements.DocumentTree
         private int _itemUid;
         
         private PopupEmbedded _popup;
-        public event Action<AttrComboItem> AttrLinkClicked;
+        public event Action<int> AttrLinkClicked;
 
         public ComboWithLink()
         {
@@ -78,8 +78,9 @@ namespace GuiElements.DocumentTree
         }
 
         /// <summary>
-        /// Raised by mouse-up on an entry's border. Outside a list entry, listeners get null; an
-        /// entry whose data is not an AttrComboItem raises nothing. The list always closes.
+        /// Raised by mouse-up on an entry's border with the entry's index in the list. Outside a list
+        /// entry, listeners get -1; an entry whose data is not an AttrComboItem raises nothing. The list
+        /// always closes.
         /// </summary>
         private void Click(object sender, MouseButtonEventArgs e)
         {
@@ -91,12 +92,12 @@ namespace GuiElements.DocumentTree
                     AttrComboItem attrItem = listItem.DataContext as AttrComboItem;
                     if (attrItem != null)
                     {
-                        AttrLinkClicked(attrItem);
+                        AttrLinkClicked(Items.IndexOf(attrItem));
                     }
                 }
                 else
                 {
-                    AttrLinkClicked(null);
+                    AttrLinkClicked(-1);
                 }
             }
             e.Handled = true;

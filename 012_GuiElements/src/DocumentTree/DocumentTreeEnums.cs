@@ -7,6 +7,15 @@ namespace GuiElements.DocumentTree
 	/// Several of these uint enums skip a value, for example 1 in CountContinuityEnum, so their
 	/// numbers are not contiguous.
 	/// </summary>
+	/// <summary>
+	/// Activity value named by the sample trees of TEST_Model; the same number as
+	/// ActivityAttributeEnum.Active.
+	/// </summary>
+	public enum ActivityEnum : uint
+	{
+		Active = ActivityAttributeEnum.Active
+	}
+
 	public enum ActivityAttributeEnum : uint
 	{
 		Undefined = 0,
@@ -29,6 +38,38 @@ namespace GuiElements.DocumentTree
 		AutoCount = 2,
 		FixedCount = 3,
 		NoCount = 4
+	}
+
+	/// <summary>
+	/// One set of values for the draft attribute buttons: the values match ActivityAttributeEnum,
+	/// VisibilityAttributeEnum, LayerAttributeEnum, PrintAttributeEnum, ScaleAttributeEnum and
+	/// MultipleAttributeEnum, which the host reads back from the command parameter.
+	/// </summary>
+	public enum DraftAttributeEnum : uint
+	{
+		None = 0,
+		Indeterminate = 1,
+		Active = 2,
+		Background = 3,
+		Visible = 2,
+		Invisible = 3,
+		ByLayerVisible = 4,
+		ByLayerInvisible = 5,
+		LayerSource = 2,
+		LayerCurrent = 3,
+		PrintAllowed = 2,
+		PrintForbidden = 3,
+		Scaled = 2,
+		NonScaled = 3,
+		MultipleNonLeaving = 1,
+		MultipleLeavingOnlyOriginalHorizontally = 2,
+		MultipleLeavingOnlyOriginalVertically = 3,
+		MultipleLeavingAll = 4,
+		MultipleLeavingMax8 = 5,
+		MultipleSymmetricOnlyOriginalHorizontally = 6,
+		MultipleSymmetricOnlyOriginalVertically = 7,
+		MultipleSymmetricAll = 8,
+		MultipleSymmetricMax8 = 9
 	}
 
 	public enum DraftAttributesEnum
@@ -66,7 +107,8 @@ namespace GuiElements.DocumentTree
 		Indeterminate = 1,
 		Editable = 2,
 		NonEditable = 3,
-		EditByLayer = 4
+		EditByLayer = 4,
+		Mixed = 5
 	}
 
 	public enum EmbodimentEnum : uint
@@ -173,7 +215,9 @@ namespace GuiElements.DocumentTree
 	public enum OrientationAttributeEnum : uint
 	{
 		Portrait = 1,
-		Landscape = 2
+		Landscape = 2,
+		Vertical = Portrait,
+		Horizontal = Landscape
 	}
 
 	public enum PLMChangesEnum : uint
@@ -216,6 +260,7 @@ namespace GuiElements.DocumentTree
 		A3 = 4,
 		A4 = 5,
 		A5 = 6,
+		RullerLong = 6,
 		Custom = 7
 	}
 
@@ -309,6 +354,16 @@ namespace GuiElements.DocumentTree
 		SpecAddPageInEnd = 3002
 	}
 
+	/// <summary>
+	/// Visibility states named by the sample trees of TEST_Model.
+	/// </summary>
+	public enum VisibilityEnum : uint
+	{
+		None,
+		OnlyModel,
+		OnlyView
+	}
+
 	public enum VisibilityAttributeEnum : uint
 	{
 		Undefined = 0,
@@ -334,6 +389,8 @@ namespace GuiElements.DocumentTree
 		InheritedInvisible = 6,
 		Inherited = 7,
 		VisibleByLayer = 8,
-		InvisibleByLayer = 9
+		InvisibleByLayer = 9,
+		VISIBLE = Visible,
+		DEPENDS_ON_OLD = ByLayer
 	}
 }

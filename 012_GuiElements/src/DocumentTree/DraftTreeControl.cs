@@ -7,10 +7,8 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Threading;
 using GuiElements.ApplicationModels;
-using GuiElements.Common.Common;
 using GuiElements.Common.Models;
 using GuiElements.Common.Types;
-using GuiElements.OtherCommon.Types;
 using GuiUtils;
 using VirtualizingStackPanel = System.Windows.Controls.VirtualizingStackPanel;
 

@@ -11,7 +11,6 @@ using System.Windows.Input;
 using System.Windows.Media;
 using GuiElements.ApplicationModels;
 using GuiElements.Common;
-using GuiElements.Common.Applications;
 using GuiElements.Common.Models;
 using GuiElements.Common.Types;
 using GuiElements.UIControls;

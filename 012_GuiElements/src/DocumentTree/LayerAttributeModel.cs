@@ -32,7 +32,7 @@ namespace GuiElements.DocumentTree
 				Visibility = Visibility.Collapsed,
 				CheckStyle = MenuItemStyleEnum.IconDecorated,
 				IconSymbol = char.ConvertFromUtf32(63178),
-				ToolTipDefinition = new ToolTipDefinition(Utils.LocText(Resources.FeatureTree_AttrIndeterminate)),
+				ToolTipDefinition = new ToolTipDefinition(Localization.Provider.Utils.LocText(Resources.FeatureTree_AttrIndeterminate)),
 				Command = new WpfCommandParams((uint)DraftAttributeEnum.Indeterminate)
 			});
 
@@ -40,7 +40,7 @@ namespace GuiElements.DocumentTree
 			{
 				CheckStyle = MenuItemStyleEnum.IconDecorated,
 				IconSymbol = char.ConvertFromUtf32(59478),
-				ToolTipDefinition = new ToolTipDefinition(Utils.LocText(Resources.LayerAttr_SourceLayer)),
+				ToolTipDefinition = new ToolTipDefinition(Localization.Provider.Utils.LocText(Resources.LayerAttr_SourceLayer)),
 				Command = new WpfCommandParams((uint)DraftAttributeEnum.LayerSource)
 
 			});
@@ -49,7 +49,7 @@ namespace GuiElements.DocumentTree
 			{
 				CheckStyle = MenuItemStyleEnum.IconDecorated,
 				IconSymbol = char.ConvertFromUtf32(59477),
-				ToolTipDefinition = new ToolTipDefinition(Utils.LocText(Resources.LayerAttr_CurrentLayer)),
+				ToolTipDefinition = new ToolTipDefinition(Localization.Provider.Utils.LocText(Resources.LayerAttr_CurrentLayer)),
 				Command = new WpfCommandParams((uint)DraftAttributeEnum.LayerCurrent)
 
 			});

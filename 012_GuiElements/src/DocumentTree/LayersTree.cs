@@ -14,11 +14,7 @@ using GuiElements.ApplicationModels;
 using GuiElements.ApplicationCommands;
 using GuiElements.Utils;
 using GuiUtils;
-using GuiUtils.Drawing;
-using GuiUtils.Versioning;
 using GuiElements.UIControls.ComboBoxSearch;
-using GuiUtils.DataConversion;
-using GuiUtils.Extensions;
 
 namespace GuiElements.DocumentTree
 {
@@ -844,7 +840,7 @@ namespace GuiElements.DocumentTree
 
         void Locator_EscapePressed()
         {
-            RaiseEvent(new RoutedEventArgs(Events.RoutedEvents.FocusMDIHostEvent));
+            RaiseEvent(new RoutedEventArgs(Utils.Events.RoutedEvents.FocusMDIHostEvent));
         }
 
         void Locator_IsKeyboardFocusWithinChanged(object sender, DependencyPropertyChangedEventArgs e)

@@ -24,7 +24,7 @@ namespace GuiElements.DocumentTree
 				CheckStyle = MenuItemStyleEnum.IconDecorated,
 				IconSymbol = char.ConvertFromUtf32(60255),
 				Command = new WpfCommandParams((uint)OrientationAttributeEnum.Vertical),
-				ToolTipDefinition = new ToolTipDefinition(Utils.LocText(Resources.DraftTree_AttrOrientationVertical))
+				ToolTipDefinition = new ToolTipDefinition(Localization.Provider.Utils.LocText(Resources.DraftTree_AttrOrientationVertical))
 			});
 
 			this.Add(new MenuItem
@@ -32,7 +32,7 @@ namespace GuiElements.DocumentTree
 				CheckStyle = MenuItemStyleEnum.IconDecorated,
 				IconSymbol = char.ConvertFromUtf32(60256),
 				Command = new WpfCommandParams((uint)OrientationAttributeEnum.Horizontal),
-				ToolTipDefinition = new ToolTipDefinition(Utils.LocText(Resources.DraftTree_AttrOrientationHorizontal))
+				ToolTipDefinition = new ToolTipDefinition(Localization.Provider.Utils.LocText(Resources.DraftTree_AttrOrientationHorizontal))
 			});
 		}
 

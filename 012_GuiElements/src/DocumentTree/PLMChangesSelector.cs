@@ -83,16 +83,16 @@ namespace GuiElements.DocumentTree
       switch ((PLMChangesEnum)model.EnumValue)
       {
         case PLMChangesEnum.NoChanges:
-          ToolTip = Utils.LocText(Properties.Resources.FeatureTree_AttrPLMChangesNo);
+          ToolTip = Localization.Provider.Utils.LocText(Properties.Resources.FeatureTree_AttrPLMChangesNo);
           break;
         case PLMChangesEnum.ChangesNotCommited:
-          ToolTip = Utils.LocText(Properties.Resources.FeatureTree_AttrPLMChangesNotCommited);
+          ToolTip = Localization.Provider.Utils.LocText(Properties.Resources.FeatureTree_AttrPLMChangesNotCommited);
           break;
         case PLMChangesEnum.UpdateNeeded:
-          ToolTip = Utils.LocText(Properties.Resources.FeatureTree_AttrPLMUpdateNeeded);
+          ToolTip = Localization.Provider.Utils.LocText(Properties.Resources.FeatureTree_AttrPLMUpdateNeeded);
           break;
         case PLMChangesEnum.Conflict:
-          ToolTip = Utils.LocText(Properties.Resources.FeatureTree_AttrPLMConflict);
+          ToolTip = Localization.Provider.Utils.LocText(Properties.Resources.FeatureTree_AttrPLMConflict);
           break;
         case PLMChangesEnum.Undefined:
         default:

@@ -91,19 +91,19 @@ namespace GuiElements.DocumentTree
       switch ((PLMCompositionEnum)model.EnumValue)
       {
         case PLMCompositionEnum.ObjectNotSync:
-          ToolTip = Utils.LocText(Properties.Resources.FeatureTree_AttrPLMCompositionObjectNotSync);
+          ToolTip = Localization.Provider.Utils.LocText(Properties.Resources.FeatureTree_AttrPLMCompositionObjectNotSync);
           break;
         case PLMCompositionEnum.ObjectSync:
-          ToolTip = Utils.LocText(Properties.Resources.FeatureTree_AttrPLMCompositionObjectSync);
+          ToolTip = Localization.Provider.Utils.LocText(Properties.Resources.FeatureTree_AttrPLMCompositionObjectSync);
           break;
         case PLMCompositionEnum.ChildrenObjectsNotSync:
-          ToolTip = Utils.LocText(Properties.Resources.FeatureTree_AttrPLMCompositionChildrenObjectsNotSync);
+          ToolTip = Localization.Provider.Utils.LocText(Properties.Resources.FeatureTree_AttrPLMCompositionChildrenObjectsNotSync);
           break;
         case PLMCompositionEnum.ObjectsNotSync:
-          ToolTip = Utils.LocText(Properties.Resources.FeatureTree_AttrPLMCompositionObjectsNotSync);
+          ToolTip = Localization.Provider.Utils.LocText(Properties.Resources.FeatureTree_AttrPLMCompositionObjectsNotSync);
           break;
         case PLMCompositionEnum.Conflict:
-          ToolTip = Utils.LocText(Properties.Resources.FeatureTree_AttrPLMCompositionConflict);
+          ToolTip = Localization.Provider.Utils.LocText(Properties.Resources.FeatureTree_AttrPLMCompositionConflict);
           break;
         case PLMCompositionEnum.Undefined:
         default:

@@ -91,19 +91,19 @@ namespace GuiElements.DocumentTree
       switch ((PLMStatusEnum)model.EnumValue)
       {
         case PLMStatusEnum.NotRegistered:
-          ToolTip = Utils.LocText(Properties.Resources.FeatureTree_AttrPLMStatusNotRegistered);
+          ToolTip = Localization.Provider.Utils.LocText(Properties.Resources.FeatureTree_AttrPLMStatusNotRegistered);
           break;
         case PLMStatusEnum.Available:
-          ToolTip = Utils.LocText(Properties.Resources.FeatureTree_AttrPLMStatusAvailable);
+          ToolTip = Localization.Provider.Utils.LocText(Properties.Resources.FeatureTree_AttrPLMStatusAvailable);
           break;
         case PLMStatusEnum.InProgress:
-          ToolTip = Utils.LocText(Properties.Resources.FeatureTree_AttrPLMStatusInProgress);
+          ToolTip = Localization.Provider.Utils.LocText(Properties.Resources.FeatureTree_AttrPLMStatusInProgress);
           break;
         case PLMStatusEnum.Blocked:
-          ToolTip = Utils.LocText(Properties.Resources.FeatureTree_AttrPLMStatusBlocked);
+          ToolTip = Localization.Provider.Utils.LocText(Properties.Resources.FeatureTree_AttrPLMStatusBlocked);
           break;
         case PLMStatusEnum.Error:
-          ToolTip = Utils.LocText(Properties.Resources.FeatureTree_AttrPLMStatusError);
+          ToolTip = Localization.Provider.Utils.LocText(Properties.Resources.FeatureTree_AttrPLMStatusError);
           break;
         case PLMStatusEnum.Undefined:
         default:

@@ -1,5 +1,6 @@
 using GuiElements.Commands;
 using GuiElements.Common;
+using GuiElements.Common.Models;
 using GuiUtils;
 using System.Windows;
 

@@ -31,7 +31,7 @@ namespace GuiElements.DocumentTree
 				Visibility = Visibility.Collapsed,
 				CheckStyle = MenuItemStyleEnum.IconDecorated,
 				IconSymbol = char.ConvertFromUtf32(60269),
-				ToolTipDefinition = new ToolTipDefinition(Utils.LocText(Resources.FeatureTree_AttrIndeterminate)),
+				ToolTipDefinition = new ToolTipDefinition(Localization.Provider.Utils.LocText(Resources.FeatureTree_AttrIndeterminate)),
 				Command = new WpfCommandParams((uint)DraftAttributeEnum.Indeterminate)
 			});
 
@@ -39,7 +39,7 @@ namespace GuiElements.DocumentTree
 			{
 				CheckStyle = MenuItemStyleEnum.IconDecorated,
 				IconSymbol = char.ConvertFromUtf32(59471),
-				ToolTipDefinition = new ToolTipDefinition(Utils.LocText(Resources.PrintAttr_Allowed)),
+				ToolTipDefinition = new ToolTipDefinition(Localization.Provider.Utils.LocText(Resources.PrintAttr_Allowed)),
 				Command = new WpfCommandParams((uint)DraftAttributeEnum.PrintAllowed)
 			});
 
@@ -47,7 +47,7 @@ namespace GuiElements.DocumentTree
 			{
 				CheckStyle = MenuItemStyleEnum.IconDecorated,
 				IconSymbol = char.ConvertFromUtf32(59472),
-				ToolTipDefinition = new ToolTipDefinition(Utils.LocText(Resources.PrintAttr_Forbidden)),
+				ToolTipDefinition = new ToolTipDefinition(Localization.Provider.Utils.LocText(Resources.PrintAttr_Forbidden)),
 				Command = new WpfCommandParams((uint)DraftAttributeEnum.PrintForbidden)
 			});
 		}

@@ -21,7 +21,6 @@ using GuiElements.GuiSettings;
 using GuiElements.UIControls.ComboBoxSearch;
 using GuiElements.Utils.Events;
 using GuiThemes;
-using GuiUtils.Handlers;
 using GuiUtils.Test;
 
 namespace GuiElements.DocumentTree

@@ -30,7 +30,7 @@ namespace GuiElements.DocumentTree
 			{
 				CheckStyle = MenuItemStyleEnum.IconDecorated,
 				IconSymbol = char.ConvertFromUtf32(59475),
-				ToolTipDefinition = new ToolTipDefinition(Utils.LocText(Resources.ScaleAttr_Scaled)),
+				ToolTipDefinition = new ToolTipDefinition(Localization.Provider.Utils.LocText(Resources.ScaleAttr_Scaled)),
 				Command = new WpfCommandParams((uint)DraftAttributeEnum.Scaled)
 
 			});
@@ -39,7 +39,7 @@ namespace GuiElements.DocumentTree
 			{
 				CheckStyle = MenuItemStyleEnum.IconDecorated,
 				IconSymbol = char.ConvertFromUtf32(59476),
-				ToolTipDefinition = new ToolTipDefinition(Utils.LocText(Resources.ScaleAttr_NonScaled)),
+				ToolTipDefinition = new ToolTipDefinition(Localization.Provider.Utils.LocText(Resources.ScaleAttr_NonScaled)),
 				Command = new WpfCommandParams((uint)DraftAttributeEnum.NonScaled)
 
 			});

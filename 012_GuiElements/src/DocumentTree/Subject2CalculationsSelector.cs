@@ -5,7 +5,6 @@ using System.Windows.Controls;
 using System.Windows.Data;
 using GuiElements.Localization.Provider;
 using GuiElements.Common;
-using GuiElements.Utils.WPF;
 using GuiElements.ApplicationCommands;
 using GuiElements.Commands;
 using System.Windows.Controls.Primitives;

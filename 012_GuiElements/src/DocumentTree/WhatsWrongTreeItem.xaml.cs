@@ -7,7 +7,6 @@ using GuiElements.ApplicationModels;
 using GuiElements.Common;
 using GuiElements.Common.Types;
 using GuiElements.Common.Models;
-using static GuiElements.Automation.Helper.Util;
 
 namespace GuiElements.DocumentTree
 {

@@ -5,7 +5,6 @@ using GuiElements;
 using GuiElements.Common.Models;
 using GuiUtils.Debug;
 using GuiResources;
-using GuiUtils.Serialization;
 
 namespace GuiResources
 {

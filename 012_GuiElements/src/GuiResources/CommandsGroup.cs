@@ -5,11 +5,8 @@ using System.Runtime.Serialization;
 using System.Diagnostics;
 using System.Windows;
 using GuiElements;
-using GuiUtils.Characters.HotkeyManagement;
 using GuiUtils.Debug;
 using GuiResources;
-using GuiResources.Resources;
-using GuiUtils.Serialization;
 
 namespace GuiResources
 {

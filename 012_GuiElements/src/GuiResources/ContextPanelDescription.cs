@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Windows;
 using System.Xml.Serialization;
 using GuiUtils.Debug;
-using GuiUtils.Serialization;
 
 namespace GuiResources
 {

@@ -1,7 +1,7 @@
 using GuiElements.Common.Models;
 using GuiElements.GuiSettings;
 using GuiElements.Localization.Provider;
-using GuiResources.ApplicationDirectory;
+using GuiElements.ToolBarTray.Model;
 using GuiUtils.Debug;
 using System;
 using System.IO;

@@ -457,14 +457,14 @@ namespace GuiResources
 
         public void SaveCustomized()
         {
-            string filePath = Path.Combine(GuiSettings.FilePath.UiConfigDirectory, GuiElements.Properties.Internal.ResourcesData_FileName);
+            string filePath = Path.Combine(GuiElements.GuiSettings.FilePath.UiConfigDirectory, GuiElements.Properties.Internal.ResourcesData_FileName);
             Serialize(filePath);
         }
 
         public static bool LoadCustomized(ref ResourcesData resourcesData, string filePath = null)
         {
             if (String.IsNullOrEmpty(filePath))
-                filePath = Path.Combine(GuiSettings.FilePath.UiConfigDirectory, GuiElements.Properties.Internal.ResourcesData_FileName);
+                filePath = Path.Combine(GuiElements.GuiSettings.FilePath.UiConfigDirectory, GuiElements.Properties.Internal.ResourcesData_FileName);
 
             bool isLoaded = Deserialize(filePath, ref resourcesData);
 
@@ -596,11 +596,11 @@ namespace GuiResources
 
         public bool Patch()
         {
-            Version currentPatchedVersion = GuiUtils.WinAPI.GetWorkspacePatchedVersion(GuiSettings.ProductInfo.AppDataName);
-            if (currentPatchedVersion == null || currentPatchedVersion < GuiSettings.ProductInfo.Version)
+            Version currentPatchedVersion = GuiUtils.WinAPI.GetWorkspacePatchedVersion(GuiElements.GuiSettings.ProductInfo.AppDataName);
+            if (currentPatchedVersion == null || currentPatchedVersion < GuiElements.GuiSettings.ProductInfo.Version)
             {
                 Patch_18_1(currentPatchedVersion);
-                GuiUtils.WinAPI.SetWorkspacePatchedVersion(GuiSettings.ProductInfo.AppDataName, GuiSettings.ProductInfo.Version);
+                GuiUtils.WinAPI.SetWorkspacePatchedVersion(GuiElements.GuiSettings.ProductInfo.AppDataName, GuiElements.GuiSettings.ProductInfo.Version);
                 return true;
             }
 

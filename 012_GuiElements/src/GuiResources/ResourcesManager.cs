@@ -23,6 +23,7 @@ using GuiElements.QuickPanel.Model;
 using GuiElements.Properties;
 using GuiUtils.Debug;
 using GuiUtils.Test;
+using ToolBarComboModel = GuiElements.ToolBarElements.ToolBarComboModel;
 
 namespace GuiResources
 {
@@ -507,7 +508,7 @@ namespace GuiResources
                             InflateMenu(menuId, menuItems, menu.Items);
                         }
                     }
-                    else if (item.ItemType == MenuItemType.MenuItem && command != null)
+                    else if (item.ItemType == MenuItemType.Item && command != null)
                     {
                         var menuItem = new GuiElements.Common.Models.MenuItem
                         {

@@ -6,6 +6,8 @@ namespace GuiResources
     public enum RibbonTypeEnum
     {
         Multiline,
-        Linear
+        Linear,
+        // The tool-bar tray model names the default layout so.
+        Standard = Multiline
     }
 }

@@ -173,6 +173,15 @@ namespace GuiElements.GuiSettings
             }
         }
 
+        /// <summary>Путь к файлу с параметрами колонок дерева переменных.</summary>
+        public static string VarTreeColumnsPath
+        {
+            get
+            {
+                return IOPath.Combine(UiConfigDirectory, "VarTreeColumns.xml");
+            }
+        }
+
         /// <summary>Путь к файлу с ширинами колонок DataGrid'a со списком последних команд.</summary>
         public static string GridColumnsWidthFileName
         {

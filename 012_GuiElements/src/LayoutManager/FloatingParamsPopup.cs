@@ -85,7 +85,7 @@ namespace GuiElements.LayoutManager
             var source = PresentationSource.FromVisual(groupHost) as HwndSource;
             // The popup has its own window handle. It gets Win32 focus before WPF keyboard focus
             // so that hotkeys and F1 reach it.
-            WinAPI.SetFocus(source.Handle);
+            GuiUtils.WinAPI.SetFocus(source.Handle);
 
             Keyboard.Focus(groupHost);
 

@@ -7,24 +7,10 @@ using GuiElements.VarTree;
 using GuiElements.DocumentTree;
 using GuiElements.ApplicationModels;
 using GuiElements.Common.Models;
-using GuiElements.ActionHistoryPanel;
-using GuiElements.FeaturePropertiesPanel;
-using GuiElements.SearchResultsPanel;
-using GuiElements.PropertiesPanel;
 using GuiElements.DocumentTree.PropertiesTree;
 using GuiElements.TreeBasements;
-using GuiElements.SearchPanel;
 using GuiElements.Dialogs;
 using GuiElements.ContextPanel;
-using GuiElements.NavPanel;
-using GuiElements.ViewPanel;
-using GuiElements.ResolutionsPanel;
-using GuiElements.DXFPanel;
-using GuiElements.LayersPanel;
-using GuiElements.DraftingPanel;
-using GuiElements.PropertiesManagementPanel;
-using GuiElements.Dialogs.ImportExportPlugin;
-using GuiElements.RoamingImplicitPanel;
 
 namespace GuiElements.LayoutManager
 {

@@ -15,7 +15,6 @@ using GuiElements.Docking.Model;
 using GuiElements.ToolBarTray.Model;
 using GuiElements.Localization.Provider;
 using GuiElements.GuiSettings;
-using GuiElements.LayoutServices.Commands;
 using GuiElements.Properties;
 using GuiThemes;
 using GuiResources;
@@ -32,11 +31,11 @@ namespace GuiElements.LayoutManager
 	{
 		private void AddTabsAndCommands()
 		{
-			var newTabsMenu = new MenuItem { Text = Utils.LocText(Resources.MenuItem_NewTabs, "Braverio") };
+			var newTabsMenu = new MenuItem { Text = Localization.Provider.Utils.LocText(Resources.MenuItem_NewTabs, "Braverio") };
 
 			var newTabsRightMenuItem = new MenuItem
 			{
-				Text = Utils.LocText(Resources.MenuItem_NewTabs_Right, "Braverio"),
+				Text = Localization.Provider.Utils.LocText(Resources.MenuItem_NewTabs_Right, "Braverio"),
 				Command = new WpfCommandParams() { SParam = UILayerCommands.CMUN_NEW_TABS },
 				CheckStyle = MenuItemStyleEnum.Checkable
 			};
@@ -48,7 +47,7 @@ namespace GuiElements.LayoutManager
 			{
 				var saveLastCommandMenuItem = new MenuItem
 				{
-					Text = Utils.LocText(Resources.MenuItem_SaveLatestCommand, "Braverio"),
+					Text = Localization.Provider.Utils.LocText(Resources.MenuItem_SaveLatestCommand, "Braverio"),
 					Command = new WpfCommandParams() { SParam = UILayerCommands.CMUN_SAVE_LATEST_COMMAND },
 					CheckStyle = MenuItemStyleEnum.Checkable
 				};
@@ -61,7 +60,7 @@ namespace GuiElements.LayoutManager
 
 		private void AddLanguageMenuItem()
 		{
-			var languageMenu = new MenuItem { Text = Utils.LocText(Resources.Menu_Language, "Braverio") };
+			var languageMenu = new MenuItem { Text = Localization.Provider.Utils.LocText(Resources.Menu_Language, "Braverio") };
 			// One radio item is made per available culture. The culture name travels in OParam,
 			// and the label is the culture's native name in title case.
 			foreach (var culture in DictionaryProvider.Instance.AvailableCultures)
@@ -82,29 +81,29 @@ namespace GuiElements.LayoutManager
 
 		private void AddUICustomizationMenuItem()
 		{
-			var panelsMenu = new MenuItem { Text = Utils.LocText(Resources.Menu_Panels, "Braverio") };
+			var panelsMenu = new MenuItem { Text = Localization.Provider.Utils.LocText(Resources.Menu_Panels, "Braverio") };
 			
 			panelsMenu.MenuItems.Add(new MenuItem
 			{
-				Text = Utils.LocText(Resources.MenuItem_UICustomize, "Braverio"),
+				Text = Localization.Provider.Utils.LocText(Resources.MenuItem_UICustomize, "Braverio"),
 				Command = new WpfCommandParams() { SParam = UILayerCommands.CMUN_UI_CUSTOMIZE }
 			});
 
 			panelsMenu.MenuItems.Add(new Separator());
 			panelsMenu.MenuItems.Add(new MenuItem
 			{
-				Text = Utils.LocText(Resources.MenuItem_SaveUIConfiguration, "Braverio"),
+				Text = Localization.Provider.Utils.LocText(Resources.MenuItem_SaveUIConfiguration, "Braverio"),
 				Command = new WpfCommandParams((int)LayoutServicesCommands.SaveLayoutConfigurationToFile) { SParam = UILayerCommands.CMUN_SAVE_UI_CONFIGURATION }
 			});
 			panelsMenu.MenuItems.Add(new MenuItem
 			{
-				Text = Utils.LocText(Resources.MenuItem_LoadUIConfiguration, "Braverio"),
+				Text = Localization.Provider.Utils.LocText(Resources.MenuItem_LoadUIConfiguration, "Braverio"),
 				Command = new WpfCommandParams((int)LayoutServicesCommands.LoadLayoutConfigurationFromFile) { SParam = UILayerCommands.CMUN_LOAD_UI_CONFIGURATION }
 			});
 			panelsMenu.MenuItems.Add(new Separator());
 			panelsMenu.MenuItems.Add(new MenuItem
 			{
-				Text = Utils.LocText(Resources.MenuItem_ResetUIConfiguration, "Braverio"),
+				Text = Localization.Provider.Utils.LocText(Resources.MenuItem_ResetUIConfiguration, "Braverio"),
 				Command = new WpfCommandParams((int)LayoutServicesCommands.RevertLayoutToDefault) { SParam = UILayerCommands.CMUN_RESET_UI_CONFIGURATION }
 			});
 			_uiMenu.MenuItems.Add(panelsMenu);
@@ -112,7 +111,7 @@ namespace GuiElements.LayoutManager
 
 		private void AddKeyboardSettingsItem()
 		{
-			var keyboardSettingsMenu = new MenuItem { Text = Utils.LocText(Resources.MenuItem_KeyboardSettings, "Braverio"), Command = new WpfCommandParams() { SParam = UILayerCommands.CMUN_SETTINGS } };
+			var keyboardSettingsMenu = new MenuItem { Text = Localization.Provider.Utils.LocText(Resources.MenuItem_KeyboardSettings, "Braverio"), Command = new WpfCommandParams() { SParam = UILayerCommands.CMUN_SETTINGS } };
 			_uiMenu.MenuItems.Add(keyboardSettingsMenu);
 		}
 
@@ -120,13 +119,13 @@ namespace GuiElements.LayoutManager
 		{
 			var scaleModeMenuItemContainer = new MenuItem
 			{
-				Header = Utils.LocText(Resources.ScaleMode_MenuItemHeader, "Braverio"),
+				Header = Localization.Provider.Utils.LocText(Resources.ScaleMode_MenuItemHeader, "Braverio"),
 			};
 			// All scale items share one command and differ only in the ScaleMode passed in OParam.
 			// RadioButton style keeps one of them checked.
 			scaleModeMenuItemContainer.MenuItems.Add(new MenuItem
 			{
-				Header = Utils.LocText(Resources.ScaleMode_Default, "Braverio"),
+				Header = Localization.Provider.Utils.LocText(Resources.ScaleMode_Default, "Braverio"),
 				Command = new WpfCommandParams()
 				{
 					OParam = ScaleMode.Default,
@@ -136,7 +135,7 @@ namespace GuiElements.LayoutManager
 			});
 			scaleModeMenuItemContainer.MenuItems.Add(new MenuItem
 			{
-				Header = Utils.LocText(Resources.ScaleMode_Middle, "Braverio"),
+				Header = Localization.Provider.Utils.LocText(Resources.ScaleMode_Middle, "Braverio"),
 				Command = new WpfCommandParams()
 				{
 					OParam = ScaleMode.Middle,
@@ -146,7 +145,7 @@ namespace GuiElements.LayoutManager
 			});
 			scaleModeMenuItemContainer.MenuItems.Add(new MenuItem
 			{
-				Header = Utils.LocText(Resources.ScaleMode_Large, "Braverio"),
+				Header = Localization.Provider.Utils.LocText(Resources.ScaleMode_Large, "Braverio"),
 				Command = new WpfCommandParams()
 				{
 					OParam = ScaleMode.Large,

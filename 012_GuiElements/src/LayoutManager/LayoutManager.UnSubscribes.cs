@@ -1,12 +1,10 @@
 using GuiElements.Common;
 using GuiElements.Common.Models;
-using GuiUtils.CustomWindow;
 using GuiElements.DocumentTree;
 using GuiElements.DocumentTree.PropertiesTree;
 using GuiElements.ApplicationModels;
 using GuiElements.VarTree;
 using GuiElements.Commands;
-using GuiElements.DocumentTree.VarTreeFilterProperty;
 using GuiElements.Common.Types;
 using GuiElements.TreeBasements;
 using GuiElements.ContextPanel;

@@ -34,7 +34,7 @@ namespace GuiElements.NumericTable
         {
             if (_commandExecutedHandler != null)
             {
-                RemoveHandler(Commands.Property.CommandExecutedEvent, _commandExecutedHandler);
+                RemoveHandler(GuiElements.Property.CommandExecutedEvent, _commandExecutedHandler);
             }
             dragWidget.MouseLeftButtonDown -= DragWidget_MouseLeftButtonDown;
         }
@@ -51,7 +51,7 @@ namespace GuiElements.NumericTable
             dragWidget.MouseLeftButtonDown += DragWidget_MouseLeftButtonDown;
 
             _commandExecutedHandler = CommandExecuted;
-            AddHandler(Commands.Property.CommandExecutedEvent, _commandExecutedHandler);
+            AddHandler(GuiElements.Property.CommandExecutedEvent, _commandExecutedHandler);
         }
 
         private void CommandExecuted(object sender, RoutedEventArgs e)

@@ -40,7 +40,7 @@ namespace GuiElements.ParamModels
             {
                 // Uses IsDifferent rather than != so that values judged equal by it raise no
                 // change event.
-                if (IsDifferent(value, _controlValue))
+                if (value.IsDifferent(_controlValue))
                 {
                     _controlValue = value;
                     NotifyPropertyChanged(nameof(ControlValue));

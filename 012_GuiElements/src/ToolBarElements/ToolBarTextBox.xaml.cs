@@ -1,6 +1,5 @@
 using GuiElements.Commands;
 using GuiElements.UIControls;
-using GuiElements.UIControlsModels.Validation;
 using System;
 using System.Windows;
 using System.Windows.Input;

@@ -10,7 +10,6 @@ using GuiElements.Common;
 using GuiElements.Common.Models;
 using GuiElements.Commands;
 using GuiElements.Docking;
-using GuiElements.Docking.Helpers;
 using GuiElements.Docking.Model;
 using GuiElements.GuiSettings;
 using GuiElements.LayoutManager;

@@ -4,7 +4,6 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using GuiElements.Common;
 using GuiElements.ToolBarTray.Model;
-using GuiElements.ToolBarTray.View;
 using GuiElements.UIControls;
 using GuiResources;
 using GuiUtils;

@@ -1,6 +1,5 @@
 using System.Windows;
 using System.Windows.Controls;
-using GuiElements.Themes;
 using GuiElements.ToolBarTray.Model;
 using GuiElements.UIControls;
 using GuiUtils;

@@ -1,7 +1,5 @@
 using GuiElements.ApplicationModels;
-using GuiElements.Common.Diagram;
 using GuiElements.Common.Models;
-using GuiElements.Common.Utilitys;
 using System;
 using System.Collections.Generic;
 using System.Windows;
@@ -195,7 +193,7 @@ namespace GuiElements.Trees
                 base.OnKeyDown(e);
                 bool control = (Keyboard.Modifiers & ModifierKeys.Control) == ModifierKeys.Control;
 
-                if (_model.SelectionMode != Common.SelectionMode.Single && control)
+                if (_model.SelectionMode != SelectionMode.Single && control)
                 {
                     // Marking the event handled stops the base TreeView from also acting on
                     // Ctrl+A.
@@ -385,7 +383,7 @@ namespace GuiElements.Trees
                 nodeModel.IsSelected = true;
 
                 // Ctrl takes priority over Shift when both are held.
-                if (_model.SelectionMode != Common.SelectionMode.Single && (isShiftPressed || isCtrlPressed))
+                if (_model.SelectionMode != SelectionMode.Single && (isShiftPressed || isCtrlPressed))
                 {
                     if (isCtrlPressed)
                     {

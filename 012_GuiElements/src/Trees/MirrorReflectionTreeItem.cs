@@ -1,5 +1,6 @@
 using GuiElements.Trees;
 using GuiElements.Utils;
+using GuiElements.VarTree;
 using GuiUtils;
 using System;
 using System.CodeDom.Compiler;

@@ -1,5 +1,4 @@
 using GuiElements.Common;
-using GuiElements.Common.Utilitys;
 using System;
 using System.Globalization;
 using System.Windows;

@@ -2,8 +2,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using GuiElements.ApplicationModels;
-using GuiElements.Common.Delegates;
-using GuiElements.Utils.Converters;
 
 namespace GuiElements.Trees
 {

@@ -10,9 +10,7 @@ using ListBox = System.Windows.Controls.ListBox;
 using UserControl = System.Windows.Controls.UserControl;
 using GuiElements.Localization.Provider;
 using GuiElements.GuiSettings;
-using GuiElements.Model;
 using GuiElements.Properties;
-using GuiElements.UIControls.Tools.ColorTools;
 
 namespace GuiElements.UIControls
 {

@@ -17,7 +17,6 @@ using GuiElements.GuiSettings;
 using GuiElements.Panels;
 using GuiUtils.Test;
 using GuiElements.Panels.Model;
-using GuiUtils.Wpf;
 using GuiThemes;
 
 namespace GuiElements.UIControls

@@ -8,7 +8,6 @@ using GuiElements.ApplicationModels;
 using GuiElements.Commands;
 using GuiElements.Common;
 using GuiElements.GuiSettings;
-using GuiUtils.Wpf;
 using GuiUtils.Test;
 
 namespace GuiElements.UIControls

@@ -7,7 +7,6 @@ using System.Windows.Input;
 using System.Windows.Interop;
 using System.Windows.Threading;
 using GuiElements.Common.Models;
-using GuiElements.Common.ViewModels;
 using GuiUtils;
 using MenuItem = GuiElements.Common.Models.MenuItem;
 using Separator = GuiElements.Common.Models.Separator;

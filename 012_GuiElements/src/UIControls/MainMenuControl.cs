@@ -4,7 +4,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using GuiElements.Common.Models;
-using GuiElements.Common.ViewModels;
 using GuiUtils;
 
 namespace GuiElements.UIControls

@@ -2,7 +2,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Controls.Primitives;
-using GuiUtils.Win32;
 
 namespace GuiElements.UIControls
 {

@@ -11,11 +11,8 @@ namespace GuiElements.UIControls
     using System.Windows.Controls.Primitives;
     using System.Windows.Data;
     using System.Windows.Input;
-    using GuiElements.Common.Definitions;
     using GuiElements.Common.Models;
     using GuiElements.UIControls.UltraCombo;
-    using GuiElements.UIControls.UltraGrid;
-    using GuiElements.UIStyles.StyleKeys;
     using GuiElements.GuiSettings;
     using GuiUtils;
     using MenuItem = System.Windows.Controls.MenuItem;

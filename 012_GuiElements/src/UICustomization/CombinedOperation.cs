@@ -1,11 +1,8 @@
 using System.Collections.Generic;
-using GuiElements.Common.Interfaces;
-using GuiElements.InterfaceRec.Ribbon;
 using GuiElements.LayoutManager;
 using GuiElements.ToolBarTray.Model;
 using GuiResources;
 using GuiUtils;
-using RibbonBar.Common.Interfaces;
 
 
 namespace GuiElements.UICustomization

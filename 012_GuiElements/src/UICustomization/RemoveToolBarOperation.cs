@@ -1,7 +1,6 @@
 using GuiElements.LayoutManager;
 using GuiResources;
 using GuiUtils;
-using RibbonBar.Common.Interfaces;
 using RibbonTabDescription = GuiResources.RibbonTabDescription;
 using ToolBarDescription = GuiResources.ToolBarDescription;
 

@@ -1,14 +1,11 @@
 using GuiResources;
 using GuiElements.LayoutManager;
-using GuiResources.CaBasic.Resources;
 using GuiUtils.Debug;
 using System.Linq;
 using System.Runtime.CompilerServices;
-using GuiElements.UicustLayout.Operations;
 using GuiThemes;
 using GuiElements.Docking.Model;
 using GuiElements.ToolBarTray.Model;
-using GuiElements.Controls;
 using System.Windows;
 using System.Windows.Controls;
 

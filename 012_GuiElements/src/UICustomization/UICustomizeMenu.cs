@@ -7,7 +7,6 @@ using GuiElements.Common.Shortcuts;
 using GuiElements.UIControls;
 using GuiElements.ApplicationCommands;
 using GuiElements.GuiSettings;
-using GuiElements.Enums;
 
 using GuiElements.Commands;
 

@@ -35,14 +35,14 @@ namespace GuiElements.Utils
                 // values[0] is TreeObjAvatar
 
                 Brush brush;
-                switch (avatar.TreeObjType)
+                switch ((TreeObjTypesEnum)avatar.TreeObjType)
                 {
                     case TreeObjTypesEnum.BaseCPlane:
                     case TreeObjTypesEnum.LocalCPlane:
                         // Planes and axes share the green/red/blue set but map the kinds
                         // differently: for planes sk_2 is red and the rest blue, for axes sk_2 is
                         // blue and the rest red.
-                        switch (avatar.TreeObjMod)
+                        switch ((TreeObjModEnum)avatar.TreeObjMod)
                         {
                             case TreeObjModEnum.sk_1: return System.Windows.Application.Current.Resources["TreeIconGreenBrush"] as Brush;
                             case TreeObjModEnum.sk_2: return System.Windows.Application.Current.Resources["TreeIconRedBrush"] as Brush;
@@ -52,7 +52,7 @@ namespace GuiElements.Utils
 
                     case TreeObjTypesEnum.BaseCAxis:
                     case TreeObjTypesEnum.LocalCAxis:
-                        switch (avatar.TreeObjMod)
+                        switch ((TreeObjModEnum)avatar.TreeObjMod)
                         {
                             case TreeObjModEnum.sk_1: return System.Windows.Application.Current.Resources["TreeIconGreenBrush"] as Brush;
                             case TreeObjModEnum.sk_2: return System.Windows.Application.Current.Resources["TreeIconBlueBrush"] as Brush;

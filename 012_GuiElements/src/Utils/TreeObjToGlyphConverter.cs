@@ -37,7 +37,7 @@ namespace GuiElements.Utils {
             // deliberately share a glyph, for example all CPlane* variants, all CAxis* variants
             // and all members of one array family. Changing a glyph literal in one case therefore
             // does not change the others that carry the same literal; each one must be edited.
-            switch(type) {
+            switch((TreeObjTypesEnum)type) {
                 case TreeObjTypesEnum.AggregateOperation: {
                         return "\uE016";
                     }
@@ -81,7 +81,7 @@ namespace GuiElements.Utils {
                         // share one glyph, and sk_3 has no case of its own. Any variant without a
                         // case, including sk_3, falls to the default, which is the same glyph as
                         // Assembly3D.
-                        switch (avatar.TreeObjMod) {
+                        switch ((TreeObjModEnum)avatar.TreeObjMod) {
                             case TreeObjModEnum.sk_1: {
                                     return "\uE164";
                                 }
@@ -121,7 +121,7 @@ namespace GuiElements.Utils {
                 case TreeObjTypesEnum.BaseCPlacement: {
                         // Only sk_1 has its own glyph here. Every other variant uses the plain
                         // placement glyph.
-                        if(avatar.TreeObjMod == TreeObjModEnum.sk_1) {
+                        if((TreeObjModEnum)avatar.TreeObjMod == TreeObjModEnum.sk_1) {
                             return "\uE5B0";
                         }
                         return "\uE2A9";
@@ -160,7 +160,7 @@ namespace GuiElements.Utils {
                         // sk_1 shares its glyph with UnHistoriedSubSurface. All other variants
                         // share the glyph used by ShellThread and by the default branch of
                         // WoodenBranchBody.
-                        if(avatar.TreeObjMod == TreeObjModEnum.sk_1) {
+                        if((TreeObjModEnum)avatar.TreeObjMod == TreeObjModEnum.sk_1) {
                             return "\uEB27";
                         }
                         return "\uE597";
@@ -568,7 +568,7 @@ namespace GuiElements.Utils {
                     }
                 case TreeObjTypesEnum.GrFragment: {
                         // sk_1 reuses the Sketch glyph. Any other variant gets the fragment glyph.
-                        if(avatar.TreeObjMod == TreeObjModEnum.sk_1) {
+                        if((TreeObjModEnum)avatar.TreeObjMod == TreeObjModEnum.sk_1) {
                             return "\uE2A7";
                         }
                         return "\uF713";
@@ -580,7 +580,7 @@ namespace GuiElements.Utils {
                         // Hole glyphs depend on the variant sk_1 to sk_5. Every other variant,
                         // including none set, falls to the default. The sk_5 glyph is the same one
                         // HoleOperFrg returns.
-                        switch(avatar.TreeObjMod) {
+                        switch ((TreeObjModEnum)avatar.TreeObjMod) {
                             case TreeObjModEnum.sk_1: {
                                     return "\uE00D";
                                 }
@@ -672,7 +672,7 @@ namespace GuiElements.Utils {
                 case TreeObjTypesEnum.MdFolderFeature: {
                         // sk_3 here returns the same glyph as WoodenBranchLayersFolder. Variants
                         // other than sk_1 to sk_4 use the default.
-                        switch(avatar.TreeObjMod) {
+                        switch ((TreeObjModEnum)avatar.TreeObjMod) {
                             case TreeObjModEnum.sk_1: {
                                     return "\uE5C2";
                                 }
@@ -694,7 +694,7 @@ namespace GuiElements.Utils {
                         }
                     }
                 case TreeObjTypesEnum.MdInsertFragment: {
-                        if(avatar.TreeObjMod == TreeObjModEnum.sk_1) {
+                        if((TreeObjModEnum)avatar.TreeObjMod == TreeObjModEnum.sk_1) {
                             return "\uE951";
                         }
                         return "\uE601";
@@ -706,7 +706,7 @@ namespace GuiElements.Utils {
                 // so changing one changes both.
                 case TreeObjTypesEnum.MdLayer:
                 case TreeObjTypesEnum.WoodenBranchLayer: {
-                        if(avatar.TreeObjMod == TreeObjModEnum.sk_1) {
+                        if((TreeObjModEnum)avatar.TreeObjMod == TreeObjModEnum.sk_1) {
                             return "\uE89E";
                         }
                         return "\uE858";
@@ -721,13 +721,13 @@ namespace GuiElements.Utils {
                         return "\uE5B6";
                     }
                 case TreeObjTypesEnum.MdRaster: {
-                        if(avatar.TreeObjMod == TreeObjModEnum.sk_1) {
+                        if((TreeObjModEnum)avatar.TreeObjMod == TreeObjModEnum.sk_1) {
                             return "\uE857";
                         }
                         return "\uE602";
                     }
                 case TreeObjTypesEnum.MdSheetLayout: {
-                        if(avatar.TreeObjMod == TreeObjModEnum.sk_1) {
+                        if((TreeObjModEnum)avatar.TreeObjMod == TreeObjModEnum.sk_1) {
                             return "\uE84C";
                         }
                         return "\uE84B";
@@ -743,7 +743,7 @@ namespace GuiElements.Utils {
                         // sk_1 gives the same glyph as sk_1 of MdUserSheetView, and the fallback
                         // is also shared with it. Keep the two cases in step if the sheet-view
                         // icons change.
-                        if(avatar.TreeObjMod == TreeObjModEnum.sk_1) {
+                        if((TreeObjModEnum)avatar.TreeObjMod == TreeObjModEnum.sk_1) {
                             return "\uE901";
                         }
                         return "\uE5B8";
@@ -751,7 +751,7 @@ namespace GuiElements.Utils {
                 case TreeObjTypesEnum.MdUserSheetView: {
                         // Only sk_1 and sk_2 are distinguished. Every other variant shows the
                         // plain sheet-view glyph.
-                        switch(avatar.TreeObjMod) {
+                        switch ((TreeObjModEnum)avatar.TreeObjMod) {
                             case TreeObjModEnum.sk_1: {
                                     return "\uE901";
                                 }
@@ -819,7 +819,7 @@ namespace GuiElements.Utils {
                         // The mate constraint has the widest variant mapping in this converter.
                         // The variants sk_7 to sk_10, sk_12, sk_13 and anything unlisted fall to
                         // the default glyph.
-                        switch(avatar.TreeObjMod) {
+                        switch ((TreeObjModEnum)avatar.TreeObjMod) {
                             case TreeObjModEnum.sk_1: {
                                     return "\uE520";
                                 }
@@ -874,7 +874,7 @@ namespace GuiElements.Utils {
                 case TreeObjTypesEnum.MtMechanicalGear: {
                         // sk_1 has no case, so it shows the default glyph, which is the same glyph
                         // as MtMateGroup and WoodenBranchMateGroup.
-                        switch(avatar.TreeObjMod) {
+                        switch ((TreeObjModEnum)avatar.TreeObjMod) {
                             case TreeObjModEnum.sk_2: {
                                     return "\uE527";
                                 }
@@ -941,7 +941,7 @@ namespace GuiElements.Utils {
                         // The same variant mapping as AssemblyInstance for sk_1, sk_2, sk_4 and
                         // sk_5. sk_6, however, is not listed here and falls to the default, which
                         // is the same glyph as Detail3D.
-                        switch(avatar.TreeObjMod) {
+                        switch ((TreeObjModEnum)avatar.TreeObjMod) {
                             case TreeObjModEnum.sk_1: {
                                     return "\uE164";
                                 }
@@ -963,7 +963,7 @@ namespace GuiElements.Utils {
                         // sk_3, sk_7 and the default all return the same glyph, and it equals the
                         // Detail3DMirror glyph. sk_4 and sk_5 match the non-mirrored instances.
                         // sk_8 and sk_9 share a separate glyph.
-                        switch(avatar.TreeObjMod) {
+                        switch ((TreeObjModEnum)avatar.TreeObjMod) {
                             case TreeObjModEnum.sk_1: {
                                     return "\uE587";
                                 }
@@ -1193,7 +1193,7 @@ namespace GuiElements.Utils {
                 case TreeObjTypesEnum.SpcSheetLayoutFeature: {
                         // This is the same pair of glyphs as MdSheetLayout: sk_1 gets one and
                         // every other variant the other.
-                        if(avatar.TreeObjMod == TreeObjModEnum.sk_1) {
+                        if((TreeObjModEnum)avatar.TreeObjMod == TreeObjModEnum.sk_1) {
                             return "\uE84C";
                         }
                         return "\uE84B";
@@ -1202,7 +1202,7 @@ namespace GuiElements.Utils {
                         return "\uEF07";
                     }
                 case TreeObjTypesEnum.SpiralConic: {
-                        if(avatar.TreeObjMod == TreeObjModEnum.sk_1) {
+                        if((TreeObjModEnum)avatar.TreeObjMod == TreeObjModEnum.sk_1) {
                             return "\uE1A8";
                         }
                         return "\uE1A7";
@@ -1311,7 +1311,7 @@ namespace GuiElements.Utils {
                         // The variants map to different body glyphs. sk_3 returns the glyph that
                         // WoodenBranchBodies also uses. The default is the glyph also used by
                         // ShellThread.
-                        switch(avatar.TreeObjMod) {
+                        switch ((TreeObjModEnum)avatar.TreeObjMod) {
                             case TreeObjModEnum.sk_1: {
                                     return "\uE59A";
                                 }
@@ -1335,7 +1335,7 @@ namespace GuiElements.Utils {
                         // Variants sk_1 to sk_4 each have their own component glyph. sk_2 equals
                         // the sk_1 glyph of PartInstanceMirror. Anything else falls to the
                         // default.
-                        switch(avatar.TreeObjMod) {
+                        switch ((TreeObjModEnum)avatar.TreeObjMod) {
                             case TreeObjModEnum.sk_1: {
                                     return "\uE58A";
                                 }
@@ -1407,7 +1407,7 @@ namespace GuiElements.Utils {
                 case TreeObjTypesEnum.WoodenBranchSameComponent: {
                         // This switch has six distinct variant glyphs plus a default. No variant
                         // is shared with any other case in this switch.
-                        switch(avatar.TreeObjMod) {
+                        switch ((TreeObjModEnum)avatar.TreeObjMod) {
                             case TreeObjModEnum.sk_1: {
                                     return "\uE5CA";
                                 }

@@ -55,7 +55,7 @@ namespace GuiElements.VarTree
       {
          if (_commandExecutedHandler != null)
          {
-            RemoveHandler(Property.CommandExecutedEvent, _commandExecutedHandler);
+            RemoveHandler(GuiElements.Property.CommandExecutedEvent, _commandExecutedHandler);
          }
 
          dragWidget.MouseLeftButtonDown -= DragWidget_MouseLeftButtonDown;
@@ -71,7 +71,7 @@ namespace GuiElements.VarTree
         dragWidget.MouseLeftButtonDown += DragWidget_MouseLeftButtonDown;
 
         _commandExecutedHandler = CommandExecuted;
-        AddHandler(Property.CommandExecutedEvent, _commandExecutedHandler); // handles child commands
+        AddHandler(GuiElements.Property.CommandExecutedEvent, _commandExecutedHandler); // handles child commands
       }
 
       private void CommandExecuted(object sender, RoutedEventArgs e)
@@ -79,7 +79,7 @@ namespace GuiElements.VarTree
          var menuItem = e.OriginalSource as System.Windows.Controls.MenuItem;
          if (menuItem != null)
          {
-            var commandParams = menuItem.GetValue(Property.CommandProperty) as CommandParams;
+            var commandParams = menuItem.GetValue(GuiElements.Property.CommandProperty) as CommandParams;
             // Commands aimed at wpf are marked handled and stop bubbling here; other commands
             // continue upward.
             if (commandParams.MessageTargetType == MessageTargetEnum.wpf)

@@ -38,4 +38,15 @@ namespace GuiElements.VarTree {
             return 0.0;
         }
     }
+
+    [ValueConversion(typeof(bool), typeof(Visibility))]
+    internal class TrueToVisibilityConverter : IValueConverter {
+        public object Convert(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture) {
+            // true shows the element; false or no value collapses it.
+            return value is bool && (bool)value ? Visibility.Visible : Visibility.Collapsed;
+        }
+        public object ConvertBack(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture) {
+            return value is Visibility && (Visibility)value == Visibility.Visible;
+        }
+    }
 }

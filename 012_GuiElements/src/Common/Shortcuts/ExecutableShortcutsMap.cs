@@ -5,6 +5,7 @@ using System.Windows.Input;
 using System.Windows.Threading;
 using GuiElements.Commands;
 using GuiElements.GuiSettings;
+using GuiElements.ToolBarTray.Model;
 using GuiResources;
 using GuiUtils;
 using GuiUtils.Debug;
@@ -153,7 +154,7 @@ namespace GuiElements.Common.Shortcuts
                     if (menu != null)
                         AddMenuShortcuts(menu.Items);
                 }
-                else if (descr.ItemType == MenuItemType.Action)
+                else if (descr.ItemType == MenuItemType.Item)
                 {
                     AddShortcut(descr.Id);
                 }

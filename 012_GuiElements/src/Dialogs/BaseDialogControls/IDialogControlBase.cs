@@ -15,7 +15,13 @@ namespace GuiElements.Dialogs.BaseDialogControls
 		Help,
 		Additional,
 		ReadMore,
-		Default
+		Default,
+
+		// The names the host bridge (017) reads the result by: a yes/no message box answers with
+		// the positive and negative buttons, the layer-specific choice with the additional one.
+		Yes = Positive,
+		No = Negative,
+		LayerSpecific = Additional
 	}
 
 	/// <summary>

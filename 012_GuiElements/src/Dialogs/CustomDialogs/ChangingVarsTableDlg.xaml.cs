@@ -2,7 +2,7 @@ using System;
 using System.Collections.ObjectModel;
 using GuiElements.Commands;
 using GuiElements.Common;
-using GuiElements.Common.ChangingVarsTableWindowModel;
+using static GuiElements.Common.ChangingVarsTableWindowModel;
 using GuiElements.Common.Models;
 using GuiElements.Dialogs.BaseDialogControls;
 using GuiElements.ToolBarElements;

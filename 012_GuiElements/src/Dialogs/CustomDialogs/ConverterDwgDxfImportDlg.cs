@@ -473,11 +473,11 @@ namespace GuiElements.Dialogs.CustomDialogs
                     {
                         // The border uses the error text's brush, so it matches the message
                         // colour. If Foreground is not a SolidColorBrush, the cast yields null.
-                        Utils.Property.AddColoredBorderAdorner(_sourceFileButton, (_sourceFileErrorText.Foreground as SolidColorBrush));
+                        GuiElements.Property.AddColoredBorderAdorner(_sourceFileButton, (_sourceFileErrorText.Foreground as SolidColorBrush));
                     }
                     else
                     {
-                        Utils.Property.RemoveAdorner(_sourceFileButton, AdornerKind.ColoredBorder);
+                        GuiElements.Property.RemoveAdorner(_sourceFileButton, AdornerKind.ColoredBorder);
                     }
                     UpdatePositiveButtonVisibility();
                 }
@@ -488,11 +488,11 @@ namespace GuiElements.Dialogs.CustomDialogs
                 {
                     if (OutputFileHasError)
                     {
-                        Utils.Property.AddColoredBorderAdorner(_outputFileButton, (_outputFileErrorText.Foreground as SolidColorBrush));
+                        GuiElements.Property.AddColoredBorderAdorner(_outputFileButton, (_outputFileErrorText.Foreground as SolidColorBrush));
                     }
                     else
                     {
-                        Utils.Property.RemoveAdorner(_outputFileButton, AdornerKind.ColoredBorder);
+                        GuiElements.Property.RemoveAdorner(_outputFileButton, AdornerKind.ColoredBorder);
                     }
 
                     UpdatePositiveButtonVisibility();
@@ -534,9 +534,9 @@ namespace GuiElements.Dialogs.CustomDialogs
             _textHeightCoefficientComboBox.Validator = new NumericRangeValidator(TextHeightCoefficientMin, TextHeightCoefficientMax);
 
             if (SourceFileHasError)
-                Utils.Property.AddColoredBorderAdorner(_sourceFileButton, (_sourceFileErrorText.Foreground as SolidColorBrush));
+                GuiElements.Property.AddColoredBorderAdorner(_sourceFileButton, (_sourceFileErrorText.Foreground as SolidColorBrush));
             if (OutputFileHasError)
-                Utils.Property.AddColoredBorderAdorner(_outputFileButton, (_outputFileErrorText.Foreground as SolidColorBrush));
+                GuiElements.Property.AddColoredBorderAdorner(_outputFileButton, (_outputFileErrorText.Foreground as SolidColorBrush));
 
             // Initial state is applied before the handlers are attached. Every subscription added
             // below must have a matching removal in Unloaded.
@@ -592,8 +592,8 @@ namespace GuiElements.Dialogs.CustomDialogs
             // border is removed first so that repeated loads leave a single border.
             if (SourceFileHasError)
             {
-                Utils.Property.RemoveAdorner(_sourceFileButton, AdornerKind.ColoredBorder);
-                Utils.Property.AddColoredBorderAdorner(_sourceFileButton, (_sourceFileErrorText.Foreground as SolidColorBrush));                
+                GuiElements.Property.RemoveAdorner(_sourceFileButton, AdornerKind.ColoredBorder);
+                GuiElements.Property.AddColoredBorderAdorner(_sourceFileButton, (_sourceFileErrorText.Foreground as SolidColorBrush));                
             }
         }
 
@@ -601,8 +601,8 @@ namespace GuiElements.Dialogs.CustomDialogs
         {
             if (OutputFileHasError)
             {
-                Utils.Property.RemoveAdorner(_outputFileButton, AdornerKind.ColoredBorder);
-                Utils.Property.AddColoredBorderAdorner(_outputFileButton, (_outputFileErrorText.Foreground as SolidColorBrush));
+                GuiElements.Property.RemoveAdorner(_outputFileButton, AdornerKind.ColoredBorder);
+                GuiElements.Property.AddColoredBorderAdorner(_outputFileButton, (_outputFileErrorText.Foreground as SolidColorBrush));
             }
         }
 

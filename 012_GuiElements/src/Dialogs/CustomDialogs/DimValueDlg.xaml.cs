@@ -7,7 +7,6 @@ using GuiElements.Common.Models;
 using GuiElements.Dialogs.BaseDialogControls;
 using GuiElements.DocumentTree;
 using GuiElements.UIControls;
-using GuiElementsCommands;
 using GuiElements.Commands;
 
 namespace GuiElements.Dialogs.CustomDialogs

@@ -1,5 +1,4 @@
 using GuiElements.Common.Models;
-using GuiElements.Common.ViewModels;
 using GuiElements.Dialogs.BaseDialogControls;
 using GuiElements.Panels.Model;
 using GuiElements.Trees.DocTemplateTree;

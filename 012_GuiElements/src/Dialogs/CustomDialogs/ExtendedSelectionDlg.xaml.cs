@@ -4,12 +4,10 @@ using System.Collections.ObjectModel;
 using System.Windows;
 using System.Windows.Controls;
 using GuiElements.ApplicationModels;
-using GuiElements.Common.Helpers;
 using GuiElements.Dialogs.BaseDialogControls;
 using GuiElements.DocumentTree;
 using GuiElements.Trees;
 using GuiElements.UIControls;
-using GuiElementsCommands;
 
 namespace GuiElements.Dialogs.CustomDialogs
 {

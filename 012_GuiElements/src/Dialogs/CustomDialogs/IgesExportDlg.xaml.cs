@@ -5,7 +5,7 @@ using GuiUtils;
 using System;
 using System.Windows;
 using System.Windows.Controls;
-using static GuiElements.Dialogs.CustomDialogs.Property;
+using static GuiElements.Property;
 
 namespace GuiElements.Dialogs.CustomDialogs
 {
@@ -219,13 +219,13 @@ namespace GuiElements.Dialogs.CustomDialogs
                 // folder wording and a tooltip about writing several files.
                 if ((bool)e.NewValue)
                 {
-                    _writeToFileButton.Header = Utils.LocText(GuiElements.Properties.Resources.Dialog_WriteToFile, "Braverio");
-                    _writeToFileButton.ToolTip = Utils.LocText(GuiElements.Properties.Resources.Dialog_WriteToFile, "Braverio");
+                    _writeToFileButton.Header = Localization.Provider.Utils.LocText(GuiElements.Properties.Resources.Dialog_WriteToFile, "Braverio");
+                    _writeToFileButton.ToolTip = Localization.Provider.Utils.LocText(GuiElements.Properties.Resources.Dialog_WriteToFile, "Braverio");
                 }
                 else
                 {
-                    _writeToFileButton.Header = Utils.LocText(GuiElements.Properties.Resources.Dialog_WriteToFolder, "Braverio");
-                    _writeToFileButton.ToolTip = Utils.LocText(GuiElements.Properties.Resources.Dialog_WriteFilesToFolder, "Braverio");
+                    _writeToFileButton.Header = Localization.Provider.Utils.LocText(GuiElements.Properties.Resources.Dialog_WriteToFolder, "Braverio");
+                    _writeToFileButton.ToolTip = Localization.Provider.Utils.LocText(GuiElements.Properties.Resources.Dialog_WriteFilesToFolder, "Braverio");
                 }
             }
             else if (e.Property == SourceFileHasErrorProperty && IsLoaded)
@@ -272,8 +272,8 @@ namespace GuiElements.Dialogs.CustomDialogs
             // applied by OnPropertyChanged.
             if (!OneFile)
             {
-                _writeToFileButton.Header = Utils.LocText(GuiElements.Properties.Resources.Dialog_WriteToFolder, "Braverio");
-                _writeToFileButton.ToolTip = Utils.LocText(GuiElements.Properties.Resources.Dialog_WriteFilesToFolder, "Braverio");
+                _writeToFileButton.Header = Localization.Provider.Utils.LocText(GuiElements.Properties.Resources.Dialog_WriteToFolder, "Braverio");
+                _writeToFileButton.ToolTip = Localization.Provider.Utils.LocText(GuiElements.Properties.Resources.Dialog_WriteFilesToFolder, "Braverio");
             }
 
             // These repeat what OnPropertyChanged skipped while the control was not loaded. With

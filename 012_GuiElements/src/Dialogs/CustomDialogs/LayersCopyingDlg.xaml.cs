@@ -1,8 +1,5 @@
-using Event;
 using GuiElements.Dialogs.BaseDialogControls;
-using GuiElements.Dialogs.DialogBase;
 using GuiElements.UIControls;
-using Localization;
 using System.Runtime.CompilerServices;
 using System.Windows;
 using System.Windows.Controls;
@@ -118,7 +115,7 @@ namespace GuiElements.Dialogs.CustomDialogs
       // This runs on Loaded rather than in the constructor because the hosting window can only be
       // found once the control is in its visual tree. If the resource is missing or is not a
       // Brush, the "as" cast passes null.
-      GuiUtils.Property.SetAccentBrush(GuiUtils.VisualTreeHelper.GetParent<Window>(this), Application.Current.Resources["MessageCentreWarningIconBrush"] as Brush);
+      GuiElements.Property.SetAccentBrush(GuiUtils.VisualTreeHelper.GetParent<Window>(this), Application.Current.Resources["MessageCentreWarningIconBrush"] as Brush);
 
       if (_currrentLayerNameTextBox != null)
       {

@@ -23,25 +23,25 @@ namespace GuiElements.Dialogs.CustomDialogs
             switch (Status)
             {
                 case LicenceStatusEnum.NoStatus:
-                    Header = Utils.LocText(Resources.String_All, "Braverio");
+                    Header = Localization.Provider.Utils.LocText(Resources.String_All, "Braverio");
                     IconSymbol = char.ConvertFromUtf32(0XEEEE);
                     break;
                 case LicenceStatusEnum.Connected:
-                    Header = Utils.LocText(Resources.Dialog_LicenceFilter_Connected, "Braverio");
+                    Header = Localization.Provider.Utils.LocText(Resources.Dialog_LicenceFilter_Connected, "Braverio");
                     IconSymbol = char.ConvertFromUtf32(0XEA54);
                     break;
                 case LicenceStatusEnum.Disconnected:
-                    Header = Utils.LocText(Resources.Dialog_LicenceFilter_Disconnected, "Braverio");
+                    Header = Localization.Provider.Utils.LocText(Resources.Dialog_LicenceFilter_Disconnected, "Braverio");
                     IconSymbol = char.ConvertFromUtf32(0XEA55);
                     break;
                 // Missing deliberately shares the "all" icon, so the two buttons differ only by
                 // their header text.
                 case LicenceStatusEnum.Missing:
-                    Header = Utils.LocText(Resources.Dialog_LicenceFilter_Missing, "Braverio");
+                    Header = Localization.Provider.Utils.LocText(Resources.Dialog_LicenceFilter_Missing, "Braverio");
                     IconSymbol = char.ConvertFromUtf32(0XEEEE);
                     break;
                 case LicenceStatusEnum.Error:
-                    Header = Utils.LocText(Resources.Dialog_LicenceFilter_Error, "Braverio");
+                    Header = Localization.Provider.Utils.LocText(Resources.Dialog_LicenceFilter_Error, "Braverio");
                     IconSymbol = char.ConvertFromUtf32(0XEA24);
                     break;
 

@@ -1,5 +1,4 @@
 using System.Windows;
-using GuiElements.Common.Helpers;
 using GuiElements.Common.Models;
 using GuiElements.UIControls;
 

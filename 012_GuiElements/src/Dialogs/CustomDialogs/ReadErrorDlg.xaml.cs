@@ -2,7 +2,6 @@ using GuiElements.ApplicationCommands;
 using GuiElements.Dialogs.BaseDialogControls;
 using GuiElements.UIControls;
 using GuiUtils;
-using HTMLConverter;
 using System;
 using System.Windows;
 using System.Windows.Controls;

@@ -3,7 +3,6 @@ using GuiElements.Common;
 using GuiElements.Dialogs.BaseDialogControls;
 using GuiElements.Localization.Provider;
 using GuiElements.Properties;
-using GuiElements.ResourceProviders;
 using GuiElements.ToolBarElements;
 using GuiElements.UIControls;
 using GuiElements.UIControls.ReportConfigTable;

@@ -2,7 +2,6 @@ using System.Windows;
 using System.Windows.Controls;
 using GuiElements.Common;
 using GuiElements.Dialogs.BaseDialogControls;
-using GuiElements.Stylization;
 using GuiElements.UIControls;
 using GuiElements.UIControls.StyleLibObserver;
 
@@ -160,7 +159,7 @@ namespace GuiElements.Dialogs.CustomDialogs
             {
                 switch (selectedItem.ItemType())
                 {
-                    case StyleLibObserverItemType.Style:
+                    case StyleLibItemTypeEnum.LineStyle:
                         _lineStyleUC.DataContext = selectedItem;
                         CurrentContent = _lineStyleUC;
                         break;

@@ -1,5 +1,3 @@
-using HorizontalFormatEnum = Drawing.HorizontalFormatEnum;
-using VerticalFormatEnum = Drawing.VerticalFormatEnum;
 using System;
 using System.Windows;
 using System.Windows.Controls;

@@ -9,13 +9,10 @@ using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using GuiElements.Common.Models;
 using GuiElements.Commands;
-using GuiElements.Globals.ServiceMessenger;
 using GuiUtils.ToleranceDataBaseReader;
 using GuiElements.Dialogs.BaseDialogControls;
-using GuiElements.Dialogs.DialogWindows;
 using GuiElements.UIControls;
 using GuiElements.UIControls.ComboBoxSearch;
-using GuiElements.DataTableEditor;
 using GuiElements.Panels;
 
 namespace GuiElements.Dialogs.CustomDialogs

@@ -5,7 +5,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Documents;
 using System.Windows.Media;
-using Property = GuiUtils.Property;
+using Property = GuiElements.Property;
 
 
 namespace GuiElements.Dialogs.CustomDialogs

@@ -61,7 +61,7 @@ namespace GuiElements.Dialogs.CustomDialogs
 		{
 			// Tints the hosting window's accent with the warning brush; the lookup yields null if
 			// the resource is missing or not a Brush.
-			GuiUtils.Property.SetAccentBrush(GuiUtils.VisualTreeHelper.GetParent<Window>(this),
+			GuiElements.Property.SetAccentBrush(GuiUtils.VisualTreeHelper.GetParent<Window>(this),
 					System.Windows.Application.Current.Resources["MessageCentreWarningIconBrush"] as System.Windows.Media.Brush);
 			ReadOnlyButton.Click += ReadOnlyButton_Click;
 			ReadOnlyAndNotifyButton.Click += ReadOnlyAndNotifyButton_Click;

@@ -41,7 +41,7 @@ namespace GuiElements.Dialogs.InputDialogs
             dialogBuilder.SetPositiveButton(confirmButton, true, false);
             // Only the confirm caption comes from the caller; the Cancel caption is always the
             // localized resource.
-            dialogBuilder.SetCancelButton(Utils.LocText(Resources.DialogButton_Cancel, "Braverio"), false, true);
+            dialogBuilder.SetCancelButton(Localization.Provider.Utils.LocText(Resources.DialogButton_Cancel, "Braverio"), false, true);
             return dialogBuilder;
         }
     }

@@ -30,7 +30,7 @@ namespace GuiElements.Dialogs.InputDialogs
             // check.
             if (string.IsNullOrEmpty(comboBox.Text))
             {
-                errorMessage = Utils.LocText(GuiElements.Properties.Resources.Dialog_Validation_NameEmpty, "Braverio");
+                errorMessage = Localization.Provider.Utils.LocText(GuiElements.Properties.Resources.Dialog_Validation_NameEmpty, "Braverio");
                 return false;
             }
 
@@ -39,7 +39,7 @@ namespace GuiElements.Dialogs.InputDialogs
             {
                 if (string.CompareOrdinal(str, comboBox.Text.Trim()) == 0)
                 {
-                    errorMessage = string.Format(Utils.LocText(GuiElements.Properties.Resources.Dialog_Validation_LayoutOverwrite, "Braverio"), str);
+                    errorMessage = string.Format(Localization.Provider.Utils.LocText(GuiElements.Properties.Resources.Dialog_Validation_LayoutOverwrite, "Braverio"), str);
                     break;
                 }
             }

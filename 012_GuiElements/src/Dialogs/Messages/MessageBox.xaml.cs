@@ -11,7 +11,6 @@ using GuiElements.Dialogs.BaseDialogControls;
 using GuiElements.UIControls;
 using GuiElements.Commands;
 using GuiElements.GuiSettings;
-using GuiElements.Common.Views;
 
 namespace GuiElements.Dialogs.Messages
 {

@@ -1,5 +1,4 @@
 using GuiElements.ApplicationModels;
-using GuiElements.Common.Commands;
 using GuiElements.Common.Models;
 using GuiElements.Common.Types;
 using GuiElements.DocumentTree.PropertiesTree.Cells;

@@ -458,7 +458,7 @@ namespace GuiElements.DocumentTree.PropertiesTree
                                 // focused as a whole so navigation can pass over it.
                                 if (_nodeModel.PropertyModels[propertyIndex].IsEnabled)
                                 {
-                                    IPropertyCell cell = GuiUtils.VisualTreeHelper.GetChild<IPropertyCell>(container);
+                                    IPropertyCell cell = GuiUtils.VisualTreeHelper.FindWithCondition(container as UIElement, false, el => el is IPropertyCell) as IPropertyCell;
                                     if (cell != null)
                                     {
                                         cell.FocusCell();
@@ -732,7 +732,7 @@ namespace GuiElements.DocumentTree.PropertiesTree
                             // container was found for that index.
                             if ((node.DataContext as PropertiesTreeNodeModel).PropertyModels[cellIndex].IsEnabled)
                             {
-                                IPropertyCell cell = GuiUtils.VisualTreeHelper.GetChild<IPropertyCell>(propertyCell);
+                                IPropertyCell cell = GuiUtils.VisualTreeHelper.FindWithCondition(propertyCell, false, el => el is IPropertyCell) as IPropertyCell;
                                 if (cell != null)
                                 {
                                     propertyCell.SelectNodeOnFocus = true;

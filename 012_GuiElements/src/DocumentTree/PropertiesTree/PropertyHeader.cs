@@ -166,7 +166,7 @@ namespace GuiElements.DocumentTree.PropertiesTree
                     // header text only while no tooltip is set.
                     if (_header != null && String.IsNullOrEmpty(_headerModel.ToolTip))
                     {
-                        _header.SetToolTipTrimmedBehavior(_headerModel.Header);
+                        GuiElements.Property.SetToolTipTrimmedBehavior(_header, _headerModel.Header);
                     }
                 }
                     break;
@@ -202,11 +202,11 @@ namespace GuiElements.DocumentTree.PropertiesTree
                 if (String.IsNullOrEmpty(_headerModel.ToolTip))
                 {
                     _header.ClearValue(ToolTipProperty);
-                    _header.SetToolTipTrimmedBehavior(_headerModel.Header);
+                    GuiElements.Property.SetToolTipTrimmedBehavior(_header, _headerModel.Header);
                 }
                 else
                 {
-                    _header.RemoveToolTipTrimmedBehavior();
+                    GuiElements.Property.RemoveToolTipTrimmedBehavior(_header);
                     _header.ToolTip = _headerModel.ToolTip;
                 }
             }

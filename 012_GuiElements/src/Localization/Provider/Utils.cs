@@ -9,7 +9,7 @@ namespace GuiElements.Localization.Provider
       /// <param name="str">Оригинальная строка (является ключом для поиска переода)</param>
       /// <param name="appId">id приложения</param>
       /// <returns>Локализованная строка</returns>
-      public static string LocText(string str, string appId = LocalizationKeys.Braverio)
+      public static string LocText(this string str, string appId = LocalizationKeys.Braverio)
       {
          return DictionaryProvider.Instance.GetLocalizedString(str, appId);
       }

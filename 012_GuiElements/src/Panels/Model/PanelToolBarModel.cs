@@ -196,7 +196,7 @@ namespace GuiElements.Panels.Model
             {
                 var cmd = ResourcesManager.ResourcesData.GetCommand(cmdId);
                 if (cmd == null || !cmd.IsAvailable) continue;
-                var header = Utils.LocText(cmd.Header, "Braverio");
+                var header = Localization.Provider.Utils.LocText(cmd.Header, "Braverio");
                 var fontBtn = new FontButtonModel
                 {
                     Header = header,

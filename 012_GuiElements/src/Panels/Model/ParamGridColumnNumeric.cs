@@ -59,7 +59,7 @@ namespace GuiElements.Panels.Model
                 // The new value is accepted only while the validator reports no error, so the
                 // validator must already have checked the input before this setter runs; otherwise
                 // the assignment is silently dropped.
-                if (_validator.ErrorType == ValidatorErrorType.None)
+                if (_validator.ErrorType == ValidationErrorTypeEnum.No)
                     _value = value;
             }
         }

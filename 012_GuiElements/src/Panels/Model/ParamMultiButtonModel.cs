@@ -123,7 +123,7 @@ namespace GuiElements.Panels.Model
                     IconFont = AppFontsFamilyUtil.CreateMonochrome(commandDescription),
                 };
 
-                if (messageType == MultiButtonMessageEnum.AppCommand)
+                if (messageType == MultiButtonMessageEnum.Application)
                 {
                     button.Command = new AppCommandParams(commandDescription.RealCommandId, appId);
                 }

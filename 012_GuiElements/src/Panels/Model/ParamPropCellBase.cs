@@ -42,6 +42,27 @@ namespace GuiElements.Panels.Model
         /// Кнопка
         /// </summary>
         Button,
+
+        /// <summary>
+        /// Строка
+        /// </summary>
+        String,
+
+        /// <summary>
+        /// Ссылка
+        /// </summary>
+        Link,
+
+        /// <summary>
+        /// Цвет
+        /// </summary>
+        Color,
+
+        /// <summary>
+        /// Числовой комбо-бокс (Индекс из списка)
+        /// </summary>
+        NumericComboIndex,
+
         /// <summary>
         /// Marks the count of cell types and is not itself a real cell type.
         /// </summary>

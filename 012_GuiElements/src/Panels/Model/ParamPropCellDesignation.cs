@@ -1,7 +1,6 @@
 using GuiElements.Common;
 using GuiElements.Common.Models;
 using GuiElements.Panels.ParameterControls;
-using GuiElements.Panels.PropertyControls.Cells;
 using GuiResources;
 using System;
 

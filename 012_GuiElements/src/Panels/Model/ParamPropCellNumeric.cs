@@ -84,7 +84,7 @@ namespace GuiElements.Panels.Model
             {
                 // Writes are silently dropped while the validator reports an error. Null is
                 // accepted only when there is no error.
-                if (_validator.ErrorType == ValidationErrorType.NoError)
+                if (_validator.ErrorType == ValidationErrorTypeEnum.No)
                 {
                     _value = value;
                 }

@@ -1,5 +1,4 @@
 using GuiElements.ControlHost;
-using GuiElements.Panels.Models;
 
 namespace GuiElements.Panels.Model
 {

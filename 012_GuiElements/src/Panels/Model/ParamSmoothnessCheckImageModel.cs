@@ -7,7 +7,6 @@ using System.Windows.Media;
 using Media = System.Windows.Media;
 using Imaging = System.Windows.Media.Imaging;
 using Debug = GuiUtils.Debug;
-using GuiElements.Model;
 
 namespace GuiElements.Panels.Model
 {

@@ -6,7 +6,6 @@ using Media = System.Windows.Media;
 using Imaging = System.Windows.Media.Imaging;
 using Interop = System.Windows.Interop;
 using WinAPI = GuiUtils.WinAPI;
-using GuiElements.Model;
 
 namespace GuiElements.Panels.Model
 {

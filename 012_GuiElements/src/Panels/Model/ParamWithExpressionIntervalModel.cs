@@ -1,4 +1,3 @@
-using GuiElements.Panels.Models;
 using GuiElements.Utils;
 using System.Collections.Generic;
 using System.Linq;
@@ -110,7 +109,7 @@ namespace GuiElements.Panels.Model
         /// <summary>
         ///  Проверка на готовность восстановления параметра (обоих полей) 
         /// </summary>
-        public bool IsNeedReestablishParamValue => !IsValidValue || (IsNanValue && State != ProcessControlState.Disabled);
+        public bool IsNeedReestablishParamValue => !IsValidValue || (IsNanValue && State != ProcessControlState.ps_dis);
 
         /// <summary>
         ///  Изменение состояния интервала

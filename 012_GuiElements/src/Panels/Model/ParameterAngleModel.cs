@@ -192,7 +192,7 @@ namespace GuiElements.Panels.Model
         {
             string result = string.Empty;
 
-            if (AngleUnits == AngleUnitsEnum.Decimal)
+            if (AngleUnits == AngleUnitsEnum.Denary)
             {
                 result = FormatValue.FormatDouble(value, false);
             }

@@ -180,7 +180,7 @@ namespace GuiElements.Panels.Model
         /// </summary>
         public bool IsAllowedSendNewValueOnCoordinateLostFocus => IsAllowedSendNewValueOnLostFocus && _spinMessageType == SpinMessageType.NewValue;
 
-        public bool IsAllowedSendNewValueOnSpin => _spinMessageType != SpinMessageType.None && !IsNanValue && IsValidValue;
+        public bool IsAllowedSendNewValueOnSpin => _spinMessageType != SpinMessageType.No && !IsNanValue && IsValidValue;
 
         public override double PredefinedInputOrder
         {

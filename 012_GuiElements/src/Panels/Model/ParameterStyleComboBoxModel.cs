@@ -11,14 +11,14 @@ namespace GuiElements.Panels.Model
     /// </summary>
     /// <param name="idx">Current style idx</param>
     /// <returns>Selected or changed style idx</returns>
-    public delegate int ShowStyleDialogDelegate(int idx);
+    public delegate int ShowStyleDialogByIndexDelegate(int idx);
 
     /// <summary>
     /// Create the UIElement for all styles displays
     /// </summary>
     /// <param name="idx">Style idx</param>
     /// <returns>Returns filled  items collection</returns>
-    public delegate UIElement CreateStyleItemDelegate(int idx);
+    public delegate UIElement CreateStyleElementDelegate(int idx);
 
     /// <summary>
     /// A combobox with styles

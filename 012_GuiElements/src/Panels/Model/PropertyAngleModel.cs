@@ -93,7 +93,7 @@ namespace GuiElements.Panels.Model
         private string ConvertAngleToString(double value)
         {
             string result = string.Empty;
-            if (AngleUnits == AngleUnitsEnum.Grad)
+            if (AngleUnits == AngleUnitsEnum.GradMinSec)
             {
                 result = FormatValue.FormatDouble(value, false);
             }
@@ -146,7 +146,7 @@ namespace GuiElements.Panels.Model
             {
                 // Degrees are converted to radians here. For example, 180 gives π.
                 double valRad = value * Math.PI / 180;
-                result = $"{FormatValue.FormatDouble(valRad, false)} {Utils.LocText(Resources.String_RAD, "Braverio")}";
+                result = $"{FormatValue.FormatDouble(valRad, false)} {Localization.Provider.Utils.LocText(Resources.String_RAD, "Braverio")}";
             }
 
             return result;

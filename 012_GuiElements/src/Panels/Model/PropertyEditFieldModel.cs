@@ -46,7 +46,7 @@ namespace GuiElements.Panels.Model
                     {
                         // Throws if the value is null while a validator is set.
                         Validator.Validate(value.ToString(), false);
-                        if (Validator.ErrorType != ErrorType.ET_NONE)
+                        if (Validator.ErrorType != ValidationErrorTypeEnum.No)
                         {
                             IsSimpleTemplate = false;
                         }

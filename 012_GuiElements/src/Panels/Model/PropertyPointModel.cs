@@ -416,7 +416,7 @@ namespace GuiElements.Panels.Model
             // Invariant culture keeps the decimal point independent of the UI language.
             validator.Validate(value.ToString(CultureInfo.InvariantCulture), false);
 
-            if (validator.ErrorType != ValidationErrorType.None)
+            if (validator.ErrorType != ValidationErrorTypeEnum.No)
             {
                // After one validation error the simple template is switched off for good; nothing
                // here turns it back on.

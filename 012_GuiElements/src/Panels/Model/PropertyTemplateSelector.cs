@@ -1,9 +1,5 @@
 using System.Windows;
 using System.Windows.Controls;
-using GuiElements.Panels.Model.Blocks;
-using GuiElements.Panels.Model.Group;
-using GuiElements.Panels.Model.Header;
-using GuiElements.Panels.Model.Property;
 
 namespace GuiElements.Panels.Model
 {

@@ -3,6 +3,7 @@ using System.Windows;
 using GuiElements.Commands;
 using GuiElements.Panels.Model;
 using GuiElements.Utils;
+using GuiElements.VarTree;
 using GuiUtils;
 using GuiUtils.Test;
 using System.Collections.Specialized;

@@ -49,11 +49,11 @@ namespace GuiElements.Panels.ParameterControls
 
 			if (e.Property == Value1Property)
 			{
-				TextBox_1.Text = GuiUtils.FormatValue.FormatDouble(Value1);
+				TextBox_1.Text = GuiUtils.FormatValue.FormatDouble(Value1, false);
 			}
 			else if (e.Property == Value2Property)
 			{
-				TextBox_2.Text = GuiUtils.FormatValue.FormatDouble(Value2);
+				TextBox_2.Text = GuiUtils.FormatValue.FormatDouble(Value2, false);
 			}
 		}
 

@@ -1,6 +1,7 @@
 using System.Windows;
 using System.Windows.Input;
 using GuiElements.Panels.Model;
+using GuiElements.Commands;
 using GuiElements.UIControls;
 using GuiElements.Panels;
 using GuiUtils;

@@ -191,7 +191,7 @@ namespace GuiElements.Panels.ParameterControls
         /// </summary>
         private void SendNewValue(SpinMessageType type)
         {
-            if (type != SpinMessageType.Undefined)
+            if (type != SpinMessageType.No)
             {
                 _model.InitParamExpression();
                 _model.LastNewValueMessage = type;

@@ -8,7 +8,7 @@ using GuiElements.Localization.Provider;
 using GuiElements.UIControls;
 using GuiUtils;
 using GuiUtils.Test;
-using Property = GuiElements.UIControls.Property;
+using Property = GuiElements.Property;
 using VisualTreeHelper = GuiUtils.VisualTreeHelper;
 using Recorder = GuiUtils.Test.Recorder;
 using Resources = GuiElements.Properties.Resources;

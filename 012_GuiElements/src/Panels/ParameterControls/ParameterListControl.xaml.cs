@@ -1,5 +1,4 @@
 using GuiElements.Commands;
-using GuiElements.Panels.GroupsPanel;
 using GuiElements.Panels.Model;
 using GuiElements.UIControls;
 using GuiUtils.Test;

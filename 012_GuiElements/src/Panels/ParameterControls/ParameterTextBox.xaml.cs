@@ -1,7 +1,6 @@
 using GuiElements.ApplicationModels;
 using GuiElements.Commands;
 using GuiElements.Panels.Model;
-using GuiElements.Types;
 using GuiElements.UIControls;
 using GuiElements.Utils;
 using GuiElements.Utils.Events;
@@ -106,7 +105,7 @@ namespace GuiElements.Panels.ParameterControls {
 
         private void OnValueChangedBySpin()
         {
-            if (_model.SpinMessageType != SpinMessageType.NoMessage)
+            if (_model.SpinMessageType != SpinMessageType.No)
             {
                 if (_model.SpinMessageType == SpinMessageType.NewValue)
                 {

@@ -6,6 +6,7 @@ using System.Windows.Input;
 using System.Windows.Threading;
 using GuiElements.Commands;
 using GuiElements.Panels.Model;
+using GuiElements.Panels.ParameterControls;
 using GuiUtils;
 using Mouse = System.Windows.Input.Mouse;
 using WinSystemInformation = System.Windows.Forms.SystemInformation;

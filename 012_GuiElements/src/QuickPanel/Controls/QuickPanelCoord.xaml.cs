@@ -1,4 +1,3 @@
-using GuiElements.Controls.Validator;
 using GuiElements.QuickPanel.Model;
 using System.Windows;
 using System.Windows.Controls;

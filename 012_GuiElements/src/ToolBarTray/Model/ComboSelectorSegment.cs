@@ -1,5 +1,4 @@
 using GuiElements.Common.Models;
-using GuiElements.Controls;
 using GuiElements.UIControls;
 using GuiElements.UICustomization;
 using GuiUtils;

@@ -1,6 +1,4 @@
 using GuiElements.Common.Models;
-using GuiElements.ToolBarTray.ToolBars;
-using GuiElements.UICustomization.Operations;
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows;

@@ -6,7 +6,6 @@ using System.Windows.Media;
 using GuiElements.ApplicationModels;
 using GuiElements.Common.Models;
 using GuiElements.Utils;
-using GuiElements.Utils.Converters;
 
 namespace GuiElements.Trees.DocTemplateTree
 {

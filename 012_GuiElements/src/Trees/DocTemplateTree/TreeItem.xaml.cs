@@ -15,7 +15,6 @@ using GuiUtils;
 using GuiElements.GuiSettings;
 using GuiElements.Common.Models;
 using GuiElements.ApplicationCommands;
-using GuiElements.Common.GuiServiceProviders;
 using GuiElements.LayoutManager;
 using MenuItem = GuiElements.Common.Models.MenuItem;
 

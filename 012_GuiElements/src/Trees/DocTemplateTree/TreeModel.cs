@@ -1,5 +1,4 @@
 using GuiElements.Common;
-using GuiElements.Common.Extenders;
 using GuiElements.Common.Models;
 using GuiElements.GuiSettings;
 using GuiElements.Localization.Provider;
@@ -507,7 +506,7 @@ namespace GuiElements.Trees.DocTemplateTree
 		private bool _isFilterExpanded;
 		private string _searchQuery = string.Empty;
 		private TopDirectoryItemModel _configTemplatesNode = new TopDirectoryItemModel(string.Empty) { IsConfigTemplates = true };
-		private TopDirectoryItemModel _systemTemplatesNode = new TopDirectoryItemModel(Utils.LocText(Resources.String_SystemTemplates, "Braverio"),
+		private TopDirectoryItemModel _systemTemplatesNode = new TopDirectoryItemModel(Localization.Provider.Utils.LocText(Resources.String_SystemTemplates, "Braverio"),
 			"SystemTemplates")
 		{ IsSystemTemplates = true, IsExpanded = true };
 		private FavoriteItemModel _favoritesNode = new FavoriteItemModel();

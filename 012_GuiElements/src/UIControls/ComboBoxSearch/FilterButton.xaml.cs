@@ -1,5 +1,4 @@
 using GuiElements.ApplicationModels;
-using GuiElements.Common.BaseTypes;
 using System.Windows;
 using System.Windows.Controls.Primitives;
 

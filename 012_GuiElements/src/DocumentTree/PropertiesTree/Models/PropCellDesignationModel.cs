@@ -6,7 +6,6 @@ using GuiElements.Localization.Provider;
 using GuiElements.Properties;
 using static GuiResources.ResourcesManager;
 using GuiElements.ApplicationCommands;
-using GuiElements.DocumentTree.Helpers;
 
 namespace GuiElements.DocumentTree.PropertiesTree.Models
 {
@@ -40,8 +39,8 @@ namespace GuiElements.DocumentTree.PropertiesTree.Models
 			// point from the icon font.
 			_buttonModel = new FontButtonModel()
 			{
-				Header = Utils.LocText(Resources.Designation_DocKey),
-				ToolTipDefinition = new Common.ToolTipDefinition(Utils.LocText(Resources.Designation_DocKey)),
+				Header = Localization.Provider.Utils.LocText(Resources.Designation_DocKey),
+				ToolTipDefinition = new Common.ToolTipDefinition(Localization.Provider.Utils.LocText(Resources.Designation_DocKey)),
 				IconSymbol = char.ConvertFromUtf32(0xE709)
 			};
 		}

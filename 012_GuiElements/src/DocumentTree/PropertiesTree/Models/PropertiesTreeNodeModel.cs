@@ -4,7 +4,6 @@ using GuiElements.Common;
 using GuiElements.Common.Models;
 using GuiElements.ApplicationModels;
 using GuiElements.UIControls;
-using GuiElements.DocumentTree.Helpers;
 using GuiElements.Panels.ParameterControls;
 using GuiElements.GuiSettings;
 

@@ -14,8 +14,8 @@ namespace GuiElements.DocumentTree.PropertiesTree.Models
 			_isChecked = null;
 			SelectedIndex = -1;
 			// Order matters: the index mapping depends on yes being added first.
-			Items.Add(Utils.LocText(Resources.Property_Bool_Yes));
-			Items.Add(Utils.LocText(Resources.Property_Bool_No));
+			Items.Add(Localization.Provider.Utils.LocText(Resources.Property_Bool_Yes));
+			Items.Add(Localization.Provider.Utils.LocText(Resources.Property_Bool_No));
 			// IsChecked and SelectedIndex set each other. The equality checks in both setters end
 			// the loop after one round.
 			PropertyChanged += PropertyCellBoolModel_PropertyChanged;

@@ -1,0 +1,8 @@
+using GuiElements.Common.Models;
+
+namespace GuiElements.ApplicationModels
+{
+    public class DraftTreeMirrorModel : BaseModel
+    {
+    }
+}

@@ -1,0 +1,6 @@
+namespace GuiElements.ApplicationModels
+{
+    public static class LayoutObjectsIdLedger
+    {
+    }
+}

@@ -1,0 +1,24 @@
+using System.Windows;
+using GuiElements.Common.Types;
+
+namespace GuiElements.DocumentTree
+{
+    /// <summary>
+    /// Node of the component groups tree (ComponentGroupsTree / ComponentGroupsTreeItem).
+    /// </summary>
+    public class ComponentGroupsItemModel : ExplorerTreeItemModel
+    {
+        public override TreeItemType Type()
+        {
+            return TreeItemType.cmpGrpNode;
+        }
+
+        /// <summary>
+        /// Component group nodes are not dragged out of the panel.
+        /// </summary>
+        public override FrameworkElement ProvideRoamingControl()
+        {
+            return null;
+        }
+    }
+}

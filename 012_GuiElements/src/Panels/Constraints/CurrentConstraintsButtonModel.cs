@@ -1,0 +1,8 @@
+using GuiElements.Common.Models;
+
+namespace GuiElements.Panels.Constraints
+{
+    public class CurrentConstraintsButtonModel : BaseModel
+    {
+    }
+}

@@ -1,0 +1,6 @@
+namespace GuiElements.Panels.Model
+{
+    public class PropertyLayerModel : PropertyControlModel
+    {
+    }
+}

@@ -1,0 +1,8 @@
+using GuiElements.Common.Models;
+
+namespace GuiElements.Panels.Model
+{
+    public class TextReplaceListModel : BaseModel
+    {
+    }
+}

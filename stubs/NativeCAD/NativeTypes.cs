@@ -1,0 +1,564 @@
+// Stand-in for the native side of the CAD program and of the bridge DLL: opaque native types that the
+// managed half (017 dialogs) only passes by pointer or reads through *(long*)p. No field of them is used.
+using System;
+
+public unsafe struct AboutDlgHandleSlot { public IntPtr slot; }
+public unsafe struct ActivePanelKeeper { public IntPtr slot; }
+public unsafe struct ActivePanelKeeperPtr { public IntPtr slot; }
+public unsafe struct ActivityAttr { public IntPtr slot; }
+public unsafe struct AddSpecificationObjectDlgWPF { public IntPtr slot; }
+public unsafe struct AnyValue { public IntPtr slot; }
+public unsafe struct AnyValueBuffer { public IntPtr slot; }
+public unsafe struct AppComponent { public IntPtr slot; }
+public unsafe struct AppHandle { public IntPtr slot; }
+public unsafe struct AppItemData { public IntPtr slot; }
+public unsafe struct AssmRebuildHandleSlot { public IntPtr slot; }
+public unsafe struct AuxToolBarHandle { public IntPtr slot; }
+public unsafe struct AuxToolBarModelImpl { public IntPtr slot; }
+public unsafe struct BarEventsHandleSlot { public IntPtr slot; }
+public unsafe struct BaseDocLibraryPanelModelImpl { public IntPtr slot; }
+public unsafe struct BaseDraftItemImpl { public IntPtr slot; }
+public unsafe struct BaseTreeHandle { public IntPtr slot; }
+public unsafe struct BaseTreeItemData { public IntPtr slot; }
+public unsafe struct BaseTreeItemDoublePointerAllocator { public IntPtr slot; }
+public unsafe struct BaseTreeItemImpl { public IntPtr slot; }
+public unsafe struct BaseTreeItemPointerAllocator { public IntPtr slot; }
+public unsafe struct Block48 { public IntPtr slot; }
+public unsafe struct Block48Allocator { public IntPtr slot; }
+public unsafe struct BoostBlock01 { public IntPtr slot; }
+public unsafe struct BoostBlock01Allocator { public IntPtr slot; }
+public unsafe struct BoostBlock01PointerAllocator { public IntPtr slot; }
+public unsafe struct BoostBlock02 { public IntPtr slot; }
+public unsafe struct BoostBlock02Allocator { public IntPtr slot; }
+public unsafe struct BoostBlock03 { public IntPtr slot; }
+public unsafe struct BoostBlock03Allocator { public IntPtr slot; }
+public unsafe struct ButtonsHandleSlot { public IntPtr slot; }
+public unsafe struct CArchive { public IntPtr slot; }
+public unsafe struct CCmdUI { public IntPtr slot; }
+public unsafe struct CDataExchange { public IntPtr slot; }
+public unsafe struct CDocument { public IntPtr slot; }
+public unsafe struct CDumpContext { public IntPtr slot; }
+public unsafe struct CFrameWnd { public IntPtr slot; }
+public unsafe struct CObject { public IntPtr slot; }
+public unsafe struct CRecentFileList { public IntPtr slot; }
+public unsafe struct CWnd { public IntPtr slot; }
+public unsafe struct ChangingVarsEventsSlot { public IntPtr slot; }
+public unsafe struct ChangingVarsModelSlot { public IntPtr slot; }
+public unsafe struct CheckBoxTreeItemImpl { public IntPtr slot; }
+public unsafe struct ChromeWindowHandle { public IntPtr slot; }
+public unsafe struct ChromeWindowWeakRefHandle { public IntPtr slot; }
+public unsafe struct ClickDelegateHandle { public IntPtr slot; }
+public unsafe struct CmdUIImpl { public IntPtr slot; }
+public unsafe struct ColorAttr { public IntPtr slot; }
+public unsafe struct ColorSelectSlot { public IntPtr slot; }
+public unsafe struct ComplementaryInfo { public IntPtr slot; }
+public unsafe struct ComplexBasementHandle { public IntPtr slot; }
+public unsafe struct ComplexBasementModelImpl { public IntPtr slot; }
+public unsafe struct ComponentGroupsHandle { public IntPtr slot; }
+public unsafe struct ComponentGroupsPanelModelImpl { public IntPtr slot; }
+public unsafe struct CompositeEntry { public IntPtr slot; }
+public unsafe struct CompositeEntryAllocator { public IntPtr slot; }
+public unsafe struct ContainerProxyOwner { public IntPtr slot; }
+public unsafe struct ContentDialogEventsSlot { public IntPtr slot; }
+public unsafe struct ContextMenuHandle { public IntPtr slot; }
+public unsafe struct ContextMenuModelImpl { public IntPtr slot; }
+public unsafe struct ContextPanelHandle { public IntPtr slot; }
+public unsafe struct ControlDescription { public IntPtr slot; }
+public unsafe struct ControlStyleService { public IntPtr slot; }
+public unsafe struct ConverterExportEventsSlot { public IntPtr slot; }
+public unsafe struct ConverterExportSlot { public IntPtr slot; }
+public unsafe struct ConverterImportDlgWPF { public IntPtr slot; }
+public unsafe struct ConverterImportSlot { public IntPtr slot; }
+public unsafe struct CtypeFacet { public IntPtr slot; }
+public unsafe struct DataContextHandleSlot { public IntPtr slot; }
+public unsafe struct DeleteComponentSlot { public IntPtr slot; }
+public unsafe struct DeleteObjectDialogHandleSlot { public IntPtr slot; }
+public unsafe struct DeleteObjectDlgHandleSlot { public IntPtr slot; }
+public unsafe struct DesignDlgHandleSlot { public IntPtr slot; }
+public unsafe struct DesignationDelegateHandle { public IntPtr slot; }
+public unsafe struct DialogBuilderHandleSlot { public IntPtr slot; }
+public unsafe struct DialogCallbackHandleSlot { public IntPtr slot; }
+public unsafe struct DialogEventsHandleSlot { public IntPtr slot; }
+public unsafe struct DialogsPresenterImpl { public IntPtr slot; }
+public unsafe struct DimTextDialogHandleSlot { public IntPtr slot; }
+public unsafe struct DimTextDlgHandleSlot { public IntPtr slot; }
+public unsafe struct DimValueDialogHandleSlot { public IntPtr slot; }
+public unsafe struct DimValueDlgHandleSlot { public IntPtr slot; }
+public unsafe struct DimVarDialogEventsSlot { public IntPtr slot; }
+public unsafe struct DimVarDialogRef { public IntPtr slot; }
+public unsafe struct DisplayPart { public IntPtr slot; }
+public unsafe struct DocLibraryHandle { public IntPtr slot; }
+public unsafe struct DocLibraryTreeItemImpl { public IntPtr slot; }
+public unsafe struct DocPreviewToolbarHandle { public IntPtr slot; }
+public unsafe struct DocRefersToFileDlgHandleSlot { public IntPtr slot; }
+public unsafe struct DockState { public IntPtr slot; }
+public unsafe struct DocumentInfoDlgHandleSlot { public IntPtr slot; }
+public unsafe struct DocumentPreviewToolbarModelImpl { public IntPtr slot; }
+public unsafe struct DocumentPtrHolder { public IntPtr slot; }
+public unsafe struct DocumentPtrStorage { public IntPtr slot; }
+public unsafe struct DocumentTypesHandle { public IntPtr slot; }
+public unsafe struct DocumentViewEventsSlot { public IntPtr slot; }
+public unsafe struct DocumentViewModelSlot { public IntPtr slot; }
+public unsafe struct DocumentsHandle { public IntPtr slot; }
+public unsafe struct DocumentsModelImpl { public IntPtr slot; }
+public unsafe struct DraftAttrComboModelRoot { public IntPtr slot; }
+public unsafe struct DraftItemImpl { public IntPtr slot; }
+public unsafe struct DraftLayerImpl { public IntPtr slot; }
+public unsafe struct DraftTreeModelImpl { public IntPtr slot; }
+public unsafe struct DrawingByTemplateDlgWPF { public IntPtr slot; }
+public unsafe struct DwgDxfExportEventsSlot { public IntPtr slot; }
+public unsafe struct DwgDxfExportSlot { public IntPtr slot; }
+public unsafe struct DwgDxfImportEventsSlot { public IntPtr slot; }
+public unsafe struct DwgDxfImportSlot { public IntPtr slot; }
+public unsafe struct EditTarget { public IntPtr slot; }
+public unsafe struct EmptyTagA { public IntPtr slot; }
+public unsafe struct EmptyTagB { public IntPtr slot; }
+public unsafe struct EnumeratingObjectsModelRoot { public IntPtr slot; }
+public unsafe struct EnumeratingObjectsPanelModelImpl { public IntPtr slot; }
+public unsafe struct ExRoot { public IntPtr slot; }
+public unsafe struct ExplorerTreeItemHandle { public IntPtr slot; }
+public unsafe struct ExplorerTreeItemModelRoot { public IntPtr slot; }
+public unsafe struct ExpressionDlgWPF { public IntPtr slot; }
+public unsafe struct ExtSelObjPtr { public IntPtr slot; }
+public unsafe struct ExtendedSelectionDialogHandleSlot { public IntPtr slot; }
+public unsafe struct ExtendedSelectionDlgHandleSlot { public IntPtr slot; }
+public unsafe struct ExternFrgItemImpl { public IntPtr slot; }
+public unsafe struct FeatureTreeItemImpl { public IntPtr slot; }
+public unsafe struct FeatureTreeModelImpl { public IntPtr slot; }
+public unsafe struct FilteringType { public IntPtr slot; }
+public unsafe struct FilteringTypeAllocator { public IntPtr slot; }
+public unsafe struct FilteringTypeVector { public IntPtr slot; }
+public unsafe struct ForestImpl { public IntPtr slot; }
+public unsafe struct FrameWndPointerAllocator { public IntPtr slot; }
+public unsafe struct FrameWndRange { public IntPtr slot; }
+public unsafe struct FreeContextMenuHandleSlot { public IntPtr slot; }
+public unsafe struct GcHandleSlot { public IntPtr slot; }
+public unsafe struct GcHandleSlot2 { public IntPtr slot; }
+public unsafe struct GenerateTableDlgHandleSlot { public IntPtr slot; }
+public unsafe struct GraphicsHandle { public IntPtr slot; }
+public unsafe struct GroupData { public IntPtr slot; }
+public unsafe struct GroupDraftItemImpl { public IntPtr slot; }
+public unsafe struct GroupHandle { public IntPtr slot; }
+public unsafe struct GroupsDialogHandleSlot { public IntPtr slot; }
+public unsafe struct GroupsDlgHandleSlot { public IntPtr slot; }
+public unsafe struct GroupsPanelHandle { public IntPtr slot; }
+public unsafe struct GroupsPanelItemHandle { public IntPtr slot; }
+public unsafe struct GuiWindow { public IntPtr slot; }
+public unsafe struct HWND__ { public IntPtr slot; }
+public unsafe struct HandbookDlgHandleSlot { public IntPtr slot; }
+public unsafe struct HandbookTreeItemImpl { public IntPtr slot; }
+public unsafe struct IApplicationUI { public IntPtr slot; }
+public unsafe struct ICommandsFilter { public IntPtr slot; }
+public unsafe struct IDocTypes { public IntPtr slot; }
+public unsafe struct ILogger { public IntPtr slot; }
+public unsafe struct IParamCheckBoxControlModel { public IntPtr slot; }
+public unsafe struct IParamItemsControlModel { public IntPtr slot; }
+public unsafe struct IParameterControlModel { public IntPtr slot; }
+public unsafe struct IResourcesManager { public IntPtr slot; }
+public unsafe struct IStatLogger { public IntPtr slot; }
+public unsafe struct IUISysOptions { public IntPtr slot; }
+public unsafe struct IWindow { public IntPtr slot; }
+public unsafe struct IgesExportDlgWPF { public IntPtr slot; }
+public unsafe struct IgesExportEventsSlot { public IntPtr slot; }
+public unsafe struct IgesExportSlot { public IntPtr slot; }
+public unsafe struct IgesImportDlgWPF { public IntPtr slot; }
+public unsafe struct IgesImportEventsSlot { public IntPtr slot; }
+public unsafe struct IgesImportSlot { public IntPtr slot; }
+public unsafe struct ImageHandle { public IntPtr slot; }
+public unsafe struct ImportedImageItemImpl { public IntPtr slot; }
+public unsafe struct ImportedViewItemImpl { public IntPtr slot; }
+public unsafe struct InformationDialogHandleSlot { public IntPtr slot; }
+public unsafe struct InformationWindowHandleSlot { public IntPtr slot; }
+public unsafe struct InsertAttr { public IntPtr slot; }
+public unsafe struct InsertComponentDlgHandleSlot { public IntPtr slot; }
+public unsafe struct InsertVarRefDialogHandleSlot { public IntPtr slot; }
+public unsafe struct InsertVarRefDlgHandleSlot { public IntPtr slot; }
+public unsafe struct IntAllocator { public IntPtr slot; }
+public unsafe struct ItVarParamLinker { public IntPtr slot; }
+public unsafe struct KeyboardShortcutsDlgHandleSlot { public IntPtr slot; }
+public unsafe struct LargeEntry { public IntPtr slot; }
+public unsafe struct LargeEntryAllocator { public IntPtr slot; }
+public unsafe struct LayerAttr { public IntPtr slot; }
+public unsafe struct LayerZone { public IntPtr slot; }
+public unsafe struct LayersFilterDialogHandleSlot { public IntPtr slot; }
+public unsafe struct LayersFilterDlgHandleSlot { public IntPtr slot; }
+public unsafe struct LayersFilterDlgWPF { public IntPtr slot; }
+public unsafe struct LibItemData { public IntPtr slot; }
+public unsafe struct LibObjInsertDialogHandleSlot { public IntPtr slot; }
+public unsafe struct LibObjInsertDlgHandleSlot { public IntPtr slot; }
+public unsafe struct LibraryBasementHandle { public IntPtr slot; }
+public unsafe struct LibraryBasementModelHandle { public IntPtr slot; }
+public unsafe struct LibraryBasementModelImpl { public IntPtr slot; }
+public unsafe struct LicenceConfigHandleSlot { public IntPtr slot; }
+public unsafe struct LicenceDialogHandleSlot { public IntPtr slot; }
+public unsafe struct LicenceTreeItemData { public IntPtr slot; }
+public unsafe struct LicenseMessageParams { public IntPtr slot; }
+public unsafe struct LineWidth { public IntPtr slot; }
+public unsafe struct ListLevelParam { public IntPtr slot; }
+public unsafe struct ListParamDlgHandleSlot { public IntPtr slot; }
+public unsafe struct ListParamHandleSlot { public IntPtr slot; }
+public unsafe struct LocalFrgItemImpl { public IntPtr slot; }
+public unsafe struct LocalSectionItemImpl { public IntPtr slot; }
+public unsafe struct LtLibrary { public IntPtr slot; }
+public unsafe struct MCCParamsDlgWPF { public IntPtr slot; }
+public unsafe struct MacroItemImpl { public IntPtr slot; }
+public unsafe struct MaskFilter { public IntPtr slot; }
+public unsafe struct MasterDetailModelHandle { public IntPtr slot; }
+public unsafe struct MasterDetailModelImpl { public IntPtr slot; }
+public unsafe struct MatrixTransform { public IntPtr slot; }
+public unsafe struct MccParamsEventsSlot { public IntPtr slot; }
+public unsafe struct MccParamsSlot { public IntPtr slot; }
+public unsafe struct MenuItemHandle { public IntPtr slot; }
+public unsafe struct MenuModelHandle { public IntPtr slot; }
+public unsafe struct MeshHandle { public IntPtr slot; }
+public unsafe struct MessageFeedModelHandle { public IntPtr slot; }
+public unsafe struct MessagesFeedModelImpl { public IntPtr slot; }
+public unsafe struct MirrorReflectionDlgHandleSlot { public IntPtr slot; }
+public unsafe struct MirrorReflectionWindowHandleSlot { public IntPtr slot; }
+public unsafe struct MoveVector { public IntPtr slot; }
+public unsafe struct MultipleAttr { public IntPtr slot; }
+public unsafe struct NameAlias { public IntPtr slot; }
+public unsafe struct NativeBlock02 { public IntPtr slot; }
+public unsafe struct NativeBlock05 { public IntPtr slot; }
+public unsafe struct NativeBlock08 { public IntPtr slot; }
+public unsafe struct NativeBlock12 { public IntPtr slot; }
+public unsafe struct NativeBlock16 { public IntPtr slot; }
+public unsafe struct NativeBlock19 { public IntPtr slot; }
+public unsafe struct NativeBlock20 { public IntPtr slot; }
+public unsafe struct NativeBlock22 { public IntPtr slot; }
+public unsafe struct NativeStruct01 { public IntPtr slot; }
+public unsafe struct NativeStruct02 { public IntPtr slot; }
+public unsafe struct NativeStruct03 { public IntPtr slot; }
+public unsafe struct NativeStruct04 { public IntPtr slot; }
+public unsafe struct NativeStruct05 { public IntPtr slot; }
+public unsafe struct NativeStruct06 { public IntPtr slot; }
+public unsafe struct NativeStruct07 { public IntPtr slot; }
+public unsafe struct NativeStruct08 { public IntPtr slot; }
+public unsafe struct NativeStruct09 { public IntPtr slot; }
+public unsafe struct NativeStruct10 { public IntPtr slot; }
+public unsafe struct NativeStruct11 { public IntPtr slot; }
+public unsafe struct NativeStruct12 { public IntPtr slot; }
+public unsafe struct NewDocDlgWPF { public IntPtr slot; }
+public unsafe struct NewDocumentHandleSlot { public IntPtr slot; }
+public unsafe struct NewHandleSlot { public IntPtr slot; }
+public unsafe struct NodeCache { public IntPtr slot; }
+public unsafe struct NodeEntry { public IntPtr slot; }
+public unsafe struct NodeKey { public IntPtr slot; }
+public unsafe struct NodeStorage { public IntPtr slot; }
+public unsafe struct NoteStyle { public IntPtr slot; }
+public unsafe struct NozzleSpec { public IntPtr slot; }
+public unsafe struct NumberUnit { public IntPtr slot; }
+public unsafe struct NumericComboHandle { public IntPtr slot; }
+public unsafe struct NumericComboImpl { public IntPtr slot; }
+public unsafe struct NumericGroupItemModelHandle { public IntPtr slot; }
+public unsafe struct NumericGroupModelHandle { public IntPtr slot; }
+public unsafe struct NumericGroupModelImpl { public IntPtr slot; }
+public unsafe struct NumericGroupsModelHandle { public IntPtr slot; }
+public unsafe struct NumericItemImpl { public IntPtr slot; }
+public unsafe struct NumericPanelModelImpl { public IntPtr slot; }
+public unsafe struct ObjPropBase { public IntPtr slot; }
+public unsafe struct ObjectBinding { public IntPtr slot; }
+public unsafe struct ObjectPropertiesDialogHandleSlot { public IntPtr slot; }
+public unsafe struct ObjectPropertiesDlgHandleSlot { public IntPtr slot; }
+public unsafe struct ObjectPtrHolder { public IntPtr slot; }
+public unsafe struct OffsetRange { public IntPtr slot; }
+public unsafe struct OpaqueHandle { public IntPtr slot; }
+public unsafe struct OptionalStorage { public IntPtr slot; }
+public unsafe struct OptionalValue { public IntPtr slot; }
+public unsafe struct OrientationAttr { public IntPtr slot; }
+public unsafe struct PageCountAttr { public IntPtr slot; }
+public unsafe struct PageSizeAttr { public IntPtr slot; }
+public unsafe struct PagesNumberingAttr { public IntPtr slot; }
+public unsafe struct PanelList { public IntPtr slot; }
+public unsafe struct PanelListBase { public IntPtr slot; }
+public unsafe struct PanelToolBarModelHandle { public IntPtr slot; }
+public unsafe struct ParagraphDialogHandleSlot { public IntPtr slot; }
+public unsafe struct ParagraphDlgHandleSlot { public IntPtr slot; }
+public unsafe struct ParamAdvancedColor { public IntPtr slot; }
+public unsafe struct ParamButton { public IntPtr slot; }
+public unsafe struct ParamCaption { public IntPtr slot; }
+public unsafe struct ParamColorBox { public IntPtr slot; }
+public unsafe struct ParamColorBoxHandle { public IntPtr slot; }
+public unsafe struct ParamColorItem { public IntPtr slot; }
+public unsafe struct ParamDataGrid { public IntPtr slot; }
+public unsafe struct ParamEditFieldHandle { public IntPtr slot; }
+public unsafe struct ParamEditFieldModel { public IntPtr slot; }
+public unsafe struct ParamExpressionHandle { public IntPtr slot; }
+public unsafe struct ParamFontComboBoxHandle { public IntPtr slot; }
+public unsafe struct ParamGroupRegisterHandle { public IntPtr slot; }
+public unsafe struct ParamGroupRegisterItemHandle { public IntPtr slot; }
+public unsafe struct ParamHyperLinkHandle { public IntPtr slot; }
+public unsafe struct ParamLinkButtons { public IntPtr slot; }
+public unsafe struct ParamMultiButton { public IntPtr slot; }
+public unsafe struct ParamNumericFieldHandle { public IntPtr slot; }
+public unsafe struct ParamNumericIntervalHandle { public IntPtr slot; }
+public unsafe struct ParamTree { public IntPtr slot; }
+public unsafe struct ParameterAngle { public IntPtr slot; }
+public unsafe struct ParameterBasePoint { public IntPtr slot; }
+public unsafe struct ParameterBoundaries { public IntPtr slot; }
+public unsafe struct ParameterCheckBox { public IntPtr slot; }
+public unsafe struct ParameterControlModel { public IntPtr slot; }
+public unsafe struct ParameterEncoderHandle { public IntPtr slot; }
+public unsafe struct ParameterImageComboHandle { public IntPtr slot; }
+public unsafe struct ParameterList { public IntPtr slot; }
+public unsafe struct ParameterPoint { public IntPtr slot; }
+public unsafe struct ParameterPoint3D { public IntPtr slot; }
+public unsafe struct ParameterSelector { public IntPtr slot; }
+public unsafe struct ParameterSpin { public IntPtr slot; }
+public unsafe struct ParameterTextBoxHandle { public IntPtr slot; }
+public unsafe struct ParameterTolerance { public IntPtr slot; }
+public unsafe struct PixelInfo { public IntPtr slot; }
+public unsafe struct PointerBuffer { public IntPtr slot; }
+public unsafe struct PreviewContextImpl { public IntPtr slot; }
+public unsafe struct PrintAttr { public IntPtr slot; }
+public unsafe struct PropCellDesignationHandle { public IntPtr slot; }
+public unsafe struct PropertiesEventsSlot { public IntPtr slot; }
+public unsafe struct PropertiesSlot { public IntPtr slot; }
+public unsafe struct PropertiesTreeBasementHandle { public IntPtr slot; }
+public unsafe struct PropertiesTreeItemImpl { public IntPtr slot; }
+public unsafe struct PropertiesTreeModelHandle { public IntPtr slot; }
+public unsafe struct PropertiesTreeModelImpl { public IntPtr slot; }
+public unsafe struct PropertiesTreeNodeHandle { public IntPtr slot; }
+public unsafe struct PropertyFictitiousControlModel { public IntPtr slot; }
+public unsafe struct PropertyItemModel { public IntPtr slot; }
+public unsafe struct QueryResult { public IntPtr slot; }
+public unsafe struct QuerySpec { public IntPtr slot; }
+public unsafe struct QuickCoordModelHandle { public IntPtr slot; }
+public unsafe struct QuickCoordModelImpl { public IntPtr slot; }
+public unsafe struct QuickCoordinateSystemHandle { public IntPtr slot; }
+public unsafe struct QuickCoordinateSystemImpl { public IntPtr slot; }
+public unsafe struct QuickMenuButtonHandle { public IntPtr slot; }
+public unsafe struct QuickMenuButtonImpl { public IntPtr slot; }
+public unsafe struct QuickOrientationHandle { public IntPtr slot; }
+public unsafe struct QuickOrientationModelImpl { public IntPtr slot; }
+public unsafe struct QuickPanelHandle { public IntPtr slot; }
+public unsafe struct QuickPanelModelImpl { public IntPtr slot; }
+public unsafe struct QuickPanelModelRoot { public IntPtr slot; }
+public unsafe struct RangeDetailItem { public IntPtr slot; }
+public unsafe struct RangeEntry { public IntPtr slot; }
+public unsafe struct RangeEntryAllocator { public IntPtr slot; }
+public unsafe struct RangeEntryVector { public IntPtr slot; }
+public unsafe struct RangeRecord { public IntPtr slot; }
+public unsafe struct RasterArea { public IntPtr slot; }
+public unsafe struct ReadDwgDialogHandleSlot { public IntPtr slot; }
+public unsafe struct ReadDwgDlgHandleSlot { public IntPtr slot; }
+public unsafe struct ReadDwgProgressControlHandleSlot { public IntPtr slot; }
+public unsafe struct ReadDwgProgressDialogHandleSlot { public IntPtr slot; }
+public unsafe struct ReadDwgProgressModelHandleSlot { public IntPtr slot; }
+public unsafe struct ReadErrorChangeIgnoreHandleSlot { public IntPtr slot; }
+public unsafe struct ReadErrorHandleSlot { public IntPtr slot; }
+public unsafe struct ReadyForEditingHandleSlot { public IntPtr slot; }
+public unsafe struct RecentListModelImpl { public IntPtr slot; }
+public unsafe struct RecentListModelRoot { public IntPtr slot; }
+public unsafe struct RectCoords { public IntPtr slot; }
+public unsafe struct RefFrame { public IntPtr slot; }
+public unsafe struct ReferenceDialogHandleSlot { public IntPtr slot; }
+public unsafe struct ReferenceDlgHandleSlot { public IntPtr slot; }
+public unsafe struct RelationTreeModelImpl { public IntPtr slot; }
+public unsafe struct RenderHandle { public IntPtr slot; }
+public unsafe struct RenderNode { public IntPtr slot; }
+public unsafe struct ReportDataSortDialogHandleSlot { public IntPtr slot; }
+public unsafe struct ReportDataSortDlgHandleSlot { public IntPtr slot; }
+public unsafe struct ReportPart { public IntPtr slot; }
+public unsafe struct ReportStyleDialogHandleSlot { public IntPtr slot; }
+public unsafe struct ReportStyleDlgHandleSlot { public IntPtr slot; }
+public unsafe struct RereadChangedFilesDlgHandle { public IntPtr slot; }
+public unsafe struct ResourceVector { public IntPtr slot; }
+public unsafe struct ResultSet { public IntPtr slot; }
+public unsafe struct RootDraftItemImpl { public IntPtr slot; }
+public unsafe struct RowWindow { public IntPtr slot; }
+public unsafe struct RuleUnit { public IntPtr slot; }
+public unsafe struct SaveDocumentDlgHandle { public IntPtr slot; }
+public unsafe struct SaveRefDocDlgHandle { public IntPtr slot; }
+public unsafe struct SaveToRasterDlgHandle { public IntPtr slot; }
+public unsafe struct SaveToRasterDlgWPF { public IntPtr slot; }
+public unsafe struct SaveToRasterEventsHandle { public IntPtr slot; }
+public unsafe struct ScaleAttr { public IntPtr slot; }
+public unsafe struct ScaleFactor { public IntPtr slot; }
+public unsafe struct SceneJoint { public IntPtr slot; }
+public unsafe struct SetKitAllocator { public IntPtr slot; }
+public unsafe struct SetKitPointerAllocator { public IntPtr slot; }
+public unsafe struct SetKitVector { public IntPtr slot; }
+public unsafe struct SharedBuffer { public IntPtr slot; }
+public unsafe struct SharedBufferOwner { public IntPtr slot; }
+public unsafe struct SharedBufferView { public IntPtr slot; }
+public unsafe struct SheetFormatDlgHandle { public IntPtr slot; }
+public unsafe struct SheetFormatDlgWPF { public IntPtr slot; }
+public unsafe struct SheetFormatEventsHandle { public IntPtr slot; }
+public unsafe struct SheetItemImpl { public IntPtr slot; }
+public unsafe struct ShellTreeModelImpl { public IntPtr slot; }
+public unsafe struct ShortcutsMapHandle { public IntPtr slot; }
+public unsafe struct SplashScreenHandle { public IntPtr slot; }
+public unsafe struct StartPageContextImpl { public IntPtr slot; }
+public unsafe struct StateAwareHandleSlot { public IntPtr slot; }
+public unsafe struct StdLevelAllocator { public IntPtr slot; }
+public unsafe struct StdListBase { public IntPtr slot; }
+public unsafe struct StdListBaseB { public IntPtr slot; }
+public unsafe struct StdListSlotA { public IntPtr slot; }
+public unsafe struct StdListSlotB { public IntPtr slot; }
+public unsafe struct StdMapHeadSlot { public IntPtr slot; }
+public unsafe struct StdMapNodeArray { public IntPtr slot; }
+public unsafe struct StdNodeArray { public IntPtr slot; }
+public unsafe struct StdNodePointerSlot { public IntPtr slot; }
+public unsafe struct StringRefAllocator { public IntPtr slot; }
+public unsafe struct SurfaceUnit { public IntPtr slot; }
+public unsafe struct SymbolDlgHandle { public IntPtr slot; }
+public unsafe struct TEventHandler { public IntPtr slot; }
+public unsafe struct TableHeaderEventsHandle { public IntPtr slot; }
+public unsafe struct TabulationDlgHandle { public IntPtr slot; }
+public unsafe struct TestAppCmdUIImpl { public IntPtr slot; }
+public unsafe struct TextDocumentNodeImpl { public IntPtr slot; }
+public unsafe struct TextFormatEventsSlot { public IntPtr slot; }
+public unsafe struct TextFormatSlot { public IntPtr slot; }
+public unsafe struct ThreadDlgHandle { public IntPtr slot; }
+public unsafe struct TokenKind { public IntPtr slot; }
+public unsafe struct ToleranceClassDlgHandle { public IntPtr slot; }
+public unsafe struct ToleranceDlgHandle { public IntPtr slot; }
+public unsafe struct ToleranceDlgWPF { public IntPtr slot; }
+public unsafe struct ToolBarComboModelHandle { public IntPtr slot; }
+public unsafe struct ToolBarPageModelImpl { public IntPtr slot; }
+public unsafe struct ToolBarPageModelRoot { public IntPtr slot; }
+public unsafe struct ToolBarScaleModelImpl { public IntPtr slot; }
+public unsafe struct ToolBarScaleModelRoot { public IntPtr slot; }
+public unsafe struct ToolBarSplitButtonHandleSlot { public IntPtr slot; }
+public unsafe struct ToolBarTrayHandleSlot { public IntPtr slot; }
+public unsafe struct ToolBarTrayModelImpl { public IntPtr slot; public struct SetKit { public IntPtr slot; } }
+public unsafe struct ToolBarTrayModelRoot { public IntPtr slot; }
+public unsafe struct TransferLayerDlgHandle { public IntPtr slot; }
+public unsafe struct TransferLayerEventsHandle { public IntPtr slot; }
+public unsafe struct TreeItemAttribute { public IntPtr slot; }
+public unsafe struct TreeItemAttributePtr { public IntPtr slot; }
+public unsafe struct TreeItemContainer { public IntPtr slot; }
+public unsafe struct TreeItemContainerBase { public IntPtr slot; }
+public unsafe struct TreeItemHandleSlot { public IntPtr slot; }
+public unsafe struct TreeModelId { public IntPtr slot; }
+public unsafe struct TreeModelImpl { public IntPtr slot; }
+public unsafe struct TutorialsModelImpl { public IntPtr slot; }
+public unsafe struct TutorialsModelRoot { public IntPtr slot; }
+public unsafe struct UIContextImpl { public IntPtr slot; }
+public unsafe struct UICustomizingContextImpl { public IntPtr slot; }
+public unsafe struct UI_App { public IntPtr slot; }
+public unsafe struct UintAllocator { public IntPtr slot; }
+public unsafe struct UtilItemData { public IntPtr slot; }
+public unsafe struct ValidatorHandle { public IntPtr slot; }
+public unsafe struct VarTreeHandleSlot { public IntPtr slot; }
+public unsafe struct VarTreeItemHandleSlot { public IntPtr slot; }
+public unsafe struct VarTreeItemImpl { public IntPtr slot; }
+public unsafe struct VarTreeItemImplAllocator { public IntPtr slot; }
+public unsafe struct VarTreeItemImplPointerAllocator { public IntPtr slot; }
+public unsafe struct VarTreeModelContainer { public IntPtr slot; }
+public unsafe struct VarTreeModelImpl { public IntPtr slot; }
+public unsafe struct VariableTableDlgHandle { public IntPtr slot; }
+public unsafe struct VariableTableEventsHandle { public IntPtr slot; }
+public unsafe struct VerticalTreeHandleSlot { public IntPtr slot; }
+public unsafe struct VisibilityAttr { public IntPtr slot; }
+public unsafe struct WhatsWrongDlgHandle { public IntPtr slot; }
+public unsafe struct WhatsWrongEventsHandle { public IntPtr slot; }
+public unsafe struct WideCharAllocator { public IntPtr slot; }
+public unsafe struct WideCharAllocatorTraits { public IntPtr slot; }
+public unsafe struct WideCharBuffer { public IntPtr slot; }
+public unsafe struct WideStringValueA { public IntPtr slot; public struct _Bxty { public IntPtr slot; } }
+public unsafe struct WideStringValueB { public IntPtr slot; public struct _Bxty { public IntPtr slot; } }
+public unsafe struct WriteableBitmapHandle { public IntPtr slot; }
+public unsafe struct WsStyleId { public IntPtr slot; }
+public unsafe struct WsStylesBank { public IntPtr slot; }
+public unsafe struct _bstr_t { public IntPtr slot; }
+public unsafe struct _variant_t { public IntPtr slot; }
+public unsafe struct aided { public IntPtr slot; }
+public unsafe struct cli { public IntPtr slot; }
+public unsafe struct cmd { public IntPtr slot; }
+public unsafe struct is_iequal { public IntPtr slot; }
+public unsafe struct locale { public IntPtr slot; }
+public unsafe struct tagVARIANT { public IntPtr slot; }
+public unsafe struct type_info { public IntPtr slot; }
+
+namespace NativeLayouts
+{
+	public unsafe struct BaseBlock { public IntPtr slot; }
+	public unsafe struct BaseBlockCore { public IntPtr slot; }
+	public unsafe struct BoostEntryAllocator { public IntPtr slot; }
+	public unsafe struct CallableProxy { public IntPtr slot; }
+	public unsafe struct ContainerProxyAllocator { public IntPtr slot; }
+	public unsafe struct ContainerProxyHolder { public IntPtr slot; }
+	public unsafe struct ContainerWrapper { public IntPtr slot; }
+	public unsafe struct DoubleBufferAllocator { public IntPtr slot; }
+	public unsafe struct NativeBlock01 { public IntPtr slot; }
+	public unsafe struct NativeBlock15 { public IntPtr slot; }
+	public unsafe struct NativeBlock18 { public IntPtr slot; }
+	public unsafe struct NativeBlock64 { public IntPtr slot; }
+	public unsafe struct ParamAnyHolder { public IntPtr slot; }
+	public unsafe struct ParamAnyStorage { public IntPtr slot; }
+	public unsafe struct ParamColorItemAllocator { public IntPtr slot; }
+	public unsafe struct ParamColorItemRange { public IntPtr slot; }
+	public unsafe struct ParamColorItemStorage { public IntPtr slot; }
+	public unsafe struct ParamItemAllocator { public IntPtr slot; }
+	public unsafe struct ParameterListHandle { public IntPtr slot; }
+	public unsafe struct PropertiesTreeItemAllocator { public IntPtr slot; }
+	public unsafe struct PropertiesTreeItemPointerAllocator { public IntPtr slot; }
+	public unsafe struct PropertyItemAllocator { public IntPtr slot; }
+	public unsafe struct PropertyItemSequence { public IntPtr slot; }
+	public unsafe struct RawBlock { public IntPtr slot; }
+	public unsafe struct SheetLayoutBlock { public IntPtr slot; }
+	public unsafe struct StdAfmNode { public IntPtr slot; }
+	public unsafe struct StdAfrNode { public IntPtr slot; }
+	public unsafe struct StdAftNode { public IntPtr slot; }
+	public unsafe struct StdAgdNode { public IntPtr slot; }
+	public unsafe struct StdAgeNode { public IntPtr slot; }
+	public unsafe struct StdAgfNode { public IntPtr slot; }
+	public unsafe struct StdBaseNode { public IntPtr slot; }
+	public unsafe struct StdDbNode { public IntPtr slot; }
+	public unsafe struct StdGlNode { public IntPtr slot; }
+	public unsafe struct StdGmNode { public IntPtr slot; }
+	public unsafe struct StdPaNode { public IntPtr slot; }
+	public unsafe struct StreamProxyHandle { public IntPtr slot; }
+	public unsafe struct StreamWrapperHandle { public IntPtr slot; }
+	public unsafe struct StringRef { public IntPtr slot; }
+	public unsafe struct SymbolBlock { public IntPtr slot; }
+	public unsafe struct TabElementAllocator { public IntPtr slot; }
+	public unsafe struct TableHeaderAllocator { public IntPtr slot; }
+	public unsafe struct TableHeaderBlock { public IntPtr slot; }
+	public unsafe struct TableHeaderStorage { public IntPtr slot; }
+	public unsafe struct _Container_proxy { public IntPtr slot; }
+	public unsafe struct _Ref_count_base { public IntPtr slot; }
+	public unsafe struct aae { public IntPtr slot; }
+	public unsafe struct aaw { public IntPtr slot; }
+	public unsafe struct abf { public IntPtr slot; }
+	public unsafe struct abn { public IntPtr slot; }
+	public unsafe struct abo { public IntPtr slot; }
+	public unsafe struct abp { public IntPtr slot; }
+	public unsafe struct abq { public IntPtr slot; }
+	public unsafe struct abw { public IntPtr slot; }
+	public unsafe struct abx { public IntPtr slot; }
+	public unsafe struct aby { public IntPtr slot; }
+	public unsafe struct acf { public IntPtr slot; }
+	public unsafe struct aci { public IntPtr slot; }
+	public unsafe struct acj { public IntPtr slot; }
+	public unsafe struct acv { public IntPtr slot; }
+	public unsafe struct acw { public IntPtr slot; }
+	public unsafe struct acx { public IntPtr slot; }
+	public unsafe struct acy { public IntPtr slot; }
+	public unsafe struct adh { public IntPtr slot; }
+	public unsafe struct ahr { public IntPtr slot; }
+	public unsafe struct exception { public IntPtr slot; }
+	public unsafe struct mi { public IntPtr slot; }
+	public unsafe struct mp { public IntPtr slot; }
+	public unsafe struct nh { public IntPtr slot; }
+}
+
+namespace dialogs
+{
+	public unsafe struct BaseDialogParam { public IntPtr slot; }
+	public unsafe struct BraverioObj { public IntPtr slot; }
+	public unsafe struct ChangingVarsTableDialogParam { public IntPtr slot; }
+	public unsafe struct DimTextDlgWPF { public IntPtr slot; }
+	public unsafe struct DocumentViewDlgParam { public IntPtr slot; }
+	public unsafe struct InformationDlgParam { public IntPtr slot; }
+	public unsafe struct SaveToRasterDlgWPF { public IntPtr slot; }
+	public unsafe struct SpecificationNameDlgWPF { public IntPtr slot; }
+	public unsafe struct TabElement { public IntPtr slot; }
+	public unsafe struct WhatsWrongDlgWPF { public IntPtr slot; }
+}
+
+namespace msclr.interop
+{
+}
