@@ -1,8 +1,13 @@
-using GuiElements.Common.Models;
-
 namespace GuiElements.ApplicationModels
 {
-    public class DraftTreeMirrorModel : BaseModel
+    /// <summary>
+    /// Mirror of a draft tree.
+    /// </summary>
+    public class DraftTreeMirrorModel : MirrorModel
     {
+        public DraftTreeMirrorModel(MasterDetailModel originalModel, uint id)
+            : base(originalModel, id)
+        {
+        }
     }
 }

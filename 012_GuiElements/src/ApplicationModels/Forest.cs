@@ -63,7 +63,7 @@ namespace GuiElements.ApplicationModels
                 case TreeKindEnum.ExpressionTree: return new ExpressionTreeModel();
                 case TreeKindEnum.HandbookTree: return new HandbookTreeModel();
                 case TreeKindEnum.LayersTree: return new LayersTreeModel();
-                case TreeKindEnum.LibraryTree: return new LibraryTreeBaseModel();
+                case TreeKindEnum.LibraryTree: return new LibraryModel();
                 case TreeKindEnum.MirrorReflectionTree: return new MirrorReflectionTreeModel();
                 case TreeKindEnum.SketchTree: return new SketchTreeModel();
                 case TreeKindEnum.SpecificationTree: return new SpecTreeModel();
@@ -71,6 +71,13 @@ namespace GuiElements.ApplicationModels
                 case TreeKindEnum.VerticalTree: return new VerticalTreeModel();
                 case TreeKindEnum.ZonesTree: return new ZonesTreeModel();
                 case TreeKindEnum.DraftTree: return new DraftTreeModel();
+                case TreeKindEnum.ShellTree: return new ShellTreeModel();
+                case TreeKindEnum.RelationTree: return new DependenciesTreeModel();
+                case TreeKindEnum.EmbodimentsTree: return new EmbodimentsTreeModel();
+                case TreeKindEnum.SimpleTree: return new SimpleTreeModel();
+                case TreeKindEnum.PropertiesTree: return new PropertiesTreeModel();
+                case TreeKindEnum.ComponentsTree: return new ComponentsTree();
+                case TreeKindEnum.ParamTree: return new Panels.Model.ParamTreeModel();
                 default: throw new ArgumentException("Unsupported tree kind: " + kind, nameof(kind));
             }
         }

@@ -119,7 +119,7 @@ namespace GuiElements.ApplicationModels
 
 			_toolBarItems = new ObservableItemsCollection<StateAwareModel>();
 			_showToolBarStack = new Stack<bool>();
-			HelpButtonCommand = new CommandParams(273/*idicHelp*/, 57670/*eglKP_HELP_32*/);
+			HelpButtonCommand = new CommandParams(273/*idicHelp*/, 57670/*eglKP_HELP_32*/, 0, "Braverio", MessageTargetEnum.window);
 			_showHelpButton = false;
 			_showHelpButtonStack = new Stack<bool>();
 			IsAvailable = true;

@@ -39,10 +39,6 @@ namespace GuiElements.ApplicationModels
             _panelID = panelId;
         }
 
-        public uint ContextId { get; set; }
-
-        public string Uid { get; set; } = string.Empty;
-
         public string Header
         {
             get { return _header; }
@@ -165,7 +161,7 @@ namespace GuiElements.ApplicationModels
 
         public virtual FrameworkElement ProvideRoamingControl()
         {
-            return null;
+            return new Docking.RoamingMasterDetail();
         }
 
         public virtual void SerializeVisibility(string docType)

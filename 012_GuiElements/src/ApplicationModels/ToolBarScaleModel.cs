@@ -1,8 +1,16 @@
-using GuiElements.Common.Models;
+using GuiElements.Commands;
+using GuiElements.ToolBarElements;
 
-namespace GuiElements.ApplicationModels
+namespace GuiElements.ToolBarTray.Model
 {
-    public class ToolBarScaleModel : BaseModel
+    /// <summary>
+    /// Scale control of a specification tool bar; its value goes to the work view through Command.
+    /// </summary>
+    public class ToolBarScaleModel : ToolBarControlModel
     {
+        public ToolBarScaleModel(CommandParams command)
+        {
+            Command = command;
+        }
     }
 }

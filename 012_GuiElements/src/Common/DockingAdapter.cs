@@ -1,15 +1,23 @@
 using System.Collections;
 using System.Windows;
 using System.Windows.Controls;
+using GuiElements.Docking;
 
 namespace GuiElements.Common
 {
     /// <summary>
-    /// Frame of a panel docked in a hub. The panel's item in the hub collection is the one whose
-    /// container holds the adapter.
+    /// Frame of a panel docked in a hub: shows the panel model through the docking templates. The
+    /// panel's item in the hub collection is the one whose container holds the adapter.
     /// </summary>
     public class DockingAdapter : ContentControl
     {
+        private static DockingAdapterTemplateSelector _templateSelector;
+
+        public DockingAdapter()
+        {
+            ContentTemplateSelector = _templateSelector ?? (_templateSelector = new DockingAdapterTemplateSelector());
+        }
+
         /// <summary>
         /// Takes the docked item out of the collection of the nearest items control that holds it.
         /// </summary>

@@ -12,7 +12,10 @@ namespace GuiElements.Docking
   {
     public RoamingMasterDetail()
     {
-      Content = CreateTandem();
+      var tandem = CreateTandem();
+      // The model decides whether the detail sits below or beside the master.
+      tandem.SetBinding(MasterDetailTandem.OrientationProperty, new System.Windows.Data.Binding("Orientation"));
+      Content = tandem;
     }
 
     protected virtual MasterDetailTandem CreateTandem()

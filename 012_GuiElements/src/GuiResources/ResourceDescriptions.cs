@@ -141,6 +141,39 @@ namespace GuiResources
             _items = new List<ToolBarItemDescription>(source._items);
         }
 
+        /// <summary>
+        /// Takes over the layout and the item order of the customized tool bar model. Items keep
+        /// their descriptions; an item new to the bar is described as the command or group of its id.
+        /// </summary>
+        public void Update(GuiElements.ToolBarTray.Model.ToolBarSegmentModel model)
+        {
+            if (model == null)
+                return;
+
+            ColumnsCount = model.ColumnsCount;
+            Compressed = model.IsCompressed;
+            if (!ContainsControl)
+                ManualResize = model.IsManualResizeAllowed;
+
+            var unused = new List<ToolBarItemDescription>(_items);
+            var items = new List<ToolBarItemDescription>();
+            foreach (GuiElements.ToolBarTray.Model.ToolBarItemModel itemModel in model.Items)
+            {
+                string id = itemModel.ResourceId ?? string.Empty;
+                ToolBarItemDescription description = unused.FirstOrDefault(n => (n.Id ?? string.Empty) == id);
+                if (description != null)
+                    unused.Remove(description);
+                else if (ResourcesManager.ResourcesData.GetCommand(id) is CommandDescription command)
+                    description = new ToolBarCommandDescription(command.Id, command.AppId);
+                else if (ResourcesManager.ResourcesData.GetCommandsGroup(id) is CommandsGroup group)
+                    description = new ToolBarGroupDescription(group.Id, group.AppId);
+
+                if (description != null)
+                    items.Add(description);
+            }
+            _items = items;
+        }
+
         public override string ToString()
         {
             return string.Format("Панель: {0}, {1}", Id, Header);
@@ -476,7 +509,7 @@ namespace GuiResources
 
         public IReadOnlyList<string> RelatedMenuIds => _relatedMenuIds;
 
-        public IReadOnlyList<string> RelatedRibbonIds => _relatedRibbonIds;
+        public IReadOnlyList<string> RelatedRibbonsIds => _relatedRibbonIds;
 
         public override string ToString()
         {
@@ -698,7 +731,7 @@ namespace GuiElements.Common.Models
                 existing.AddFrom(context);
                 foreach (var id in context.RelatedMenuIds)
                     existing.AddRelatedMenuId(id);
-                foreach (var id in context.RelatedRibbonIds)
+                foreach (var id in context.RelatedRibbonsIds)
                     existing.AddRelatedRibbonId(id);
             }
             else

@@ -118,7 +118,7 @@ namespace GuiElements.GuiSettings
         {
             // Scale is loaded first so StartScale captures the value read at startup; later
             // changes to Scale do not alter StartScale.
-            _scale = new Lazy<Setting<ScaleModeEnum>>(() => new Setting<ScaleModeEnum>(ScaleModeEnum.S3, _SCALE_TAG, FilePath.ScaleFileName, () => ScaleModeEnum.S0));
+            _scale = new Lazy<Setting<ScaleModeEnum>>(() => new Setting<ScaleModeEnum>(ScaleModeEnum.Undefined, _SCALE_TAG, FilePath.ScaleFileName, () => ScaleModeEnum.Default));
             _scale.Value.LoadValue();
             StartScale = _scale.Value.Value;
 

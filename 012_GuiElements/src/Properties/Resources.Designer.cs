@@ -2397,6 +2397,24 @@ namespace GuiElements.Properties {
         }
         
         /// <summary>
+        ///   Looks up a localized string similar to Копировать.
+        /// </summary>
+        public static string String_Copy {
+            get {
+                return ResourceManager.GetString("String_Copy", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Разные значения.
+        /// </summary>
+        public static string String_SeveralDifferent {
+            get {
+                return ResourceManager.GetString("String_SeveralDifferent", resourceCulture);
+            }
+        }
+        
+        /// <summary>
         ///   Looks up a localized string similar to Копировать полный путь.
         /// </summary>
         public static string String_CopyFullPath {

@@ -1175,9 +1175,9 @@ namespace GuiElements.UIControls
         private void SpinControlValueChanged(object sender, RoutedEventArgs e)
         {
             e.Handled = true;
-            // With an Undefined message type, spin changes are swallowed and nothing is stored or
+            // With message type No, spin changes are swallowed and nothing is stored or
             // raised.
-            if (_model.SpinMessageType != SpinMessageType.Undefined)
+            if (_model.SpinMessageType != SpinMessageType.No)
             {
                 SpinControl spinControl = e.OriginalSource as SpinControl;
                 SpinControlEventArgs sce = e as SpinControlEventArgs;

@@ -57,6 +57,12 @@ namespace GuiElements.UIControls
         private bool _lockUpdateText = false;
         private bool _lockUpdateValue = false;
 
+        /// <summary>
+        /// The text the box held when it got the keyboard focus; callers restore it when the
+        /// edit is not valid.
+        /// </summary>
+        public string TextBeforeEdit { get; private set; }
+
         public double Value
         {
             get { return (double)GetValue(ValueProperty); }
@@ -95,6 +101,12 @@ namespace GuiElements.UIControls
                 // Return replaces the typed text with the formatted current Value.
                 UpdateTextByValue();
             }
+        }
+
+        protected override void OnGotKeyboardFocus(KeyboardFocusChangedEventArgs e)
+        {
+            base.OnGotKeyboardFocus(e);
+            TextBeforeEdit = Text;
         }
 
         /// <summary>

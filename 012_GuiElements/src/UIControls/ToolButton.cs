@@ -111,6 +111,19 @@ namespace GuiElements.UIControls
             base.OnClick();
         }
 
+        protected override Size MeasureOverride(Size constraint)
+        {
+            OnMeasureOverride(constraint);
+            return base.MeasureOverride(constraint);
+        }
+
+        /// <summary>
+        /// Hook run before each measure; derived buttons override it.
+        /// </summary>
+        protected virtual void OnMeasureOverride(Size sz)
+        {
+        }
+
         /// <summary>
         /// Called when a command of this button (or of an element inside it) has been executed.
         /// </summary>

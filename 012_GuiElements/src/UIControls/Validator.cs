@@ -233,6 +233,13 @@ namespace GuiElements.Utils
             InputMask = @"^[-+]?\d*([.,]\d*)?([eE][-+]?\d*)?$";
         }
 
+        public NumericRangeValidator(double minValue, double maxValue, string inputMask, string valueMask)
+            : this(minValue, maxValue)
+        {
+            InputMask = inputMask;
+            ValueMask = valueMask;
+        }
+
         public double MinValue { get; set; }
 
         public double MaxValue { get; set; }
@@ -243,6 +250,11 @@ namespace GuiElements.Utils
         /// Regular expression for the characters that may be typed.
         /// </summary>
         public string InputMask { get; set; }
+
+        /// <summary>
+        /// Regular expression the whole text must match, if set.
+        /// </summary>
+        public string ValueMask { get; set; }
 
         public static bool TryParse(string value, out double result)
         {
@@ -256,6 +268,10 @@ namespace GuiElements.Utils
             if (string.IsNullOrWhiteSpace(value))
             {
                 return AllowEmptyValue;
+            }
+            if (!string.IsNullOrEmpty(ValueMask) && !System.Text.RegularExpressions.Regex.IsMatch(value, "^(?:" + ValueMask + ")$"))
+            {
+                return false;
             }
             double number;
             return TryParse(value, out number) && number >= MinValue && number <= MaxValue;

@@ -44,7 +44,7 @@ namespace GuiElements.Utils
         /// <summary>
         /// Never throws: failures inside Create are swallowed and leave the flags false.
         /// </summary>
-        public AppFontsFamilyUtil(string appId, string monochromeFont, ColorFonts colorFonts)
+        public AppFontsFamilyUtil(string appId, string monochromeFont, ColorFonts colorFonts = null)
         {
             Create(appId, monochromeFont, colorFonts);
         }

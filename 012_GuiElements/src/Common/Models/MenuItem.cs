@@ -91,6 +91,14 @@ namespace GuiElements.Common.Models
         }
 
         /// <summary>
+        /// An item whose command carries the given id in LParam, as list models look items up.
+        /// </summary>
+        public MenuItem(int id) : this()
+        {
+            Command = new CommandParams { LParam = id };
+        }
+
+        /// <summary>
         /// A MenuItems notification means the whole child list may have changed, so every child is
         /// retagged with this item's command text. All children of one item then share one size
         /// group name.

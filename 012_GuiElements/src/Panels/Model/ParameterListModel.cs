@@ -100,9 +100,9 @@ namespace GuiElements.Panels.Model
 
         public int[] GetSelectedIndices() => _selectedIndices.Select(n => (int)n).ToArray();
 
-        public void SetMultiSelectAnchor(int index)
+        public void SetMultiSelectAnchor(uint index)
         {
-            _multiSelectAnchor = index;
+            _multiSelectAnchor = (int)index;
         }
 
         /// <summary> Нумерует элементы по их месту в списке </summary>

@@ -33,7 +33,7 @@ namespace GuiElements.Panels.PropertyControls
 			{
 				if (_model.NeedMouseEnterLeaveMessage)
 				{
-					RaiseEvent(new RoutedEventArgs(Property.CommandExecutedEvent, new MessageCommandParams(BraverioMessages.WM_PROPERTY_MOUSEENTER, messageTarget: MessageTargetEnum.window, lparam: _model.PropId)));
+					RaiseEvent(new RoutedEventArgs(Property.CommandExecutedEvent, new MessageCommandParams(BraverioMessages.WM_PROPERTY_MOUSEENTER, 0, _model.PropId, MessageTargetEnum.window)));
 				}
 			}
 		}
@@ -43,7 +43,7 @@ namespace GuiElements.Panels.PropertyControls
 			base.OnMouseLeave(e);
 			if (_model != null && _model.NeedMouseEnterLeaveMessage)
 			{
-				RaiseEvent(new RoutedEventArgs(Property.CommandExecutedEvent, new MessageCommandParams(BraverioMessages.WM_PROPERTY_MOUSELEAVE, messageTarget: MessageTargetEnum.window, lparam: _model.PropId)));
+				RaiseEvent(new RoutedEventArgs(Property.CommandExecutedEvent, new MessageCommandParams(BraverioMessages.WM_PROPERTY_MOUSELEAVE, 0, _model.PropId, MessageTargetEnum.window)));
 			}
 		}
 
@@ -191,8 +191,8 @@ namespace GuiElements.Panels.PropertyControls
 			// After the value command, leave then enter gives the host the hover state again.
 			if (_model.NeedMouseEnterLeaveMessage && IsMouseOver)
 			{
-				RaiseEvent(new RoutedEventArgs(Property.CommandExecutedEvent, new MessageCommandParams(BraverioMessages.WM_PROPERTY_MOUSELEAVE, messageTarget: MessageTargetEnum.window, lparam: _model.PropId)));
-				RaiseEvent(new RoutedEventArgs(Property.CommandExecutedEvent, new MessageCommandParams(BraverioMessages.WM_PROPERTY_MOUSEENTER, messageTarget: MessageTargetEnum.window, lparam: _model.PropId)));
+				RaiseEvent(new RoutedEventArgs(Property.CommandExecutedEvent, new MessageCommandParams(BraverioMessages.WM_PROPERTY_MOUSELEAVE, 0, _model.PropId, MessageTargetEnum.window)));
+				RaiseEvent(new RoutedEventArgs(Property.CommandExecutedEvent, new MessageCommandParams(BraverioMessages.WM_PROPERTY_MOUSEENTER, 0, _model.PropId, MessageTargetEnum.window)));
 			}
 		}
 	}

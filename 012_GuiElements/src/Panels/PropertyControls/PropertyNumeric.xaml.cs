@@ -39,7 +39,7 @@ namespace GuiElements.Panels.PropertyControls
 			{
 				if (_model.NeedMouseEnterLeaveMessage)
 				{
-					RaiseEvent(new RoutedEventArgs(Property.CommandExecutedEvent, new MessageCommandParams(BraverioMessages.WM_PROPERTY_MOUSEENTER, messageTarget: MessageTargetEnum.window, lparam: _model.PropId)));
+					RaiseEvent(new RoutedEventArgs(Property.CommandExecutedEvent, new MessageCommandParams(BraverioMessages.WM_PROPERTY_MOUSEENTER, 0, _model.PropId, MessageTargetEnum.window)));
 				}
 			}
 		}
@@ -49,7 +49,7 @@ namespace GuiElements.Panels.PropertyControls
 			base.OnMouseLeave(e);
 			if (_model != null && _model.NeedMouseEnterLeaveMessage)
 			{
-				RaiseEvent(new RoutedEventArgs(Property.CommandExecutedEvent, new MessageCommandParams(BraverioMessages.WM_PROPERTY_MOUSELEAVE, messageTarget: MessageTargetEnum.window, lparam: _model.PropId)));
+				RaiseEvent(new RoutedEventArgs(Property.CommandExecutedEvent, new MessageCommandParams(BraverioMessages.WM_PROPERTY_MOUSELEAVE, 0, _model.PropId, MessageTargetEnum.window)));
 			}
 		}
 
@@ -206,8 +206,8 @@ namespace GuiElements.Panels.PropertyControls
 			RaiseEvent(new RoutedEventArgs(Property.CommandExecutedEvent, new PropertyCommandParams(_model.Id)));
 			if (_model.NeedMouseEnterLeaveMessage && IsMouseOver)
 			{
-				RaiseEvent(new RoutedEventArgs(Property.CommandExecutedEvent, new MessageCommandParams(BraverioMessages.WM_PROPERTY_MOUSELEAVE, messageTarget: MessageTargetEnum.window, lparam: _model.PropId)));
-				RaiseEvent(new RoutedEventArgs(Property.CommandExecutedEvent, new MessageCommandParams(BraverioMessages.WM_PROPERTY_MOUSEENTER, messageTarget: MessageTargetEnum.window, lparam: _model.PropId)));
+				RaiseEvent(new RoutedEventArgs(Property.CommandExecutedEvent, new MessageCommandParams(BraverioMessages.WM_PROPERTY_MOUSELEAVE, 0, _model.PropId, MessageTargetEnum.window)));
+				RaiseEvent(new RoutedEventArgs(Property.CommandExecutedEvent, new MessageCommandParams(BraverioMessages.WM_PROPERTY_MOUSEENTER, 0, _model.PropId, MessageTargetEnum.window)));
 			}
 		}
 	}

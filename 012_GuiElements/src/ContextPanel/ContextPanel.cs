@@ -1,0 +1,305 @@
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Data;
+using GuiElements.ApplicationCommands;
+using GuiElements.ApplicationModels;
+using GuiElements.Commands;
+using GuiElements.Common.Models;
+using GuiResources;
+using GuiElements.UIControls;
+using GuiElements.UICustomization;
+using Separator = System.Windows.Controls.Separator;
+
+namespace GuiElements.ContextPanel
+{
+	/// <summary>
+	/// View of a ContextPanelModel: its top and bottom rows of items. It carries out the panel's
+	/// own commands (customize, reset, remove item, begin group); while customizing, each change
+	/// is recorded on the undo stack, and the CustomizingDlg is shown beside the panel until
+	/// ApplyCustomizing or ExitCustomizing.
+	/// </summary>
+	public class ContextPanel : UserControl
+	{
+		private static Window _customizingWindow;
+
+		private readonly Separator _rowsSeparator = new Separator();
+		private RoutedEventHandler _commandExecuted;
+
+		public ContextPanel()
+		{
+			var panel = new StackPanel();
+			panel.Children.Add(CreateRow("TopItems"));
+			panel.Children.Add(_rowsSeparator);
+			panel.Children.Add(CreateRow("BottomItems"));
+			Content = panel;
+			Loaded += OnLoaded;
+			Unloaded += OnUnloaded;
+			DataContextChanged += (s, e) => UpdateRowsSeparator();
+		}
+
+		/// <summary>
+		/// The panel being customized, or null.
+		/// </summary>
+		public static ContextPanel CustomizingPanel { get; private set; }
+
+		public static bool IsCustomizingMode => ContextPanelModel.IsCustomizingMode;
+
+		private ContextPanelModel Model => DataContext as ContextPanelModel;
+
+		/// <summary>
+		/// Writes the customized panel into the resources, saves them and leaves customizing.
+		/// </summary>
+		public static void ApplyCustomizing()
+		{
+			var model = CustomizingPanel?.Model;
+			if (model != null)
+			{
+				model.ApplyCustomization();
+				ResourcesManager.ResourcesData.SaveCustomized();
+			}
+			ExitCustomizing();
+		}
+
+		/// <summary>
+		/// Leaves customizing; changes not applied are dropped by refilling the panel from its
+		/// description.
+		/// </summary>
+		public static void ExitCustomizing()
+		{
+			var panel = CustomizingPanel;
+			CustomizingPanel = null;
+			ContextPanelModel.IsCustomizingMode = false;
+			UndoStack.Clear();
+			if (_customizingWindow != null)
+			{
+				var window = _customizingWindow;
+				_customizingWindow = null;
+				window.Close();
+			}
+			var model = panel?.Model;
+			if (model != null)
+			{
+				model.Fill(model.ResourceId);
+				panel.UpdateRowsSeparator();
+			}
+		}
+
+		private void BeginCustomizing()
+		{
+			var model = Model;
+			if (model == null || CustomizingPanel != null)
+			{
+				return;
+			}
+			CustomizingPanel = this;
+			ContextPanelModel.IsCustomizingMode = true;
+			UndoStack.Clear();
+			_customizingWindow = new Window
+			{
+				Content = new CustomizingDlg(model),
+				Owner = Window.GetWindow(this),
+				SizeToContent = SizeToContent.WidthAndHeight,
+				ShowInTaskbar = false,
+				WindowStyle = WindowStyle.ToolWindow,
+				Title = Localization.Provider.Utils.LocText(Properties.Resources.Segment_ContextMenuUICustomize),
+			};
+			// Closing the window by its frame leaves customizing like the exit button.
+			_customizingWindow.Closed += (s, e) =>
+			{
+				if (_customizingWindow != null)
+				{
+					_customizingWindow = null;
+					ExitCustomizing();
+				}
+			};
+			_customizingWindow.Show();
+			UpdateRowsSeparator();
+		}
+
+		/// <summary>
+		/// Carries out one customizing change and records it, so undo and redo restore the panel
+		/// before and after it.
+		/// </summary>
+		private void RecordChange(System.Action change)
+		{
+			var model = Model;
+			var operation = new ContextPanelUndoOperation();
+			operation.UndoPanel = model.CreateDescription();
+			change();
+			operation.RedoPanel = model.CreateDescription();
+			UndoStack.Add(operation);
+			UpdateRowsSeparator();
+		}
+
+		private void CommandExecuted(object sender, RoutedEventArgs e)
+		{
+			var command = e.OriginalSource as CommandParams
+				?? ((e.OriginalSource as FrameworkElement)?.DataContext as StateAwareModel)?.Command;
+			var model = Model;
+			if (command == null || model == null || command.MessageTargetType != MessageTargetEnum.wpf)
+			{
+				return;
+			}
+			var item = command.OParam as ContextPanelItemModel;
+			if (command.SParam == UILayerCommands.CMUN_CUSTOMIZE_CONTEXT_PANEL)
+			{
+				BeginCustomizing();
+			}
+			else if (command.SParam == UILayerCommands.CMUN_CONTEXT_PANEL_RESET)
+			{
+				model.ResetCustomization();
+				model.Fill(model.ResourceId);
+				ResourcesManager.ResourcesData.SaveCustomized();
+				UpdateRowsSeparator();
+			}
+			else if (command.SParam == UILayerCommands.CMUN_CONTEXT_PANEL_REMOVE_ITEM && item != null && CustomizingPanel == this)
+			{
+				RecordChange(() => model.CustomizingRemoveItem(item));
+			}
+			else if (command.SParam == UILayerCommands.CMUN_CONTEXT_PANEL_BEGIN_GROUP && item != null && CustomizingPanel == this)
+			{
+				RecordChange(() => model.ToggleSeparator(item));
+			}
+			else
+			{
+				return;
+			}
+			e.Handled = true;
+		}
+
+		private void UpdateRowsSeparator()
+		{
+			_rowsSeparator.Visibility = Model?.GetRowsSeparatorVisibility() ?? Visibility.Collapsed;
+		}
+
+		private void OnLoaded(object sender, RoutedEventArgs e)
+		{
+			if (_commandExecuted == null)
+			{
+				_commandExecuted = CommandExecuted;
+				AddHandler(Property.CommandExecutedEvent, _commandExecuted);
+			}
+		}
+
+		private void OnUnloaded(object sender, RoutedEventArgs e)
+		{
+			if (_commandExecuted != null)
+			{
+				RemoveHandler(Property.CommandExecutedEvent, _commandExecuted);
+				_commandExecuted = null;
+			}
+		}
+
+		private static ItemsControl CreateRow(string itemsPath)
+		{
+			var row = new ItemsControl { ItemTemplateSelector = new ItemSelector() };
+			row.SetBinding(ItemsControl.ItemsSourceProperty, new Binding(itemsPath));
+			var panel = new FrameworkElementFactory(typeof(WrapPanel));
+			row.ItemsPanel = new ItemsPanelTemplate(panel);
+			return row;
+		}
+
+		/// <summary>
+		/// Picks the view of a panel item: a separator, a button list, or a tool button that
+		/// sends the item's command.
+		/// </summary>
+		private class ItemSelector : DataTemplateSelector
+		{
+			private static DataTemplate _separator;
+			private static DataTemplate _list;
+			private static DataTemplate _button;
+
+			public override DataTemplate SelectTemplate(object item, DependencyObject container)
+			{
+				if (item is ContextPanelSeparatorModel)
+				{
+					return _separator ?? (_separator = Create(new FrameworkElementFactory(typeof(Separator))));
+				}
+				if (item is ContextPanelListButtonModel)
+				{
+					return _list ?? (_list = Create(new FrameworkElementFactory(typeof(ContextPanelButtonList))));
+				}
+				if (_button == null)
+				{
+					var button = new FrameworkElementFactory(typeof(ToolButton));
+					button.SetBinding(ContentProperty, new Binding("IconSymbol"));
+					button.SetBinding(ToolButton.HeaderProperty, new Binding("Header"));
+					button.SetBinding(IsEnabledProperty, new Binding("IsEnabled"));
+					button.SetBinding(ToolButton.IsCheckedProperty, new Binding("IsChecked") { Mode = BindingMode.OneWay });
+					button.SetBinding(Property.CommandProperty, new Binding("Command"));
+					_button = Create(button);
+				}
+				return _button;
+			}
+
+			private static DataTemplate Create(FrameworkElementFactory root)
+			{
+				root.SetBinding(VisibilityProperty, new Binding("Visibility"));
+				var template = new DataTemplate { VisualTree = root };
+				template.Seal();
+				return template;
+			}
+		}
+	}
+
+	/// <summary>
+	/// Arguments of the button-list events: the list's model and the index of the entry.
+	/// </summary>
+	public class ContextPanelButtonListEventArgs : RoutedEventArgs
+	{
+		public ContextPanelButtonListEventArgs(RoutedEvent routedEvent, ContextPanelListButtonModel model, int index)
+			: base(routedEvent)
+		{
+			Model = model;
+			Index = index;
+		}
+
+		public ContextPanelListButtonModel Model { get; }
+
+		public int Index { get; }
+	}
+
+	/// <summary>
+	/// Drop-down of a ContextPanelListButtonModel. Choosing an entry raises ButtonListSelChanged,
+	/// moving the mouse over an entry raises ButtonListHighlightChanged; both bubble up to the
+	/// window, which hands them to the host.
+	/// </summary>
+	public class ContextPanelButtonList : ComboBox
+	{
+		public static readonly RoutedEvent ButtonListHighlightChangedEvent =
+			EventManager.RegisterRoutedEvent("ButtonListHighlightChanged", RoutingStrategy.Bubble, typeof(RoutedEventHandler), typeof(ContextPanelButtonList));
+
+		public static readonly RoutedEvent ButtonListSelChangedEvent =
+			EventManager.RegisterRoutedEvent("ButtonListSelChanged", RoutingStrategy.Bubble, typeof(RoutedEventHandler), typeof(ContextPanelButtonList));
+
+		public ContextPanelButtonList()
+		{
+			DisplayMemberPath = "Header";
+			SetBinding(ItemsSourceProperty, new Binding("Items"));
+			SetBinding(SelectedIndexProperty, new Binding("SelectedIndex") { Mode = BindingMode.TwoWay });
+		}
+
+		protected override void OnSelectionChanged(SelectionChangedEventArgs e)
+		{
+			base.OnSelectionChanged(e);
+			RaiseEvent(new ContextPanelButtonListEventArgs(ButtonListSelChangedEvent, DataContext as ContextPanelListButtonModel, SelectedIndex));
+		}
+
+		protected override DependencyObject GetContainerForItemOverride()
+		{
+			var container = (ComboBoxItem)base.GetContainerForItemOverride();
+			container.MouseEnter += Item_MouseEnter;
+			return container;
+		}
+
+		private void Item_MouseEnter(object sender, System.Windows.Input.MouseEventArgs e)
+		{
+			var container = sender as ComboBoxItem;
+			if (container != null)
+			{
+				int index = ItemContainerGenerator.IndexFromContainer(container);
+				RaiseEvent(new ContextPanelButtonListEventArgs(ButtonListHighlightChangedEvent, DataContext as ContextPanelListButtonModel, index));
+			}
+		}
+	}
+}
