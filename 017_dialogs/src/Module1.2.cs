@@ -1084,6 +1084,6 @@ unsafe static partial class Module1
     {
         // The pointer is reinterpreted unchanged, so its first 8 bytes must hold the quick panel's
         // GCHandle.
-        FreeQuickPanelHandle( (QuickPanelHandle*)handler );
+        FreeQuickPanelHandle( (QuickPanelModelRoot*)handler );
     }
 }

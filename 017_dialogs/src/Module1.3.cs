@@ -1070,43 +1070,43 @@ internal partial class Module1
 
     /// <summary>
     /// This builds a combined set of interface-mode flags from the document mode bits. Each bit
-    /// that is set ORs in one fixed mode flag, and an input of zero yields just the starting value.
+    /// that is set ORs in its own mode flag, and an input of zero yields just the starting value.
     /// </summary>
     internal static DocumentModeEnum MapDocModeToDocumentMode(DocMode mode)
     {
-        DocumentModeEnum documentModeEnum = DocumentModeEnum.Braverio;
+        DocumentModeEnum documentModeEnum = DocumentModeEnum.NoFuncLimit;
         DocumentModeEnum num;
         // When the 3D bit is clear, the result starts as the plain starting value. When it is set,
-        // Kpane is added as well.
+        // Trial is added as well.
         if ((mode & DocMode.m3d) == 0)
         {
             num = documentModeEnum;
         }
         else
         {
-            DocumentModeEnum documentModeEnum2 = DocumentModeEnum.Kpane;
+            DocumentModeEnum documentModeEnum2 = DocumentModeEnum.Trial;
             num = documentModeEnum | documentModeEnum2;
         }
         documentModeEnum = num;
         if ((mode & DocMode.mDetail) != 0)
         {
-            documentModeEnum |= DocumentModeEnum.Spc;
+            documentModeEnum |= DocumentModeEnum.Demo;
         }
         if ((mode & DocMode.mSpecification) != 0)
         {
-            documentModeEnum |= DocumentModeEnum.Braverio;
+            documentModeEnum |= DocumentModeEnum.Sketch;
         }
         if ((mode & DocMode.mDrawing) != 0)
         {
-            documentModeEnum |= DocumentModeEnum.Lmb;
+            documentModeEnum |= DocumentModeEnum.DocInDoc;
         }
         if ((mode & DocMode.mPart) != 0)
         {
-            documentModeEnum |= DocumentModeEnum.Draw;
+            documentModeEnum |= DocumentModeEnum.FuncLimit;
         }
         if ((mode & DocMode.mAssembly) != 0)
         {
-            documentModeEnum |= DocumentModeEnum.Fragment;
+            documentModeEnum |= DocumentModeEnum.DocTemplate;
         }
         return documentModeEnum;
     }

@@ -1,8 +1,5 @@
 using boost;
-using boost.algorithm;
 using boost.optional_detail;
-using boost.range_detail;
-using cmd;
 using dialogs;
 using NativeLayouts;
 using System;

@@ -324,37 +324,37 @@ internal partial class Module1 {
         if (value != null) {
             // The anchor stays moveDefaultPoint for any code outside 0 to 8. It also stays the
             // default for 8 when the model has no ninth apex.
-            ParameterBasePoint.BasePointAnchorEnum basePointAnchor = ParameterBasePoint.BasePointAnchorEnum.moveDefaultPoint;
+            GuiElements.Panels.Model.ParamBasePointModel.BasePointAnchorEnum basePointAnchor = GuiElements.Panels.Model.ParamBasePointModel.BasePointAnchorEnum.Undefined;
             // Native codes 0 to 7 run through the lower, middle and upper rows, each left to
             // right, with the centre skipped. Code 8 is the corridor middle.
             switch (*(int *)value) {
             case 0:
-                basePointAnchor = ParameterBasePoint.BasePointAnchorEnum.basePoint_asLowerLeftCorner;
+                basePointAnchor = (GuiElements.Panels.Model.ParamBasePointModel.BasePointAnchorEnum.Bottom | GuiElements.Panels.Model.ParamBasePointModel.BasePointAnchorEnum.Left);
                 break;
             case 1:
-                basePointAnchor = ParameterBasePoint.BasePointAnchorEnum.basePoint_asLowerMiddlePoint;
+                basePointAnchor = GuiElements.Panels.Model.ParamBasePointModel.BasePointAnchorEnum.Bottom;
                 break;
             case 2:
-                basePointAnchor = ParameterBasePoint.BasePointAnchorEnum.basePoint_asLowerRightCorner;
+                basePointAnchor = (GuiElements.Panels.Model.ParamBasePointModel.BasePointAnchorEnum.Bottom | GuiElements.Panels.Model.ParamBasePointModel.BasePointAnchorEnum.Right);
                 break;
             case 3:
-                basePointAnchor = ParameterBasePoint.BasePointAnchorEnum.basePoint_asMiddleLeftPoint;
+                basePointAnchor = GuiElements.Panels.Model.ParamBasePointModel.BasePointAnchorEnum.Left;
                 break;
             case 4:
-                basePointAnchor = ParameterBasePoint.BasePointAnchorEnum.basePoint_asMiddleRightPoint;
+                basePointAnchor = GuiElements.Panels.Model.ParamBasePointModel.BasePointAnchorEnum.Right;
                 break;
             case 5:
-                basePointAnchor = ParameterBasePoint.BasePointAnchorEnum.basePoint_asUpperLeftCorner;
+                basePointAnchor = (GuiElements.Panels.Model.ParamBasePointModel.BasePointAnchorEnum.Top | GuiElements.Panels.Model.ParamBasePointModel.BasePointAnchorEnum.Left);
                 break;
             case 6:
-                basePointAnchor = ParameterBasePoint.BasePointAnchorEnum.basePoint_asUpperMiddlePoint;
+                basePointAnchor = GuiElements.Panels.Model.ParamBasePointModel.BasePointAnchorEnum.Top;
                 break;
             case 7:
-                basePointAnchor = ParameterBasePoint.BasePointAnchorEnum.basePoint_asUpperRightCorner;
+                basePointAnchor = (GuiElements.Panels.Model.ParamBasePointModel.BasePointAnchorEnum.Top | GuiElements.Panels.Model.ParamBasePointModel.BasePointAnchorEnum.Right);
                 break;
             case 8:
                 // Code 8 is accepted only when NinthApex is set on the model.
-                basePointAnchor = (((GuiElements.Panels.Model.ParamBasePointModel)Module1.bpnk((ParameterControlModel*)a)).NinthApex ? ParameterBasePoint.BasePointAnchorEnum.basePoint_asCorridorMiddle : basePointAnchor);
+                basePointAnchor = (((GuiElements.Panels.Model.ParamBasePointModel)Module1.bpnk((ParameterControlModel*)a)).NinthApex ? GuiElements.Panels.Model.ParamBasePointModel.BasePointAnchorEnum.Centre : basePointAnchor);
                 break;
             }
             ((GuiElements.Panels.Model.ParamBasePointModel)Module1.bpnk((ParameterControlModel*)a)).BasePointAnchor = basePointAnchor;
@@ -365,16 +365,16 @@ internal partial class Module1 {
         if (value != null) {
             // This is the reverse of the mapping in SetBasePointAnchor. Any anchor outside the
             // nine listed ones leaves the caller's integer unchanged.
-            ParameterBasePoint.BasePointAnchorEnum basePointAnchor = ((GuiElements.Panels.Model.ParamBasePointModel)Module1.bpnk((ParameterControlModel*)a)).BasePointAnchor;
-            if (basePointAnchor != ParameterBasePoint.BasePointAnchorEnum.basePoint_asLowerLeftCorner) {
-                if (basePointAnchor != ParameterBasePoint.BasePointAnchorEnum.basePoint_asLowerMiddlePoint) {
-                    if (basePointAnchor != ParameterBasePoint.BasePointAnchorEnum.basePoint_asLowerRightCorner) {
-                        if (basePointAnchor != ParameterBasePoint.BasePointAnchorEnum.basePoint_asMiddleLeftPoint) {
-                            if (basePointAnchor != ParameterBasePoint.BasePointAnchorEnum.basePoint_asMiddleRightPoint) {
-                                if (basePointAnchor != ParameterBasePoint.BasePointAnchorEnum.basePoint_asUpperLeftCorner) {
-                                    if (basePointAnchor != ParameterBasePoint.BasePointAnchorEnum.basePoint_asUpperMiddlePoint) {
-                                        if (basePointAnchor != ParameterBasePoint.BasePointAnchorEnum.basePoint_asUpperRightCorner) {
-                                            if (basePointAnchor == ParameterBasePoint.BasePointAnchorEnum.basePoint_asCorridorMiddle) {
+            GuiElements.Panels.Model.ParamBasePointModel.BasePointAnchorEnum basePointAnchor = ((GuiElements.Panels.Model.ParamBasePointModel)Module1.bpnk((ParameterControlModel*)a)).BasePointAnchor;
+            if (basePointAnchor != (GuiElements.Panels.Model.ParamBasePointModel.BasePointAnchorEnum.Bottom | GuiElements.Panels.Model.ParamBasePointModel.BasePointAnchorEnum.Left)) {
+                if (basePointAnchor != GuiElements.Panels.Model.ParamBasePointModel.BasePointAnchorEnum.Bottom) {
+                    if (basePointAnchor != (GuiElements.Panels.Model.ParamBasePointModel.BasePointAnchorEnum.Bottom | GuiElements.Panels.Model.ParamBasePointModel.BasePointAnchorEnum.Right)) {
+                        if (basePointAnchor != GuiElements.Panels.Model.ParamBasePointModel.BasePointAnchorEnum.Left) {
+                            if (basePointAnchor != GuiElements.Panels.Model.ParamBasePointModel.BasePointAnchorEnum.Right) {
+                                if (basePointAnchor != (GuiElements.Panels.Model.ParamBasePointModel.BasePointAnchorEnum.Top | GuiElements.Panels.Model.ParamBasePointModel.BasePointAnchorEnum.Left)) {
+                                    if (basePointAnchor != GuiElements.Panels.Model.ParamBasePointModel.BasePointAnchorEnum.Top) {
+                                        if (basePointAnchor != (GuiElements.Panels.Model.ParamBasePointModel.BasePointAnchorEnum.Top | GuiElements.Panels.Model.ParamBasePointModel.BasePointAnchorEnum.Right)) {
+                                            if (basePointAnchor == GuiElements.Panels.Model.ParamBasePointModel.BasePointAnchorEnum.Centre) {
                                                 *(int *)value = 8;
                                             }
                                         } else {
@@ -401,6 +401,7 @@ internal partial class Module1 {
             } else {
                 *(int *)value = 0;
             }
+            return true;
         }
         return false;
     }

@@ -1042,6 +1042,6 @@ internal partial class Module1
 
 	internal static unsafe void ReleaseDocumentsTreeHandle(NodeCache* handle)
 	{
-		FreeLibraryBasementModelHandle((LibraryBasementHandle*)handle);
+		FreeLibraryBasementModelHandle((LibraryBasementModelHandle*)handle);
 	}
 }

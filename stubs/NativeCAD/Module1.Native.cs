@@ -204,8 +204,4 @@ internal unsafe partial class Module1
 	internal static void UpdateRecentFiles(CRecentFileList* list) { }
 	internal static void ShowLicenseMessageCore(LicenseMessageParams* p) => NativeHost.LicenseMessages.Add((IntPtr)p);
 	internal static string MsgGet(uint id) => NativeHost.MsgGet(id);
-
-	// Win32 SendMessage/PostMessage to the host's main frame window.
-	internal static long SendMessage(uint msg, ulong wParam, long lParam, int flags) => NativeHost.Send(msg, wParam, lParam);
-	internal static void PostMessage(uint msg, ulong wParam, long lParam, int flags) => NativeHost.Post(msg, wParam, lParam);
 }

@@ -26,6 +26,8 @@ namespace NativeCAD
 		public static readonly List<Message> Handled = new List<Message>();
 		public static readonly Dictionary<uint, string> Strings = new Dictionary<uint, string>();
 		public static readonly Dictionary<int, string> StyleNames = new Dictionary<int, string>();
+		/// <summary>The host actions that the bridge asked for, by name, in order.</summary>
+		public static readonly List<string> Calls = new List<string>();
 		public static readonly List<IntPtr> LicenseMessages = new List<IntPtr>();
 		public static readonly HashSet<IntPtr> AttachedFrames = new HashSet<IntPtr>();
 		public static int ActiveLayoutManager;

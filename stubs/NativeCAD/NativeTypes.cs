@@ -64,7 +64,6 @@ public unsafe struct ContextMenuHandle { public IntPtr slot; }
 public unsafe struct ContextMenuModelImpl { public IntPtr slot; }
 public unsafe struct ContextPanelHandle { public IntPtr slot; }
 public unsafe struct ControlDescription { public IntPtr slot; }
-public unsafe struct ControlStyleService { public IntPtr slot; }
 public unsafe struct ConverterExportEventsSlot { public IntPtr slot; }
 public unsafe struct ConverterExportSlot { public IntPtr slot; }
 public unsafe struct ConverterImportDlgWPF { public IntPtr slot; }
@@ -118,7 +117,6 @@ public unsafe struct EnumeratingObjectsPanelModelImpl { public IntPtr slot; }
 public unsafe struct ExRoot { public IntPtr slot; }
 public unsafe struct ExplorerTreeItemHandle { public IntPtr slot; }
 public unsafe struct ExplorerTreeItemModelRoot { public IntPtr slot; }
-public unsafe struct ExpressionDlgWPF { public IntPtr slot; }
 public unsafe struct ExtSelObjPtr { public IntPtr slot; }
 public unsafe struct ExtendedSelectionDialogHandleSlot { public IntPtr slot; }
 public unsafe struct ExtendedSelectionDlgHandleSlot { public IntPtr slot; }
@@ -174,7 +172,6 @@ public unsafe struct InsertComponentDlgHandleSlot { public IntPtr slot; }
 public unsafe struct InsertVarRefDialogHandleSlot { public IntPtr slot; }
 public unsafe struct InsertVarRefDlgHandleSlot { public IntPtr slot; }
 public unsafe struct IntAllocator { public IntPtr slot; }
-public unsafe struct ItVarParamLinker { public IntPtr slot; }
 public unsafe struct KeyboardShortcutsDlgHandleSlot { public IntPtr slot; }
 public unsafe struct LargeEntry { public IntPtr slot; }
 public unsafe struct LargeEntryAllocator { public IntPtr slot; }
@@ -545,6 +542,28 @@ namespace NativeLayouts
 	public unsafe struct nh { public IntPtr slot; }
 }
 
+namespace UI
+{
+	public unsafe struct CommandParams { public IntPtr slot; }
+}
+
+namespace boost
+{
+	public unsafe struct BoostAflNode { public IntPtr slot; }
+	public unsafe struct BoostEntry { public IntPtr slot; }
+	public unsafe struct EmptyPolicy { public IntPtr slot; }
+}
+
+namespace boost.iterators
+{
+	public unsafe struct abt { public IntPtr slot; }
+}
+
+namespace boost.optional_detail
+{
+	public unsafe struct OptionalDetailNode { public IntPtr slot; }
+}
+
 namespace dialogs
 {
 	public unsafe struct BaseDialogParam { public IntPtr slot; }
@@ -559,6 +578,13 @@ namespace dialogs
 	public unsafe struct WhatsWrongDlgWPF { public IntPtr slot; }
 }
 
-namespace msclr.interop
+namespace msclr.interop.details
 {
+	public unsafe struct NativeHandleHolder { public IntPtr slot; }
+}
+
+namespace uiValidation
+{
+	public unsafe struct IFactory { public IntPtr slot; }
+	public unsafe struct IValidator { public IntPtr slot; }
 }

@@ -1,5 +1,4 @@
 using System.Windows;
-using aided;
 
 namespace dialogs {
     partial class AppLibrariesDialogEventsHandler {

@@ -1,8 +1,5 @@
-using cli;
 using GuiElements.Commands;
 using GuiUtils;
-using GuiWindow;
-using UI_App;
 
 namespace dialogs
 {
@@ -11,7 +8,7 @@ namespace dialogs
 	/// </summary>
 	internal class ContentDialogEventsHandler
 	{
-		ContentDlgWPF.ContentDlgWPF owner_;
+		unsafe ContentDlgWPF* owner_;
 		public ContentDialogEventsHandler()
 		{
 		}
@@ -20,9 +17,9 @@ namespace dialogs
 		/// Only the command's WParam reaches the content dialog; other fields of the command are
 		/// not passed on.
 		/// </summary>
-		private void CommandExecuted(CommandParams cmd)
+		private unsafe void CommandExecuted(CommandParams cmd)
 		{
-			owner_.DoCommand(cmd.WParam);
+			owner_->DoCommand(cmd.WParam);
 		}
 	};
 

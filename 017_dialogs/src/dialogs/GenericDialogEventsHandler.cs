@@ -1,8 +1,6 @@
 using System.Windows.Controls;
-using cli;
 using GuiElements.Commands;
 using GuiUtils;
-using GuiWindow;
 
 namespace dialogs
 {

@@ -1,8 +1,6 @@
 using System.Windows.Controls;
-using cli;
 using GuiElements.Commands;
 using GuiUtils;
-using GuiWindow;
 
 namespace dialogs
 {
@@ -11,7 +9,7 @@ namespace dialogs
 	/// </summary>
 	internal class IgesExportDialogEventsHandler
 	{
-		IgesExportDlgWPF.IgesExportDlgWPF owner_;
+		unsafe IgesExportDlgWPF* owner_;
 
 		public IgesExportDialogEventsHandler()
 		{}

@@ -1,14 +1,12 @@
 using System.Windows.Controls;
-using cli;
 using GuiElements.Commands;
 using GuiUtils;
-using GuiWindow;
 
 namespace dialogs
 {
 	internal class MCCParamsDlgEventsHandler
 	{
-		MCCParamsDlgWPF.MCCParamsDlgWPF owner_;
+		unsafe MCCParamsDlgWPF* owner_;
 
 		/// <summary>
 		/// Button handlers for the MCC parameters dialog; none acts on its owner yet.

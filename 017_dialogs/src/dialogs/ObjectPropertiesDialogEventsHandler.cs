@@ -1,14 +1,12 @@
 using System.Windows.Controls;
-using cli;
 using GuiElements.Commands;
 using GuiUtils;
-using GuiWindow;
 
 namespace dialogs
 {
 	internal class ObjectPropertiesDialogEventsHandler
 	{
-		ObjectPropertiesDlgWPF.ObjectPropertiesDlgWPF owner_;
+		unsafe ObjectPropertiesDlgWPF* owner_;
 		public ObjectPropertiesDialogEventsHandler()
 		{
 		}
@@ -16,16 +14,16 @@ namespace dialogs
 		/// <summary>
 		/// Forwards the click to the properties dialog, which opens the density handbook.
 		/// </summary>
-		private void DensityHandbookButtonClick()
+		private unsafe void DensityHandbookButtonClick()
 		{
-			owner_.DoDensityHandbook();
+			owner_->DoDensityHandbook();
 		}
 		/// <summary>
 		/// Forwards the click to the properties dialog's MiS handbook.
 		/// </summary>
-		private void MiSHandbookButtonClick()
+		private unsafe void MiSHandbookButtonClick()
 		{
-			owner_.DoMiSHandbook();
+			owner_->DoMiSHandbook();
 		}
 	};
 

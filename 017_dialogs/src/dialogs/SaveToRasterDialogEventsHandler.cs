@@ -1,14 +1,12 @@
 using System.Windows.Controls;
-using cli;
 using GuiElements.Commands;
 using GuiUtils;
-using GuiWindow;
 
 namespace dialogs
 {
 	internal class SaveToRasterDialogEventsHandler
 	{
-		SaveToRasterDlgWPF.SaveToRasterDlgWPF owner_;
+		unsafe SaveToRasterDlgWPF* owner_;
 
 
 		/// <summary>
