@@ -127,7 +127,7 @@ namespace Welletec.ContentServer
             {
                 server.Start();
                 Console.WriteLine("Content server on " + prefix + " serving " + root);
-                // Runs until stdin closes or the process is stopped.
+                // Runs until a line (Enter) is read; with stdin closed, until the process is stopped.
                 if (Console.In.ReadLine() == null)
                     System.Threading.Thread.Sleep(System.Threading.Timeout.Infinite);
             }

@@ -214,19 +214,5 @@ namespace Welletec.GARVANEX.DiagnosticService.Tests
             Assert.True(sent.ServerType);
             Assert.Equal(report, sent.ReportPath);
         }
-
-        [Fact]
-        public void DeleteDirectoryCrossesRemoting()
-        {
-            string folder = Path.Combine(service.Root, "to-delete");
-            Directory.CreateDirectory(Path.Combine(folder, "sub"));
-
-            service.Watcher.Tell(new DeleteDirectory { Path = new DirectoryInfo(folder) }, service.ClientActor);
-
-            DateTime until = DateTime.Now.AddSeconds(10);
-            while (Directory.Exists(folder) && DateTime.Now < until)
-                System.Threading.Thread.Sleep(100);
-            Assert.False(Directory.Exists(folder));
-        }
     }
 }

@@ -74,7 +74,10 @@ namespace Welletec.HelpCall.Tests
             Directory.CreateDirectory(page);
             File.WriteAllText(Path.Combine(page, "index.html"), "<h1>kStudy</h1>");
             string pidFile = Path.Combine(_dir, "server.pid");
-            string savedServer = File.Exists(ServerPath) ? File.ReadAllText(ServerPath) : null;
+            // An installed server (a program, or a link to one) is moved aside, not read as text.
+            string savedServer = ServerPath + ".saved";
+            if (File.Exists(ServerPath))
+                File.Move(ServerPath, savedServer, true);
             File.WriteAllText(ServerPath, $"#!/bin/sh\necho $$ > \"{pidFile}\"\nWELLETEC_HELP_ROOT=\"{_dir}/help\" exec dotnet \"{Path.Combine(AppContext.BaseDirectory, "Welletec.HelpServer.dll")}\" \"$@\"\n");
             File.SetUnixFileMode(ServerPath, (UnixFileMode)0b111_101_101);
             try
@@ -94,10 +97,9 @@ namespace Welletec.HelpCall.Tests
             {
                 if (File.Exists(pidFile))
                     Process.GetProcessById(int.Parse(File.ReadAllText(pidFile))).Kill();
-                if (savedServer == null)
-                    File.Delete(ServerPath);
-                else
-                    File.WriteAllText(ServerPath, savedServer);
+                File.Delete(ServerPath);
+                if (File.Exists(savedServer))
+                    File.Move(savedServer, ServerPath);
             }
         }
     }

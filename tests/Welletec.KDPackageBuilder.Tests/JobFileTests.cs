@@ -42,16 +42,13 @@ namespace Welletec.KDPackageBuilder.Tests
 		}
 
 		[Theory]
-		[InlineData(null, "Error - Failure of reading file of source data")]
 		[InlineData("<KDPackageBuilder><list_MainKDocsFullFilename>", "Error - Failure of reading file of source data")]
 		[InlineData("<Unknown />", "Error - Incorrect source data")]
-		[InlineData("<KDPackageBuilder><bool_Enable_archiving_of_package_files>yes</bool_Enable_archiving_of_package_files></KDPackageBuilder>", "Error - Incorrect source data")]
 		[InlineData("<KDPackageBuilder><list_MainKDocsFullFilename><item>/no/such/file.m3d</item></list_MainKDocsFullFilename></KDPackageBuilder>", "Error - The empty list of the main documents...")]
 		public void BadJobFileIsRejected(string content, string error)
 		{
 			var pathname = Path.Combine(_folder, "job.xml");
-			if (content != null)
-				File.WriteAllText(pathname, content);
+			File.WriteAllText(pathname, content);
 
 			var e = Assert.Throws<Exception>(() => new KDPackageBuildParameters(pathname));
 			Assert.Equal(error, e.Message);

@@ -23,10 +23,6 @@ namespace KDPackageBuilder_MainApp
 
 		public static readonly RoutedUICommand SaveBuilderJobData = new RoutedUICommand(nameof(SaveBuilderJobData), nameof(SaveBuilderJobData), typeof(Commands));
 
-		/// <summary>
-		/// Shows the debug items of the help menu; no control carries it, so it has a key gesture (Ctrl+Shift+D).
-		/// </summary>
-		public static readonly RoutedUICommand EnableDebugMenu = new RoutedUICommand(nameof(EnableDebugMenu), nameof(EnableDebugMenu), typeof(Commands),
-			new InputGestureCollection { new KeyGesture(Key.D, ModifierKeys.Control | ModifierKeys.Shift) });
+		public static readonly RoutedUICommand EnableDebugMenu = new RoutedUICommand(nameof(EnableDebugMenu), nameof(EnableDebugMenu), typeof(Commands));
 	}
 }
