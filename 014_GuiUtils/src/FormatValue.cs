@@ -41,6 +41,16 @@ namespace GuiUtils
             return double.TryParse(text, NumberStyles.Float, CultureInfo.CurrentCulture, out var value) ? value : double.NaN;
         }
 
+        /// <summary>
+        /// Parses a number written with either decimal separator into value (NaN when the text is not
+        /// one); returns whether it was one.
+        /// </summary>
+        public static bool ConvertToDouble(this string text, out double value)
+        {
+            value = text.ConvertToDouble();
+            return !double.IsNaN(value);
+        }
+
         public static string ConvertToString(this double value)
         {
             return FormatDouble(value, false);

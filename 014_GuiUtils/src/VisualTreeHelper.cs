@@ -139,7 +139,7 @@ namespace GuiUtils
         /// Walks from the element (included) up through its ancestors, or down through its
         /// descendants, and returns the first element meeting the condition.
         /// </summary>
-        public static UIElement FindWithCondition(UIElement element, bool up, Func<UIElement, bool> condition)
+        public static UIElement FindWithCondition(this UIElement element, bool up, Func<UIElement, bool> condition)
         {
             if (element == null)
                 return null;
@@ -170,7 +170,7 @@ namespace GuiUtils
         /// Applies the templates of the element and of its descendants down to the given depth, so
         /// that template parts exist before the element has been shown.
         /// </summary>
-        public static void ForceVisualTreeInDepth(DependencyObject d, int depth)
+        public static void ForceVisualTreeInDepth(this DependencyObject d, int depth)
         {
             if (d == null || depth < 0)
                 return;

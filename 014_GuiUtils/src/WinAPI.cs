@@ -121,28 +121,30 @@ namespace GuiUtils
         [StructLayout(LayoutKind.Sequential)]
         public struct RECT
         {
-            public int Left;
-            public int Top;
-            public int Right;
-            public int Bottom;
+            public int left;
+            public int top;
+            public int right;
+            public int bottom;
 
             public RECT(int left, int top, int right, int bottom)
             {
-                Left = left;
-                Top = top;
-                Right = right;
-                Bottom = bottom;
+                this.left = left;
+                this.top = top;
+                this.right = right;
+                this.bottom = bottom;
             }
 
             public static readonly RECT Empty = new RECT();
 
-            public int Width => Right - Left;
-            public int Height => Bottom - Top;
+            public bool IsEmpty => this == Empty;
 
-            public static bool operator ==(RECT a, RECT b) => a.Left == b.Left && a.Top == b.Top && a.Right == b.Right && a.Bottom == b.Bottom;
+            public int Width => right - left;
+            public int Height => bottom - top;
+
+            public static bool operator ==(RECT a, RECT b) => a.left == b.left && a.top == b.top && a.right == b.right && a.bottom == b.bottom;
             public static bool operator !=(RECT a, RECT b) => !(a == b);
             public override bool Equals(object obj) => obj is RECT r && r == this;
-            public override int GetHashCode() => (Left, Top, Right, Bottom).GetHashCode();
+            public override int GetHashCode() => (left, top, right, bottom).GetHashCode();
         }
 
         [StructLayout(LayoutKind.Sequential)]

@@ -488,7 +488,7 @@ namespace GuiMainWindow
         {
             if (FeedbackDrag.RoamingWindow != null)
             {
-                if (FeedbackDrag.RoamingWindow.Content.DataContext is ExplorerTreeItemModel treeItem)
+                if (((FrameworkElement)FeedbackDrag.RoamingWindow.Content).DataContext is ExplorerTreeItemModel treeItem)
                 {
                     if (FeedbackDrag.RoamingWindow.WindowLayoutManager.Id == _layoutManager.Id)
                     {
@@ -533,7 +533,7 @@ namespace GuiMainWindow
                 {
                     if (IsWorkAreaUnderCursor(cursorScreenCoordinates))
                     {
-                        if (FeedbackDrag.RoamingWindow.Content.DataContext is ExplorerTreeItemModel treeItem)
+                        if (((FrameworkElement)FeedbackDrag.RoamingWindow.Content).DataContext is ExplorerTreeItemModel treeItem)
                         {
                             // The roaming window is closed before the drop is reported. The tree
                             // item keeps its last valid permission, which decides whether the drop

@@ -738,9 +738,9 @@ internal partial class Module1
 		{
 			GuiElements.Dialogs.DialogBuilder dialogBuilder = new GuiElements.Dialogs.DialogBuilder();
 			dialogBuilder.SetContent(recentMissingDlg);
-			dialogBuilder.SetCaption(MsgGet(1202u), sizeMaximized: true);
+			dialogBuilder.SetCaption(MsgGet(1202u), true);
 			// The positive button is explicitly not the default button.
-			dialogBuilder.SetPositiveButton(MsgGet(1521u), sizeMaximized: true, isDefault: false);
+			dialogBuilder.SetPositiveButton(MsgGet(1521u), isDefault: false);
 			dialogBuilder.SetCancelButton(MsgGet(1503u), false, true);
 			dialogBuilder.SetHelpButton(helpId);
 			IntPtr parent2 = (IntPtr)(void*)parent;

@@ -434,7 +434,7 @@ internal partial class Module1 {
     internal static unsafe bool GetCheckBoxValue(ParameterCheckBox* a, void* value) {
         if (value != null) {
             GuiElements.Panels.Model.ParameterCheckBoxModel parameterCheckBoxModel = (GuiElements.Panels.Model.ParameterCheckBoxModel)Module1.bpnk((ParameterControlModel*)a);
-            *(bool*)value = parameterCheckBoxModel.Value;
+            *(bool*)value = parameterCheckBoxModel.Value == true;
             return true;
         }
         return false;

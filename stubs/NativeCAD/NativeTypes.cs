@@ -302,6 +302,7 @@ public unsafe struct ParameterPoint { public IntPtr slot; }
 public unsafe struct ParameterPoint3D { public IntPtr slot; }
 public unsafe struct ParameterSelector { public IntPtr slot; }
 public unsafe struct ParameterSpin { public IntPtr slot; }
+public unsafe struct ParamNumericFieldModel { public IntPtr slot; }
 public unsafe struct ParameterTextBoxHandle { public IntPtr slot; }
 public unsafe struct ParameterTolerance { public IntPtr slot; }
 public unsafe struct PixelInfo { public IntPtr slot; }

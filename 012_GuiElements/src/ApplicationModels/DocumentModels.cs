@@ -6,7 +6,17 @@ namespace GuiElements.ApplicationModels
         StartPage,
         Document,
         Preview,
-        UICustomizing
+        UICustomizing,
+
+        // Names the main window (015) gives the same modes.
+        Designer = StartPage,
+        MultiPurpose = Document,
+        Documents = Document,
+        Drawings = Document,
+        PolygonalModels = Document,
+        Normal = Document,
+        Runtime = Preview,
+        UiCustomizing = UICustomizing
     }
 
     public enum DocumentModeStateIconEnum

@@ -84,6 +84,12 @@ namespace GuiElements.ApplicationModels
         public bool IsCurrentPredefinedInputItem(ParameterControlModel item) => item != null && item == _current;
 
         /// <summary>
+        /// Whether the current item is an edit field, which takes the keys typed over the work area
+        /// (the main window forwards them only then).
+        /// </summary>
+        public bool CurrentAcceptsKeyboard() => _current is ParamEditFieldModel;
+
+        /// <summary>
         /// Moves to the next control of the sequence that takes part in predefined input; after the
         /// last one there is no current item.
         /// </summary>

@@ -16,7 +16,7 @@ namespace GuiElements.Common
         /// success the lock stays set and the window is left captured, so the drag code must
         /// release it; every failure path clears the lock itself.
         /// </summary>
-        public static bool Decouple(FrameworkElement undockable, string errorMessage = null)
+        public static bool Decouple(this FrameworkElement undockable, string errorMessage = null)
         {
             if (!FeedbackDrag.Lock)
             {

@@ -44,6 +44,12 @@ namespace GuiElements.ContextPanel
 
 		public static bool IsCustomizingMode => ContextPanelModel.IsCustomizingMode;
 
+		/// <summary>
+		/// Set by a control of the panel while it shows a modal dialog (the style dialog), and
+		/// cleared when the dialog closes.
+		/// </summary>
+		public bool Lock { get; set; }
+
 		private ContextPanelModel Model => DataContext as ContextPanelModel;
 
 		/// <summary>

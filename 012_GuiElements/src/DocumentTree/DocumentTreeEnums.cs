@@ -98,7 +98,14 @@ namespace GuiElements.DocumentTree
 		Expected,
 		Forbidden,
 		After,
-		Into
+		Into,
+		// A node dragged from a tree over the work area (set by the main window, 015); above
+		// Forbidden, so it is kept as the latest valid permission.
+		Control,
+
+		// Names the main window (015) gives the same permissions.
+		NotDefined = Undefined,
+		OutofWorkarea = Forbidden
 	}
 
 	public enum EditModeEnum : uint

@@ -10,7 +10,7 @@ namespace GuiElements.LayoutManager
     public class LayoutObjectRepresentative : ILayoutObject
     {
         public LayoutObjectRepresentative(string layoutObjectId, string appId, LayoutParameters defaultLayoutParameters,
-            LayoutParameters customLayoutParameters, bool isAvailable, object[] extendedData)
+            LayoutParameters customLayoutParameters, bool isAvailable = true, object[] extendedData = null)
         {
             LayoutObjectID = layoutObjectId;
             AppId = appId;

@@ -37,7 +37,7 @@ namespace GuiElements.ToolBarTray
 		private void AddCommmandsDlgContent_Loaded(object sender, RoutedEventArgs e)
 		{
 			// A fresh tray model is built from the ID, and every set and segment in it is scanned.
-			ToolBarTrayModel model = GuiResources.ResourcesManager.CreateToolBarTrayModel(null, _toolBarTrayModelID, null);
+			ToolBarTrayModel model = GuiResources.ResourcesManager.CreateToolBarTrayModel(_toolBarTrayModelID, null);
 
 			List<ToolBarSplitCommandModel> selectedCommands = new List<ToolBarSplitCommandModel>();
 

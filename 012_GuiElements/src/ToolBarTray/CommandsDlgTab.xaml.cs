@@ -137,12 +137,12 @@ namespace GuiElements.ToolBarTray
             _redoButton.DataContext = redoButtonModel;
             _basementSwitchButton.DataContext = basementButtonModel;
 
-            _exitButton.SetValue(GuiElements.Commands.Property.CommandProperty, new WpfCommandParams((uint)GuiElements.ApplicationCommands.GuiCommands.EscapeCustomizationMenuCmd, 0, "")
+            _exitButton.SetValue(GuiElements.Property.CommandProperty, new WpfCommandParams((uint)GuiElements.ApplicationCommands.GuiCommands.EscapeCustomizationMenuCmd, 0, "")
             {
                 SParam = GuiElements.ApplicationCommands.UILayerCommands.CMUN_UI_CUSTOMIZATION
             });
 
-            _saveButton.SetValue(GuiElements.Commands.Property.CommandProperty, new WpfCommandParams((uint)GuiElements.ApplicationCommands.GuiCommands.ApplyCustomizationMenuCmd, 0, "")
+            _saveButton.SetValue(GuiElements.Property.CommandProperty, new WpfCommandParams((uint)GuiElements.ApplicationCommands.GuiCommands.ApplyCustomizationMenuCmd, 0, "")
             {
                 SParam = GuiElements.ApplicationCommands.UILayerCommands.CMUN_UI_CUSTOMIZATION
             });

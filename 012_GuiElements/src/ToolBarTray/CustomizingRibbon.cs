@@ -200,7 +200,7 @@ namespace GuiElements.ToolBarTray
 
 			var header = Localization.Provider.Utils.LocText(Properties.Resources.ToolBar_MyPanel, "Braverio");
 			var desc = new ToolBarDescription(id, header) { ColumnsCount = 1, UserToolBar = true };
-			var tb = ResourcesManager.CreateToolBarModel(desc);
+			var tb = ResourcesManager.CreateToolBarModel(desc, -1);
 			if (tb != null)
 			{
 				layoutManager.SetIsDirty();

@@ -138,7 +138,7 @@ namespace GuiElements.ToolBarTray
 			if (tbTray.SortingEnabled)
 			{
 				var setIDs = new List<string>();
-				foreach (var item in selectorModel.Items)
+				foreach (var item in selectorModel.Items.OfType<CustomizingSetSelectorButtonModel>())
 					setIDs.Add(item.SetId);
 
 				ResourcesManager.Customizing_ToolBarSetSorting(tbTray.Id, false, false);
@@ -293,7 +293,7 @@ namespace GuiElements.ToolBarTray
 								if (tbTray.SortingEnabled)
 								{
 									var setIDs = new List<string>();
-									foreach (var item in selector.Items)
+									foreach (var item in selector.Items.OfType<CustomizingSetSelectorButtonModel>())
 										setIDs.Add(item.SetId);
 
 									ResourcesManager.Customizing_ToolBarSetSorting(tbTray.Id, false, false);
@@ -323,7 +323,7 @@ namespace GuiElements.ToolBarTray
 							op.AddUndo();
 
 							var setIDs = new List<string>();
-							foreach (var item in selector.Items)
+							foreach (var item in selector.Items.OfType<CustomizingSetSelectorButtonModel>())
 								setIDs.Add(item.SetId);
 
 							ResourcesManager.Customizing_ToolBarSetSorting(model.RibbonId, false, false);

@@ -293,7 +293,7 @@ namespace GuiElements.ToolBarTray
                 _header.Visibility = System.Windows.Visibility.Collapsed;
                 _headerEditor.Visibility = System.Windows.Visibility.Visible;
                 // The editor starts with the current header, fully selected.
-                _headerEditor.Text = Header;
+                _headerEditor.Text = Header as string;
                 _headerEditor.Focus();
                 _headerEditor.SelectAll();
             }

@@ -10,6 +10,7 @@ using GuiElements.ToolBarTray.Model;
 using GuiElements.UIControls;
 using GuiUtils;
 using GuiUtils.Test;
+using VisualTreeHelper = GuiUtils.VisualTreeHelper;
 
 namespace GuiElements.ToolBarTray
 {

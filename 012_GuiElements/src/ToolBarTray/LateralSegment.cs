@@ -18,6 +18,7 @@ using GuiElements.ToolBarTray.Model;
 using GuiElements.UIControls;
 using GuiElements.UICustomization;
 using GuiResources;
+using MenuItem = GuiElements.Common.Models.MenuItem;
 using GuiUtils;
 using GuiUtils.Debug;
 using GuiUtils.Test;

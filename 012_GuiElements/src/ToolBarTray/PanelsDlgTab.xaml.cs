@@ -442,14 +442,14 @@ namespace GuiElements.ToolBarTray
                 ToolBarSetDescription setDescription = ResourcesManager.ResourcesData.GetToolBarSet(selectedItem.Id);
                 foreach (string id in setDescription.Items)
                 {
-                    var model = ResourcesManager.CreateToolBarModel(ResourcesManager.ResourcesData.GetToolBar(id));
+                    var model = ResourcesManager.CreateToolBarModel(ResourcesManager.ResourcesData.GetToolBar(id), -1);
                     if (model != null)
                         newModelItems.Add(model);
                 }
             }
             else if (selectedItem is ToolBarTreeItemModel)
             {
-                var model = ResourcesManager.CreateToolBarModel(ResourcesManager.ResourcesData.GetToolBar(selectedItem.Id));
+                var model = ResourcesManager.CreateToolBarModel(ResourcesManager.ResourcesData.GetToolBar(selectedItem.Id), -1);
                 if (model != null)
                     newModelItems.Add(model);
             }

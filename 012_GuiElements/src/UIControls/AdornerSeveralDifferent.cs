@@ -48,7 +48,7 @@ namespace GuiElements.UIControls
         FontFamily fontTypeFace = Application.Current.FindResource("PrincipalFont") as FontFamily;
         // The text is localized when each render runs, so it follows the current culture.
         FormattedText formatedText = new FormattedText(
-          Localization.Provider.Utils.LocText(Resources.String_SeveralDifferent, "Braverio"),
+          Localization.Provider.Utils.LocText(GuiElements.Properties.Resources.String_SeveralDifferent, "Braverio"),
           CultureInfo.CurrentCulture, FlowDirection.LeftToRight, new Typeface(fontTypeFace.Source), (double)fontSizeObject,
           textBrush);
 

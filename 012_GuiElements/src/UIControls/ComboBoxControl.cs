@@ -127,7 +127,7 @@ namespace GuiElements.UIControls
 			if (GuiSettings.ProductInfo.IsTestMode)
 			{
 				UIElement elem = null;
-				var popup = _popup.Template.FindName("PART_Popup", _popup) as System.Windows.Controls.Primitives.Popup;
+				var popup = _popup as System.Windows.Controls.Primitives.Popup;
 
 				foreach (var popElem in GuiUtils.Test.TestUtil.EnumeratePopups(true))
 				{

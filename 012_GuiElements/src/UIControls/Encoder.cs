@@ -176,11 +176,11 @@ namespace GuiElements.UIControls
                 {
                     // _scaleBorder comes from the template. This branch assumes the template has
                     // been applied before the control can take keyboard focus.
-                    _scaleBorder.AddColoredBorderAdorner(Application.Current.Resources["InputBorderFocusedBrush"] as SolidColorBrush);
+                    GuiElements.Property.AddColoredBorderAdorner(_scaleBorder, Application.Current.Resources["InputBorderFocusedBrush"] as SolidColorBrush);
                 }
                 else
                 {
-                    _scaleBorder.RemoveAdorner(AdornerKind.ColoredBorder);
+                    GuiElements.Property.RemoveAdorner(_scaleBorder, AdornerKind.ColoredBorder);
                 }
             }
         }
@@ -467,12 +467,12 @@ namespace GuiElements.UIControls
                     {
                         _scaleBorder.Background = Brushes.Transparent;
                         _midRect.BorderBrush = Application.Current.Resources["InputBorderBrush"] as SolidColorBrush;
-                        _scaleBorder.RemoveAdorner(AdornerKind.ColoredBorder);
+                        GuiElements.Property.RemoveAdorner(_scaleBorder, AdornerKind.ColoredBorder);
 
                         /// ЕСЛИ ЦЕНТРАЛЬНЫЙ КОНТРОЛ В ФОКУСЕ ТО НАДО СОХРАНИТЬ СВЕТЯЮЩУЮСЯ ГРАНИЦУ
                         if (IsKeyboardFocused)
                         {
-                            _scaleBorder.AddColoredBorderAdorner(Application.Current.Resources["InputBorderFocusedBrush"] as SolidColorBrush);
+                            GuiElements.Property.AddColoredBorderAdorner(_scaleBorder, Application.Current.Resources["InputBorderFocusedBrush"] as SolidColorBrush);
                         }
                     }
                     else
@@ -482,8 +482,8 @@ namespace GuiElements.UIControls
 
                         // The old adorner is removed before the error adorner is added so that two
                         // coloured borders do not stack.
-                        _scaleBorder.RemoveAdorner(AdornerKind.ColoredBorder);
-                        _scaleBorder.AddColoredBorderAdorner(Application.Current.Resources["TextBoxErrorBorderBrush"] as SolidColorBrush);
+                        GuiElements.Property.RemoveAdorner(_scaleBorder, AdornerKind.ColoredBorder);
+                        GuiElements.Property.AddColoredBorderAdorner(_scaleBorder, Application.Current.Resources["TextBoxErrorBorderBrush"] as SolidColorBrush);
                     }
                 }
             }

@@ -30,6 +30,8 @@ namespace GuiElements.UIControls
 		Style,
 		Font,
 		LineStyle,
-		Group
+		Group,
+		Header,
+		Original
 	}
 }

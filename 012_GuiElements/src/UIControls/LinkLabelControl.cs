@@ -5,17 +5,14 @@ using System.Windows.Input;
 namespace GuiElements.UIControls
 {
     /// <summary>
-    /// Button drawn as a hyperlink label. Header is the link text; TwoLineText lets it wrap onto a
-    /// second line.
+    /// Button drawn as a hyperlink label. Header is the link text; TwoLineText is the template's
+    /// PART_TwoLineText block, which lets the text wrap onto a second line.
     /// </summary>
     public class LinkLabelControl : Button
     {
         public static readonly DependencyProperty HeaderProperty =
-            DependencyProperty.Register("Header", typeof(object), typeof(LinkLabelControl),
+            DependencyProperty.Register("Header", typeof(string), typeof(LinkLabelControl),
                 new FrameworkPropertyMetadata(null, (d, e) => ((LinkLabelControl)d).OnHeaderChanged(e.OldValue, e.NewValue)));
-
-        public static readonly DependencyProperty TwoLineTextProperty =
-            DependencyProperty.Register("TwoLineText", typeof(bool), typeof(LinkLabelControl), new FrameworkPropertyMetadata(false));
 
         static LinkLabelControl()
         {
@@ -27,16 +24,21 @@ namespace GuiElements.UIControls
             Cursor = Cursors.Hand;
         }
 
-        public object Header
+        public string Header
         {
-            get { return GetValue(HeaderProperty); }
+            get { return (string)GetValue(HeaderProperty); }
             set { SetValue(HeaderProperty, value); }
         }
 
-        public bool TwoLineText
+        /// <summary>
+        /// The text block of the template; null before the template is applied.
+        /// </summary>
+        internal TwoLineTextBlock TwoLineText { get; private set; }
+
+        public override void OnApplyTemplate()
         {
-            get { return (bool)GetValue(TwoLineTextProperty); }
-            set { SetValue(TwoLineTextProperty, value); }
+            base.OnApplyTemplate();
+            TwoLineText = GetTemplateChild("PART_TwoLineText") as TwoLineTextBlock;
         }
 
         private void OnHeaderChanged(object oldValue, object newValue)

@@ -46,7 +46,7 @@ namespace GuiElements.UIControls
 
             if (_commandExecuted != null)
             {
-                RemoveHandler(Common.ViewModels.Property.CommandExecutedEvent, _commandExecuted);
+                RemoveHandler(GuiElements.Property.CommandExecutedEvent, _commandExecuted);
             }
         }
 
@@ -64,7 +64,7 @@ namespace GuiElements.UIControls
             SizeChanged += MainMenuControl_SizeChanged;
 
             _commandExecuted = Menu_CommandExecuted;
-            AddHandler(Common.ViewModels.Property.CommandExecutedEvent, _commandExecuted);
+            AddHandler(GuiElements.Property.CommandExecutedEvent, _commandExecuted);
         }
 
         /// <summary>

@@ -246,26 +246,39 @@ namespace GuiElements.UIControls
             FocusCellEditingControl(e.EditingElement as ContentPresenter);
         }
 
+        /// <summary>
+        /// Reports a value that a cell's own editor changed (check box, combo list) as the grid's
+        /// new value of the cell's row and column.
+        /// </summary>
+        internal void CommitCellValue(ParamPropCellBase cell)
+        {
+            if (model == null)
+                return;
+            model.LastEditedColumn = cell.Column;
+            model.LastEditedRow = cell.Row;
+            TriggerNewValueEvent();
+        }
+
         protected virtual void TriggerNewValueEvent()
         {
-            RaiseEvent((new RoutedEventArgs(Property.CommandExecutedEvent, (new ProcessCommandParams(ProcessMessages.NEW_VALUE, model.Id, model.LastEditedRow)))));
+            RaiseEvent((new RoutedEventArgs(GuiElements.Property.CommandExecutedEvent, (new ProcessCommandParams(ProcessMessages.NEW_VALUE, model.Id, model.LastEditedRow)))));
         }
 
         protected virtual void TriggerSelectedIndexChangedEvent()
         {
             // The row goes in OParam as a uint, so LastEditedRow must not be negative: -1 would
             // arrive as 4294967295.
-            RaiseEvent((new RoutedEventArgs(Property.CommandExecutedEvent, (new ProcessCommandParams(ProcessMessages.SELECTED_INDEX_CHANGED, model.Id, 0) { OParam = new uint[] {(uint)model.LastEditedRow} }))));
+            RaiseEvent((new RoutedEventArgs(GuiElements.Property.CommandExecutedEvent, (new ProcessCommandParams(ProcessMessages.SELECTED_INDEX_CHANGED, model.Id, 0) { OParam = new uint[] {(uint)model.LastEditedRow} }))));
         }
 
         protected virtual void TriggerToolBarCommandEvent(CommandParams commandParams)
         {
-            RaiseEvent((new RoutedEventArgs(Property.CommandExecutedEvent, (new ProcessCommandParams(commandParams.Message, commandParams.WParam, commandParams.LParam)))));
+            RaiseEvent((new RoutedEventArgs(GuiElements.Property.CommandExecutedEvent, (new ProcessCommandParams(commandParams.Message, commandParams.WParam, commandParams.LParam)))));
         }
 
         protected virtual void TriggerContextMenuRequestEvent()
         {
-            RaiseEvent((new RoutedEventArgs(Property.CommandExecutedEvent, (new ProcessCommandParams(ProcessMessages.CONTEXT_MENU_REQUEST, model.Id, model.LastEditedRow)))));
+            RaiseEvent((new RoutedEventArgs(GuiElements.Property.CommandExecutedEvent, (new ProcessCommandParams(ProcessMessages.CONTEXT_MENU_REQUEST, model.Id, model.LastEditedRow)))));
         }
 
         protected override void OnCellEditEnding(DataGridCellEditEndingEventArgs e)
@@ -441,7 +454,7 @@ namespace GuiElements.UIControls
             {
                 e.Handled = true;
             }
-            else if (Popups.IsPopupOpen && Popups.IsToolTipOpened() == false)
+            else if (GuiUtils.Popups.IsPopupOpen && GuiUtils.Popups.IsToolTipOpened() == false)
             {
                 e.Handled = true;
             }

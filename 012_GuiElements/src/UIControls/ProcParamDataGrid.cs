@@ -549,7 +549,7 @@ namespace GuiElements.UIControls
             {
                 // While a non-tooltip popup is open, base is not called, so the click does not
                 // change the grid's selection.
-                if (!Popups.IsPopupOpen || Popups.IsToolTipOpened())
+                if (!GuiUtils.Popups.IsPopupOpen || GuiUtils.Popups.IsToolTipOpened())
                 {
 
                     base.OnPreviewMouseLeftButtonDown(e);
@@ -1119,7 +1119,7 @@ namespace GuiElements.UIControls
             else
             {
                 // While a non-tooltip popup is open, the wheel is consumed.
-                if (Popups.IsPopupOpen && !Popups.IsToolTipOpened())
+                if (GuiUtils.Popups.IsPopupOpen && !GuiUtils.Popups.IsToolTipOpened())
                 {
                     e.Handled = true;
                 }

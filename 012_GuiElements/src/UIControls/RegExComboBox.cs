@@ -67,7 +67,7 @@ namespace GuiElements.UIControls
         protected override void OnGotFocus(RoutedEventArgs e)
         {
             base.OnGotFocus(e);
-            FocusManager.SetFocusedElement(this, _textBoxElement);
+            System.Windows.Input.FocusManager.SetFocusedElement(this, _textBoxElement);
         }
 
         protected override void OnPreviewKeyDown(System.Windows.Input.KeyEventArgs e)

@@ -13,10 +13,10 @@ namespace GuiElements.UIControls
     public class ToolButton : Button, ITestHintable
     {
         public static readonly DependencyProperty HeaderProperty =
-            DependencyProperty.Register("Header", typeof(object), typeof(ToolButton), new FrameworkPropertyMetadata(null));
+            DependencyProperty.Register("Header", typeof(string), typeof(ToolButton), new FrameworkPropertyMetadata(null));
 
         public static readonly DependencyProperty IsCheckedProperty =
-            DependencyProperty.Register("IsChecked", typeof(bool), typeof(ToolButton),
+            DependencyProperty.Register("IsChecked", typeof(bool?), typeof(ToolButton),
                 new FrameworkPropertyMetadata(false, FrameworkPropertyMetadataOptions.BindsTwoWayByDefault, OnIsCheckedChanged));
 
         public static readonly DependencyProperty IsAccessibleProperty =
@@ -42,15 +42,18 @@ namespace GuiElements.UIControls
         {
         }
 
-        public object Header
+        public string Header
         {
-            get { return GetValue(HeaderProperty); }
+            get { return (string)GetValue(HeaderProperty); }
             set { SetValue(HeaderProperty, value); }
         }
 
-        public bool IsChecked
+        /// <summary>
+        /// Three-state like ToggleButton.IsChecked: null is the undetermined state.
+        /// </summary>
+        public bool? IsChecked
         {
-            get { return (bool)GetValue(IsCheckedProperty); }
+            get { return (bool?)GetValue(IsCheckedProperty); }
             set { SetValue(IsCheckedProperty, value); }
         }
 
@@ -81,7 +84,7 @@ namespace GuiElements.UIControls
         private static void OnIsCheckedChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
             var button = (ToolButton)d;
-            button.RaiseEvent(new RoutedEventArgs((bool)e.NewValue ? CheckedEvent : UncheckedEvent, button));
+            button.RaiseEvent(new RoutedEventArgs((bool?)e.NewValue == true ? CheckedEvent : UncheckedEvent, button));
         }
 
         protected override void OnInitialized(EventArgs e)
@@ -102,7 +105,7 @@ namespace GuiElements.UIControls
             }
             if (ButtonType == ButtonTypeEnum.Check)
             {
-                IsChecked = !IsChecked;
+                IsChecked = IsChecked != true;
             }
             else if (ButtonType == ButtonTypeEnum.Radio)
             {

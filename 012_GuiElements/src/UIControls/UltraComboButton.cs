@@ -693,7 +693,7 @@ namespace GuiElements.UIControls
                     }
 
                     (obj as UltraComboItemModel).Selection = this.ItemsFilter;
-                    return Localization.Provider.DictionaryProvider.Instance.CurrentCultureInfo.CompareInfo.IndexOf((obj as UltraComboItemModel).Header, this.ItemsFilter, CompareOptions.IgnoreCase | CompareOptions.IgnoreNonSpace) >= 0;
+                    return GuiElements.Localization.Provider.DictionaryProvider.Instance.CurrentCultureInfo.CompareInfo.IndexOf((obj as UltraComboItemModel).Header, this.ItemsFilter, CompareOptions.IgnoreCase | CompareOptions.IgnoreNonSpace) >= 0;
                 };
 
                 // IsEmpty is read just after setting Filter; as the separator always passes, the

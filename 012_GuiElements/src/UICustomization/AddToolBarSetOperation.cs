@@ -50,7 +50,7 @@ namespace GuiElements.UICustomization
             if (theRibbonTray != null)
             {
                 _redoSortingEnabled = theRibbonTray.SortingEnabled;
-                _redoIndex = theRibbonTray.IndexOf(_setDescription.Id);
+                _redoIndex = theRibbonTray.Items.IndexOf(_setDescription.Id);
             }
         }
 

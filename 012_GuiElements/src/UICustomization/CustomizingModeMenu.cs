@@ -23,25 +23,25 @@ namespace GuiElements.UICustomization
 		  .Add(new MenuItem
 		  {
 			Command = new WpfCommandParams(0u, 0L, "") {SParam = UILayerCommands.CMUN_UI_CUSTOMIZE},
-			Header = Utils.LocText(Resources.Segment_ContextMenuUICustomize, "Braverio")
+			Header = Localization.Provider.Utils.LocText(Resources.Segment_ContextMenuUICustomize, "Braverio")
 		  });
 		menuItems
 		  .Add(new MenuItem
 		  {
 			Command = new WpfCommandParams(5u, 0L, "") {SParam = UILayerCommands.CMUN_SAVE_UI_CONFIGURATION},
-			Header = Utils.LocText(Resources.MenuItem_SaveUIConfiguration, "Braverio")
+			Header = Localization.Provider.Utils.LocText(Resources.MenuItem_SaveUIConfiguration, "Braverio")
 		  });
 		menuItems
 		  .Add(new MenuItem
 		  {
 			Command = new WpfCommandParams(6u, 0L, "") {SParam = UILayerCommands.CMUN_LOAD_UI_CONFIGURATION},
-			Header = Utils.LocText(Resources.MenuItem_LoadUIConfiguration, "Braverio")
+			Header = Localization.Provider.Utils.LocText(Resources.MenuItem_LoadUIConfiguration, "Braverio")
 		  });
 		menuItems
 		  .Add(new MenuItem
 		  {
 			Command = new WpfCommandParams(7u, 0L, "") {SParam = UILayerCommands.CMUN_RESET_UI_CONFIGURATION},
-			Header = Utils.LocText(Resources.MenuItem_ResetUIConfiguration, "Braverio")
+			Header = Localization.Provider.Utils.LocText(Resources.MenuItem_ResetUIConfiguration, "Braverio")
 		  });
 		return true;
 	  }
@@ -57,18 +57,18 @@ namespace GuiElements.UICustomization
 	{
 	  menu.Clear();
 
-	  var fileMenu = new MenuItem {Header = Utils.LocText(Resources.UICustomize_Menu_File, "Braverio")};
+	  var fileMenu = new MenuItem {Header = Localization.Provider.Utils.LocText(Resources.UICustomize_Menu_File, "Braverio")};
 	  fileMenu.MenuItems.Add(new MenuItem
 	  {
 		Command = new WpfCommandParams(2u, 0L, "") {SParam = UILayerCommands.CMUN_UI_CUSTOMIZATION},
-		Header = Utils.LocText(Resources.UICustomize_Menu_ApplyAndExit, "Braverio")
+		Header = Localization.Provider.Utils.LocText(Resources.UICustomize_Menu_ApplyAndExit, "Braverio")
 	  });
 	  fileMenu.MenuItems.Add(new MenuItem
 	  {
 		Command = new WpfCommandParams(1u, 0L, "") {SParam = UILayerCommands.CMUN_UI_CUSTOMIZATION},
-		Header = Utils.LocText(Resources.UICustomize_Menu_Exit, "Braverio")
+		Header = Localization.Provider.Utils.LocText(Resources.UICustomize_Menu_Exit, "Braverio")
 	  });
-	  var editMenu = new MenuItem {Header = Utils.LocText(Resources.UICustomize_Menu_Edit, "Braverio")};
+	  var editMenu = new MenuItem {Header = Localization.Provider.Utils.LocText(Resources.UICustomize_Menu_Edit, "Braverio")};
 	  // The shortcut may be null when none is assigned; the null-conditional call then leaves the
 	  // item without a shortcut text.
 	  KeyShortcut undoShortCut = GetUndoKeyShortcut();
@@ -78,7 +78,7 @@ namespace GuiElements.UICustomization
 	  editMenu.MenuItems.Add(new MenuItem
 	  {
 		Command = new WpfCommandParams(3u, 0L, "") {SParam = UILayerCommands.CMUN_UI_CUSTOMIZATION},
-		Header = Utils.LocText(Resources.UICustomize_Menu_Undo, "Braverio"),
+		Header = Localization.Provider.Utils.LocText(Resources.UICustomize_Menu_Undo, "Braverio"),
 		IconSymbol = undoCommand.IconSymbol,
 		CheckStyle = MenuItemStyleEnum.IconDecorated,
 		Shortcut = undoShortCut?.ToString(),
@@ -89,7 +89,7 @@ namespace GuiElements.UICustomization
 	  editMenu.MenuItems.Add(new MenuItem
 	  {
 		Command = new WpfCommandParams(4u, 0L, "") {SParam = UILayerCommands.CMUN_UI_CUSTOMIZATION},
-		Header = Utils.LocText(Resources.UICustomize_Menu_Redo, "Braverio"),
+		Header = Localization.Provider.Utils.LocText(Resources.UICustomize_Menu_Redo, "Braverio"),
 		IconSymbol = redoCommand.IconSymbol,
 		CheckStyle = MenuItemStyleEnum.IconDecorated,
 		Shortcut = redoShortCut?.ToString(),
@@ -97,11 +97,11 @@ namespace GuiElements.UICustomization
 	  });
 	  // The check mark reflects the basement state at the moment the menu is built; rebuild the
 	  // menu to refresh it.
-	  var  viewMenu =new MenuItem {Header = Utils.LocText(Resources.UICustomize_Menu_View, "Braverio")};
+	  var  viewMenu =new MenuItem {Header = Localization.Provider.Utils.LocText(Resources.UICustomize_Menu_View, "Braverio")};
 	  viewMenu.MenuItems.Add(new MenuItem
 	  {
 		Command = new WpfCommandParams(8u, 0L, "") {SParam = UILayerCommands.CMUN_UI_CUSTOMIZATION},
-		Header = Utils.LocText(Resources.UICustomize_ExpandBasement, "Braverio"),
+		Header = Localization.Provider.Utils.LocText(Resources.UICustomize_ExpandBasement, "Braverio"),
 		IconSymbol = "\uED29",
 		CheckStyle = MenuItemStyleEnum.IconCheckBox,
 		IsChecked = UICustomization.IsRibbonBasementExpanded

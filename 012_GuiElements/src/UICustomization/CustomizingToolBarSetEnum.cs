@@ -18,7 +18,12 @@ namespace GuiElements.UICustomization
 		Save,
 		Load,
 		Reset,
-		ExpandBasement
+		ExpandBasement,
+
+		// Names the main window (015) gives the same items.
+		UNDO_STACK = Undo,
+		REDO_STACK = Redo,
+		RIBBON_FILL = ExpandBasement
 	}
 
 	/// <summary>

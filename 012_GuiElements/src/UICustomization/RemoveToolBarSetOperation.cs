@@ -38,7 +38,7 @@ namespace GuiElements.UICustomization
             var theRibbonTray = GuiResources.ResourcesManager.ResourcesData.GetToolBarTray(_ribbonId);
             if (theRibbonTray != null)
             {
-                _undoIndex = theRibbonTray.IndexOf(_setDescription.Id);
+                _undoIndex = theRibbonTray.Items.IndexOf(_setDescription.Id);
             }
         }
 

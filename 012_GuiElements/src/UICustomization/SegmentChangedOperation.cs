@@ -14,7 +14,7 @@ namespace GuiElements.UICustomization
     /// <summary>
     /// Операция, изменяющая сегмент
     /// </summary>
-    class SegmentChangedOperation : UndoOperation
+    class SegmentChangedOperation : RibbonUndoOperation
     {
         private ToolBarDescription _undoSegment;
 
@@ -24,7 +24,7 @@ namespace GuiElements.UICustomization
         /// Конструктор
         /// </summary>
         public SegmentChangedOperation()
-            : base(UndoOperationType.SegmentChanged)
+            : base(UndoOperationType.ToolBarChanged)
         { }
 
         /// <summary>
@@ -125,7 +125,7 @@ namespace GuiElements.UICustomization
         /// Конструктор
         /// </summary>
         public RibbonChangedOperation()
-            : base(UndoOperationType.RibbonChangedOperation)
+            : base(UndoOperationType.RibbonRowsChanged)
         { }
 
         /// <summary>
@@ -172,6 +172,7 @@ namespace GuiElements.UICustomization
     internal class RibbonLayoutOperation : CombinedOperation
     {
         public RibbonLayoutOperation(LayoutManager.LayoutManager layoutManager, ToolBarTray.Model.ToolBarSetModel setModel, bool isNested = false)
+            : base(layoutManager)
         {
             if (layoutManager != null && setModel != null)
             {
@@ -187,7 +188,7 @@ namespace GuiElements.UICustomization
                     {
                         // Children are created as nested operations so that only this combined
                         // operation updates the UI.
-                        var toolBarLayoutOperation = new ToolBarLayoutOperation(layoutManager, item, true);
+                        var toolBarLayoutOperation = new ToolBarLayoutOperation(layoutManager, setModel.GetSegmentUniqueID(item), true);
                         Add(toolBarLayoutOperation);
                     }                    
                 }
@@ -222,6 +223,7 @@ namespace GuiElements.UICustomization
     internal class SegmentsTrayLayoutOperation : CombinedOperation
     {
         public SegmentsTrayLayoutOperation(LayoutManager.LayoutManager layoutManager, Docking.Model.SegmentsTrayModel segmentsTrayModel)
+            : base(layoutManager)
         {
             if (layoutManager != null && segmentsTrayModel != null)
             {
@@ -233,7 +235,7 @@ namespace GuiElements.UICustomization
                     if (item.Visibility == Visibility.Visible
                         && !(item is ToolBarTray.Model.ToolBarComboModel))
                     {
-                        var toolBarLayoutOperation = new ToolBarLayoutOperation(layoutManager, item, true);
+                        var toolBarLayoutOperation = new ToolBarLayoutOperation(layoutManager, item.LayoutObjectID, true);
                         Add(toolBarLayoutOperation);
                     }
                 }

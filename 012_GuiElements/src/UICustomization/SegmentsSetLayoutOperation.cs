@@ -10,6 +10,7 @@ namespace GuiElements.UICustomization
     internal class SegmentsSetLayoutOperation : CombinedOperation
     {
         public SegmentsSetLayoutOperation(LayoutManager.LayoutManager layoutManager)
+            : base(layoutManager)
         {
             if( layoutManager != null )
             {
@@ -26,9 +27,10 @@ namespace GuiElements.UICustomization
         {
             UpdateLayoutData();
 
-            foreach (var segment in LayoutManager.CurrentDataContext.ToolBarTrayModel.ActiveSet.Items)
+            var activeSet = LayoutManager.CurrentDataContext.ToolBarTrayModel.ActiveSet;
+            foreach (var segment in activeSet.Items)
             {
-                var toolBarLayoutOperation = new ToolBarLayoutOperation(LayoutManager, segment, true);
+                var toolBarLayoutOperation = new ToolBarLayoutOperation(LayoutManager, activeSet.GetSegmentUniqueID(segment), true);
                 Add(toolBarLayoutOperation);
             }
         }

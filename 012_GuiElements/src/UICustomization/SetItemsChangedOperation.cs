@@ -11,7 +11,7 @@ namespace GuiElements.UICustomization
     /// Undoable add or remove of one toolbar in one toolbar set. Type decides the direction: for an
     /// add, Undo removes the toolbar and Redo adds it again; for a remove, the reverse.
     /// </summary>
-    internal abstract class SetItemsChangedOperation : UndoOperation
+    internal abstract class SetItemsChangedOperation : RibbonUndoOperation
     {
         private string _setId;
         private ToolBarDescription _toolBarDescription;

@@ -175,7 +175,7 @@ namespace GuiElements.UICustomization
             }
             catch (Exception)
             {
-                MessageFeedModel.Model(layoutManager.Id).Push(Utils.LocText(
+                MessageFeedModel.Model(layoutManager.Id).Push(Localization.Provider.Utils.LocText(
                     Resources.Message_FailedResetConfiguration, "Braverio"));
             }
         }
@@ -202,7 +202,7 @@ namespace GuiElements.UICustomization
             try
             {
                 var dlg = new System.Windows.Forms.SaveFileDialog();
-                dlg.Filter = Utils.LocText(Resources.Filter_BraverioUISettings, "Braverio");
+                dlg.Filter = Localization.Provider.Utils.LocText(Resources.Filter_BraverioUISettings, "Braverio");
                 dlg.InitialDirectory = Environment.GetFolderPath(Environment.SpecialFolder.Personal) + "\\WELLETEC\\Braverio-3D";
 
                 if (!Directory.Exists(dlg.InitialDirectory))
@@ -241,13 +241,13 @@ namespace GuiElements.UICustomization
                         ProductInfo.SaveBuildInfo(archive);
                     }
 
-                    MessageFeedModel.Model(layoutManager.Id).Push(Utils.LocText(
+                    MessageFeedModel.Model(layoutManager.Id).Push(Localization.Provider.Utils.LocText(
                         Resources.Message_SuccessfullySaveConfiguration, "Braverio"));
                 }
             }
             catch (Exception)
             {
-                MessageFeedModel.Model(layoutManager.Id).Push(Utils.LocText(
+                MessageFeedModel.Model(layoutManager.Id).Push(Localization.Provider.Utils.LocText(
                     Resources.Message_FailedSaveConfiguration, "Braverio"));
             }
         }
@@ -258,7 +258,7 @@ namespace GuiElements.UICustomization
             {
                 using (var dlg = new System.Windows.Forms.OpenFileDialog())
                 {
-                    dlg.Filter = Utils.LocText(Resources.Filter_BraverioUISettings, "Braverio");
+                    dlg.Filter = Localization.Provider.Utils.LocText(Resources.Filter_BraverioUISettings, "Braverio");
                     dlg.InitialDirectory = Environment.GetFolderPath(Environment.SpecialFolder.Personal) + "\\WELLETEC\\Braverio-3D";
 
                     if (!Directory.Exists(dlg.InitialDirectory))
@@ -281,8 +281,8 @@ namespace GuiElements.UICustomization
                         catch (Exception)
                         {
                             var wih = new WindowInteropHelper(layoutManager.ChromeWnd);
-                            var warningDlg = new MessageDialogWarning(Utils.LocText(Resources.Dlg_FileNotRead_Caption, "Braverio"),
-                                Utils.LocText(Resources.Error_ZipUIConfigurationNotRead, "Braverio"), "", "OK");
+                            var warningDlg = new MessageDialogWarning(Localization.Provider.Utils.LocText(Resources.Dlg_FileNotRead_Caption, "Braverio"),
+                                Localization.Provider.Utils.LocText(Resources.Error_ZipUIConfigurationNotRead, "Braverio"), "", "OK");
                             warningDlg.ShowDialog(wih.Handle);
                         }
 
@@ -464,12 +464,12 @@ namespace GuiElements.UICustomization
                                     TreeModel.Instance.LoadConfig(true);
                                 }
 
-                                MessageFeedModel.Model(layoutManager.Id).Push(Utils.LocText(
+                                MessageFeedModel.Model(layoutManager.Id).Push(Localization.Provider.Utils.LocText(
                                     Resources.Message_SuccessfullyAppliedConfiguration, "Braverio"));
                             }
                             else
                             {
-                                MessageFeedModel.Model(layoutManager.Id).Push(Utils.LocText(
+                                MessageFeedModel.Model(layoutManager.Id).Push(Localization.Provider.Utils.LocText(
                                     Resources.Message_FailedApplyConfiguration, "Braverio"));
                             }
                         }
@@ -478,7 +478,7 @@ namespace GuiElements.UICustomization
             }
             catch (Exception)
             {
-                MessageFeedModel.Model(layoutManager.Id).Push(Utils.LocText(
+                MessageFeedModel.Model(layoutManager.Id).Push(Localization.Provider.Utils.LocText(
                     Resources.Message_FailedApplyConfiguration, "Braverio"));
             }
         }

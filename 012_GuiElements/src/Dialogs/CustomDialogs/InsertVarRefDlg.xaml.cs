@@ -1,4 +1,5 @@
 using GuiElements.ApplicationModels;
+using GuiElements.Common.Models;
 using GuiElements.Dialogs.BaseDialogControls;
 using GuiElements.DocumentTree;
 using GuiElements.UIControls;

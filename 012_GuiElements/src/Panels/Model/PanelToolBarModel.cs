@@ -24,6 +24,10 @@ namespace GuiElements.Panels.Model
         private Visibility _visibility;
         private bool _isEnabled;
         
+        public PanelToolBarModel() : this(0)
+        {
+        }
+
         public PanelToolBarModel(int contextId)
         {
             ContextId = contextId;

@@ -62,6 +62,15 @@ namespace GuiElements.Panels.Model
             }
         }
 
+        /// <summary>
+        /// The enabled boundaries under the name the native bridge uses.
+        /// </summary>
+        public BoundariesEnum Boundaries
+        {
+            get => EnabledBoundaries;
+            set => EnabledBoundaries = value;
+        }
+
         public BoundariesEnum SelectedBoundaries
         {
             get => _selectedBoundaries;

@@ -76,7 +76,7 @@ namespace GuiElements.Panels.Model
             {
                 // A font whose path is not valid is kept in the field but never returned; callers
                 // get a fresh default FontFamily instead.
-                if (_iconFont.IsValidFontFamilyPath()) return _iconFont;
+                if (AppFontsFamilyUtil.IsValidFontFamilyPath(_iconFont)) return _iconFont;
                 return new FontFamily();
             }
             set

@@ -111,7 +111,7 @@ namespace GuiElements.Panels.ParameterControls
             // keeps a single subscription.
             if (_copyItem == null)
             {
-                _copyItem = new MenuItem { Header = Resources.String_Copy.LocText("Braverio"), Style = FindResource("DefaultMenuItem") as Style };
+                _copyItem = new MenuItem { Header = GuiElements.Properties.Resources.String_Copy.LocText("Braverio"), Style = FindResource("DefaultMenuItem") as Style };
                 _copyItem.PreviewMouseLeftButtonDown += Copy;
                 if (GuiSettings.ProductInfo.IsTestMode)
                 {

@@ -26,8 +26,8 @@ namespace GuiElements.QuickPanel.Model
         {
             _items = new ObservableCollection<MenuItem>();
             _items.Add(new Separator());
-            _items.Add(new MenuItem() { Header = Utils.LocText(Properties.Resources.QuickPanel_CoordSysCreate, "Braverio"), CheckStyle = MenuItemStyleEnum.PlainStyle, Command = new WmCommandParams(CoordinateSystemMessages.CM_SELECTUSERCOORDSYSTEM), ItemUid = "CM_SELECTUSERCOORDSYSTEM" });
-            _items.Add(new MenuItem() { Header = Utils.LocText(Properties.Resources.String_Config, "Braverio"), CheckStyle = MenuItemStyleEnum.PlainStyle, Command = new WmCommandParams(CoordinateSystemMessages.CM_CS_OPTIONS), ItemUid = "CM_CS_OPTIONS" });
+            _items.Add(new MenuItem() { Header = Localization.Provider.Utils.LocText(Properties.Resources.QuickPanel_CoordSysCreate, "Braverio"), CheckStyle = MenuItemStyleEnum.PlainStyle, Command = new WmCommandParams(CoordinateSystemMessages.CM_SELECTUSERCOORDSYSTEM), ItemUid = "CM_SELECTUSERCOORDSYSTEM" });
+            _items.Add(new MenuItem() { Header = Localization.Provider.Utils.LocText(Properties.Resources.String_Config, "Braverio"), CheckStyle = MenuItemStyleEnum.PlainStyle, Command = new WmCommandParams(CoordinateSystemMessages.CM_CS_OPTIONS), ItemUid = "CM_CS_OPTIONS" });
             _stub = new MenuItem();
             // -1 selects the stub unless an item carries that LParam.
             CurrrentCoordinateSystem = -1;

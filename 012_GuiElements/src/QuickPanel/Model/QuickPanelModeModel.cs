@@ -98,7 +98,7 @@ namespace GuiElements.QuickPanel.Model
                 Command = new WmCommandParams(description.RealCommandId),
                 IconSymbol = description.IconSymbol,
                 ButtonType = UIControls.ButtonTypeEnum.Check,
-                ToolTipDefinition = new ToolTipDefinition( Utils.LocText(description.Header, "Braverio"), string.Empty, description.Id),
+                ToolTipDefinition = new ToolTipDefinition( Localization.Provider.Utils.LocText(description.Header, "Braverio"), string.Empty, description.Id),
                 Visibility = IsChecked ? Visibility.Visible : Visibility.Collapsed,
                 HideDisabled = description.HideDisabledInQuickPanel
             };
@@ -190,7 +190,7 @@ namespace GuiElements.QuickPanel.Model
         {
             var model = new MenuItem
             {
-                Header = Utils.LocText(description.Header, "Braverio"),
+                Header = Localization.Provider.Utils.LocText(description.Header, "Braverio"),
                 IconSymbol = description.IconSymbol,
                 Command = new WmCommandParams(description.RealCommandId),
                 CheckStyle = description.MenuItemStyle,

@@ -32,7 +32,7 @@ namespace GuiElements.QuickPanel.Model
             _items.Add(new Separator() { Visibility = Visibility.Collapsed });
             _items.Add(new MenuItem()
             {
-                Header = Utils.LocText(Resources.MenuItem_Orientation_Settings, "Braverio"),
+                Header = Localization.Provider.Utils.LocText(Resources.MenuItem_Orientation_Settings, "Braverio"),
                 CheckStyle = MenuItemStyleEnum.IconDecorated,
                 IconSymbol = char.ConvertFromUtf32(63177),
                 Command = new WmCommandParams(ViewProjMessages.CM_VIEW_SETTINGS)

@@ -14,7 +14,7 @@ namespace GuiElements.QuickPanel.Model
         public static void CreateQuickModel(DataContext dc)
         {
             // The panel must be loaded before the model is added to QuickPanelModel.
-            dc.LoadQuickPanel("quickPanel_3d");
+            dc.InflateQuickPanel("quickPanel_3d");
 
             QuiPCoordSysModel quiModel = new QuiPCoordSysModel();
 

@@ -141,14 +141,14 @@ namespace GuiElements.ToolBarTray.Model
 			var icons = SetItem(1, "Значок");
 			foreach (var icon in IconsList)
 			{
-				icons.Items.Add(new MenuItem
+				icons.MenuItems.Add(new MenuItem
 				{
 					Command = new WpfCommandParams(1, 0, UILayerCommands.CMUN_CUSTOMIZING_TOOLBAR_SET) { OParam = icon },
 					IconSymbol = icon,
 					CheckStyle = MenuItemStyleEnum.IconCheckBox,
 				});
 			}
-			if (icons.Items.Count > 0)
+			if (icons.MenuItems.Count > 0)
 			{
 				menu.Add(icons);
 			}

@@ -36,7 +36,7 @@ namespace GuiElements.ToolBarTray.Model
 		/// <summary>
 		/// Kind of the element in the UI resource description.
 		/// </summary>
-		public string ItemType { get; set; }
+		public GuiResources.ToolBarItemTypeEnum ItemType { get; set; }
 
 		public virtual string Header
 		{

@@ -13,7 +13,7 @@ namespace GuiElements.UIControls.ComboBoxSearch
     /// Popup of the search results of a ComboBoxSearch. With a CloseHandler set, the owner decides
     /// when the popup closes instead of the search box.
     /// </summary>
-    public class SearchResultsPopup : PopupEmbedded
+    public class SearchPopup : PopupEmbedded
     {
         public Action CloseHandler { get; set; }
     }
@@ -49,7 +49,7 @@ namespace GuiElements.UIControls.ComboBoxSearch
             PopupMaxWidth = 400;
             _resultsList = new ListBox { DisplayMemberPath = "SearchString" };
             _resultsList.PreviewMouseLeftButtonUp += ResultsList_PreviewMouseLeftButtonUp;
-            SearchPopup = new SearchResultsPopup
+            SearchPopup = new SearchPopup
             {
                 PlacementTarget = this,
                 Placement = System.Windows.Controls.Primitives.PlacementMode.Bottom,
@@ -76,7 +76,7 @@ namespace GuiElements.UIControls.ComboBoxSearch
             set { SearchPopup.Width = value; }
         }
 
-        public SearchResultsPopup SearchPopup { get; }
+        public SearchPopup SearchPopup { get; }
 
         public string SearchText
         {

@@ -234,7 +234,7 @@ namespace GuiElements.UIControls.DataTableControl
                         var cellContainer = rowsColumnsPresenter.ItemContainerGenerator.ContainerFromIndex(colIndex);
                         if (cellContainer != null)
                         {
-                            var cell = GuiUtils.VisualTreeHelper.GetChild<IDataTableCell>(cellContainer) as Control;
+                            var cell = GuiUtils.VisualTreeHelper.FindWithCondition(cellContainer as UIElement, false, c => c is IDataTableCell) as Control;
                             if (cell != null)
                             {
                                 cell.Focus();

@@ -10,7 +10,7 @@ namespace GuiElements.UIControls.DataTableControl
   /// A numeric table cell with the same keyboard and edit behaviour as TextCell. It also adds a
   /// range validator for the lifetime of the cell.
   /// </summary>
-  internal class IntegerCell : SpinControl.SpinControl, IDataTableCell
+  internal class IntegerCell : SpinControl, IDataTableCell
 	{
 	#region Dependency Properties
 

@@ -6,7 +6,7 @@ using System.Windows.Input;
 
 namespace GuiElements.UIControls.DataTableControl
 {
-  internal class TextCell : TextBoxControl.TextBoxControl, IDataTableCell
+  internal class TextCell : TextBoxControl, IDataTableCell
   {
 	#region Dependency Properties
 

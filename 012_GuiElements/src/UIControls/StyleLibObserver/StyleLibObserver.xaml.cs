@@ -79,7 +79,7 @@ namespace GuiElements.UIControls.StyleLibObserver
 
 	  _stylesGrid = GetTemplateChild("PART_StylesGrid") as DataGrid;
 	  _filterComboBox = GetTemplateChild("PART_FilterComboBox") as ComboBox;
-	  _filterTextBox = GetTemplateChild("PART_FilterTextBox") as TextBoxControl.TextBoxControl;
+	  _filterTextBox = GetTemplateChild("PART_FilterTextBox") as TextBoxControl;
 	  _canvasControl = GetTemplateChild("PART_CanvasControl") as ContentControl;
 	}
 
@@ -224,7 +224,7 @@ namespace GuiElements.UIControls.StyleLibObserver
 	#region Fields
 
 	private ComboBox _filterComboBox = null;
-	private TextBoxControl.TextBoxControl _filterTextBox = null;
+	private TextBoxControl _filterTextBox = null;
 	private DataGrid _stylesGrid = null;
 	private ContentControl _canvasControl = null;
 
