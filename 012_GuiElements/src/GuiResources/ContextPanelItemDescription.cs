@@ -14,7 +14,7 @@ namespace GuiResources
         /// Type and IsDefault are fixed at construction; only IsVisible and Header can change
         /// later.
         /// </summary>
-        public ContextPanelItemDescription(string id, string appId, bool isDefault, ContextPanelItemTypeEnum type)
+        public ContextPanelItemDescription(string id, string appId, bool isDefault, ContextPanelItemTypeEnum type = ContextPanelItemTypeEnum.Button)
         {
             Id = id;
             AppId = appId;

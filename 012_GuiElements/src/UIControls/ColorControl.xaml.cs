@@ -324,7 +324,7 @@ namespace GuiElements.UIControls
             builder.SetOwnerHwnd(helper.Handle);
 
             // Cancel leaves SelectedColor unchanged and raises no ColorChanged.
-            if (builder.ShowDialog() == GuiElements.Dialogs.DialogResult.OK)
+            if (builder.ShowDialog() == GuiElements.Dialogs.BaseDialogControls.Buttons.Positive)
             {
                 // Unlike Selecting, SettingAdvanced lets OnPropertyChanged sync the palettes, so a
                 // color missing from both is added to the advanced list; the backup restore is

@@ -124,7 +124,7 @@ namespace GuiElements.UICustomization
             {
                 var dlg = new UICustomizingMessageDlg(UICustomizingMessageDlg.DlgType.Reset);
                 var wih = new WindowInteropHelper(layoutManager.ChromeWnd);
-                if (dlg.ShowDialog(wih.Handle) == DialogResultEnum.Ok)
+                if (dlg.ShowDialog(wih.Handle) == Dialogs.BaseDialogControls.Buttons.Positive)
                 {
                     var options = dlg.GetData() as List<UICustomizingMessageDlg.ResultOptions>;
                     if (options.Contains(UICustomizingMessageDlg.ResultOptions.Ribbon))
@@ -282,7 +282,7 @@ namespace GuiElements.UICustomization
                         {
                             var wih = new WindowInteropHelper(layoutManager.ChromeWnd);
                             var warningDlg = new MessageDialogWarning(Localization.Provider.Utils.LocText(Resources.Dlg_FileNotRead_Caption, "Braverio"),
-                                Localization.Provider.Utils.LocText(Resources.Error_ZipUIConfigurationNotRead, "Braverio"), "", "OK");
+                                Localization.Provider.Utils.LocText(Resources.Error_ZipUIConfigurationNotRead, "Braverio"), "", "OK", "", -1);
                             warningDlg.ShowDialog(wih.Handle);
                         }
 
@@ -352,7 +352,7 @@ namespace GuiElements.UICustomization
                                 dlgMessage.DisableOption(UICustomizingMessageDlg.ResultOptions.Templates);
                             }
 
-                            if (dlgMessage.ShowDialog(wih.Handle) == DialogResultEnum.Ok)
+                            if (dlgMessage.ShowDialog(wih.Handle) == Dialogs.BaseDialogControls.Buttons.Positive)
                             {
                                 var options = dlgMessage.GetData() as List<UICustomizingMessageDlg.ResultOptions>;
 
