@@ -66,7 +66,10 @@ namespace GuiUtils.Debug
         public void WriteLogToFile(string path)
         {
             lock (_lock)
+            {
+                Directory.CreateDirectory(Path.GetDirectoryName(Path.GetFullPath(path)));
                 File.AppendAllLines(path, _messages);
+            }
         }
     }
 }
