@@ -4,6 +4,7 @@ using System.Windows.Data;
 using GuiElements.ApplicationCommands;
 using GuiElements.ApplicationModels;
 using GuiElements.Commands;
+using GuiElements.Common;
 using GuiElements.Common.Models;
 using GuiResources;
 using GuiElements.UIControls;
@@ -23,14 +24,16 @@ namespace GuiElements.ContextPanel
 		private static Window _customizingWindow;
 
 		private readonly Separator _rowsSeparator = new Separator();
+		private readonly ItemsControl _topRow = CreateRow("TopItems");
+		private readonly ItemsControl _bottomRow = CreateRow("BottomItems");
 		private RoutedEventHandler _commandExecuted;
 
 		public ContextPanel()
 		{
 			var panel = new StackPanel();
-			panel.Children.Add(CreateRow("TopItems"));
+			panel.Children.Add(_topRow);
 			panel.Children.Add(_rowsSeparator);
-			panel.Children.Add(CreateRow("BottomItems"));
+			panel.Children.Add(_bottomRow);
 			Content = panel;
 			Loaded += OnLoaded;
 			Unloaded += OnUnloaded;
@@ -184,6 +187,7 @@ namespace GuiElements.ContextPanel
 			{
 				_commandExecuted = CommandExecuted;
 				AddHandler(Property.CommandExecutedEvent, _commandExecuted);
+				FeedbackDrag.Drop += FeedbackDrag_Drop;
 			}
 		}
 
@@ -192,8 +196,47 @@ namespace GuiElements.ContextPanel
 			if (_commandExecuted != null)
 			{
 				RemoveHandler(Property.CommandExecutedEvent, _commandExecuted);
+				FeedbackDrag.Drop -= FeedbackDrag_Drop;
 				_commandExecuted = null;
 			}
+		}
+
+		/// <summary>
+		/// Ends a drag of an item from the CustomizingDlg: dropped on the customized panel, the
+		/// item goes into the row under the cursor, before the item there, and the change is
+		/// recorded for undo.
+		/// </summary>
+		private void FeedbackDrag_Drop(Point screenPoint)
+		{
+			var data = FeedbackDrag.DragDropData as ContextPanelItemDragData;
+			var model = Model;
+			if (CustomizingPanel != this || data?.ItemModel == null || model == null || data.PanelModel != model)
+			{
+				return;
+			}
+			FeedbackDrag.CloseRoamingWindow();
+			var point = PointFromScreen(screenPoint);
+			if (!IsVisible || point.X < 0 || point.Y < 0 || point.X > ActualWidth || point.Y > ActualHeight)
+			{
+				return;
+			}
+			bool toBottom = _bottomRow.IsVisible && _bottomRow.PointFromScreen(screenPoint).Y >= 0;
+			var row = toBottom ? _bottomRow : _topRow;
+			int index = row.Items.Count;
+			for (int i = 0; i < row.Items.Count; i++)
+			{
+				var container = row.ItemContainerGenerator.ContainerFromIndex(i) as FrameworkElement;
+				if (container != null && container.IsVisible)
+				{
+					var local = container.PointFromScreen(screenPoint);
+					if (local.Y < container.ActualHeight && local.X < container.ActualWidth / 2)
+					{
+						index = i;
+						break;
+					}
+				}
+			}
+			RecordChange(() => model.MoveItem(data.ItemModel, toBottom ? ContextPanelCollectionEnum.Bottom : ContextPanelCollectionEnum.Top, index));
 		}
 
 		private static ItemsControl CreateRow(string itemsPath)

@@ -1129,6 +1129,23 @@ namespace GuiResources
                         }
                     }
                 }
+
+                // The set selector holds one button per set; its command carries the set id in SParam.
+                if (ribbonModel.NeedSetSelector)
+                {
+                    ribbonModel.SetSelector = new SetSelectorModel { RibbonId = ribbonModel.Id };
+                    foreach (ToolBarSetModel set in ribbonModel.Items)
+                    {
+                        SetSelectorButtonModel button = IsCustomizeMode
+                            ? new CustomizingSetSelectorButtonModel(ribbonModel.Id, set.SetID) { IsSystem = set.IsSystem }
+                            : new SetSelectorButtonModel();
+                        button.Command = new WpfCommandParams(CommandParams.AppIdToUInt(set.AppId), 0, set.SetID);
+                        button.Header = set.Header;
+                        button.IconSymbol = set.IconSymbol;
+                        button.IconFont = set.IconFont;
+                        ribbonModel.SetSelector.Add(button);
+                    }
+                }
             }
             else
             {

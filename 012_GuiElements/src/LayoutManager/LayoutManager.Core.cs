@@ -631,6 +631,29 @@ namespace GuiElements.LayoutManager
                 }
             }
 
+            // The set selector opens the ribbon, or docks at the outer edge of a side hub.
+            var selector = trayModel.SetSelector;
+            var selectorPosition = GuiResources.ResourcesManager.ResourcesData.GetRibbonSelectorPosition(_currentDataContext.BaseDocType);
+            if (selector != null)
+            {
+                foreach (var button in selector.Items)
+                {
+                    button.IsChecked = button.Command?.SParam == set.SetID;
+                }
+                if (selectorPosition == SetSelectorPositionEnum.Ribbon)
+                {
+                    _switchableToolBarSetModel.Insert(0, selector);
+                }
+            }
+            if (_leftHub?.DataContext is HubModel leftHubModel)
+            {
+                leftHubModel.RibbonSelector = selectorPosition == SetSelectorPositionEnum.Left ? selector : null;
+            }
+            if (_rightHub?.DataContext is HubModel rightHubModel)
+            {
+                rightHubModel.RibbonSelector = selectorPosition == SetSelectorPositionEnum.Right ? selector : null;
+            }
+
             if (_toolBarTray != null)
             {
                 _toolBarTray.DataContext = null;

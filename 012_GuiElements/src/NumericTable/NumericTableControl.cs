@@ -188,6 +188,9 @@ namespace GuiElements.NumericTable
       _sort = GetTemplateChild("PART_Sort") as Grid;
 
       _deleteButton = GetTemplateChild("PART_DelObj") as ToolButton;
+      // A click sends the same command as the Delete key; the host's CanExecute answer enables it.
+      if (_deleteButton != null)
+        Property.SetCommand(_deleteButton, new WmCommandParams(MainWindowCommands.DEL_FROM_NUMERIC_GROUP));
 
       // The template can be applied after Loaded has already run, so handlers are attached again
       // here for the new parts.

@@ -24,6 +24,11 @@ namespace GuiElements.ToolBarTray
 		private PopupEmbedded _basementPopup;
 		private SegmentPopup _segmentPopup;
 
+		static ShrinkableSegment()
+		{
+			DefaultStyleKeyProperty.OverrideMetadata(typeof(ShrinkableSegment), new FrameworkPropertyMetadata(typeof(ShrinkableSegment)));
+		}
+
 		public ShrinkableSegment()
 		{
 			SetBinding(ItemsSourceProperty, new System.Windows.Data.Binding("Items"));

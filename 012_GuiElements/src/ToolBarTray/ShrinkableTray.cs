@@ -164,7 +164,7 @@ namespace GuiElements.ToolBarTray
 			var ribbon = SetModel?.RibbonModel;
 			if (cmd != null && ribbon != null && cmd.SParam == UILayerCommands.CMUN_TRAY_ROWS && cmd.WParam >= 1 && cmd.WParam <= 3)
 			{
-				ResourcesManager.RibbonRowsChange(ribbon.Id, (int)cmd.WParam);
+				UICustomization.UICustomization.ChangeRibbonRows(ribbon.Id, (int)cmd.WParam);
 			}
 		}
 

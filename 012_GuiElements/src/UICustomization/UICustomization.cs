@@ -116,6 +116,29 @@ namespace GuiElements.UICustomization
                 ResourcesManager.ResourcesData.SetRibbonSelectorPosition(layoutManager.CurrentDataContext.BaseDocType, (SetSelectorPositionEnum)cmd.WParam);
                 ResourcesManager.UpdateUI();
             }
+            else if (string.CompareOrdinal(cmd.SParam, UILayerCommands.CMUN_TRAY_ROWS) == 0)
+            {
+                ChangeRibbonRows(layoutManager.CurrentDataContext.ToolBarTrayModel.Id, (int)cmd.WParam);
+            }
+        }
+
+        /// <summary>
+        /// Sets the ribbon's row count; in customizing mode the change is recorded for undo.
+        /// </summary>
+        public static void ChangeRibbonRows(string ribbonId, int rowsCount)
+        {
+            RibbonRowsChangedOperation operation = null;
+            if (IsCustomizeMode)
+            {
+                operation = new RibbonRowsChangedOperation(ribbonId);
+                operation.AddUndo();
+            }
+            ResourcesManager.RibbonRowsChange(ribbonId, rowsCount);
+            if (operation != null)
+            {
+                operation.AddRedo();
+                UndoStack.Add(operation);
+            }
         }
 
         public static void Reset(LayoutManager layoutManager)

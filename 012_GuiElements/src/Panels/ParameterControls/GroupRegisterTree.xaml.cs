@@ -166,6 +166,46 @@ namespace GuiElements.Panels.ParameterControls
             RaiseEvent(new RoutedEventArgs(Property.CommandExecutedEvent, new ProcessCommandParams(ProcessMessages.REMOVE_VALUE, model.Id) { OParam = list.ToArray() }));
         }
 
+        private void DoubleCell_KeyDown(object sender, KeyEventArgs e)
+        {
+            if (e.Key == Key.Enter)
+            {
+                CommitDoubleCell((TextBox)sender);
+                e.Handled = true;
+            }
+        }
+
+        private void DoubleCell_LostKeyboardFocus(object sender, KeyboardFocusChangedEventArgs e)
+        {
+            CommitDoubleCell((TextBox)sender);
+        }
+
+        /// <summary>
+        /// A valid, changed number is committed and sent as NEW_VALUE with the cell's index; an
+        /// invalid one is replaced by the last valid value.
+        /// </summary>
+        private void CommitDoubleCell(TextBox box)
+        {
+            var cell = box.DataContext as ParamModels.GroupRegisterDoubleCellModel;
+            ParamGroupRegisterModel model = DataContext as ParamGroupRegisterModel;
+            if (cell == null || model == null)
+                return;
+            box.GetBindingExpression(TextBox.TextProperty)?.UpdateSource();
+            if (Validation.GetHasError(box) || (cell.Validator != null && !cell.Validator.IsValid))
+            {
+                cell.RestoreValidValue();
+                return;
+            }
+            if (!FormatValue.IsDifferent(cell.ControlValue, cell.Value))
+                return;
+            cell.InitParamExpression();
+            cell.GetValue();
+            if (model.IsEnableEvent())
+            {
+                RaiseEvent(new RoutedEventArgs(Property.CommandExecutedEvent, new ProcessCommandParams(ProcessMessages.NEW_VALUE, model.Id, cell.Index)));
+            }
+        }
+
         private void ContextMenuCommandExecuted(CommandParams commandParams)
         {
             // Menu commands are forwarded as ProcessCommandParams through the same routed event

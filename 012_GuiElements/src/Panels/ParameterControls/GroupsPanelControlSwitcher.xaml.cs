@@ -23,6 +23,17 @@ namespace GuiElements.Panels.ParameterControls
 			}
 		}
 
+		private void Lever_Click(object sender, RoutedEventArgs e)
+		{
+			// The lever is bound one way, so its new state is written to the model before it is sent.
+			ParamSwitcherModel model = DataContext as ParamSwitcherModel;
+			if (model != null && _lever.IsChecked != null && _lever.IsChecked != model.Value)
+			{
+				model.Value = _lever.IsChecked;
+				Checked();
+			}
+		}
+
 		private void UserControl_Loaded(object sender, RoutedEventArgs e)
 		{
 			// The scroll handler is added on each load and removed on unload, so repeated loads do

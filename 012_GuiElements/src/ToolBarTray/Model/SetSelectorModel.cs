@@ -138,7 +138,7 @@ namespace GuiElements.ToolBarTray.Model
 			{
 				menu.Add(SetItem(0, "Удалить набор"));
 			}
-			var icons = SetItem(1, "Значок");
+			var icons = SetItem(1, Localization.Provider.Utils.LocText(Properties.Resources.MenuItem_Icons, "Braverio"));
 			foreach (var icon in IconsList)
 			{
 				icons.MenuItems.Add(new MenuItem
