@@ -1,8 +1,8 @@
 // Stand-in for the native CAD program: its side of the main window. It hands the window's
 // LayoutManager the data contexts (the start page, one per opened document, each with its main
 // menu and its feature tree panel), keeps the recent-files list, switches contexts as the document
-// tabs ask, runs the open and exit commands, and answers every public event of ChromeWindow with a
-// log line.
+// tabs ask, runs the open, exit and object-properties commands, and answers every public event of
+// ChromeWindow with a log line. Host.Bridge.cs: the calls it makes into the bridge (017).
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
@@ -18,7 +18,7 @@ using GuiMainWindow;
 
 namespace CADHost
 {
-    public class Host
+    public partial class Host
     {
         // WM_COMMAND and the command numbers the CAD program gives "open" and "exit".
         private const uint WM_COMMAND = 0x0111;
@@ -58,9 +58,10 @@ namespace CADHost
             _window.CloseAllDocumentsEvent += () => { foreach (var id in _documents.Keys.ToList()) CloseDocument(id); };
             _window.ActivateStartPage += _ => Activate(_startPage);
             _window.QueryEndSession += (hwnd, wParam, lParam, e) => e.Cancel = false;
-            _window.CommandExecuted += RunCommand;
+            _window.CommandExecuted += PostCommand;
 
             _layoutManager.CurrentDataContext = _startPage;
+            StartBridge();
         }
 
         /// <summary>
@@ -113,16 +114,22 @@ namespace CADHost
             }
             else if (command.WParam == ID_APP_EXIT)
             {
-                _window.Close();
+                if (ConfirmExit())
+                    _window.Close();
+            }
+            else if (command.WParam == ID_OBJECT_PROPERTIES)
+            {
+                ShowObjectProperties();
             }
         }
 
-        /// <summary>A context with the main menu of the CAD program: File with Open and Exit.</summary>
+        /// <summary>A context with the main menu of the CAD program: File with Open, Object properties and Exit.</summary>
         private static DataContext NewContext(DataContextModeEnum mode, int id)
         {
             var context = new DataContext(mode, id);
             var file = new MenuItem { Header = "Файл" };
             file.MenuItems.Add(new MenuItem { Header = "Открыть...", Command = new CommandParams(WM_COMMAND, ID_FILE_OPEN, 0, CommandParams.BraverioAppId, MessageTargetEnum.window) });
+            file.MenuItems.Add(new MenuItem { Header = "Свойства объекта...", Command = new CommandParams(WM_COMMAND, ID_OBJECT_PROPERTIES, 0, CommandParams.BraverioAppId, MessageTargetEnum.window) });
             file.MenuItems.Add(new MenuItem { Header = "Выход", Command = new CommandParams(WM_COMMAND, ID_APP_EXIT, 0, CommandParams.BraverioAppId, MessageTargetEnum.window) });
             context.MainMenuModel.MenuItems.Add(file);
             return context;

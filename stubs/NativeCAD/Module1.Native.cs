@@ -160,7 +160,18 @@ internal unsafe partial class Module1
 		if (Target(p) is GuiElements.Common.Models.BaseTreeItem item)
 			item.Icon = ((char)icon).ToString();
 	}
-	internal static void SetBaseTreeItemText(BaseTreeItemImpl* p, NativeLayouts.StringRef* text) { }
+	internal static void SetBaseTreeItemText(BaseTreeItemImpl* p, NativeLayouts.StringRef* text)
+	{
+		if (Target(p) is GuiElements.Common.Models.BaseTreeItem item && text != null)
+			item.Header = WideString(text);
+	}
+	// A std::wstring of the host (32 bytes): the characters in place while the capacity is under 8,
+	// else through the pointer in the first 8 bytes; then the length and the capacity.
+	static string WideString(NativeLayouts.StringRef* s)
+	{
+		ulong length = ((ulong*)s)[2], capacity = ((ulong*)s)[3];
+		return new string(capacity < 8 ? (char*)s : *(char**)s, 0, (int)length);
+	}
 	internal static void SetBaseTreeItemType(BaseTreeItemImpl* p, short type, short subType) { }
 	internal static void InvalidatePropertyItem(PropertyItemModel* p) { }
 	internal static void SetUIContextDocking(UIContextImpl* p, uint id, GuiElements.ApplicationModels.ParamPanelsDockingMode mode) { }

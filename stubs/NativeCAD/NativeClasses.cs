@@ -82,17 +82,32 @@ public unsafe struct ExpressionDlgWPF
 /// <summary>The wrapper of the content dialog hands its commands to the host's main frame (WM_COMMAND).</summary>
 public unsafe struct ContentDlgWPF
 {
-	public IntPtr slot;
+	public GcRoot<GuiElements.Dialogs.ContentDialog> frame;
+	public GuiElements.Dialogs.ContentDialog Frame => frame.Target;
 	public void DoCommand(uint cmd) => NativeHost.Send(273, cmd, 0);
 }
 
 public unsafe struct ObjectPropertiesDlgWPF
 {
-	public IntPtr slot;
+	public GcRoot<GuiElements.Dialogs.CustomDialogs.ObjectPropertiesDlg> frame;
+	public GuiElements.Dialogs.CustomDialogs.ObjectPropertiesDlg Frame => frame.Target;
 	/// <summary>The host's command ids of the two handbooks that the dialog opens.</summary>
 	public uint densityHandbookCmd, misHandbookCmd;
 	public void DoDensityHandbook() => NativeHost.Send(273, densityHandbookCmd, 0);
 	public void DoMiSHandbook() => NativeHost.Send(273, misHandbookCmd, 0);
+}
+
+/// <summary>The wrappers of the MCC parameters and converter import dialogs: their dialog is all the handlers reach.</summary>
+public unsafe struct MCCParamsDlgWPF
+{
+	public GcRoot<GuiElements.Dialogs.CustomDialogs.MCCParamsDlg> frame;
+	public GuiElements.Dialogs.CustomDialogs.MCCParamsDlg Frame => frame.Target;
+}
+
+public unsafe struct ConverterImportDlgWPF
+{
+	public GcRoot<GuiElements.Dialogs.CustomDialogs.ConverterImportDlg> frame;
+	public GuiElements.Dialogs.CustomDialogs.ConverterImportDlg Frame => frame.Target;
 }
 
 /// <summary>
@@ -137,7 +152,11 @@ public unsafe struct ItVarParamLinker
 
 public enum AttrType { ACTIVITY, COLOR, INSERT, LAYER, MULTIPLE, ORIENTATION, PAGECOUNT, PAGESIZE, PAGESNUMBERING, PRINT, SCALE, VISIBILITY }
 
-/// <summary>The host's document mode bits.</summary>
+/// <summary>
+/// The host's document mode bits. MapDocModeToDocumentMode shows each as its own display mode: m3d as
+/// Trial, mDetail as Demo, mSpecification as Sketch, mDrawing as DocInDoc, mPart as FuncLimit and
+/// mAssembly as DocTemplate; a document with none of them as NoFuncLimit (no limits).
+/// </summary>
 [Flags]
 public enum DocMode { m3d = 1, mDetail = 2, mSpecification = 4, mDrawing = 8, mPart = 16, mAssembly = 32 }
 

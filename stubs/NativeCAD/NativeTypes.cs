@@ -66,7 +66,6 @@ public unsafe struct ContextPanelHandle { public IntPtr slot; }
 public unsafe struct ControlDescription { public IntPtr slot; }
 public unsafe struct ConverterExportEventsSlot { public IntPtr slot; }
 public unsafe struct ConverterExportSlot { public IntPtr slot; }
-public unsafe struct ConverterImportDlgWPF { public IntPtr slot; }
 public unsafe struct ConverterImportSlot { public IntPtr slot; }
 public unsafe struct CtypeFacet { public IntPtr slot; }
 public unsafe struct DataContextHandleSlot { public IntPtr slot; }
@@ -197,7 +196,6 @@ public unsafe struct ListParamHandleSlot { public IntPtr slot; }
 public unsafe struct LocalFrgItemImpl { public IntPtr slot; }
 public unsafe struct LocalSectionItemImpl { public IntPtr slot; }
 public unsafe struct LtLibrary { public IntPtr slot; }
-public unsafe struct MCCParamsDlgWPF { public IntPtr slot; }
 public unsafe struct MacroItemImpl { public IntPtr slot; }
 public unsafe struct MaskFilter { public IntPtr slot; }
 public unsafe struct MasterDetailModelHandle { public IntPtr slot; }

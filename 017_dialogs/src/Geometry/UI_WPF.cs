@@ -83,5 +83,11 @@ namespace dialogs
     internal class ToleranceDialogEventsHandler
     {
         unsafe ToleranceDlgWPF* owner_;
+
+        public unsafe void Connect(ToleranceDlgWPF* owner)
+        {
+            if (owner != null)
+                owner_ = owner;
+        }
     }
 }

@@ -13,6 +13,21 @@ namespace dialogs
 		{
 		}
 
+		public unsafe void Connect(ContentDlgWPF* owner)
+		{
+			if (owner != null)
+			{
+				owner_ = owner;
+				owner_->Frame.CommandExecuted += CommandExecuted;
+			}
+		}
+
+		public unsafe void Disconnect()
+		{
+			if (owner_ != null)
+				owner_->Frame.CommandExecuted -= CommandExecuted;
+		}
+
 		/// <summary>
 		/// Only the command's WParam reaches the content dialog; other fields of the command are
 		/// not passed on.

@@ -6,7 +6,7 @@ namespace dialogs
     class ConverterImportDialogEventsHandler
     {
         /// <summary>
-        /// Raw pointer to the owning dialog; it is not set here.
+        /// Raw pointer to the owning dialog; Connect sets it.
         /// </summary>
         unsafe ConverterImportDlgWPF* owner_;
         /// <summary>
@@ -16,6 +16,21 @@ namespace dialogs
 
         public ConverterImportDialogEventsHandler()
         {
+        }
+
+        public unsafe void Connect(ConverterImportDlgWPF* owner)
+        {
+            if (owner != null)
+            {
+                owner_ = owner;
+                owner_->Frame.PropertiesComparisonChecked += PropertiesComparisonChecked;
+            }
+        }
+
+        public unsafe void Disconnect()
+        {
+            if (owner_ != null)
+                owner_->Frame.PropertiesComparisonChecked -= PropertiesComparisonChecked;
         }
 
         void PropertiesComparisonChecked(bool isChecked) { }

@@ -15,6 +15,12 @@ namespace dialogs
 		public GenericDialogEventsHandler()
 		{
 		}
+
+		public void Connect(FileDialogState owner)
+		{
+			if (owner != null)
+				owner_ = owner;
+		}
 	};
 
 }

@@ -11,6 +11,12 @@ namespace dialogs
 	{
 		unsafe IgesExportDlgWPF* owner_;
 
+		public unsafe void Connect(IgesExportDlgWPF* owner)
+		{
+			if (owner != null)
+				owner_ = owner;
+		}
+
 		public IgesExportDialogEventsHandler()
 		{}
 	};

@@ -11,6 +11,12 @@ namespace dialogs
 	{
 		unsafe IgesImportDlgWPF* owner_;
 
+		public unsafe void Connect(IgesImportDlgWPF* owner)
+		{
+			if (owner != null)
+				owner_ = owner;
+		}
+
 		public IgesImportDialogEventsHandler()
 		{
 		}

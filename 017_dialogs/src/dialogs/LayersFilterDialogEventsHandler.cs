@@ -11,6 +11,12 @@ namespace dialogs
 	{
 		unsafe LayersFilterDlgWPF* owner_;
 
+		public unsafe void Connect(LayersFilterDlgWPF* owner)
+		{
+			if (owner != null)
+				owner_ = owner;
+		}
+
 
 		public LayersFilterDialogEventsHandler()
 		{

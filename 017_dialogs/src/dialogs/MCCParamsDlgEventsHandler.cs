@@ -14,7 +14,7 @@ namespace dialogs
 		private void RecalcMCCButtonClick()
 		{
 		}
-		private void DensityFromBookButtonClick()
+		private void DensityFromBookButtonClick(bool densityFromBook)
 		{
 		}
 		private void MaterialFromBookButtonClick()
@@ -25,6 +25,29 @@ namespace dialogs
 		}
 		public MCCParamsDlgEventsHandler()
 		{
+		}
+
+		public unsafe void Connect(MCCParamsDlgWPF* owner)
+		{
+			if (owner != null)
+			{
+				owner_ = owner;
+				owner_->Frame.RecalcMCCButtonClick += RecalcMCCButtonClick;
+				owner_->Frame.DensityFromBookButtonClick += DensityFromBookButtonClick;
+				owner_->Frame.MaterialFromBookButtonClick += MaterialFromBookButtonClick;
+				owner_->Frame.MaterialFromListButtonClick += MaterialFromListButtonClick;
+			}
+		}
+
+		public unsafe void Disconnect()
+		{
+			if (owner_ != null)
+			{
+				owner_->Frame.RecalcMCCButtonClick -= RecalcMCCButtonClick;
+				owner_->Frame.DensityFromBookButtonClick -= DensityFromBookButtonClick;
+				owner_->Frame.MaterialFromBookButtonClick -= MaterialFromBookButtonClick;
+				owner_->Frame.MaterialFromListButtonClick -= MaterialFromListButtonClick;
+			}
 		}
 	};
 

@@ -11,6 +11,25 @@ namespace dialogs
 		{
 		}
 
+		public unsafe void Connect(ObjectPropertiesDlgWPF* owner)
+		{
+			if (owner != null)
+			{
+				owner_ = owner;
+				owner_->Frame.DensityHandbookButtonClick += DensityHandbookButtonClick;
+				owner_->Frame.MiSHandbookButtonClick += MiSHandbookButtonClick;
+			}
+		}
+
+		public unsafe void Disconnect()
+		{
+			if (owner_ != null)
+			{
+				owner_->Frame.DensityHandbookButtonClick -= DensityHandbookButtonClick;
+				owner_->Frame.MiSHandbookButtonClick -= MiSHandbookButtonClick;
+			}
+		}
+
 		/// <summary>
 		/// Forwards the click to the properties dialog, which opens the density handbook.
 		/// </summary>

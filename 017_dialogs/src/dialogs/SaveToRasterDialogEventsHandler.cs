@@ -29,6 +29,12 @@ namespace dialogs
 		public SaveToRasterDialogEventsHandler()
 		{
 		}
+
+		public unsafe void Connect(SaveToRasterDlgWPF* owner)
+		{
+			if (owner != null)
+				owner_ = owner;
+		}
 	};
 
 }

@@ -11,6 +11,12 @@ namespace dialogs
 	{
 		unsafe SheetFormatDlgWPF* owner_;
 
+		public unsafe void Connect(SheetFormatDlgWPF* owner)
+		{
+			if (owner != null)
+				owner_ = owner;
+		}
+
 		public SheetFormatDialogEventsHandler()
 		{
 		}
