@@ -421,6 +421,8 @@ namespace GuiElements.Dialogs.CustomDialogs
         public ConverterDwgDxfImportDlg()
         {
             InitializeComponent(); ;
+            // A parameter spin of the objects table marks its cell border instead of itself.
+            AddHandler(TextBoxControl.ValidatorReplacedEvent, new RoutedEventHandler(Spin_ValidatorReplaced));
 
             // Collections are created here and exposed without setters, so bindings keep one
             // instance per dialog. Callers fill them, not replace them.

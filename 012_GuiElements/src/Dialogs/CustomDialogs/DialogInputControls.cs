@@ -1,5 +1,7 @@
 using System;
+using System.Linq;
 using System.Windows;
+using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using System.Windows.Input;
 using GuiElements.Panels;
@@ -53,10 +55,22 @@ namespace GuiElements.Dialogs.CustomDialogs
 
     /// <summary>
     /// Search box of the tolerance field: reports text changes, Return, Escape and clearing, and
-    /// checks the text against a list validator.
+    /// checks the text against a list validator. Typing lists the tokens of its DataContext (an
+    /// ISearchEngine) whose text contains the typed text; choosing one puts its text in the box and
+    /// executes its command, as a name typed in full does.
     /// </summary>
     public class ValidatedSearchBox : TextBoxControl
     {
+        private readonly Popup _popup;
+        private readonly ListBox _resultsList;
+
+        public ValidatedSearchBox()
+        {
+            _resultsList = new ListBox { DisplayMemberPath = "Text", Focusable = false, MaxHeight = 200 };
+            _resultsList.PreviewMouseLeftButtonDown += ResultsList_PreviewMouseLeftButtonDown;
+            _popup = new Popup { PlacementTarget = this, Placement = PlacementMode.Bottom, StaysOpen = false, Child = _resultsList };
+        }
+
         public event Action<string> SearchTextChanged;
         public event Action ReturnPressed;
         public event Action EscapePressed;
@@ -77,12 +91,51 @@ namespace GuiElements.Dialogs.CustomDialogs
 
         public bool IsPopupOpen()
         {
-            return false;
+            return _popup.IsOpen;
+        }
+
+        private void ChooseResult(GuiElements.Common.SearchToken token)
+        {
+            _popup.IsOpen = false;
+            bool forbidden = PopupForbidden;
+            PopupForbidden = true;
+            Text = token.Text;
+            CaretIndex = Text.Length;
+            PopupForbidden = forbidden;
+            RaiseEvent(new RoutedEventArgs(Property.CommandExecutedEvent, token.Command));
+        }
+
+        private void ResultsList_PreviewMouseLeftButtonDown(object sender, MouseButtonEventArgs e)
+        {
+            var container = GuiUtils.VisualTreeHelper.GetParent<ListBoxItem>(e.OriginalSource as DependencyObject);
+            if (container?.DataContext is GuiElements.Common.SearchToken token)
+            {
+                e.Handled = true;
+                ChooseResult(token);
+            }
+        }
+
+        protected override void OnLostKeyboardFocus(KeyboardFocusChangedEventArgs e)
+        {
+            base.OnLostKeyboardFocus(e);
+            _popup.IsOpen = false;
         }
 
         protected override void OnTextChanged(System.Windows.Controls.TextChangedEventArgs e)
         {
             base.OnTextChanged(e);
+            if (!PopupForbidden && IsKeyboardFocusWithin && !string.IsNullOrEmpty(Text) && DataContext is GuiElements.Common.ISearchEngine engine)
+            {
+                var found = (engine.Items ?? Enumerable.Empty<GuiElements.Common.SearchToken>())
+                    .Where(t => t.Text != null && t.Text.IndexOf(Text, StringComparison.CurrentCultureIgnoreCase) >= 0).ToList();
+                _resultsList.ItemsSource = found;
+                _popup.MinWidth = ActualWidth;
+                _popup.IsOpen = found.Count > 0;
+            }
+            else
+            {
+                _popup.IsOpen = false;
+            }
             if (string.IsNullOrEmpty(Text))
             {
                 ClearButtonClicked?.Invoke();
@@ -93,6 +146,31 @@ namespace GuiElements.Dialogs.CustomDialogs
         protected override void OnKeyDown(KeyEventArgs e)
         {
             base.OnKeyDown(e);
+            if (_popup.IsOpen)
+            {
+                // While the results are open, the arrows move in them, Return chooses and Escape
+                // only closes them.
+                if (e.Key == Key.Down || e.Key == Key.Up)
+                {
+                    int index = _resultsList.SelectedIndex + (e.Key == Key.Down ? 1 : -1);
+                    _resultsList.SelectedIndex = Math.Max(0, Math.Min(index, _resultsList.Items.Count - 1));
+                    _resultsList.ScrollIntoView(_resultsList.SelectedItem);
+                    e.Handled = true;
+                    return;
+                }
+                if (e.Key == Key.Return && _resultsList.SelectedItem is GuiElements.Common.SearchToken token)
+                {
+                    e.Handled = true;
+                    ChooseResult(token);
+                    return;
+                }
+                if (e.Key == Key.Escape)
+                {
+                    _popup.IsOpen = false;
+                    e.Handled = true;
+                    return;
+                }
+            }
             if (e.Key == Key.Return)
             {
                 ReturnPressed?.Invoke();

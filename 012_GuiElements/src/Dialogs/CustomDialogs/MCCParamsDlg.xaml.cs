@@ -1058,11 +1058,13 @@ namespace GuiElements.Dialogs.CustomDialogs
         private void InertiaMomentsSwitch_CheckedChanged(object sender, RoutedEventArgs e)
         {
             RecalcDialogSize();
+            InertiaMomentsChanged?.Invoke();
         }
 
         private void CenterOfMassSwitch_CheckedChanged(object sender, RoutedEventArgs e)
         {
             RecalcDialogSize();
+            CenterOfMassChanged?.Invoke();
         }
 
         /// <summary>

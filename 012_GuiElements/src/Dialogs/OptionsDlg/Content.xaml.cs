@@ -156,4 +156,20 @@ namespace GuiElements.Dialogs.OptionsDlg
         #endregion
 
     }
+
+    /// <summary>
+    /// The search box of the options dialog: a chosen result is reported by its index among the
+    /// box's items (Content.SearchItems).
+    /// </summary>
+    public class OptionsSearchBox : GuiElements.UIControls.ComboBoxSearch.ComboBoxSearch
+    {
+        public event Action<int> ItemSelected;
+
+        protected override void PopupListBoxItemSelected(GuiElements.Common.Models.MenuItem item)
+        {
+            int index = Items.IndexOf(item);
+            base.PopupListBoxItemSelected(item);
+            ItemSelected?.Invoke(index);
+        }
+    }
 }
