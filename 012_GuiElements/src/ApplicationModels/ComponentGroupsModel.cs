@@ -13,6 +13,7 @@ using GuiElements.Localization.Provider;
 
 namespace GuiElements.ApplicationModels
 {
+    using Utils = GuiElements.Localization.Provider.Utils;
     /// <summary>
     /// Component groups panel model. It holds the group list, the current selection, the toolbar
     /// and its drop-down menu, docking settings, and an owned ComponentsTree that shares the same
@@ -472,41 +473,41 @@ namespace GuiElements.ApplicationModels
             {
                 Command = new WmCommandParams(ComponentGroupsCommands.CM_ADD_GROUP),
                 IconSymbol = ((char)0xF704).ToString(),
-                ToolTipDefinition = new ToolTipDefinition(Localization.Provider.Utils.LocText(GuiElements.Properties.Resources.ComponentGroups_AddGroup), null, null)
+                ToolTipDefinition = new ToolTipDefinition(Utils.LocText(GuiElements.Properties.Resources.ComponentGroups_AddGroup), null, null)
             });
 
             _toolBar.Add(new FontButtonModel()
             {
                 Command = new WmCommandParams(ComponentGroupsCommands.CM_RENAME_GROUP),
                 IconSymbol = ((char)0xE57D).ToString(),
-                ToolTipDefinition = new ToolTipDefinition(Localization.Provider.Utils.LocText(GuiElements.Properties.Resources.ComponentGroups_EditName), null, null)
+                ToolTipDefinition = new ToolTipDefinition(Utils.LocText(GuiElements.Properties.Resources.ComponentGroups_EditName), null, null)
             });
 
             _toolBar.Add(new FontButtonModel()
             {
                 Command = new WmCommandParams(ComponentGroupsCommands.CM_DEL_GROUP),
                 IconSymbol = ((char)0xF705).ToString(),
-                ToolTipDefinition = new ToolTipDefinition(Localization.Provider.Utils.LocText(GuiElements.Properties.Resources.ComponentGroups_DelGroup), null, null)
+                ToolTipDefinition = new ToolTipDefinition(Utils.LocText(GuiElements.Properties.Resources.ComponentGroups_DelGroup), null, null)
             });
 
             _toolBar.Add(new FontButtonModel()
             {
                 Command = new WmCommandParams(ComponentGroupsCommands.CM_ADD2GROUP),
                 IconSymbol = ((char)0xEB4C).ToString(),
-                ToolTipDefinition = new ToolTipDefinition(Localization.Provider.Utils.LocText(GuiElements.Properties.Resources.ComponentGroups_AddToGroup), null, null)
+                ToolTipDefinition = new ToolTipDefinition(Utils.LocText(GuiElements.Properties.Resources.ComponentGroups_AddToGroup), null, null)
             });
 
             _toolBar.Add(new FontButtonModel()
             {
                 Command = new WmCommandParams(ComponentGroupsCommands.CM_DEL_FROM_GROUP),
                 IconSymbol = ((char)0xEBA7).ToString(),
-                ToolTipDefinition = new ToolTipDefinition(Localization.Provider.Utils.LocText(GuiElements.Properties.Resources.ComponentGroups_DelFromGroup), null, null)
+                ToolTipDefinition = new ToolTipDefinition(Utils.LocText(GuiElements.Properties.Resources.ComponentGroups_DelFromGroup), null, null)
             });
 
             _toolBarMenu.Add(new MenuItem()
             {
                 Command = new WmCommandParams(ComponentGroupsCommands.CM_DEL_ALL_GROUPS),
-                Header = Localization.Provider.Utils.LocText(GuiElements.Properties.Resources.ComponentGroups_ClearGroups)
+                Header = Utils.LocText(GuiElements.Properties.Resources.ComponentGroups_ClearGroups)
             });
         }
     }

@@ -13,6 +13,7 @@ using GuiElements.Localization.Provider;
 
 namespace GuiElements.ApplicationModels
 {
+	using Utils = GuiElements.Localization.Provider.Utils;
 	public class ContextPanelModel : BaseModel, ILayoutObject
 	{
 		#region Fields #####################################################################################################################
@@ -510,14 +511,14 @@ namespace GuiElements.ApplicationModels
 			_gearMenuItems.Add(new MenuItem()
 				{
 					Command = new WpfCommandParams(0u, 0L, UILayerCommands.CMUN_CUSTOMIZE_CONTEXT_PANEL),
-					Text = Localization.Provider.Utils.LocText(Properties.Resources.Segment_ContextMenuUICustomize),
+					Text = Utils.LocText(Properties.Resources.Segment_ContextMenuUICustomize),
 					CheckStyle = MenuItemStyleEnum.PlainStyle,
 				});
 
 			_gearMenuItems.Add(new MenuItem()
 				{
 					Command = new WpfCommandParams(0u, 0L, UILayerCommands.CMUN_CONTEXT_PANEL_RESET),
-					Text = Localization.Provider.Utils.LocText(Properties.Resources.MenuItem_ResetUIConfiguration),
+					Text = Utils.LocText(Properties.Resources.MenuItem_ResetUIConfiguration),
 					CheckStyle = MenuItemStyleEnum.PlainStyle
 				});
 		}
@@ -528,7 +529,7 @@ namespace GuiElements.ApplicationModels
 		{
 			menuItems.Add(new MenuItem()
 			{
-				Text = Localization.Provider.Utils.LocText(Properties.Resources.ContextPanel_RemoveItem),
+				Text = Utils.LocText(Properties.Resources.ContextPanel_RemoveItem),
 				Command = new WpfCommandParams(0u, 0L, UILayerCommands.CMUN_CONTEXT_PANEL_REMOVE_ITEM) { OParam = item }
 			});
 
@@ -543,7 +544,7 @@ namespace GuiElements.ApplicationModels
 				bool beginGroupChecked = FindSeparator(item) != null;
 				menuItems.Add(new MenuItem()
 				{
-					Text = Localization.Provider.Utils.LocText(Properties.Resources.ContextPanel_BeginGroup),
+					Text = Utils.LocText(Properties.Resources.ContextPanel_BeginGroup),
 					CheckStyle = MenuItemStyleEnum.Checkable,
 					IsChecked = beginGroupChecked,
 					Command = new WpfCommandParams(0u, 0L, UILayerCommands.CMUN_CONTEXT_PANEL_BEGIN_GROUP) { OParam = item }

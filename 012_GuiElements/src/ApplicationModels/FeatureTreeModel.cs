@@ -12,6 +12,7 @@ using GuiElements.Properties;
 
 namespace GuiElements.ApplicationModels
 {
+    using Utils = GuiElements.Localization.Provider.Utils;
     /// <summary>
     /// Feature tree panel model with a context menu of checkable attribute columns. Each item's
     /// IsChecked is mirrored into its Is...Enabled property, and each change raises SettingChanged
@@ -100,7 +101,7 @@ namespace GuiElements.ApplicationModels
                 menuLoadType = new MenuItem()
                 {
                     Command = new WpfCommandParams(MENU_ID_LOAD_TYPE, 0, ""),
-                    Text = Localization.Provider.Utils.LocText(Resources.FeatureTree_MenuAttrLoadType, "Braverio"),
+                    Text = Utils.LocText(Resources.FeatureTree_MenuAttrLoadType, "Braverio"),
                     CheckStyle = MenuItemStyleEnum.Checkable,
                     IsChecked = isLoadTypeEnabled,
                 };
@@ -108,7 +109,7 @@ namespace GuiElements.ApplicationModels
                 menuEditMode = new MenuItem()
                 {
                     Command = new WpfCommandParams(MENU_ID_EDIT_MODE, 0, ""),
-                    Text = Localization.Provider.Utils.LocText(Resources.FeatureTree_MenuAttrEditMode, "Braverio"),
+                    Text = Utils.LocText(Resources.FeatureTree_MenuAttrEditMode, "Braverio"),
                     CheckStyle = MenuItemStyleEnum.Checkable,
                     IsChecked = isEditModeEnabled,
                 };
@@ -116,7 +117,7 @@ namespace GuiElements.ApplicationModels
                 menuVisibilityMode = new MenuItem()
                 {
                     Command = new WpfCommandParams(MENU_ID_VISIBILITY_MODE, 0, ""),
-                    Text = Localization.Provider.Utils.LocText(Resources.FeatureTree_MenuAttrVisibility, "Braverio"),
+                    Text = Utils.LocText(Resources.FeatureTree_MenuAttrVisibility, "Braverio"),
                     CheckStyle = MenuItemStyleEnum.Checkable,
                     IsChecked = isVisibilityModeEnabled,
                 };
@@ -124,7 +125,7 @@ namespace GuiElements.ApplicationModels
                 menuProjection = new MenuItem()
                 {
                     Command = new WpfCommandParams(MENU_ID_PROJECTION, 0, ""),
-                    Text = Localization.Provider.Utils.LocText(Resources.FeatureTree_MenuAttrProjection, "Braverio"),
+                    Text = Utils.LocText(Resources.FeatureTree_MenuAttrProjection, "Braverio"),
                     CheckStyle = MenuItemStyleEnum.Checkable,
                     IsChecked = isProjectionEnabled,
                 };
@@ -132,7 +133,7 @@ namespace GuiElements.ApplicationModels
                 menuCalc = new MenuItem()
                 {
                     Command = new WpfCommandParams(MENU_ID_CALC, 0, ""),
-                    Text = Localization.Provider.Utils.LocText(Resources.FeatureTree_MenuAttrCalculation, "Braverio"),
+                    Text = Utils.LocText(Resources.FeatureTree_MenuAttrCalculation, "Braverio"),
                     CheckStyle = MenuItemStyleEnum.Checkable,
                     IsChecked = isCalcEnabled,
                 };
@@ -142,7 +143,7 @@ namespace GuiElements.ApplicationModels
                 menuPLMStatus = new MenuItem()
                 {
                     Command = new WpfCommandParams(MENU_ID_PLM_STATUS, 0, ""),
-                    Text = Localization.Provider.Utils.LocText(Resources.FeatureTree_MenuAttrPLMStatus, "Braverio"),
+                    Text = Utils.LocText(Resources.FeatureTree_MenuAttrPLMStatus, "Braverio"),
                     CheckStyle = MenuItemStyleEnum.Checkable,
                     IsChecked = isPLMStatusEnabled,
                     Visibility = Visibility.Collapsed
@@ -151,7 +152,7 @@ namespace GuiElements.ApplicationModels
                 menuPLMChanges = new MenuItem()
                 {
                     Command = new WpfCommandParams(MENU_ID_PLM_CHANGES, 0, ""),
-                    Text = Localization.Provider.Utils.LocText(Resources.FeatureTree_MenuAttrPLMChanges, "Braverio"),
+                    Text = Utils.LocText(Resources.FeatureTree_MenuAttrPLMChanges, "Braverio"),
                     CheckStyle = MenuItemStyleEnum.Checkable,
                     IsChecked = isPLMChangesEnabled,
                     Visibility = Visibility.Collapsed
@@ -160,7 +161,7 @@ namespace GuiElements.ApplicationModels
                 menuPLMComposition = new MenuItem()
                 {
                     Command = new WpfCommandParams(MENU_ID_PLM_COMPOSITION, 0, ""),
-                    Text = Localization.Provider.Utils.LocText(Resources.FeatureTree_MenuAttrPLMComposition, "Braverio"),
+                    Text = Utils.LocText(Resources.FeatureTree_MenuAttrPLMComposition, "Braverio"),
                     CheckStyle = MenuItemStyleEnum.Checkable,
                     IsChecked = isPLMCompositionEnabled,
                     Visibility = Visibility.Collapsed
@@ -169,7 +170,7 @@ namespace GuiElements.ApplicationModels
                 menuOpNumber = new MenuItem()
                 {
                     Command = new WpfCommandParams(MENU_ID_OP_NUMBER, 0, ""),
-                    Text = Localization.Provider.Utils.LocText(Resources.FeatureTree_AttrSerialNumber, "Braverio"),
+                    Text = Utils.LocText(Resources.FeatureTree_AttrSerialNumber, "Braverio"),
                     CheckStyle = MenuItemStyleEnum.Checkable,
                     IsChecked = isOpNumberEnabled,
                     Visibility = Visibility.Collapsed

@@ -15,6 +15,7 @@ using GuiElements.Localization.Provider;
 
 namespace GuiElements.ApplicationModels
 {	
+	using Utils = GuiElements.Localization.Provider.Utils;
 	/// <summary>
 	/// Layers tree panel model. It reuses the feature-tree menu machinery but enables only the
 	/// visibility, activity, edit-mode and projection attributes.
@@ -45,7 +46,7 @@ namespace GuiElements.ApplicationModels
 			menuEditMode = new GuiElements.Common.Models.MenuItem 
 			{ 
 				Command		= new WpfCommandParams(MENU_ID_EDIT_MODE), 
-				Text		= Localization.Provider.Utils.LocText(GuiElements.Properties.Resources.FeatureTree_MenuAttrEditMode), 
+				Text		= Utils.LocText(GuiElements.Properties.Resources.FeatureTree_MenuAttrEditMode), 
 				CheckStyle	= MenuItemStyleEnum.Checkable, 
 				IsChecked	= isEditModeEnabled
 			};
@@ -53,7 +54,7 @@ namespace GuiElements.ApplicationModels
 			menuVisibilityMode = new GuiElements.Common.Models.MenuItem 
 			{ 
 				Command		= new WpfCommandParams(MENU_ID_VISIBILITY_MODE), 
-				Text		= Localization.Provider.Utils.LocText(GuiElements.Properties.Resources.FeatureTree_MenuAttrVisibility), 
+				Text		= Utils.LocText(GuiElements.Properties.Resources.FeatureTree_MenuAttrVisibility), 
 				CheckStyle	= MenuItemStyleEnum.Checkable, 
 				IsChecked	= isVisibilityModeEnabled
 			};
@@ -61,7 +62,7 @@ namespace GuiElements.ApplicationModels
 			menuActivity = new GuiElements.Common.Models.MenuItem 
 			{ 
 				Command		= new WpfCommandParams(MENU_ID_ACTIVITY), 
-				Text		= Localization.Provider.Utils.LocText(GuiElements.Properties.Resources.FeatureTree_MenuAttrActivity), 
+				Text		= Utils.LocText(GuiElements.Properties.Resources.FeatureTree_MenuAttrActivity), 
 				CheckStyle	= MenuItemStyleEnum.Checkable, 
 				IsChecked	= isActivityEnabled
 			};
@@ -69,7 +70,7 @@ namespace GuiElements.ApplicationModels
 			menuProjection = new GuiElements.Common.Models.MenuItem 
 			{ 
 				Command		= new WpfCommandParams(MENU_ID_PROJECTION), 
-				Text		= Localization.Provider.Utils.LocText(GuiElements.Properties.Resources.FeatureTree_MenuAttrProjection), 
+				Text		= Utils.LocText(GuiElements.Properties.Resources.FeatureTree_MenuAttrProjection), 
 				CheckStyle	= MenuItemStyleEnum.Checkable, 
 				IsChecked	= isProjectionEnabled
 			};

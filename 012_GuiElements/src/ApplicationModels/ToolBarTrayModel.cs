@@ -13,6 +13,7 @@ using GuiElements.UICustomization;
 
 namespace GuiElements.ApplicationModels
 {
+	using Utils = GuiElements.Localization.Provider.Utils;
 	public class ToolBarTrayModel : BaseModel, ISearchable
 	{
 		private int _visibleRowsCount;
@@ -252,7 +253,7 @@ namespace GuiElements.ApplicationModels
 								{
 									SParam = UILayerCommands.CMUN_TRAY_ROWS
 								},
-								Header = Localization.Provider.Utils.LocText(Properties.Resources.Segment_ContextMenuOneRowRibbon, "Braverio"),
+								Header = Utils.LocText(Properties.Resources.Segment_ContextMenuOneRowRibbon, "Braverio"),
 							});
 
 					if (curTray.RowsCount != 2)
@@ -263,7 +264,7 @@ namespace GuiElements.ApplicationModels
 								{
 									SParam = UILayerCommands.CMUN_TRAY_ROWS
 								},
-								Header = Localization.Provider.Utils.LocText(Properties.Resources.Segment_ContextMenuTwoRowRibbon, "Braverio"),
+								Header = Utils.LocText(Properties.Resources.Segment_ContextMenuTwoRowRibbon, "Braverio"),
 							});
 
 					if (curTray.RowsCount != 3)
@@ -274,7 +275,7 @@ namespace GuiElements.ApplicationModels
 								{
 									SParam = UILayerCommands.CMUN_TRAY_ROWS
 								},
-								Header = Localization.Provider.Utils.LocText(Properties.Resources.Segment_ContextMenuThreeRowRibbon, "Braverio"),
+								Header = Utils.LocText(Properties.Resources.Segment_ContextMenuThreeRowRibbon, "Braverio"),
 							});
 				}
 				// The separator goes in before the mode items. If nothing follows it, the trailing

@@ -18,6 +18,7 @@ using GuiUtils.Debug;
 
 namespace GuiElements.Common
 {
+	using Utils = GuiElements.Localization.Provider.Utils;
 	// Модель отображения окна документа.
 	public class DocumentViewWindowModel : BaseModel, ILayoutObjectLateral
 	{
@@ -306,7 +307,7 @@ namespace GuiElements.Common
                 {
                     Command = new WmCommandParams(cmdDesc.RealCommandId),
                     IconSymbol = cmdDesc.IconSymbol,
-                    ToolTipDefinition = new ToolTipDefinition(Localization.Provider.Utils.LocText(cmdDesc.Header, "Braverio"), null, null),
+                    ToolTipDefinition = new ToolTipDefinition(Utils.LocText(cmdDesc.Header, "Braverio"), null, null),
                     ButtonType = ButtonTypeEnum.Push
                 });
             }
@@ -326,7 +327,7 @@ namespace GuiElements.Common
                 {
                     Command = new WmCommandParams(cmdDesc.RealCommandId),
                     IconSymbol = cmdDesc.IconSymbol,
-                    ToolTipDefinition = new ToolTipDefinition(Localization.Provider.Utils.LocText(cmdDesc.Header, "Braverio"), null, null),
+                    ToolTipDefinition = new ToolTipDefinition(Utils.LocText(cmdDesc.Header, "Braverio"), null, null),
                     ButtonType = ButtonTypeEnum.Check
                 });
             }

@@ -11,6 +11,7 @@ using GuiElements.Properties;
 
 namespace GuiElements.Common
 {
+    using Utils = GuiElements.Localization.Provider.Utils;
     /// <summary>
     /// Модель отображения панели перечислений объектов.
     /// </summary>
@@ -31,7 +32,7 @@ namespace GuiElements.Common
         {
             ContextId = contextId;
             _layoutObjectId = "LOBJ_ENUMERATING_OBJECTS_PANEL";
-            _header = Localization.Provider.Utils.LocText(Resources.EnumeratingObjectsPanel_Header, "Braverio");
+            _header = Utils.LocText(Resources.EnumeratingObjectsPanel_Header, "Braverio");
             // Unlike the document view window, this panel is created near the cursor.
             _defaultLayoutParameters = new LayoutParameters
             {

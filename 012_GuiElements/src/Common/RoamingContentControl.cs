@@ -14,6 +14,7 @@ using MenuItem = GuiElements.Common.Models.MenuItem;
 
 
 namespace GuiElements.Common {
+    using Utils = GuiElements.Localization.Provider.Utils;
     internal partial class RoamingContentControl: RoamingWindowChrome, IComponentConnector {
 #region DependencyProperty
 
@@ -177,25 +178,25 @@ namespace GuiElements.Common {
             if (WorkareaPositioning) {
                 _menuItemLeftTop = new MenuItem {
                     Command = new WpfCommandParams((uint)RoamingPositionEnum.LeftTop),
-                    Text = Localization.Provider.Utils.LocText(GuiElements.Properties.Resources.String_LeftTop),
+                    Text = Utils.LocText(GuiElements.Properties.Resources.String_LeftTop),
                     CheckStyle = MenuItemStyleEnum.RadioButton
                 };
 
                 _menuItemLeftBottom = new MenuItem {
                     Command = new WpfCommandParams((uint)RoamingPositionEnum.LeftBottom),
-                    Text = Localization.Provider.Utils.LocText(GuiElements.Properties.Resources.String_LeftBottom),
+                    Text = Utils.LocText(GuiElements.Properties.Resources.String_LeftBottom),
                     CheckStyle = MenuItemStyleEnum.RadioButton
                 };
 
                 _menuItemRightTop = new MenuItem {
                     Command = new WpfCommandParams((uint)RoamingPositionEnum.RightTop),
-                    Text = Localization.Provider.Utils.LocText(GuiElements.Properties.Resources.String_RightTop),
+                    Text = Utils.LocText(GuiElements.Properties.Resources.String_RightTop),
                     CheckStyle = MenuItemStyleEnum.RadioButton
                 };
 
                 _menuItemRightBottom = new MenuItem {
                     Command = new WpfCommandParams((uint)RoamingPositionEnum.RightBottom),
-                    Text = Localization.Provider.Utils.LocText(GuiElements.Properties.Resources.String_RightBottom),
+                    Text = Utils.LocText(GuiElements.Properties.Resources.String_RightBottom),
                     CheckStyle = MenuItemStyleEnum.RadioButton
                 };
 

@@ -10,6 +10,7 @@ using System.Windows.Controls.Primitives;
 
 namespace GuiElements.Common
 {
+    using Utils = GuiElements.Localization.Provider.Utils;
     /// <summary>
     /// Переносной контрол в окне для панели "Дерево свойств".
     /// </summary>
@@ -66,7 +67,7 @@ namespace GuiElements.Common
             _snapToBottom = new MenuItem()
             {
                 Command = new WpfCommandParams(ID_SNAP_TO_BOTTOM, 0, ""),
-                Text = Localization.Provider.Utils.LocText(GuiElements.Properties.Resources.String_BottomStratched, "Braverio"),
+                Text = Utils.LocText(GuiElements.Properties.Resources.String_BottomStratched, "Braverio"),
                 CheckStyle = MenuItemStyleEnum.RadioButton,
                 IsChecked = false,
             };

@@ -7,6 +7,7 @@ using System.Windows;
 
 namespace GuiElements.DocumentTree
 {
+	using Utils = GuiElements.Localization.Provider.Utils;
 	/// <summary>
 	/// Атрибут активности Активный/Фоновый
 	/// </summary>
@@ -31,7 +32,7 @@ namespace GuiElements.DocumentTree
 				Visibility = Visibility.Collapsed,
 				CheckStyle = MenuItemStyleEnum.IconDecorated,
 				IconSymbol = char.ConvertFromUtf32(60268),
-				ToolTipDefinition = new ToolTipDefinition(Localization.Provider.Utils.LocText(Resources.FeatureTree_AttrIndeterminate)),
+				ToolTipDefinition = new ToolTipDefinition(Utils.LocText(Resources.FeatureTree_AttrIndeterminate)),
 				Command = new WpfCommandParams((uint)DraftAttributeEnum.Indeterminate)
 			});
 
@@ -39,7 +40,7 @@ namespace GuiElements.DocumentTree
 			{
 				CheckStyle = MenuItemStyleEnum.IconDecorated,
 				IconSymbol = char.ConvertFromUtf32(59469),
-				ToolTipDefinition = new ToolTipDefinition(Localization.Provider.Utils.LocText(Resources.FeatureTree_AttrActive)),
+				ToolTipDefinition = new ToolTipDefinition(Utils.LocText(Resources.FeatureTree_AttrActive)),
 				Command = new WpfCommandParams((uint)DraftAttributeEnum.Active)
 			});
 
@@ -47,7 +48,7 @@ namespace GuiElements.DocumentTree
 			{
 				CheckStyle = MenuItemStyleEnum.IconDecorated,
 				IconSymbol = char.ConvertFromUtf32(59470),
-				ToolTipDefinition = new ToolTipDefinition(Localization.Provider.Utils.LocText(Resources.FeatureTree_AttrBackground)),
+				ToolTipDefinition = new ToolTipDefinition(Utils.LocText(Resources.FeatureTree_AttrBackground)),
 				Command = new WpfCommandParams((uint)DraftAttributeEnum.Background)
 			});
 		}

@@ -11,6 +11,7 @@ using MenuItem = GuiElements.Common.Models.MenuItem;
 
 namespace GuiElements.DocumentTree
 {
+    using Utils = GuiElements.Localization.Provider.Utils;
     /// <summary>
     /// Activity button for a layer row. It builds its own model with the states Undefined,
     /// Indeterminate, Active and Background.
@@ -41,14 +42,14 @@ namespace GuiElements.DocumentTree
             });
             this.model.Add(new MenuItem()
             {
-                Header = Localization.Provider.Utils.LocText(Properties.Resources.FeatureTree_AttrActive, TextSource.Braverio),
+                Header = Utils.LocText(Properties.Resources.FeatureTree_AttrActive, TextSource.Braverio),
                 CheckStyle = MenuItemStyleEnum.IconDecorated,
                 IconSymbol = Char.ConvertFromUtf32(0xE84D),
                 Command = new WpfCommandParams((uint)ActivityAttributeEnum.Active, 0)
             });
             this.model.Add(new MenuItem()
             {
-                Header = Localization.Provider.Utils.LocText(Properties.Resources.FeatureTree_AttrBackground, TextSource.Braverio),
+                Header = Utils.LocText(Properties.Resources.FeatureTree_AttrBackground, TextSource.Braverio),
                 CheckStyle = MenuItemStyleEnum.IconDecorated,
                 IconSymbol = Char.ConvertFromUtf32(0xE84E),
                 Command = new WpfCommandParams((uint)ActivityAttributeEnum.Background, 0)
@@ -121,13 +122,13 @@ namespace GuiElements.DocumentTree
                 switch ((ActivityAttributeEnum)model.EnumValue)
                 {
                     case ActivityAttributeEnum.Indeterminate:
-                        this.ToolTip = Localization.Provider.Utils.LocText(Properties.Resources.FeatureTree_AttrIndeterminate, TextSource.Braverio);
+                        this.ToolTip = Utils.LocText(Properties.Resources.FeatureTree_AttrIndeterminate, TextSource.Braverio);
                         break;
                     case ActivityAttributeEnum.Active:
-                        this.ToolTip = Localization.Provider.Utils.LocText(Properties.Resources.FeatureTree_AttrActive, TextSource.Braverio);
+                        this.ToolTip = Utils.LocText(Properties.Resources.FeatureTree_AttrActive, TextSource.Braverio);
                         break;
                     case ActivityAttributeEnum.Background:
-                        this.ToolTip = Localization.Provider.Utils.LocText(Properties.Resources.FeatureTree_AttrBackground, TextSource.Braverio);
+                        this.ToolTip = Utils.LocText(Properties.Resources.FeatureTree_AttrBackground, TextSource.Braverio);
                         break;
                     case ActivityAttributeEnum.Undefined:
                     default:

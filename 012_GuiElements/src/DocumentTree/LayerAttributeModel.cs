@@ -8,6 +8,7 @@ using System.Windows;
 
 namespace GuiElements.DocumentTree
 {
+	using Utils = GuiElements.Localization.Provider.Utils;
 	/// <summary>
 	/// Атрибут слоя 
 	/// </summary>
@@ -32,7 +33,7 @@ namespace GuiElements.DocumentTree
 				Visibility = Visibility.Collapsed,
 				CheckStyle = MenuItemStyleEnum.IconDecorated,
 				IconSymbol = char.ConvertFromUtf32(63178),
-				ToolTipDefinition = new ToolTipDefinition(Localization.Provider.Utils.LocText(Resources.FeatureTree_AttrIndeterminate)),
+				ToolTipDefinition = new ToolTipDefinition(Utils.LocText(Resources.FeatureTree_AttrIndeterminate)),
 				Command = new WpfCommandParams((uint)DraftAttributeEnum.Indeterminate)
 			});
 
@@ -40,7 +41,7 @@ namespace GuiElements.DocumentTree
 			{
 				CheckStyle = MenuItemStyleEnum.IconDecorated,
 				IconSymbol = char.ConvertFromUtf32(59478),
-				ToolTipDefinition = new ToolTipDefinition(Localization.Provider.Utils.LocText(Resources.LayerAttr_SourceLayer)),
+				ToolTipDefinition = new ToolTipDefinition(Utils.LocText(Resources.LayerAttr_SourceLayer)),
 				Command = new WpfCommandParams((uint)DraftAttributeEnum.LayerSource)
 
 			});
@@ -49,7 +50,7 @@ namespace GuiElements.DocumentTree
 			{
 				CheckStyle = MenuItemStyleEnum.IconDecorated,
 				IconSymbol = char.ConvertFromUtf32(59477),
-				ToolTipDefinition = new ToolTipDefinition(Localization.Provider.Utils.LocText(Resources.LayerAttr_CurrentLayer)),
+				ToolTipDefinition = new ToolTipDefinition(Utils.LocText(Resources.LayerAttr_CurrentLayer)),
 				Command = new WpfCommandParams((uint)DraftAttributeEnum.LayerCurrent)
 
 			});

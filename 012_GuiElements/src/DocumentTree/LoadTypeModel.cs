@@ -102,42 +102,42 @@ namespace GuiElements.DocumentTree
             item.IconSymbol = Char.ConvertFromUtf32(0xE585); // Line loadType Complete
             if(string.IsNullOrEmpty(item.Header))
             {
-              item.Header = Localization.Provider.Utils.LocText(Resources.FeatureTree_AttrLoadTypeComplete);
+              item.Header = Utils.LocText(Resources.FeatureTree_AttrLoadTypeComplete);
             }
             break;
           case LoadTypeEnum.Partially:
             item.IconSymbol = Char.ConvertFromUtf32(0xECC4); // Line loadType Partially
             if (string.IsNullOrEmpty(item.Header))
             {
-              item.Header = Localization.Provider.Utils.LocText(Resources.FeatureTree_AttrLoadTypePartially);
+              item.Header = Utils.LocText(Resources.FeatureTree_AttrLoadTypePartially);
             }
             break;
           case LoadTypeEnum.Empty:
             item.IconSymbol = Char.ConvertFromUtf32(0xE584); // Line loadType Empty
             if(string.IsNullOrEmpty(item.Header))
             {
-              item.Header = Localization.Provider.Utils.LocText(Resources.FeatureTree_AttrLoadTypeEmpty);
+              item.Header = Utils.LocText(Resources.FeatureTree_AttrLoadTypeEmpty);
             }
             break;
           case LoadTypeEnum.Simplified:
             item.IconSymbol = Char.ConvertFromUtf32(0xE583); // Line loadType Simplified
             if (string.IsNullOrEmpty(item.Header))
             {
-              item.Header = Localization.Provider.Utils.LocText(Resources.FeatureTree_AttrLoadTypeSimplified);
+              item.Header = Utils.LocText(Resources.FeatureTree_AttrLoadTypeSimplified);
             }
             break;
           case LoadTypeEnum.Dimensions:
             item.IconSymbol = Char.ConvertFromUtf32(0xE582); // Line loadType Dimensions
             if (string.IsNullOrEmpty(item.Header))
             {
-              item.Header = Localization.Provider.Utils.LocText(Resources.FeatureTree_AttrLoadTypeDimensions);
+              item.Header = Utils.LocText(Resources.FeatureTree_AttrLoadTypeDimensions);
             }
             break;
           case LoadTypeEnum.Configuration:
             item.IconSymbol = Char.ConvertFromUtf32(0xE724); // Line loadType Configuration
             if (string.IsNullOrEmpty(item.Header))
             {
-              item.Header = Localization.Provider.Utils.LocText(Resources.FeatureTree_AttrLoadTypeConfiguration);
+              item.Header = Utils.LocText(Resources.FeatureTree_AttrLoadTypeConfiguration);
             }
             break;
           case LoadTypeEnum.Custom:

@@ -185,7 +185,7 @@ namespace GuiElements.DocumentTree
         {
           if(_model.IsModified)
           {
-            ToolTip = string.Format(Localization.Provider.Utils.LocText(Properties.Resources.FeatureTree_AttrLoadTypeModified), item.Header);
+            ToolTip = string.Format(Utils.LocText(Properties.Resources.FeatureTree_AttrLoadTypeModified), item.Header);
           }
           else
           {
@@ -201,7 +201,7 @@ namespace GuiElements.DocumentTree
       {
         if(_model.IsModified)
         {
-          ToolTip = string.Format(Localization.Provider.Utils.LocText(Properties.Resources.FeatureTree_AttrLoadTypeModified), header);
+          ToolTip = string.Format(Utils.LocText(Properties.Resources.FeatureTree_AttrLoadTypeModified), header);
         }
         else
         {

@@ -7,6 +7,7 @@ using GuiElements.Properties;
 
 namespace GuiElements.DocumentTree
 {
+	using Utils = GuiElements.Localization.Provider.Utils;
 	/// <summary>
 	/// Атрибут множественности 
 	/// Влияет на механизм покидания учета формы объекта (дублирование/симметрия)
@@ -24,7 +25,7 @@ namespace GuiElements.DocumentTree
 				IconSymbol = char.ConvertFromUtf32(59457),
 				CheckStyle = MenuItemStyleEnum.IconDecorated,
 				Command = new WpfCommandParams((uint)DraftAttributeEnum.MultipleNonLeaving),
-				ToolTipDefinition = new ToolTipDefinition(Localization.Provider.Utils.LocText(Resources.String_Multiplicity))
+				ToolTipDefinition = new ToolTipDefinition(Utils.LocText(Resources.String_Multiplicity))
 			});
 
 			this.Add(new MenuItem
@@ -32,7 +33,7 @@ namespace GuiElements.DocumentTree
 				IconSymbol = char.ConvertFromUtf32(59458),
 				CheckStyle = MenuItemStyleEnum.IconDecorated,
 				Command = new WpfCommandParams((uint)DraftAttributeEnum.MultipleLeavingOnlyOriginalHorizontally),
-				ToolTipDefinition = new ToolTipDefinition(Localization.Provider.Utils.LocText(Resources.String_Multiplicity))
+				ToolTipDefinition = new ToolTipDefinition(Utils.LocText(Resources.String_Multiplicity))
 			});
 
 			this.Add(new MenuItem
@@ -40,7 +41,7 @@ namespace GuiElements.DocumentTree
 				IconSymbol = char.ConvertFromUtf32(59459),
 				CheckStyle = MenuItemStyleEnum.IconDecorated,
 				Command = new WpfCommandParams((uint)DraftAttributeEnum.MultipleLeavingOnlyOriginalVertically),
-				ToolTipDefinition = new ToolTipDefinition(Localization.Provider.Utils.LocText(Resources.String_Multiplicity))
+				ToolTipDefinition = new ToolTipDefinition(Utils.LocText(Resources.String_Multiplicity))
 			});
 
 			this.Add(new MenuItem
@@ -48,7 +49,7 @@ namespace GuiElements.DocumentTree
 				IconSymbol = char.ConvertFromUtf32(59460),
 				CheckStyle = MenuItemStyleEnum.IconDecorated,
 				Command = new WpfCommandParams((uint)DraftAttributeEnum.MultipleLeavingAll),
-				ToolTipDefinition = new ToolTipDefinition(Localization.Provider.Utils.LocText(Resources.String_Multiplicity))
+				ToolTipDefinition = new ToolTipDefinition(Utils.LocText(Resources.String_Multiplicity))
 			});
 
 			this.Add(new MenuItem
@@ -56,7 +57,7 @@ namespace GuiElements.DocumentTree
 				IconSymbol = char.ConvertFromUtf32(59461),
 				CheckStyle = MenuItemStyleEnum.IconDecorated,
 				Command = new WpfCommandParams((uint)DraftAttributeEnum.MultipleLeavingMax8),
-				ToolTipDefinition = new ToolTipDefinition(Localization.Provider.Utils.LocText(Resources.String_Multiplicity))
+				ToolTipDefinition = new ToolTipDefinition(Utils.LocText(Resources.String_Multiplicity))
 			});
 
 			this.Add(new MenuItem
@@ -64,7 +65,7 @@ namespace GuiElements.DocumentTree
 				IconSymbol = char.ConvertFromUtf32(59462),
 				CheckStyle = MenuItemStyleEnum.IconDecorated,
 				Command = new WpfCommandParams((uint)DraftAttributeEnum.MultipleSymmetricOnlyOriginalHorizontally),
-				ToolTipDefinition = new ToolTipDefinition(Localization.Provider.Utils.LocText(Resources.String_Multiplicity))
+				ToolTipDefinition = new ToolTipDefinition(Utils.LocText(Resources.String_Multiplicity))
 			});
 
 			this.Add(new MenuItem
@@ -72,7 +73,7 @@ namespace GuiElements.DocumentTree
 				IconSymbol = char.ConvertFromUtf32(59463),
 				CheckStyle = MenuItemStyleEnum.IconDecorated,
 				Command = new WpfCommandParams((uint)DraftAttributeEnum.MultipleSymmetricOnlyOriginalVertically),
-				ToolTipDefinition = new ToolTipDefinition(Localization.Provider.Utils.LocText(Resources.String_Multiplicity))
+				ToolTipDefinition = new ToolTipDefinition(Utils.LocText(Resources.String_Multiplicity))
 			});
 
 			this.Add(new MenuItem
@@ -80,7 +81,7 @@ namespace GuiElements.DocumentTree
 				IconSymbol = char.ConvertFromUtf32(59464),
 				CheckStyle = MenuItemStyleEnum.IconDecorated,
 				Command = new WpfCommandParams((uint)DraftAttributeEnum.MultipleSymmetricAll),
-				ToolTipDefinition = new ToolTipDefinition(Localization.Provider.Utils.LocText(Resources.String_Multiplicity))
+				ToolTipDefinition = new ToolTipDefinition(Utils.LocText(Resources.String_Multiplicity))
 			});
 
 			this.Add(new MenuItem
@@ -88,7 +89,7 @@ namespace GuiElements.DocumentTree
 				IconSymbol = char.ConvertFromUtf32(59465),
 				CheckStyle = MenuItemStyleEnum.IconDecorated,
 				Command = new WpfCommandParams((uint)DraftAttributeEnum.MultipleSymmetricMax8),
-				ToolTipDefinition = new ToolTipDefinition(Localization.Provider.Utils.LocText(Resources.String_Multiplicity))
+				ToolTipDefinition = new ToolTipDefinition(Utils.LocText(Resources.String_Multiplicity))
 			});
 		}
 

@@ -8,6 +8,7 @@ using System;
 
 namespace GuiElements.DocumentTree
 {
+	using Utils = GuiElements.Localization.Provider.Utils;
 	/// <summary>
 	/// Атрибут ориентации 
 	/// </summary>
@@ -24,7 +25,7 @@ namespace GuiElements.DocumentTree
 				CheckStyle = MenuItemStyleEnum.IconDecorated,
 				IconSymbol = char.ConvertFromUtf32(60255),
 				Command = new WpfCommandParams((uint)OrientationAttributeEnum.Vertical),
-				ToolTipDefinition = new ToolTipDefinition(Localization.Provider.Utils.LocText(Resources.DraftTree_AttrOrientationVertical))
+				ToolTipDefinition = new ToolTipDefinition(Utils.LocText(Resources.DraftTree_AttrOrientationVertical))
 			});
 
 			this.Add(new MenuItem
@@ -32,7 +33,7 @@ namespace GuiElements.DocumentTree
 				CheckStyle = MenuItemStyleEnum.IconDecorated,
 				IconSymbol = char.ConvertFromUtf32(60256),
 				Command = new WpfCommandParams((uint)OrientationAttributeEnum.Horizontal),
-				ToolTipDefinition = new ToolTipDefinition(Localization.Provider.Utils.LocText(Resources.DraftTree_AttrOrientationHorizontal))
+				ToolTipDefinition = new ToolTipDefinition(Utils.LocText(Resources.DraftTree_AttrOrientationHorizontal))
 			});
 		}
 

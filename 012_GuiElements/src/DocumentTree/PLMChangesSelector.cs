@@ -83,16 +83,16 @@ namespace GuiElements.DocumentTree
       switch ((PLMChangesEnum)model.EnumValue)
       {
         case PLMChangesEnum.NoChanges:
-          ToolTip = Localization.Provider.Utils.LocText(Properties.Resources.FeatureTree_AttrPLMChangesNo);
+          ToolTip = Utils.LocText(Properties.Resources.FeatureTree_AttrPLMChangesNo);
           break;
         case PLMChangesEnum.ChangesNotCommited:
-          ToolTip = Localization.Provider.Utils.LocText(Properties.Resources.FeatureTree_AttrPLMChangesNotCommited);
+          ToolTip = Utils.LocText(Properties.Resources.FeatureTree_AttrPLMChangesNotCommited);
           break;
         case PLMChangesEnum.UpdateNeeded:
-          ToolTip = Localization.Provider.Utils.LocText(Properties.Resources.FeatureTree_AttrPLMUpdateNeeded);
+          ToolTip = Utils.LocText(Properties.Resources.FeatureTree_AttrPLMUpdateNeeded);
           break;
         case PLMChangesEnum.Conflict:
-          ToolTip = Localization.Provider.Utils.LocText(Properties.Resources.FeatureTree_AttrPLMConflict);
+          ToolTip = Utils.LocText(Properties.Resources.FeatureTree_AttrPLMConflict);
           break;
         case PLMChangesEnum.Undefined:
         default:

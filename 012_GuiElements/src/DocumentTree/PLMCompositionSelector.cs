@@ -91,19 +91,19 @@ namespace GuiElements.DocumentTree
       switch ((PLMCompositionEnum)model.EnumValue)
       {
         case PLMCompositionEnum.ObjectNotSync:
-          ToolTip = Localization.Provider.Utils.LocText(Properties.Resources.FeatureTree_AttrPLMCompositionObjectNotSync);
+          ToolTip = Utils.LocText(Properties.Resources.FeatureTree_AttrPLMCompositionObjectNotSync);
           break;
         case PLMCompositionEnum.ObjectSync:
-          ToolTip = Localization.Provider.Utils.LocText(Properties.Resources.FeatureTree_AttrPLMCompositionObjectSync);
+          ToolTip = Utils.LocText(Properties.Resources.FeatureTree_AttrPLMCompositionObjectSync);
           break;
         case PLMCompositionEnum.ChildrenObjectsNotSync:
-          ToolTip = Localization.Provider.Utils.LocText(Properties.Resources.FeatureTree_AttrPLMCompositionChildrenObjectsNotSync);
+          ToolTip = Utils.LocText(Properties.Resources.FeatureTree_AttrPLMCompositionChildrenObjectsNotSync);
           break;
         case PLMCompositionEnum.ObjectsNotSync:
-          ToolTip = Localization.Provider.Utils.LocText(Properties.Resources.FeatureTree_AttrPLMCompositionObjectsNotSync);
+          ToolTip = Utils.LocText(Properties.Resources.FeatureTree_AttrPLMCompositionObjectsNotSync);
           break;
         case PLMCompositionEnum.Conflict:
-          ToolTip = Localization.Provider.Utils.LocText(Properties.Resources.FeatureTree_AttrPLMCompositionConflict);
+          ToolTip = Utils.LocText(Properties.Resources.FeatureTree_AttrPLMCompositionConflict);
           break;
         case PLMCompositionEnum.Undefined:
         default:

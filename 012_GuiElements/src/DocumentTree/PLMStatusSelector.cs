@@ -91,19 +91,19 @@ namespace GuiElements.DocumentTree
       switch ((PLMStatusEnum)model.EnumValue)
       {
         case PLMStatusEnum.NotRegistered:
-          ToolTip = Localization.Provider.Utils.LocText(Properties.Resources.FeatureTree_AttrPLMStatusNotRegistered);
+          ToolTip = Utils.LocText(Properties.Resources.FeatureTree_AttrPLMStatusNotRegistered);
           break;
         case PLMStatusEnum.Available:
-          ToolTip = Localization.Provider.Utils.LocText(Properties.Resources.FeatureTree_AttrPLMStatusAvailable);
+          ToolTip = Utils.LocText(Properties.Resources.FeatureTree_AttrPLMStatusAvailable);
           break;
         case PLMStatusEnum.InProgress:
-          ToolTip = Localization.Provider.Utils.LocText(Properties.Resources.FeatureTree_AttrPLMStatusInProgress);
+          ToolTip = Utils.LocText(Properties.Resources.FeatureTree_AttrPLMStatusInProgress);
           break;
         case PLMStatusEnum.Blocked:
-          ToolTip = Localization.Provider.Utils.LocText(Properties.Resources.FeatureTree_AttrPLMStatusBlocked);
+          ToolTip = Utils.LocText(Properties.Resources.FeatureTree_AttrPLMStatusBlocked);
           break;
         case PLMStatusEnum.Error:
-          ToolTip = Localization.Provider.Utils.LocText(Properties.Resources.FeatureTree_AttrPLMStatusError);
+          ToolTip = Utils.LocText(Properties.Resources.FeatureTree_AttrPLMStatusError);
           break;
         case PLMStatusEnum.Undefined:
         default:

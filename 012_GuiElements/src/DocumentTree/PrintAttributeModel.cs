@@ -7,6 +7,7 @@ using System.Windows;
 
 namespace GuiElements.DocumentTree
 {
+	using Utils = GuiElements.Localization.Provider.Utils;
 	/// <summary>
 	/// Атрибут печати Можно/Нельзя
 	/// </summary>
@@ -31,7 +32,7 @@ namespace GuiElements.DocumentTree
 				Visibility = Visibility.Collapsed,
 				CheckStyle = MenuItemStyleEnum.IconDecorated,
 				IconSymbol = char.ConvertFromUtf32(60269),
-				ToolTipDefinition = new ToolTipDefinition(Localization.Provider.Utils.LocText(Resources.FeatureTree_AttrIndeterminate)),
+				ToolTipDefinition = new ToolTipDefinition(Utils.LocText(Resources.FeatureTree_AttrIndeterminate)),
 				Command = new WpfCommandParams((uint)DraftAttributeEnum.Indeterminate)
 			});
 
@@ -39,7 +40,7 @@ namespace GuiElements.DocumentTree
 			{
 				CheckStyle = MenuItemStyleEnum.IconDecorated,
 				IconSymbol = char.ConvertFromUtf32(59471),
-				ToolTipDefinition = new ToolTipDefinition(Localization.Provider.Utils.LocText(Resources.PrintAttr_Allowed)),
+				ToolTipDefinition = new ToolTipDefinition(Utils.LocText(Resources.PrintAttr_Allowed)),
 				Command = new WpfCommandParams((uint)DraftAttributeEnum.PrintAllowed)
 			});
 
@@ -47,7 +48,7 @@ namespace GuiElements.DocumentTree
 			{
 				CheckStyle = MenuItemStyleEnum.IconDecorated,
 				IconSymbol = char.ConvertFromUtf32(59472),
-				ToolTipDefinition = new ToolTipDefinition(Localization.Provider.Utils.LocText(Resources.PrintAttr_Forbidden)),
+				ToolTipDefinition = new ToolTipDefinition(Utils.LocText(Resources.PrintAttr_Forbidden)),
 				Command = new WpfCommandParams((uint)DraftAttributeEnum.PrintForbidden)
 			});
 		}

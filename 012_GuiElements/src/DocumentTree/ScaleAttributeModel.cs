@@ -8,6 +8,7 @@ using System.Windows;
 
 namespace GuiElements.DocumentTree
 {
+	using Utils = GuiElements.Localization.Provider.Utils;
 	/// <summary>
 	/// Атрибут масштабирования 
 	/// </summary>
@@ -30,7 +31,7 @@ namespace GuiElements.DocumentTree
 			{
 				CheckStyle = MenuItemStyleEnum.IconDecorated,
 				IconSymbol = char.ConvertFromUtf32(59475),
-				ToolTipDefinition = new ToolTipDefinition(Localization.Provider.Utils.LocText(Resources.ScaleAttr_Scaled)),
+				ToolTipDefinition = new ToolTipDefinition(Utils.LocText(Resources.ScaleAttr_Scaled)),
 				Command = new WpfCommandParams((uint)DraftAttributeEnum.Scaled)
 
 			});
@@ -39,7 +40,7 @@ namespace GuiElements.DocumentTree
 			{
 				CheckStyle = MenuItemStyleEnum.IconDecorated,
 				IconSymbol = char.ConvertFromUtf32(59476),
-				ToolTipDefinition = new ToolTipDefinition(Localization.Provider.Utils.LocText(Resources.ScaleAttr_NonScaled)),
+				ToolTipDefinition = new ToolTipDefinition(Utils.LocText(Resources.ScaleAttr_NonScaled)),
 				Command = new WpfCommandParams((uint)DraftAttributeEnum.NonScaled)
 
 			});

@@ -9,6 +9,7 @@ using GuiElements.Properties;
 
 namespace GuiElements.DocumentTree
 {
+    using Utils = GuiElements.Localization.Provider.Utils;
     /// <summary>
     /// Selector model for the calculation state of an item. Items holds one menu entry per state,
     /// looked up by its command's first parameter, and StatesMenu holds the subset that the popup
@@ -182,29 +183,29 @@ namespace GuiElements.DocumentTree
             switch (state)
             {
                 case Subject2CalculationsEnum.Indeterminate:
-                    string ftIndeterminate = Localization.Provider.Utils.LocText(Resources.FeatureTree_AttrIndeterminate, TextSource.Braverio);
-                    return !IsModified ? ftIndeterminate : string.Format(Localization.Provider.Utils.LocText(Resources.FeatureTree_AttrLoadTypeModified, TextSource.Braverio), ftIndeterminate);
+                    string ftIndeterminate = Utils.LocText(Resources.FeatureTree_AttrIndeterminate, TextSource.Braverio);
+                    return !IsModified ? ftIndeterminate : string.Format(Utils.LocText(Resources.FeatureTree_AttrLoadTypeModified, TextSource.Braverio), ftIndeterminate);
                 case Subject2CalculationsEnum.Calculated:
-                    string ftCalculated = Localization.Provider.Utils.LocText(Resources.FeatureTree_AttrCalc, TextSource.Braverio);
-                    return !IsModified ? ftCalculated : string.Format(Localization.Provider.Utils.LocText(Resources.FeatureTree_AttrLoadTypeModified, TextSource.Braverio), ftCalculated);
+                    string ftCalculated = Utils.LocText(Resources.FeatureTree_AttrCalc, TextSource.Braverio);
+                    return !IsModified ? ftCalculated : string.Format(Utils.LocText(Resources.FeatureTree_AttrLoadTypeModified, TextSource.Braverio), ftCalculated);
                 case Subject2CalculationsEnum.NotCalculated:
-                    string ftNotCalculated = Localization.Provider.Utils.LocText(Resources.FeatureTree_AttrCalcNot, TextSource.Braverio);
-                    return !IsModified ? ftNotCalculated : string.Format(Localization.Provider.Utils.LocText(Resources.FeatureTree_AttrLoadTypeModified, TextSource.Braverio), ftNotCalculated);
+                    string ftNotCalculated = Utils.LocText(Resources.FeatureTree_AttrCalcNot, TextSource.Braverio);
+                    return !IsModified ? ftNotCalculated : string.Format(Utils.LocText(Resources.FeatureTree_AttrLoadTypeModified, TextSource.Braverio), ftNotCalculated);
                 case Subject2CalculationsEnum.CalculatedByVar:
-                    string ftCalculatedByVar = Localization.Provider.Utils.LocText(Resources.FeatureTree_AttrCalcByVar, TextSource.Braverio);
-                    return !IsModified ? ftCalculatedByVar : string.Format(Localization.Provider.Utils.LocText(Resources.FeatureTree_AttrLoadTypeModified, TextSource.Braverio), ftCalculatedByVar);
+                    string ftCalculatedByVar = Utils.LocText(Resources.FeatureTree_AttrCalcByVar, TextSource.Braverio);
+                    return !IsModified ? ftCalculatedByVar : string.Format(Utils.LocText(Resources.FeatureTree_AttrLoadTypeModified, TextSource.Braverio), ftCalculatedByVar);
                 case Subject2CalculationsEnum.NotCalculatedByVar:
-                    string ftNotCalculatedByVar = Localization.Provider.Utils.LocText(Resources.FeatureTree_AttrCalcNotByVar, TextSource.Braverio);
-                    return !IsModified ? ftNotCalculatedByVar : string.Format(Localization.Provider.Utils.LocText(Resources.FeatureTree_AttrLoadTypeModified, TextSource.Braverio), ftNotCalculatedByVar);
+                    string ftNotCalculatedByVar = Utils.LocText(Resources.FeatureTree_AttrCalcNotByVar, TextSource.Braverio);
+                    return !IsModified ? ftNotCalculatedByVar : string.Format(Utils.LocText(Resources.FeatureTree_AttrLoadTypeModified, TextSource.Braverio), ftNotCalculatedByVar);
                 case Subject2CalculationsEnum.InheritedCalculated:
-                    string ftInheritedCalculated = Localization.Provider.Utils.LocText(Resources.FeatureTree_AttrInheritedCalc, TextSource.Braverio);
-                    return !IsModified ? ftInheritedCalculated : string.Format(Localization.Provider.Utils.LocText(Resources.FeatureTree_AttrLoadTypeModified, TextSource.Braverio), ftInheritedCalculated);
+                    string ftInheritedCalculated = Utils.LocText(Resources.FeatureTree_AttrInheritedCalc, TextSource.Braverio);
+                    return !IsModified ? ftInheritedCalculated : string.Format(Utils.LocText(Resources.FeatureTree_AttrLoadTypeModified, TextSource.Braverio), ftInheritedCalculated);
                 case Subject2CalculationsEnum.InheritedNotCalculated:
-                    string ftInheritedNotCalculated = Localization.Provider.Utils.LocText(Resources.FeatureTree_AttrInheritedCalcNot, TextSource.Braverio);
-                    return !IsModified ? ftInheritedNotCalculated : string.Format(Localization.Provider.Utils.LocText(Resources.FeatureTree_AttrLoadTypeModified, TextSource.Braverio), ftInheritedNotCalculated);
+                    string ftInheritedNotCalculated = Utils.LocText(Resources.FeatureTree_AttrInheritedCalcNot, TextSource.Braverio);
+                    return !IsModified ? ftInheritedNotCalculated : string.Format(Utils.LocText(Resources.FeatureTree_AttrLoadTypeModified, TextSource.Braverio), ftInheritedNotCalculated);
                 case Subject2CalculationsEnum.Inherited:
-                    string ftInherited = Localization.Provider.Utils.LocText(Resources.FeatureTree_AttrInherited, TextSource.Braverio);
-                    return !IsModified ? ftInherited : String.Format(Localization.Provider.Utils.LocText(Resources.FeatureTree_AttrLoadTypeModified, TextSource.Braverio), ftInherited);
+                    string ftInherited = Utils.LocText(Resources.FeatureTree_AttrInherited, TextSource.Braverio);
+                    return !IsModified ? ftInherited : String.Format(Utils.LocText(Resources.FeatureTree_AttrLoadTypeModified, TextSource.Braverio), ftInherited);
                 case Subject2CalculationsEnum.Undefined:
                 default:
                     return null;

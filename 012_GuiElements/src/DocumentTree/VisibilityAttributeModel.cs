@@ -7,6 +7,7 @@ using System.Windows;
 
 namespace GuiElements.DocumentTree
 {
+	using Utils = GuiElements.Localization.Provider.Utils;
 	/// <summary>
 	/// Атрибут видимости 
 	/// </summary>
@@ -30,7 +31,7 @@ namespace GuiElements.DocumentTree
 				Visibility = Visibility.Collapsed,
 				CheckStyle = MenuItemStyleEnum.IconDecorated,
 				IconSymbol = char.ConvertFromUtf32(60267),
-				ToolTipDefinition = new ToolTipDefinition(Localization.Provider.Utils.LocText(Resources.FeatureTree_AttrIndeterminate)),
+				ToolTipDefinition = new ToolTipDefinition(Utils.LocText(Resources.FeatureTree_AttrIndeterminate)),
 				Command = new WpfCommandParams((uint)DraftAttributeEnum.Indeterminate)
 			});
 
@@ -38,7 +39,7 @@ namespace GuiElements.DocumentTree
 			{
 				CheckStyle = MenuItemStyleEnum.IconDecorated,
 				IconSymbol = char.ConvertFromUtf32(59494),
-				ToolTipDefinition = new ToolTipDefinition(Localization.Provider.Utils.LocText(Resources.FeatureTree_AttrVisible)),
+				ToolTipDefinition = new ToolTipDefinition(Utils.LocText(Resources.FeatureTree_AttrVisible)),
 				Command = new WpfCommandParams((uint)DraftAttributeEnum.Visible)
 
 			});
@@ -47,7 +48,7 @@ namespace GuiElements.DocumentTree
 			{
 				CheckStyle = MenuItemStyleEnum.IconDecorated,
 				IconSymbol = char.ConvertFromUtf32(59493),
-				ToolTipDefinition = new ToolTipDefinition(Localization.Provider.Utils.LocText(Resources.FeatureTree_AttrInvisible)),
+				ToolTipDefinition = new ToolTipDefinition(Utils.LocText(Resources.FeatureTree_AttrInvisible)),
 				Command = new WpfCommandParams((uint)DraftAttributeEnum.Invisible)
 
 			});
@@ -56,7 +57,7 @@ namespace GuiElements.DocumentTree
 			{
 				CheckStyle = MenuItemStyleEnum.IconDecorated,
 				IconSymbol = char.ConvertFromUtf32(58744),
-				ToolTipDefinition = new ToolTipDefinition(Localization.Provider.Utils.LocText(Resources.FeatureTree_AttrVisibleByLayer)),
+				ToolTipDefinition = new ToolTipDefinition(Utils.LocText(Resources.FeatureTree_AttrVisibleByLayer)),
 				Command = new WpfCommandParams((uint)DraftAttributeEnum.ByLayerVisible)
 
 			});
@@ -65,7 +66,7 @@ namespace GuiElements.DocumentTree
 			{
 				CheckStyle = MenuItemStyleEnum.IconDecorated,
 				IconSymbol = char.ConvertFromUtf32(61255),
-				ToolTipDefinition = new ToolTipDefinition(Localization.Provider.Utils.LocText(Resources.FeatureTree_AttrInvisibleByLayer)),
+				ToolTipDefinition = new ToolTipDefinition(Utils.LocText(Resources.FeatureTree_AttrInvisibleByLayer)),
 				Command = new WpfCommandParams((uint)DraftAttributeEnum.ByLayerInvisible)
 
 			});

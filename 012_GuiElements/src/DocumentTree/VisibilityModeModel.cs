@@ -9,6 +9,7 @@ using GuiElements.Properties;
 
 namespace GuiElements.DocumentTree
 {
+    using Utils = GuiElements.Localization.Provider.Utils;
     /// <summary>
     /// Selector model for the visibility state of an item. It keeps the same layout as the
     /// calculation model: entries in Items are matched by the command's first parameter, and
@@ -166,29 +167,29 @@ namespace GuiElements.DocumentTree
             switch (state)
             {
                 case VisibilityModeEnum.Indeterminate:
-                    string ftIndeterminate = Localization.Provider.Utils.LocText(Resources.FeatureTree_AttrIndeterminate, TextSource.Braverio);
-                    return !IsModified ? ftIndeterminate : string.Format(Localization.Provider.Utils.LocText(Resources.FeatureTree_AttrLoadTypeModified, TextSource.Braverio), ftIndeterminate);
+                    string ftIndeterminate = Utils.LocText(Resources.FeatureTree_AttrIndeterminate, TextSource.Braverio);
+                    return !IsModified ? ftIndeterminate : string.Format(Utils.LocText(Resources.FeatureTree_AttrLoadTypeModified, TextSource.Braverio), ftIndeterminate);
                 case VisibilityModeEnum.Visible:
-                    string ftVisible = Localization.Provider.Utils.LocText(Resources.FeatureTree_AttrVisible, TextSource.Braverio);
-                    return !IsModified ? ftVisible : string.Format(Localization.Provider.Utils.LocText(Resources.FeatureTree_AttrLoadTypeModified, TextSource.Braverio), ftVisible);
+                    string ftVisible = Utils.LocText(Resources.FeatureTree_AttrVisible, TextSource.Braverio);
+                    return !IsModified ? ftVisible : string.Format(Utils.LocText(Resources.FeatureTree_AttrLoadTypeModified, TextSource.Braverio), ftVisible);
                 case VisibilityModeEnum.Invisible:
-                    string ftInvisible = Localization.Provider.Utils.LocText(Resources.FeatureTree_AttrVisibleNot, TextSource.Braverio);
-                    return !IsModified ? ftInvisible : string.Format(Localization.Provider.Utils.LocText(Resources.FeatureTree_AttrLoadTypeModified, TextSource.Braverio), ftInvisible);
+                    string ftInvisible = Utils.LocText(Resources.FeatureTree_AttrVisibleNot, TextSource.Braverio);
+                    return !IsModified ? ftInvisible : string.Format(Utils.LocText(Resources.FeatureTree_AttrLoadTypeModified, TextSource.Braverio), ftInvisible);
                 case VisibilityModeEnum.InheritedVisible:
-                    string ftInheritedVisible = Localization.Provider.Utils.LocText(Resources.FeatureTree_AttrInheritedVisible, TextSource.Braverio);
-                    return !IsModified ? ftInheritedVisible : string.Format(Localization.Provider.Utils.LocText(Resources.FeatureTree_AttrLoadTypeModified, TextSource.Braverio), ftInheritedVisible);
+                    string ftInheritedVisible = Utils.LocText(Resources.FeatureTree_AttrInheritedVisible, TextSource.Braverio);
+                    return !IsModified ? ftInheritedVisible : string.Format(Utils.LocText(Resources.FeatureTree_AttrLoadTypeModified, TextSource.Braverio), ftInheritedVisible);
                 case VisibilityModeEnum.InheritedInvisible:
-                    string ftInheritedInvisible = Localization.Provider.Utils.LocText(Resources.FeatureTree_AttrInheritedVisibleNot, TextSource.Braverio);
-                    return !IsModified ? ftInheritedInvisible : string.Format(Localization.Provider.Utils.LocText(Resources.FeatureTree_AttrLoadTypeModified, TextSource.Braverio), ftInheritedInvisible);
+                    string ftInheritedInvisible = Utils.LocText(Resources.FeatureTree_AttrInheritedVisibleNot, TextSource.Braverio);
+                    return !IsModified ? ftInheritedInvisible : string.Format(Utils.LocText(Resources.FeatureTree_AttrLoadTypeModified, TextSource.Braverio), ftInheritedInvisible);
                 case VisibilityModeEnum.Inherited:
-                    string ftInherited = Localization.Provider.Utils.LocText(Resources.FeatureTree_AttrInherited, TextSource.Braverio);
-                    return !IsModified ? ftInherited : String.Format(Localization.Provider.Utils.LocText(Resources.FeatureTree_AttrLoadTypeModified, TextSource.Braverio), ftInherited);
+                    string ftInherited = Utils.LocText(Resources.FeatureTree_AttrInherited, TextSource.Braverio);
+                    return !IsModified ? ftInherited : String.Format(Utils.LocText(Resources.FeatureTree_AttrLoadTypeModified, TextSource.Braverio), ftInherited);
                 case VisibilityModeEnum.VisibleByLayer:
-                    string ftVisibleByLayer = Localization.Provider.Utils.LocText(Resources.FeatureTree_AttrVisibleByLayer, TextSource.Braverio);
-                    return !IsModified ? ftVisibleByLayer : String.Format(Localization.Provider.Utils.LocText(Resources.FeatureTree_AttrLoadTypeModified, TextSource.Braverio), ftVisibleByLayer);
+                    string ftVisibleByLayer = Utils.LocText(Resources.FeatureTree_AttrVisibleByLayer, TextSource.Braverio);
+                    return !IsModified ? ftVisibleByLayer : String.Format(Utils.LocText(Resources.FeatureTree_AttrLoadTypeModified, TextSource.Braverio), ftVisibleByLayer);
                 case VisibilityModeEnum.InvisibleByLayer:
-                    string ftInvisibleByLayer = Localization.Provider.Utils.LocText(Resources.FeatureTree_AttrInvisibleByLayer, TextSource.Braverio);
-                    return !IsModified ? ftInvisibleByLayer : String.Format(Localization.Provider.Utils.LocText(Resources.FeatureTree_AttrLoadTypeModified, TextSource.Braverio), ftInvisibleByLayer);
+                    string ftInvisibleByLayer = Utils.LocText(Resources.FeatureTree_AttrInvisibleByLayer, TextSource.Braverio);
+                    return !IsModified ? ftInvisibleByLayer : String.Format(Utils.LocText(Resources.FeatureTree_AttrLoadTypeModified, TextSource.Braverio), ftInvisibleByLayer);
                 // Undefined and unknown values give null, so no state text is shown.
                 case VisibilityModeEnum.Undefined:
                 default:

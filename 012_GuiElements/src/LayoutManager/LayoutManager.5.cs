@@ -22,6 +22,7 @@ using GuiResources;
 #endregion //Using directives
 namespace GuiElements.LayoutManager
 {
+	using Utils = GuiElements.Localization.Provider.Utils;
 	/// <summary>
 	/// LayoutManager manages interactions between: menu items of bar and backstage ribbons and tab items.
 	/// Generally it is possible to hide separate menu items, ribbon tabs, whole ribbons and panels.
@@ -31,11 +32,11 @@ namespace GuiElements.LayoutManager
 	{
 		private void AddTabsAndCommands()
 		{
-			var newTabsMenu = new MenuItem { Text = Localization.Provider.Utils.LocText(Resources.MenuItem_NewTabs, "Braverio") };
+			var newTabsMenu = new MenuItem { Text = Utils.LocText(Resources.MenuItem_NewTabs, "Braverio") };
 
 			var newTabsRightMenuItem = new MenuItem
 			{
-				Text = Localization.Provider.Utils.LocText(Resources.MenuItem_NewTabs_Right, "Braverio"),
+				Text = Utils.LocText(Resources.MenuItem_NewTabs_Right, "Braverio"),
 				Command = new WpfCommandParams() { SParam = UILayerCommands.CMUN_NEW_TABS },
 				CheckStyle = MenuItemStyleEnum.Checkable
 			};
@@ -47,7 +48,7 @@ namespace GuiElements.LayoutManager
 			{
 				var saveLastCommandMenuItem = new MenuItem
 				{
-					Text = Localization.Provider.Utils.LocText(Resources.MenuItem_SaveLatestCommand, "Braverio"),
+					Text = Utils.LocText(Resources.MenuItem_SaveLatestCommand, "Braverio"),
 					Command = new WpfCommandParams() { SParam = UILayerCommands.CMUN_SAVE_LATEST_COMMAND },
 					CheckStyle = MenuItemStyleEnum.Checkable
 				};
@@ -60,7 +61,7 @@ namespace GuiElements.LayoutManager
 
 		private void AddLanguageMenuItem()
 		{
-			var languageMenu = new MenuItem { Text = Localization.Provider.Utils.LocText(Resources.Menu_Language, "Braverio") };
+			var languageMenu = new MenuItem { Text = Utils.LocText(Resources.Menu_Language, "Braverio") };
 			// One radio item is made per available culture. The culture name travels in OParam,
 			// and the label is the culture's native name in title case.
 			foreach (var culture in DictionaryProvider.Instance.AvailableCultures)
@@ -81,29 +82,29 @@ namespace GuiElements.LayoutManager
 
 		private void AddUICustomizationMenuItem()
 		{
-			var panelsMenu = new MenuItem { Text = Localization.Provider.Utils.LocText(Resources.Menu_Panels, "Braverio") };
+			var panelsMenu = new MenuItem { Text = Utils.LocText(Resources.Menu_Panels, "Braverio") };
 			
 			panelsMenu.MenuItems.Add(new MenuItem
 			{
-				Text = Localization.Provider.Utils.LocText(Resources.MenuItem_UICustomize, "Braverio"),
+				Text = Utils.LocText(Resources.MenuItem_UICustomize, "Braverio"),
 				Command = new WpfCommandParams() { SParam = UILayerCommands.CMUN_UI_CUSTOMIZE }
 			});
 
 			panelsMenu.MenuItems.Add(new Separator());
 			panelsMenu.MenuItems.Add(new MenuItem
 			{
-				Text = Localization.Provider.Utils.LocText(Resources.MenuItem_SaveUIConfiguration, "Braverio"),
+				Text = Utils.LocText(Resources.MenuItem_SaveUIConfiguration, "Braverio"),
 				Command = new WpfCommandParams((int)LayoutServicesCommands.SaveLayoutConfigurationToFile) { SParam = UILayerCommands.CMUN_SAVE_UI_CONFIGURATION }
 			});
 			panelsMenu.MenuItems.Add(new MenuItem
 			{
-				Text = Localization.Provider.Utils.LocText(Resources.MenuItem_LoadUIConfiguration, "Braverio"),
+				Text = Utils.LocText(Resources.MenuItem_LoadUIConfiguration, "Braverio"),
 				Command = new WpfCommandParams((int)LayoutServicesCommands.LoadLayoutConfigurationFromFile) { SParam = UILayerCommands.CMUN_LOAD_UI_CONFIGURATION }
 			});
 			panelsMenu.MenuItems.Add(new Separator());
 			panelsMenu.MenuItems.Add(new MenuItem
 			{
-				Text = Localization.Provider.Utils.LocText(Resources.MenuItem_ResetUIConfiguration, "Braverio"),
+				Text = Utils.LocText(Resources.MenuItem_ResetUIConfiguration, "Braverio"),
 				Command = new WpfCommandParams((int)LayoutServicesCommands.RevertLayoutToDefault) { SParam = UILayerCommands.CMUN_RESET_UI_CONFIGURATION }
 			});
 			_uiMenu.MenuItems.Add(panelsMenu);
@@ -111,7 +112,7 @@ namespace GuiElements.LayoutManager
 
 		private void AddKeyboardSettingsItem()
 		{
-			var keyboardSettingsMenu = new MenuItem { Text = Localization.Provider.Utils.LocText(Resources.MenuItem_KeyboardSettings, "Braverio"), Command = new WpfCommandParams() { SParam = UILayerCommands.CMUN_SETTINGS } };
+			var keyboardSettingsMenu = new MenuItem { Text = Utils.LocText(Resources.MenuItem_KeyboardSettings, "Braverio"), Command = new WpfCommandParams() { SParam = UILayerCommands.CMUN_SETTINGS } };
 			_uiMenu.MenuItems.Add(keyboardSettingsMenu);
 		}
 
@@ -119,13 +120,13 @@ namespace GuiElements.LayoutManager
 		{
 			var scaleModeMenuItemContainer = new MenuItem
 			{
-				Header = Localization.Provider.Utils.LocText(Resources.ScaleMode_MenuItemHeader, "Braverio"),
+				Header = Utils.LocText(Resources.ScaleMode_MenuItemHeader, "Braverio"),
 			};
 			// All scale items share one command and differ only in the ScaleMode passed in OParam.
 			// RadioButton style keeps one of them checked.
 			scaleModeMenuItemContainer.MenuItems.Add(new MenuItem
 			{
-				Header = Localization.Provider.Utils.LocText(Resources.ScaleMode_Default, "Braverio"),
+				Header = Utils.LocText(Resources.ScaleMode_Default, "Braverio"),
 				Command = new WpfCommandParams()
 				{
 					OParam = ScaleMode.Default,
@@ -135,7 +136,7 @@ namespace GuiElements.LayoutManager
 			});
 			scaleModeMenuItemContainer.MenuItems.Add(new MenuItem
 			{
-				Header = Localization.Provider.Utils.LocText(Resources.ScaleMode_Middle, "Braverio"),
+				Header = Utils.LocText(Resources.ScaleMode_Middle, "Braverio"),
 				Command = new WpfCommandParams()
 				{
 					OParam = ScaleMode.Middle,
@@ -145,7 +146,7 @@ namespace GuiElements.LayoutManager
 			});
 			scaleModeMenuItemContainer.MenuItems.Add(new MenuItem
 			{
-				Header = Localization.Provider.Utils.LocText(Resources.ScaleMode_Large, "Braverio"),
+				Header = Utils.LocText(Resources.ScaleMode_Large, "Braverio"),
 				Command = new WpfCommandParams()
 				{
 					OParam = ScaleMode.Large,

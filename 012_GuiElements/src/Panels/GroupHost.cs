@@ -21,8 +21,8 @@ namespace GuiElements.Panels
             DependencyProperty.Register(nameof(IsFloating), typeof(bool), typeof(GroupHostBase), new FrameworkPropertyMetadata(false));
 
         /// <summary>
-        /// Open state of the floating popup that holds the host; the popup binds its IsOpen to it,
-        /// and Escape in a floating host closes it.
+        /// Open state of the floating popup that holds the host: FloatingParamsPopup binds its
+        /// IsOpen to it, so it starts open.
         /// </summary>
         public static readonly DependencyProperty IsOpenProperty =
             DependencyProperty.Register(nameof(IsOpen), typeof(bool), typeof(GroupHostBase),
@@ -82,16 +82,6 @@ namespace GuiElements.Panels
         {
             // A host placed as the child of a popup floats over the work area.
             IsFloating = Parent is Popup || GuiUtils.VisualTreeHelper.GetParent<Popup>(this) != null;
-        }
-
-        protected override void OnKeyDown(KeyEventArgs e)
-        {
-            base.OnKeyDown(e);
-            if (!e.Handled && e.Key == Key.Escape && IsFloating)
-            {
-                IsOpen = false;
-                e.Handled = true;
-            }
         }
     }
 

@@ -9,6 +9,9 @@ using Rs = GuiElements.Properties.Resources;
 
 namespace GuiElements.Trees
 {
+    // Inside the namespace, so that they win over the namespaces GuiElements.Common and GuiElements.Utils.
+    using Common = GuiElements.Common.Models;
+    using Utils = GuiElements.Localization.Provider.Utils;
     /// <summary>
     /// Tree item for one component to mirror, with cells for insert way, operation result,
     /// position, phantom display and output file. Each cell has a visibility and an enabled flag
@@ -41,8 +44,8 @@ namespace GuiElements.Trees
             _fileNameCellIsEnabled = true;
             // The collections start empty and are never replaced after construction, because the
             // setters are private. Callers fill them through the Add...ToCollection methods.
-            InsertWayCollection = new ObservableCollection<Common.Models.FontButtonModel>();
-            OperationResultCollection = new ObservableCollection<Common.Models.FontButtonModel>();
+            InsertWayCollection = new ObservableCollection<Common.FontButtonModel>();
+            OperationResultCollection = new ObservableCollection<Common.FontButtonModel>();
             ComponentPositionCollection = new ObservableCollection<string>();
         }
 
@@ -75,18 +78,18 @@ namespace GuiElements.Trees
             switch (insertWay)
             {
                 case MirrorReflectionInsertWay.None:
-                    _insertWay = new Common.Models.FontButtonModel { Header = string.Empty, IsHeaderVisible = false, IconSymbol = string.Empty };
+                    _insertWay = new Common.FontButtonModel { Header = string.Empty, IsHeaderVisible = false, IconSymbol = string.Empty };
                     // The button is already assigned to _insertWay, so the InsertWay getter
                     // returns it here. An enum value with no case leaves _insertWay null, and the
                     // next line that reads InsertWay.Command throws.
                     InsertWay.Command.WParam = (uint)MirrorReflectionInsertWay.None;
                     break;
                 case MirrorReflectionInsertWay.Mirror:
-                    _insertWay = new Common.Models.FontButtonModel { Header = Localization.Provider.Utils.LocText(Rs.Dialog_ToolBar_MirrorReflectionComponent), IsHeaderVisible = false, IconSymbol = char.ConvertFromUtf32(0xEA7E) };
+                    _insertWay = new Common.FontButtonModel { Header = Utils.LocText(Rs.Dialog_ToolBar_MirrorReflectionComponent), IsHeaderVisible = false, IconSymbol = char.ConvertFromUtf32(0xEA7E) };
                     InsertWay.Command.WParam = (uint)MirrorReflectionInsertWay.Mirror;
                     break;
                 case MirrorReflectionInsertWay.Symmetric:
-                    _insertWay = new Common.Models.FontButtonModel { Header = Localization.Provider.Utils.LocText(Rs.Dialog_ToolBar_SymmetricPositionComponent), IsHeaderVisible = false, IconSymbol = char.ConvertFromUtf32(0xEA7F) };
+                    _insertWay = new Common.FontButtonModel { Header = Utils.LocText(Rs.Dialog_ToolBar_SymmetricPositionComponent), IsHeaderVisible = false, IconSymbol = char.ConvertFromUtf32(0xEA7F) };
                     InsertWay.Command.WParam = (uint)MirrorReflectionInsertWay.Symmetric;
                     break;
             }
@@ -97,25 +100,25 @@ namespace GuiElements.Trees
             switch (operationResult)
             {
                 case MirrorReflectionResult.None:
-                    _operationResult = new Common.Models.FontButtonModel { Header = string.Empty, IsHeaderVisible = false, IconSymbol = string.Empty };
+                    _operationResult = new Common.FontButtonModel { Header = string.Empty, IsHeaderVisible = false, IconSymbol = string.Empty };
                     OperationResult.Command.WParam = (uint)MirrorReflectionResult.None;
                     break;
                 case MirrorReflectionResult.MirrorExecution:
-                    _operationResult = new Common.Models.FontButtonModel { Header = Localization.Provider.Utils.LocText(Rs.Dialog_ToolBar_CreateMirrorExecution), IsHeaderVisible = false, IconSymbol = char.ConvertFromUtf32(0xEA80) };
+                    _operationResult = new Common.FontButtonModel { Header = Utils.LocText(Rs.Dialog_ToolBar_CreateMirrorExecution), IsHeaderVisible = false, IconSymbol = char.ConvertFromUtf32(0xEA80) };
                     OperationResult.Command.WParam = (uint)MirrorReflectionResult.MirrorExecution;
                     break;
                 case MirrorReflectionResult.MirrorView:
-                    _operationResult = new Common.Models.FontButtonModel { Header = Localization.Provider.Utils.LocText(Rs.Dialog_ToolBar_ShowComponentInMirrorView), IsHeaderVisible = false, IconSymbol = char.ConvertFromUtf32(0xEA82) };
+                    _operationResult = new Common.FontButtonModel { Header = Utils.LocText(Rs.Dialog_ToolBar_ShowComponentInMirrorView), IsHeaderVisible = false, IconSymbol = char.ConvertFromUtf32(0xEA82) };
                     OperationResult.Command.WParam = (uint)MirrorReflectionResult.MirrorView;
                     break;
                 case MirrorReflectionResult.SaveToFile:
-                    _operationResult = new Common.Models.FontButtonModel { Header = Localization.Provider.Utils.LocText(Rs.Dialog_ToolBar_SaveMirrorComponentInFile), IsHeaderVisible = false, IconSymbol = char.ConvertFromUtf32(0xEA81) };
+                    _operationResult = new Common.FontButtonModel { Header = Utils.LocText(Rs.Dialog_ToolBar_SaveMirrorComponentInFile), IsHeaderVisible = false, IconSymbol = char.ConvertFromUtf32(0xEA81) };
                     OperationResult.Command.WParam = (uint)MirrorReflectionResult.SaveToFile;
                     break;
             }
 
-            InsertWayCollection = new ObservableCollection<Common.Models.FontButtonModel>();
-            OperationResultCollection = new ObservableCollection<Common.Models.FontButtonModel>();
+            InsertWayCollection = new ObservableCollection<Common.FontButtonModel>();
+            OperationResultCollection = new ObservableCollection<Common.FontButtonModel>();
             ComponentPositionCollection = new ObservableCollection<string>();
         }
 
@@ -144,15 +147,15 @@ namespace GuiElements.Trees
             switch (insertWay)
             {
                 case MirrorReflectionInsertWay.None:
-                    _insertWay = new Common.Models.FontButtonModel { Header = string.Empty, IsHeaderVisible = false, IconSymbol = string.Empty };
+                    _insertWay = new Common.FontButtonModel { Header = string.Empty, IsHeaderVisible = false, IconSymbol = string.Empty };
                     InsertWay.Command.WParam = (uint)MirrorReflectionInsertWay.None;
                     break;
                 case MirrorReflectionInsertWay.Mirror:
-                    _insertWay = new Common.Models.FontButtonModel { Header = Localization.Provider.Utils.LocText(Rs.Dialog_ToolBar_MirrorReflectionComponent), IsHeaderVisible = false, IconSymbol = char.ConvertFromUtf32(0xEA7E) };
+                    _insertWay = new Common.FontButtonModel { Header = Utils.LocText(Rs.Dialog_ToolBar_MirrorReflectionComponent), IsHeaderVisible = false, IconSymbol = char.ConvertFromUtf32(0xEA7E) };
                     InsertWay.Command.WParam = (uint)MirrorReflectionInsertWay.Mirror;
                     break;
                 case MirrorReflectionInsertWay.Symmetric:
-                    _insertWay = new Common.Models.FontButtonModel { Header = Localization.Provider.Utils.LocText(Rs.Dialog_ToolBar_SymmetricPositionComponent), IsHeaderVisible = false, IconSymbol = char.ConvertFromUtf32(0xEA7F) };
+                    _insertWay = new Common.FontButtonModel { Header = Utils.LocText(Rs.Dialog_ToolBar_SymmetricPositionComponent), IsHeaderVisible = false, IconSymbol = char.ConvertFromUtf32(0xEA7F) };
                     InsertWay.Command.WParam = (uint)MirrorReflectionInsertWay.Symmetric;
                     break;
             }
@@ -160,24 +163,24 @@ namespace GuiElements.Trees
             switch (operationResult)
             {
                 case MirrorReflectionResult.None:
-                    _operationResult = new Common.Models.FontButtonModel { Header = string.Empty, IsHeaderVisible = false, IconSymbol = string.Empty };
+                    _operationResult = new Common.FontButtonModel { Header = string.Empty, IsHeaderVisible = false, IconSymbol = string.Empty };
                     OperationResult.Command.WParam = (uint)MirrorReflectionResult.None;
                     break;
                 case MirrorReflectionResult.MirrorExecution:
-                    _operationResult = new Common.Models.FontButtonModel { Header = Localization.Provider.Utils.LocText(Rs.Dialog_ToolBar_CreateMirrorExecution), IsHeaderVisible = false, IconSymbol = char.ConvertFromUtf32(0xEA80) };
+                    _operationResult = new Common.FontButtonModel { Header = Utils.LocText(Rs.Dialog_ToolBar_CreateMirrorExecution), IsHeaderVisible = false, IconSymbol = char.ConvertFromUtf32(0xEA80) };
                     OperationResult.Command.WParam = (uint)MirrorReflectionResult.MirrorExecution;
                     break;
                 case MirrorReflectionResult.MirrorView:
-                    _operationResult = new Common.Models.FontButtonModel { Header = Localization.Provider.Utils.LocText(Rs.Dialog_ToolBar_ShowComponentInMirrorView), IsHeaderVisible = false, IconSymbol = char.ConvertFromUtf32(0xEA82) };
+                    _operationResult = new Common.FontButtonModel { Header = Utils.LocText(Rs.Dialog_ToolBar_ShowComponentInMirrorView), IsHeaderVisible = false, IconSymbol = char.ConvertFromUtf32(0xEA82) };
                     OperationResult.Command.WParam = (uint)MirrorReflectionResult.MirrorView;
                     break;
                 case MirrorReflectionResult.SaveToFile:
-                    _operationResult = new Common.Models.FontButtonModel { Header = Localization.Provider.Utils.LocText(Rs.Dialog_ToolBar_SaveMirrorComponentInFile), IsHeaderVisible = false, IconSymbol = char.ConvertFromUtf32(0xEA81) };
+                    _operationResult = new Common.FontButtonModel { Header = Utils.LocText(Rs.Dialog_ToolBar_SaveMirrorComponentInFile), IsHeaderVisible = false, IconSymbol = char.ConvertFromUtf32(0xEA81) };
                     OperationResult.Command.WParam = (uint)MirrorReflectionResult.SaveToFile;
                     break;
             }
-            InsertWayCollection = new ObservableCollection<Common.Models.FontButtonModel>();
-            OperationResultCollection = new ObservableCollection<Common.Models.FontButtonModel>();
+            InsertWayCollection = new ObservableCollection<Common.FontButtonModel>();
+            OperationResultCollection = new ObservableCollection<Common.FontButtonModel>();
             ComponentPositionCollection = new ObservableCollection<string>();
 
             Icon = icon;
@@ -204,17 +207,17 @@ namespace GuiElements.Trees
             switch (insertWay)
             {
                 case MirrorReflectionInsertWay.None:
-                    var noneItem = new Common.Models.FontButtonModel { Header = string.Empty, IsHeaderVisible = false, IconSymbol = string.Empty };
+                    var noneItem = new Common.FontButtonModel { Header = string.Empty, IsHeaderVisible = false, IconSymbol = string.Empty };
                     noneItem.Command.WParam = (uint)MirrorReflectionInsertWay.None;
                     InsertWayCollection.Add(noneItem);
                     break;
                 case MirrorReflectionInsertWay.Mirror:
-                    var mirrorItem = new Common.Models.FontButtonModel { Header = Localization.Provider.Utils.LocText(Rs.Dialog_ToolBar_MirrorReflectionComponent), IsHeaderVisible = false, IconSymbol = char.ConvertFromUtf32(0xEA7E) };
+                    var mirrorItem = new Common.FontButtonModel { Header = Utils.LocText(Rs.Dialog_ToolBar_MirrorReflectionComponent), IsHeaderVisible = false, IconSymbol = char.ConvertFromUtf32(0xEA7E) };
                     mirrorItem.Command.WParam = (uint)MirrorReflectionInsertWay.Mirror;
                     InsertWayCollection.Add(mirrorItem);
                     break;
                 case MirrorReflectionInsertWay.Symmetric:
-                    var symmetricItem = new Common.Models.FontButtonModel { Header = Localization.Provider.Utils.LocText(Rs.Dialog_ToolBar_SymmetricPositionComponent), IsHeaderVisible = false, IconSymbol = char.ConvertFromUtf32(0xEA7F) };
+                    var symmetricItem = new Common.FontButtonModel { Header = Utils.LocText(Rs.Dialog_ToolBar_SymmetricPositionComponent), IsHeaderVisible = false, IconSymbol = char.ConvertFromUtf32(0xEA7F) };
                     symmetricItem.Command.WParam = (uint)MirrorReflectionInsertWay.Symmetric;
                     InsertWayCollection.Add(symmetricItem);
                     break;
@@ -236,22 +239,22 @@ namespace GuiElements.Trees
             switch (result)
             {
                 case MirrorReflectionResult.None:
-                    var noneResultItem = new Common.Models.FontButtonModel { Header = string.Empty, IsHeaderVisible = false, IconSymbol = string.Empty };
+                    var noneResultItem = new Common.FontButtonModel { Header = string.Empty, IsHeaderVisible = false, IconSymbol = string.Empty };
                     noneResultItem.Command.WParam = (uint)MirrorReflectionResult.None;
                     OperationResultCollection.Add(noneResultItem);
                     break;
                 case MirrorReflectionResult.MirrorExecution:
-                    var executionItem = new Common.Models.FontButtonModel { Header = Localization.Provider.Utils.LocText(Rs.Dialog_ToolBar_CreateMirrorExecution), IsHeaderVisible = false, IconSymbol = char.ConvertFromUtf32(0xEA80) };
+                    var executionItem = new Common.FontButtonModel { Header = Utils.LocText(Rs.Dialog_ToolBar_CreateMirrorExecution), IsHeaderVisible = false, IconSymbol = char.ConvertFromUtf32(0xEA80) };
                     executionItem.Command.WParam = (uint)MirrorReflectionResult.MirrorExecution;
                     OperationResultCollection.Add(executionItem);
                     break;
                 case MirrorReflectionResult.MirrorView:
-                    var MirrorViewItem = new Common.Models.FontButtonModel { Header = Localization.Provider.Utils.LocText(Rs.Dialog_ToolBar_ShowComponentInMirrorView), IsHeaderVisible = false, IconSymbol = char.ConvertFromUtf32(0xEA82) };
+                    var MirrorViewItem = new Common.FontButtonModel { Header = Utils.LocText(Rs.Dialog_ToolBar_ShowComponentInMirrorView), IsHeaderVisible = false, IconSymbol = char.ConvertFromUtf32(0xEA82) };
                     MirrorViewItem.Command.WParam = (uint)MirrorReflectionResult.MirrorView;
                     OperationResultCollection.Add(MirrorViewItem);
                     break;
                 case MirrorReflectionResult.SaveToFile:
-                    var saveItem = new Common.Models.FontButtonModel { Header = Localization.Provider.Utils.LocText(Rs.Dialog_ToolBar_SaveMirrorComponentInFile), IsHeaderVisible = false, IconSymbol = char.ConvertFromUtf32(0xEA81) };
+                    var saveItem = new Common.FontButtonModel { Header = Utils.LocText(Rs.Dialog_ToolBar_SaveMirrorComponentInFile), IsHeaderVisible = false, IconSymbol = char.ConvertFromUtf32(0xEA81) };
                     saveItem.Command.WParam = (uint)MirrorReflectionResult.SaveToFile;
                     OperationResultCollection.Add(saveItem);
                     break;
@@ -465,7 +468,7 @@ namespace GuiElements.Trees
         /// Replacing InsertWay does not update InsertWayCollection. The new button should come from
         /// that collection if it is meant to appear selected.
         /// </summary>
-        public Common.Models.FontButtonModel InsertWay
+        public Common.FontButtonModel InsertWay
         {
             get
             {
@@ -480,7 +483,7 @@ namespace GuiElements.Trees
                 }
             }
         }
-        public Common.Models.FontButtonModel OperationResult
+        public Common.FontButtonModel OperationResult
         {
             get
             {
@@ -559,8 +562,8 @@ namespace GuiElements.Trees
             }
         }
 
-        public ObservableCollection<Common.Models.FontButtonModel> InsertWayCollection { get; private set; }
-        public ObservableCollection<Common.Models.FontButtonModel> OperationResultCollection { get; private set; }
+        public ObservableCollection<Common.FontButtonModel> InsertWayCollection { get; private set; }
+        public ObservableCollection<Common.FontButtonModel> OperationResultCollection { get; private set; }
         public ObservableCollection<string> ComponentPositionCollection { get; private set; }
 
         #region Private fields
@@ -576,8 +579,8 @@ namespace GuiElements.Trees
         private bool _isPhantomVisibleCellIsEnabled;
         private bool _fileNameCellIsEnabled;
         private MirrorReflectionTreeItemState _itemState;
-        private Common.Models.FontButtonModel _insertWay;
-        private Common.Models.FontButtonModel _operationResult;
+        private Common.FontButtonModel _insertWay;
+        private Common.FontButtonModel _operationResult;
         private string _componentPosition;
         private bool _isPhantomVisible;
         private string _fileName;

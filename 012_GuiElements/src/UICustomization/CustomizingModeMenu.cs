@@ -9,6 +9,7 @@ using GuiResources;
 
 namespace GuiElements.UICustomization
 {
+  using Utils = GuiElements.Localization.Provider.Utils;
   public class CustomizingModeMenu
   {
 	/// <summary>
@@ -23,25 +24,25 @@ namespace GuiElements.UICustomization
 		  .Add(new MenuItem
 		  {
 			Command = new WpfCommandParams(0u, 0L, "") {SParam = UILayerCommands.CMUN_UI_CUSTOMIZE},
-			Header = Localization.Provider.Utils.LocText(Resources.Segment_ContextMenuUICustomize, "Braverio")
+			Header = Utils.LocText(Resources.Segment_ContextMenuUICustomize, "Braverio")
 		  });
 		menuItems
 		  .Add(new MenuItem
 		  {
 			Command = new WpfCommandParams(5u, 0L, "") {SParam = UILayerCommands.CMUN_SAVE_UI_CONFIGURATION},
-			Header = Localization.Provider.Utils.LocText(Resources.MenuItem_SaveUIConfiguration, "Braverio")
+			Header = Utils.LocText(Resources.MenuItem_SaveUIConfiguration, "Braverio")
 		  });
 		menuItems
 		  .Add(new MenuItem
 		  {
 			Command = new WpfCommandParams(6u, 0L, "") {SParam = UILayerCommands.CMUN_LOAD_UI_CONFIGURATION},
-			Header = Localization.Provider.Utils.LocText(Resources.MenuItem_LoadUIConfiguration, "Braverio")
+			Header = Utils.LocText(Resources.MenuItem_LoadUIConfiguration, "Braverio")
 		  });
 		menuItems
 		  .Add(new MenuItem
 		  {
 			Command = new WpfCommandParams(7u, 0L, "") {SParam = UILayerCommands.CMUN_RESET_UI_CONFIGURATION},
-			Header = Localization.Provider.Utils.LocText(Resources.MenuItem_ResetUIConfiguration, "Braverio")
+			Header = Utils.LocText(Resources.MenuItem_ResetUIConfiguration, "Braverio")
 		  });
 		return true;
 	  }
@@ -57,18 +58,18 @@ namespace GuiElements.UICustomization
 	{
 	  menu.Clear();
 
-	  var fileMenu = new MenuItem {Header = Localization.Provider.Utils.LocText(Resources.UICustomize_Menu_File, "Braverio")};
+	  var fileMenu = new MenuItem {Header = Utils.LocText(Resources.UICustomize_Menu_File, "Braverio")};
 	  fileMenu.MenuItems.Add(new MenuItem
 	  {
 		Command = new WpfCommandParams(2u, 0L, "") {SParam = UILayerCommands.CMUN_UI_CUSTOMIZATION},
-		Header = Localization.Provider.Utils.LocText(Resources.UICustomize_Menu_ApplyAndExit, "Braverio")
+		Header = Utils.LocText(Resources.UICustomize_Menu_ApplyAndExit, "Braverio")
 	  });
 	  fileMenu.MenuItems.Add(new MenuItem
 	  {
 		Command = new WpfCommandParams(1u, 0L, "") {SParam = UILayerCommands.CMUN_UI_CUSTOMIZATION},
-		Header = Localization.Provider.Utils.LocText(Resources.UICustomize_Menu_Exit, "Braverio")
+		Header = Utils.LocText(Resources.UICustomize_Menu_Exit, "Braverio")
 	  });
-	  var editMenu = new MenuItem {Header = Localization.Provider.Utils.LocText(Resources.UICustomize_Menu_Edit, "Braverio")};
+	  var editMenu = new MenuItem {Header = Utils.LocText(Resources.UICustomize_Menu_Edit, "Braverio")};
 	  // The shortcut may be null when none is assigned; the null-conditional call then leaves the
 	  // item without a shortcut text.
 	  KeyShortcut undoShortCut = GetUndoKeyShortcut();
@@ -78,7 +79,7 @@ namespace GuiElements.UICustomization
 	  editMenu.MenuItems.Add(new MenuItem
 	  {
 		Command = new WpfCommandParams(3u, 0L, "") {SParam = UILayerCommands.CMUN_UI_CUSTOMIZATION},
-		Header = Localization.Provider.Utils.LocText(Resources.UICustomize_Menu_Undo, "Braverio"),
+		Header = Utils.LocText(Resources.UICustomize_Menu_Undo, "Braverio"),
 		IconSymbol = undoCommand.IconSymbol,
 		CheckStyle = MenuItemStyleEnum.IconDecorated,
 		Shortcut = undoShortCut?.ToString(),
@@ -89,7 +90,7 @@ namespace GuiElements.UICustomization
 	  editMenu.MenuItems.Add(new MenuItem
 	  {
 		Command = new WpfCommandParams(4u, 0L, "") {SParam = UILayerCommands.CMUN_UI_CUSTOMIZATION},
-		Header = Localization.Provider.Utils.LocText(Resources.UICustomize_Menu_Redo, "Braverio"),
+		Header = Utils.LocText(Resources.UICustomize_Menu_Redo, "Braverio"),
 		IconSymbol = redoCommand.IconSymbol,
 		CheckStyle = MenuItemStyleEnum.IconDecorated,
 		Shortcut = redoShortCut?.ToString(),
@@ -97,11 +98,11 @@ namespace GuiElements.UICustomization
 	  });
 	  // The check mark reflects the basement state at the moment the menu is built; rebuild the
 	  // menu to refresh it.
-	  var  viewMenu =new MenuItem {Header = Localization.Provider.Utils.LocText(Resources.UICustomize_Menu_View, "Braverio")};
+	  var  viewMenu =new MenuItem {Header = Utils.LocText(Resources.UICustomize_Menu_View, "Braverio")};
 	  viewMenu.MenuItems.Add(new MenuItem
 	  {
 		Command = new WpfCommandParams(8u, 0L, "") {SParam = UILayerCommands.CMUN_UI_CUSTOMIZATION},
-		Header = Localization.Provider.Utils.LocText(Resources.UICustomize_ExpandBasement, "Braverio"),
+		Header = Utils.LocText(Resources.UICustomize_ExpandBasement, "Braverio"),
 		IconSymbol = "\uED29",
 		CheckStyle = MenuItemStyleEnum.IconCheckBox,
 		IsChecked = UICustomization.IsRibbonBasementExpanded

@@ -22,6 +22,7 @@ using GuiUtils.Test.Extentions;
 
 namespace GuiElements.UICustomization
 {
+    using Utils = GuiElements.Localization.Provider.Utils;
     using LayoutManager = GuiElements.LayoutManager.LayoutManager;
 
     public static class UICustomization
@@ -198,7 +199,7 @@ namespace GuiElements.UICustomization
             }
             catch (Exception)
             {
-                MessageFeedModel.Model(layoutManager.Id).Push(Localization.Provider.Utils.LocText(
+                MessageFeedModel.Model(layoutManager.Id).Push(Utils.LocText(
                     Resources.Message_FailedResetConfiguration, "Braverio"));
             }
         }
@@ -225,7 +226,7 @@ namespace GuiElements.UICustomization
             try
             {
                 var dlg = new System.Windows.Forms.SaveFileDialog();
-                dlg.Filter = Localization.Provider.Utils.LocText(Resources.Filter_BraverioUISettings, "Braverio");
+                dlg.Filter = Utils.LocText(Resources.Filter_BraverioUISettings, "Braverio");
                 dlg.InitialDirectory = Environment.GetFolderPath(Environment.SpecialFolder.Personal) + "\\WELLETEC\\Braverio-3D";
 
                 if (!Directory.Exists(dlg.InitialDirectory))
@@ -264,13 +265,13 @@ namespace GuiElements.UICustomization
                         ProductInfo.SaveBuildInfo(archive);
                     }
 
-                    MessageFeedModel.Model(layoutManager.Id).Push(Localization.Provider.Utils.LocText(
+                    MessageFeedModel.Model(layoutManager.Id).Push(Utils.LocText(
                         Resources.Message_SuccessfullySaveConfiguration, "Braverio"));
                 }
             }
             catch (Exception)
             {
-                MessageFeedModel.Model(layoutManager.Id).Push(Localization.Provider.Utils.LocText(
+                MessageFeedModel.Model(layoutManager.Id).Push(Utils.LocText(
                     Resources.Message_FailedSaveConfiguration, "Braverio"));
             }
         }
@@ -281,7 +282,7 @@ namespace GuiElements.UICustomization
             {
                 using (var dlg = new System.Windows.Forms.OpenFileDialog())
                 {
-                    dlg.Filter = Localization.Provider.Utils.LocText(Resources.Filter_BraverioUISettings, "Braverio");
+                    dlg.Filter = Utils.LocText(Resources.Filter_BraverioUISettings, "Braverio");
                     dlg.InitialDirectory = Environment.GetFolderPath(Environment.SpecialFolder.Personal) + "\\WELLETEC\\Braverio-3D";
 
                     if (!Directory.Exists(dlg.InitialDirectory))
@@ -304,7 +305,7 @@ namespace GuiElements.UICustomization
                         catch (Exception)
                         {
                             var wih = new WindowInteropHelper(layoutManager.ChromeWnd);
-                            var warningDlg = new MessageDialogWarning(Localization.Provider.Utils.LocText(Resources.Dlg_FileNotRead_Caption, "Braverio"),
+                            var warningDlg = new MessageDialogWarning(Utils.LocText(Resources.Dlg_FileNotRead_Caption, "Braverio"),
                                 Localization.Provider.Utils.LocText(Resources.Error_ZipUIConfigurationNotRead, "Braverio"), "", "OK", "", -1);
                             warningDlg.ShowDialog(wih.Handle);
                         }
@@ -487,12 +488,12 @@ namespace GuiElements.UICustomization
                                     TreeModel.Instance.LoadConfig(true);
                                 }
 
-                                MessageFeedModel.Model(layoutManager.Id).Push(Localization.Provider.Utils.LocText(
+                                MessageFeedModel.Model(layoutManager.Id).Push(Utils.LocText(
                                     Resources.Message_SuccessfullyAppliedConfiguration, "Braverio"));
                             }
                             else
                             {
-                                MessageFeedModel.Model(layoutManager.Id).Push(Localization.Provider.Utils.LocText(
+                                MessageFeedModel.Model(layoutManager.Id).Push(Utils.LocText(
                                     Resources.Message_FailedApplyConfiguration, "Braverio"));
                             }
                         }
@@ -501,7 +502,7 @@ namespace GuiElements.UICustomization
             }
             catch (Exception)
             {
-                MessageFeedModel.Model(layoutManager.Id).Push(Localization.Provider.Utils.LocText(
+                MessageFeedModel.Model(layoutManager.Id).Push(Utils.LocText(
                     Resources.Message_FailedApplyConfiguration, "Braverio"));
             }
         }

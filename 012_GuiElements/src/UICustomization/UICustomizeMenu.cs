@@ -16,6 +16,7 @@ using GuiElements.Properties;
 
 namespace GuiElements.UICustomization
 {
+    using Utils = GuiElements.Localization.Provider.Utils;
     /// <summary>
     /// Builds menu models for interface customisation: entries for the ribbon context menu and the
     /// main menu used while customise mode is on.
@@ -36,25 +37,25 @@ namespace GuiElements.UICustomization
             menuItems.Add(new MenuItem
             {
                 Command = new WpfCommandParams { Id = (uint)UILayerCommandsIDs.CMUN_UI_CUSTOMIZE, SParam = UILayerCommands.CMUN_UI_CUSTOMIZE },
-                Header = Localization.Provider.Utils.LocText(Resources.Segment_ContextMenuUICustomize, "Braverio"),
+                Header = Utils.LocText(Resources.Segment_ContextMenuUICustomize, "Braverio"),
             });
 
             menuItems.Add(new MenuItem
             {
                 Command = new WpfCommandParams { Id = (uint)UILayerCommandsIDs.CMUN_SAVE_UI_CONFIGURATION, SParam = UILayerCommands.CMUN_SAVE_UI_CONFIGURATION },
-                Header = Localization.Provider.Utils.LocText(Resources.MenuItem_SaveUIConfiguration, "Braverio"),
+                Header = Utils.LocText(Resources.MenuItem_SaveUIConfiguration, "Braverio"),
             });
 
             menuItems.Add(new MenuItem
             {
                 Command = new WpfCommandParams { Id = (uint)UILayerCommandsIDs.CMUN_LOAD_UI_CONFIGURATION, SParam = UILayerCommands.CMUN_LOAD_UI_CONFIGURATION },
-                Header = Localization.Provider.Utils.LocText(Resources.MenuItem_LoadUIConfiguration, "Braverio"),
+                Header = Utils.LocText(Resources.MenuItem_LoadUIConfiguration, "Braverio"),
             });
 
             menuItems.Add(new MenuItem
             {
                 Command = new WpfCommandParams { Id = (uint)UILayerCommandsIDs.CMUN_RESET_UI_CONFIGURATION, SParam = UILayerCommands.CMUN_RESET_UI_CONFIGURATION },
-                Header = Localization.Provider.Utils.LocText(Resources.MenuItem_ResetUIConfiguration, "Braverio"),
+                Header = Utils.LocText(Resources.MenuItem_ResetUIConfiguration, "Braverio"),
             });
 
             return true;
@@ -69,21 +70,21 @@ namespace GuiElements.UICustomization
         {
             menu.Clear();
 
-            var fileMenu = new MenuItem() { Header = Localization.Provider.Utils.LocText(Resources.UICustomize_Menu_File, "Braverio") };
+            var fileMenu = new MenuItem() { Header = Utils.LocText(Resources.UICustomize_Menu_File, "Braverio") };
             fileMenu.MenuItems.Add(new MenuItem()
             {
                 Command = new WpfCommandParams() { Id = (uint)UILayerCommandsIDs.CMUN_UI_CUSTOMIZATION, SParam = UILayerCommands.CMUN_UI_CUSTOMIZATION },
-                Header = Localization.Provider.Utils.LocText(Resources.UICustomize_Menu_ApplyAndExit, "Braverio"),
+                Header = Utils.LocText(Resources.UICustomize_Menu_ApplyAndExit, "Braverio"),
             });
             // This entry keeps the same string parameter as apply-and-exit. Only the numeric Id
             // tells the two entries apart.
             fileMenu.MenuItems.Add(new MenuItem()
             {
                 Command = new WpfCommandParams() { Id = (uint)UILayerCommandsIDs.CMUN_UI_CUSTOMIZATION_CANCEL, SParam = UILayerCommands.CMUN_UI_CUSTOMIZATION },
-                Header = Localization.Provider.Utils.LocText(Resources.UICustomize_Menu_Exit, "Braverio"),
+                Header = Utils.LocText(Resources.UICustomize_Menu_Exit, "Braverio"),
             });
 
-            var editMenu = new MenuItem() { Header = Localization.Provider.Utils.LocText(Resources.UICustomize_Menu_Edit, "Braverio") };
+            var editMenu = new MenuItem() { Header = Utils.LocText(Resources.UICustomize_Menu_Edit, "Braverio") };
 
             // The UNDO command and its shortcut must both be found. A null from either lookup
             // throws while this item is built.
@@ -94,7 +95,7 @@ namespace GuiElements.UICustomization
             editMenu.MenuItems.Add(new MenuItem()
             {
                 Command = new WpfCommandParams() { Id = (uint)UILayerCommandsIDs.CMUN_UNDO_HISTORY, SParam = UILayerCommands.CMUN_UI_CUSTOMIZATION },
-                Header = Localization.Provider.Utils.LocText(Resources.UICustomize_Menu_Undo, "Braverio"),
+                Header = Utils.LocText(Resources.UICustomize_Menu_Undo, "Braverio"),
                 IconSymbol = undoCmdDescription.IconSymbol,
                 CheckStyle = MenuItemStyleEnum.IconDecorated,
                 Shortcut = undoShortcut.ToString()
@@ -105,19 +106,19 @@ namespace GuiElements.UICustomization
             editMenu.MenuItems.Add(new MenuItem()
             {
                 Command = new WpfCommandParams() { Id = (uint)UILayerCommandsIDs.CMUN_REDO_HISTORY, SParam = UILayerCommands.CMUN_UI_CUSTOMIZATION },
-                Header = Localization.Provider.Utils.LocText(Resources.UICustomize_Menu_Redo, "Braverio"),
+                Header = Utils.LocText(Resources.UICustomize_Menu_Redo, "Braverio"),
                 IconSymbol = redoCmdDescription.IconSymbol,
                 CheckStyle = MenuItemStyleEnum.IconDecorated,
                 Shortcut = redoShortcut.ToString()
             });
 
-            var viewMenu = new MenuItem() { Header = Localization.Provider.Utils.LocText(Resources.UICustomize_Menu_View, "Braverio") };
+            var viewMenu = new MenuItem() { Header = Utils.LocText(Resources.UICustomize_Menu_View, "Braverio") };
             // The check state is a snapshot of IsRibbonBasementExpanded taken when the menu is
             // built.
             viewMenu.MenuItems.Add(new MenuItem()
             {
                 Command = new WpfCommandParams() { Id = (uint)UILayerCommandsIDs.CMUN_TOGGLE_RIBBON_BOTTOMPART, SParam = UILayerCommands.CMUN_UI_CUSTOMIZATION },
-                Header = Localization.Provider.Utils.LocText(Resources.UICustomize_ExpandBasement, "Braverio"),
+                Header = Utils.LocText(Resources.UICustomize_ExpandBasement, "Braverio"),
                 IconSymbol = char.ConvertFromUtf32(60713),
                 CheckStyle = MenuItemStyleEnum.IconCheckBox,
                 IsChecked = UICustomization.IsRibbonBasementExpanded,

@@ -454,11 +454,11 @@ namespace GuiUtils.Test
 
             _timer.Stop();
 
-            // Loops until neither native nor foreign dialogs remain; without a host callback there
-            // are no foreign dialogs.
-            if (CloseActiveNativeDialog() || CloseActiveForeignDialogCallback?.Invoke() == true)
+            // Loops until neither native nor foreign dialogs remain.
+            // CloseActiveForeignDialogCallback must be assigned or this call throws.
+            if (CloseActiveNativeDialog() || CloseActiveForeignDialogCallback())
             {
-                while (CloseActiveNativeDialog() || CloseActiveForeignDialogCallback?.Invoke() == true) { };
+                while (CloseActiveNativeDialog() || CloseActiveForeignDialogCallback()) { };
                 MainWindow.Activate();
                 // Gives the reactivated window 2 s to settle, then closes it back on the UI thread
                 // because the continuation runs on a pool thread.
@@ -499,7 +499,7 @@ namespace GuiUtils.Test
             _timer.Stop();
             _test.SaveAppInfo();
             DeleteErrorScreenshots();
-            PlayingFinished?.Invoke(_test.CaseName, _test.SnapshotsDir, _test.GetReportSnapshotsDir(_reportDir));
+            PlayingFinished(_test.CaseName, _test.SnapshotsDir, _test.GetReportSnapshotsDir(_reportDir));
             MainWindow.Close();
         }
 
@@ -561,7 +561,7 @@ namespace GuiUtils.Test
 
             // The case report folder must exist before the Player.log listener opens its file
             // there.
-            Directory.CreateDirectory(Path.Combine(_reportDir, _test.CaseName));
+            Directory.CreateDirectory(_reportDir + @"\" + _test.CaseName);
             // Appends, and AutoFlush keeps the log complete if the process ends abruptly.
             var logListener = new TextWriterTraceListener(new StreamWriter(Path.Combine(ReportDir, _test.CaseName, "Player.log"), true) { AutoFlush = true }) { Filter = new EventTypeFilter(SourceLevels.All) };
 			Debug.Logger.Player.Listeners.Add(logListener);
@@ -580,7 +580,9 @@ namespace GuiUtils.Test
             // Removes only subfolders of the snapshot directory; loose files stay.
             ClearSnapshotsFolder(recDir);
 
-            PlayingStarted?.Invoke(testCase.CaseName, testCase.SnapshotsDir, recDir);
+            // Throws if PlayingStarted has no subscriber, since it is invoked without a null
+            // check.
+            PlayingStarted(testCase.CaseName, testCase.SnapshotsDir, recDir);
         }
 
         public List<string> TestableFeatures { get; private set; }

@@ -6,6 +6,7 @@ using GuiElements.Properties;
 
 namespace GuiElements.Dialogs.CustomDialogs
 {
+    using Utils = GuiElements.Localization.Provider.Utils;
     [ValueConversion(typeof(long), typeof(string))]
     public class FileSizeToStringConverter : IValueConverter
     {
@@ -19,10 +20,10 @@ namespace GuiElements.Dialogs.CustomDialogs
                 // Megabytes keep up to two decimals, so 1572864 gives 1.5. Kilobytes use integer
                 // division and truncate, so 1536 gives 1.
                 if (t >= 1024 * 1024)
-                    fileSize = (t / 1048576D).ToString("0.##") + " " + Localization.Provider.Utils.LocText(Resources.Dialog_Mb, "Braverio");
+                    fileSize = (t / 1048576D).ToString("0.##") + " " + Utils.LocText(Resources.Dialog_Mb, "Braverio");
                 else if (t >= 1024)
-                    fileSize = (t / 1024).ToString() + " " + Localization.Provider.Utils.LocText(Resources.Dialog_Kb, "Braverio");
-                else fileSize = t.ToString() + " " + Localization.Provider.Utils.LocText(Resources.Dialog_Byte, "Braverio");
+                    fileSize = (t / 1024).ToString() + " " + Utils.LocText(Resources.Dialog_Kb, "Braverio");
+                else fileSize = t.ToString() + " " + Utils.LocText(Resources.Dialog_Byte, "Braverio");
             }
 
             return fileSize;

@@ -9,6 +9,7 @@ using static GuiElements.Property;
 
 namespace GuiElements.Dialogs.CustomDialogs
 {
+    using Utils = GuiElements.Localization.Provider.Utils;
     public partial class IgesExportDlg : UserControl, IBaseDialogControl
     {
         #region MetaData
@@ -219,13 +220,13 @@ namespace GuiElements.Dialogs.CustomDialogs
                 // folder wording and a tooltip about writing several files.
                 if ((bool)e.NewValue)
                 {
-                    _writeToFileButton.Header = Localization.Provider.Utils.LocText(GuiElements.Properties.Resources.Dialog_WriteToFile, "Braverio");
-                    _writeToFileButton.ToolTip = Localization.Provider.Utils.LocText(GuiElements.Properties.Resources.Dialog_WriteToFile, "Braverio");
+                    _writeToFileButton.Header = Utils.LocText(GuiElements.Properties.Resources.Dialog_WriteToFile, "Braverio");
+                    _writeToFileButton.ToolTip = Utils.LocText(GuiElements.Properties.Resources.Dialog_WriteToFile, "Braverio");
                 }
                 else
                 {
-                    _writeToFileButton.Header = Localization.Provider.Utils.LocText(GuiElements.Properties.Resources.Dialog_WriteToFolder, "Braverio");
-                    _writeToFileButton.ToolTip = Localization.Provider.Utils.LocText(GuiElements.Properties.Resources.Dialog_WriteFilesToFolder, "Braverio");
+                    _writeToFileButton.Header = Utils.LocText(GuiElements.Properties.Resources.Dialog_WriteToFolder, "Braverio");
+                    _writeToFileButton.ToolTip = Utils.LocText(GuiElements.Properties.Resources.Dialog_WriteFilesToFolder, "Braverio");
                 }
             }
             else if (e.Property == SourceFileHasErrorProperty && IsLoaded)
@@ -272,8 +273,8 @@ namespace GuiElements.Dialogs.CustomDialogs
             // applied by OnPropertyChanged.
             if (!OneFile)
             {
-                _writeToFileButton.Header = Localization.Provider.Utils.LocText(GuiElements.Properties.Resources.Dialog_WriteToFolder, "Braverio");
-                _writeToFileButton.ToolTip = Localization.Provider.Utils.LocText(GuiElements.Properties.Resources.Dialog_WriteFilesToFolder, "Braverio");
+                _writeToFileButton.Header = Utils.LocText(GuiElements.Properties.Resources.Dialog_WriteToFolder, "Braverio");
+                _writeToFileButton.ToolTip = Utils.LocText(GuiElements.Properties.Resources.Dialog_WriteFilesToFolder, "Braverio");
             }
 
             // These repeat what OnPropertyChanged skipped while the control was not loaded. With

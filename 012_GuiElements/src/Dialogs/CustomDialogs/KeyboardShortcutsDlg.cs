@@ -155,7 +155,7 @@ namespace GuiElements.Dialogs.CustomDialogs
                     _contextComboBoxItems.Add(new FontButtonModel()
                     {
                         Command = new WpfCommandParams(0, 0, context.Id),
-                        Header = Localization.Provider.Utils.LocText(context.Title, context.AppId),
+                        Header = Utils.LocText(context.Title, context.AppId),
                         IconSymbol = context.Icon,
                         IconFont = AppFontsFamilyUtil.CreateMonochrome(context.AppId, context.IconFont),
                     });
@@ -174,7 +174,7 @@ namespace GuiElements.Dialogs.CustomDialogs
             _contextComboBoxItems.Add(new FontButtonModel()
             {
                 Command = new WpfCommandParams(0, 0, CommandContext.AllContextId),
-                Header = Localization.Provider.Utils.LocText(CommandContext.AllCommandsLabel, "Braverio"),
+                Header = Utils.LocText(CommandContext.AllCommandsLabel, "Braverio"),
             });
         }
 
@@ -336,8 +336,8 @@ namespace GuiElements.Dialogs.CustomDialogs
             {
                 _toolBar.Items.Add(new ToolBarButtonModel()
                 {
-                    Header = Localization.Provider.Utils.LocText(Properties.Resources.Dialog_Print, "Braverio"),
-                    ToolTipDefinition = new ToolTipDefinition(Localization.Provider.Utils.LocText(Properties.Resources.Dialog_Print, "Braverio")),
+                    Header = Utils.LocText(Properties.Resources.Dialog_Print, "Braverio"),
+                    ToolTipDefinition = new ToolTipDefinition(Utils.LocText(Properties.Resources.Dialog_Print, "Braverio")),
                     IsHeaderVisible = false,
                     IconSymbol = char.ConvertFromUtf32(57514),
                     Command = new WmCommandParams((uint)KeyboardShortcutsDlgCommands.Print),
@@ -393,7 +393,7 @@ namespace GuiElements.Dialogs.CustomDialogs
             var model = _commandsListBox.SelectedItem as CommandShortcutModel;
             if (model != null)
             {
-                _toDefaultButton.Header = Localization.Provider.Utils.LocText(Properties.Resources.Dialog_ReturnToDefaultValue, "Braverio") + ": " +
+                _toDefaultButton.Header = Utils.LocText(Properties.Resources.Dialog_ReturnToDefaultValue, "Braverio") + ": " +
                                           model.DefaultShortcut.ToString();
             }
             _toDefaultButton.Visibility = GetToDefaultButtonVisibilityFromCommandShortcutModel(model);
@@ -473,7 +473,7 @@ namespace GuiElements.Dialogs.CustomDialogs
                     {
                         _selectedShortcutModel = model;
                         _popupNewCommand.Text = model.CommandName;
-                        _popupReservedByCommandText.Text = Localization.Provider.Utils.LocText(_conflictedShortcutModels.Count > 1 
+                        _popupReservedByCommandText.Text = Utils.LocText(_conflictedShortcutModels.Count > 1 
                                                                              ? Properties.Resources.Shortcut_ReservedByCommands 
                                                                              : Properties.Resources.Shortcut_ReservedByCommand, "Braverio");
                         // Each conflicting command name goes on its own line. The caption above
@@ -653,7 +653,7 @@ namespace GuiElements.Dialogs.CustomDialogs
                         defaultShortcut = new KeyShortcut(); currentShortcut = new KeyShortcut();
                     }
 
-                    var cmdText = Localization.Provider.Utils.LocText(command.Header, command.AppId);
+                    var cmdText = Utils.LocText(command.Header, command.AppId);
                     item = new CommandShortcutModel(cmd, cmdText,
                         DescReader.Instance.GetDescription(command.Id),
                         command.IconSymbol, currentShortcut.VKey, currentShortcut.Modifiers,
@@ -770,7 +770,7 @@ namespace GuiElements.Dialogs.CustomDialogs
 
                 var paginator = new FlowDocumentPaginator(document);
                 paginator.GetPageCallBack = CreatePrintPage;
-                printHelper.PrintDocument(paginator, Localization.Provider.Utils.LocText(Properties.Resources.Dialog_PrintShortcuts, "Braverio"));
+                printHelper.PrintDocument(paginator, Utils.LocText(Properties.Resources.Dialog_PrintShortcuts, "Braverio"));
             }
 
             Application.Current.MainWindow = oldMainWindow;
@@ -873,11 +873,11 @@ namespace GuiElements.Dialogs.CustomDialogs
                                       _printData.defaultPxPerInch * 0.4);
                 
                 var typeface = new Typeface(new FontFamily("Calibri"), FontStyles.Normal, FontWeights.ExtraBold, FontStretches.Normal);
-                var formattedText = new FormattedText(Localization.Provider.Utils.LocText(Properties.Resources.Dialog_CommandNameColumn, "Braverio"),
+                var formattedText = new FormattedText(Utils.LocText(Properties.Resources.Dialog_CommandNameColumn, "Braverio"),
                                                           CultureInfo.CurrentCulture, FlowDirection.LeftToRight, typeface, _printData.fontSize, Brushes.Black);
                 drawingContext.DrawText(formattedText, startPoint);
 
-                formattedText = new FormattedText(Localization.Provider.Utils.LocText(Properties.Resources.Dialog_CommandShortcutsColumn, "Braverio"),
+                formattedText = new FormattedText(Utils.LocText(Properties.Resources.Dialog_CommandShortcutsColumn, "Braverio"),
                                                           CultureInfo.CurrentCulture, FlowDirection.LeftToRight, typeface, _printData.fontSize, Brushes.Black);
                 // The second heading is shifted by the name column width plus columnsInterval.
                 // This matches the left margin of the shortcut paragraphs, so it lines up with the

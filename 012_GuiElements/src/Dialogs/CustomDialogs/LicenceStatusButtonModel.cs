@@ -6,6 +6,7 @@ using GuiElements.Trees;
 
 namespace GuiElements.Dialogs.CustomDialogs
 {
+    using Utils = GuiElements.Localization.Provider.Utils;
     /// <summary>
     /// Filter button for one licence status; header and icon are chosen once from the status.
     /// </summary>
@@ -23,25 +24,25 @@ namespace GuiElements.Dialogs.CustomDialogs
             switch (Status)
             {
                 case LicenceStatusEnum.NoStatus:
-                    Header = Localization.Provider.Utils.LocText(Resources.String_All, "Braverio");
+                    Header = Utils.LocText(Resources.String_All, "Braverio");
                     IconSymbol = char.ConvertFromUtf32(0XEEEE);
                     break;
                 case LicenceStatusEnum.Connected:
-                    Header = Localization.Provider.Utils.LocText(Resources.Dialog_LicenceFilter_Connected, "Braverio");
+                    Header = Utils.LocText(Resources.Dialog_LicenceFilter_Connected, "Braverio");
                     IconSymbol = char.ConvertFromUtf32(0XEA54);
                     break;
                 case LicenceStatusEnum.Disconnected:
-                    Header = Localization.Provider.Utils.LocText(Resources.Dialog_LicenceFilter_Disconnected, "Braverio");
+                    Header = Utils.LocText(Resources.Dialog_LicenceFilter_Disconnected, "Braverio");
                     IconSymbol = char.ConvertFromUtf32(0XEA55);
                     break;
                 // Missing deliberately shares the "all" icon, so the two buttons differ only by
                 // their header text.
                 case LicenceStatusEnum.Missing:
-                    Header = Localization.Provider.Utils.LocText(Resources.Dialog_LicenceFilter_Missing, "Braverio");
+                    Header = Utils.LocText(Resources.Dialog_LicenceFilter_Missing, "Braverio");
                     IconSymbol = char.ConvertFromUtf32(0XEEEE);
                     break;
                 case LicenceStatusEnum.Error:
-                    Header = Localization.Provider.Utils.LocText(Resources.Dialog_LicenceFilter_Error, "Braverio");
+                    Header = Utils.LocText(Resources.Dialog_LicenceFilter_Error, "Braverio");
                     IconSymbol = char.ConvertFromUtf32(0XEA24);
                     break;
 

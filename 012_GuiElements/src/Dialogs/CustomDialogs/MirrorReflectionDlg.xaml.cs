@@ -18,6 +18,7 @@ using MenuItem = GuiElements.Common.Models.MenuItem;
 
 namespace GuiElements.Dialogs.CustomDialogs
 {
+    using Utils = GuiElements.Localization.Provider.Utils;
     public partial class MirrorReflectionDlg : UserControl, IBaseDialogControl
     {
         /// <summary>
@@ -477,10 +478,10 @@ namespace GuiElements.Dialogs.CustomDialogs
             // Создание кнопок панелей
             _filterAllToolButton = new ToolBarButtonModel
             {
-                Header = Localization.Provider.Utils.LocText(Properties.Resources.Dialog_ToolBar_AllComponents, "Braverio"),
+                Header = Utils.LocText(Properties.Resources.Dialog_ToolBar_AllComponents, "Braverio"),
                 IsHeaderVisible = false,
                 IconSymbol = char.ConvertFromUtf32(0xE6E2),
-                ToolTipDefinition = new ToolTipDefinition(Localization.Provider.Utils.LocText(Properties.Resources.Dialog_ToolBar_AllComponents, "Braverio"), null, null),
+                ToolTipDefinition = new ToolTipDefinition(Utils.LocText(Properties.Resources.Dialog_ToolBar_AllComponents, "Braverio"), null, null),
                 Command = new WmCommandParams((uint)MirrorReflectionDlgCommand.FilterAll),
                 ButtonType = ButtonTypeEnum.Radio,
                 IsChecked = (ComponentFilter == MirrorReflectionComponent.All)
@@ -491,10 +492,10 @@ namespace GuiElements.Dialogs.CustomDialogs
             // chosen value, seeded from the current property.
             _filterAllExceptLibToolButton = new ToolBarButtonModel
             {
-                Header = Localization.Provider.Utils.LocText(Properties.Resources.Dialog_ToolBar_AllComponentsExceptLib, "Braverio"),
+                Header = Utils.LocText(Properties.Resources.Dialog_ToolBar_AllComponentsExceptLib, "Braverio"),
                 IsHeaderVisible = false,
                 IconSymbol = char.ConvertFromUtf32(0xE6E1),
-                ToolTipDefinition = new ToolTipDefinition(Localization.Provider.Utils.LocText(Properties.Resources.Dialog_ToolBar_AllComponentsExceptLib, "Braverio"), null, null),
+                ToolTipDefinition = new ToolTipDefinition(Utils.LocText(Properties.Resources.Dialog_ToolBar_AllComponentsExceptLib, "Braverio"), null, null),
                 Command = new WmCommandParams((uint)MirrorReflectionDlgCommand.FilterAllExceptLib),
                 ButtonType = ButtonTypeEnum.Radio,
                 IsChecked = (ComponentFilter == MirrorReflectionComponent.AllExceptLibrary)
@@ -502,10 +503,10 @@ namespace GuiElements.Dialogs.CustomDialogs
 
             _filterLibToolButton = new ToolBarButtonModel
             {
-                Header = Localization.Provider.Utils.LocText(Properties.Resources.Dialog_ToolBar_AllLibComponents, "Braverio"),
+                Header = Utils.LocText(Properties.Resources.Dialog_ToolBar_AllLibComponents, "Braverio"),
                 IsHeaderVisible = false,
                 IconSymbol = char.ConvertFromUtf32(0xE58F),
-                ToolTipDefinition = new ToolTipDefinition(Localization.Provider.Utils.LocText(Properties.Resources.Dialog_ToolBar_AllLibComponents, "Braverio"), null, null),
+                ToolTipDefinition = new ToolTipDefinition(Utils.LocText(Properties.Resources.Dialog_ToolBar_AllLibComponents, "Braverio"), null, null),
                 Command = new WmCommandParams((uint)MirrorReflectionDlgCommand.FilterLib),
                 ButtonType = ButtonTypeEnum.Radio,
                 IsChecked = (ComponentFilter == MirrorReflectionComponent.Library)
@@ -513,10 +514,10 @@ namespace GuiElements.Dialogs.CustomDialogs
 
             _insertWayMirrorToolButton = new ToolBarButtonModel
             {
-                Header = Localization.Provider.Utils.LocText(Properties.Resources.Dialog_ToolBar_MirrorReflectionComponent, "Braverio"),
+                Header = Utils.LocText(Properties.Resources.Dialog_ToolBar_MirrorReflectionComponent, "Braverio"),
                 IsHeaderVisible = false,
                 IconSymbol = char.ConvertFromUtf32(0xE9BE),
-                ToolTipDefinition = new ToolTipDefinition(Localization.Provider.Utils.LocText(Properties.Resources.Dialog_ToolBar_MirrorReflectionComponent, "Braverio"), null, null),
+                ToolTipDefinition = new ToolTipDefinition(Utils.LocText(Properties.Resources.Dialog_ToolBar_MirrorReflectionComponent, "Braverio"), null, null),
                 Command = new WmCommandParams((uint)MirrorReflectionDlgCommand.InsertWayMirror),
                 ButtonType = ButtonTypeEnum.Radio,
                 IsChecked = (InsertWay == MirrorReflectionInsertWay.Mirror)
@@ -524,10 +525,10 @@ namespace GuiElements.Dialogs.CustomDialogs
 
             _insertWaySymmetricToolButton = new ToolBarButtonModel
             {
-                Header = Localization.Provider.Utils.LocText(Properties.Resources.Dialog_ToolBar_SymmetricPositionComponent, "Braverio"),
+                Header = Utils.LocText(Properties.Resources.Dialog_ToolBar_SymmetricPositionComponent, "Braverio"),
                 IsHeaderVisible = false,
                 IconSymbol = char.ConvertFromUtf32(0xE9BF),
-                ToolTipDefinition = new ToolTipDefinition(Localization.Provider.Utils.LocText(Properties.Resources.Dialog_ToolBar_SymmetricPositionComponent, "Braverio"), null, null),
+                ToolTipDefinition = new ToolTipDefinition(Utils.LocText(Properties.Resources.Dialog_ToolBar_SymmetricPositionComponent, "Braverio"), null, null),
                 Command = new WmCommandParams((uint)MirrorReflectionDlgCommand.InsertWaySymmetric),
                 ButtonType = ButtonTypeEnum.Radio,
                 IsChecked = (InsertWay == MirrorReflectionInsertWay.Symmetric)
@@ -535,10 +536,10 @@ namespace GuiElements.Dialogs.CustomDialogs
 
             _resultMirrorExecutionToolButton = new ToolBarButtonModel
             {
-                Header = Localization.Provider.Utils.LocText(Properties.Resources.Dialog_ToolBar_CreateMirrorExecution, "Braverio"),
+                Header = Utils.LocText(Properties.Resources.Dialog_ToolBar_CreateMirrorExecution, "Braverio"),
                 IsHeaderVisible = false,
                 IconSymbol = char.ConvertFromUtf32(0xE9C0),
-                ToolTipDefinition = new ToolTipDefinition(Localization.Provider.Utils.LocText(Properties.Resources.Dialog_ToolBar_CreateMirrorExecution, "Braverio"), null, null),
+                ToolTipDefinition = new ToolTipDefinition(Utils.LocText(Properties.Resources.Dialog_ToolBar_CreateMirrorExecution, "Braverio"), null, null),
                 Command = new WmCommandParams((uint)MirrorReflectionDlgCommand.ResultMirrorExecution),
                 ButtonType = ButtonTypeEnum.Radio,
                 IsChecked = (OperationResult == MirrorReflectionResult.MirrorExecution)
@@ -546,10 +547,10 @@ namespace GuiElements.Dialogs.CustomDialogs
 
             _resultMirrorComponentInFileToolButton = new ToolBarButtonModel
             {
-                Header = Localization.Provider.Utils.LocText(Properties.Resources.Dialog_ToolBar_SaveMirrorComponentInFile, "Braverio"),
+                Header = Utils.LocText(Properties.Resources.Dialog_ToolBar_SaveMirrorComponentInFile, "Braverio"),
                 IsHeaderVisible = false,
                 IconSymbol = char.ConvertFromUtf32(0xE9C1),
-                ToolTipDefinition = new ToolTipDefinition(Localization.Provider.Utils.LocText(Properties.Resources.Dialog_ToolBar_SaveMirrorComponentInFile, "Braverio"), null, null),
+                ToolTipDefinition = new ToolTipDefinition(Utils.LocText(Properties.Resources.Dialog_ToolBar_SaveMirrorComponentInFile, "Braverio"), null, null),
                 Command = new WmCommandParams((uint)MirrorReflectionDlgCommand.ResultMirrorComponentInFile),
                 ButtonType = ButtonTypeEnum.Radio,
                 IsChecked = (OperationResult == MirrorReflectionResult.SaveToFile)
@@ -557,10 +558,10 @@ namespace GuiElements.Dialogs.CustomDialogs
 
             _resultReflectComponentInMirrorViewToolButton = new ToolBarButtonModel
             {
-                Header = Localization.Provider.Utils.LocText(Properties.Resources.Dialog_ToolBar_ShowComponentInMirrorView, "Braverio"),
+                Header = Utils.LocText(Properties.Resources.Dialog_ToolBar_ShowComponentInMirrorView, "Braverio"),
                 IsHeaderVisible = false,
                 IconSymbol = char.ConvertFromUtf32(0xE9C2),
-                ToolTipDefinition = new ToolTipDefinition(Localization.Provider.Utils.LocText(Properties.Resources.Dialog_ToolBar_ShowComponentInMirrorView, "Braverio"), null, null),
+                ToolTipDefinition = new ToolTipDefinition(Utils.LocText(Properties.Resources.Dialog_ToolBar_ShowComponentInMirrorView, "Braverio"), null, null),
                 Command = new WmCommandParams((uint)MirrorReflectionDlgCommand.ResultReflectComponentInMirrorView),
                 ButtonType = ButtonTypeEnum.Radio,
                 IsChecked = (OperationResult == MirrorReflectionResult.MirrorView)
@@ -570,50 +571,50 @@ namespace GuiElements.Dialogs.CustomDialogs
             // no IsChecked state.
             _positionPreviousToolButton = new ToolBarButtonModel
             {
-                Header = Localization.Provider.Utils.LocText(Properties.Resources.Dialog_ToolBar_PreviousPosition, "Braverio"),
+                Header = Utils.LocText(Properties.Resources.Dialog_ToolBar_PreviousPosition, "Braverio"),
                 IsHeaderVisible = false,
                 IconSymbol = char.ConvertFromUtf32(0xF71C),
-                ToolTipDefinition = new ToolTipDefinition(Localization.Provider.Utils.LocText(Properties.Resources.Dialog_ToolBar_PreviousPosition, "Braverio"), null, null),
+                ToolTipDefinition = new ToolTipDefinition(Utils.LocText(Properties.Resources.Dialog_ToolBar_PreviousPosition, "Braverio"), null, null),
                 Command = new WmCommandParams((uint)MirrorReflectionDlgCommand.PositionPrevious),
                 ButtonType = ButtonTypeEnum.Push,
             };
 
             _positionNextToolButton = new ToolBarButtonModel
             {
-                Header = Localization.Provider.Utils.LocText(Properties.Resources.Dialog_ToolBar_NextPosition, "Braverio"),
+                Header = Utils.LocText(Properties.Resources.Dialog_ToolBar_NextPosition, "Braverio"),
                 IsHeaderVisible = false,
                 IconSymbol = char.ConvertFromUtf32(0xF71B),
-                ToolTipDefinition = new ToolTipDefinition(Localization.Provider.Utils.LocText(Properties.Resources.Dialog_ToolBar_NextPosition, "Braverio"), null, null),
+                ToolTipDefinition = new ToolTipDefinition(Utils.LocText(Properties.Resources.Dialog_ToolBar_NextPosition, "Braverio"), null, null),
                 Command = new WmCommandParams((uint)MirrorReflectionDlgCommand.PositionNext),
                 ButtonType = ButtonTypeEnum.Push,
             };
 
             _positionSetPlaneOrPointToolButton = new ToolBarButtonModel
             {
-                Header = Localization.Provider.Utils.LocText(Properties.Resources.Dialog_ToolBar_SetPlaneOrPointInComponent, "Braverio"),
+                Header = Utils.LocText(Properties.Resources.Dialog_ToolBar_SetPlaneOrPointInComponent, "Braverio"),
                 IsHeaderVisible = false,
                 IconSymbol = char.ConvertFromUtf32(0xE9C3),
-                ToolTipDefinition = new ToolTipDefinition(Localization.Provider.Utils.LocText(Properties.Resources.Dialog_ToolBar_SetPlaneOrPointInComponent, "Braverio"), null, null),
+                ToolTipDefinition = new ToolTipDefinition(Utils.LocText(Properties.Resources.Dialog_ToolBar_SetPlaneOrPointInComponent, "Braverio"), null, null),
                 Command = new WmCommandParams((uint)MirrorReflectionDlgCommand.PositionSetPlaneOrPoint),
                 ButtonType = ButtonTypeEnum.Push,
             };
 
             _positionSetBaseComponentToolButton = new ToolBarButtonModel
             {
-                Header = Localization.Provider.Utils.LocText(Properties.Resources.Dialog_ToolBar_SetBaseComponent, "Braverio"),
+                Header = Utils.LocText(Properties.Resources.Dialog_ToolBar_SetBaseComponent, "Braverio"),
                 IsHeaderVisible = false,
                 IconSymbol = char.ConvertFromUtf32(0xE9C4),
-                ToolTipDefinition = new ToolTipDefinition(Localization.Provider.Utils.LocText(Properties.Resources.Dialog_ToolBar_SetBaseComponent, "Braverio"), null, null),
+                ToolTipDefinition = new ToolTipDefinition(Utils.LocText(Properties.Resources.Dialog_ToolBar_SetBaseComponent, "Braverio"), null, null),
                 Command = new WmCommandParams((uint)MirrorReflectionDlgCommand.PositionSetBaseComponent),
                 ButtonType = ButtonTypeEnum.Push,
             };
 
             _settingsToolButton = new ToolBarButtonModel
             {
-                Header = Localization.Provider.Utils.LocText(Properties.Resources.Dialog_ToolBar_MirrorSettings, "Braverio"),
+                Header = Utils.LocText(Properties.Resources.Dialog_ToolBar_MirrorSettings, "Braverio"),
                 IsHeaderVisible = false,
                 IconSymbol = char.ConvertFromUtf32(0xF6C9),
-                ToolTipDefinition = new ToolTipDefinition(Localization.Provider.Utils.LocText(Properties.Resources.Dialog_ToolBar_MirrorSettings, "Braverio"), null, null),
+                ToolTipDefinition = new ToolTipDefinition(Utils.LocText(Properties.Resources.Dialog_ToolBar_MirrorSettings, "Braverio"), null, null),
                 Command = new WmCommandParams((uint)MirrorReflectionDlgCommand.Settings),
                 ButtonType = ButtonTypeEnum.Push,
             };
@@ -653,7 +654,7 @@ namespace GuiElements.Dialogs.CustomDialogs
             // tell a menu choice from a toolbar click.
             _mirrorReflectionTree.ContextMenu.Items.Add(new MenuItem
             {
-                Header = Localization.Provider.Utils.LocText(Properties.Resources.Dialog_MirrorReflection, "Braverio"),
+                Header = Utils.LocText(Properties.Resources.Dialog_MirrorReflection, "Braverio"),
                 Command = new WmCommandParams((uint)MirrorReflectionDlgCommand.InsertWayMirror),
                 CheckStyle = MenuItemStyleEnum.RadioButton,
                 IsChecked = (InsertWay == MirrorReflectionInsertWay.Mirror)
@@ -661,7 +662,7 @@ namespace GuiElements.Dialogs.CustomDialogs
 
             _mirrorReflectionTree.ContextMenu.Items.Add(new MenuItem
             {
-                Header = Localization.Provider.Utils.LocText(Properties.Resources.Dialog_SymmetricPosition, "Braverio"),
+                Header = Utils.LocText(Properties.Resources.Dialog_SymmetricPosition, "Braverio"),
                 Command = new WmCommandParams((uint)MirrorReflectionDlgCommand.InsertWaySymmetric),
                 CheckStyle = MenuItemStyleEnum.RadioButton,
                 IsChecked = (InsertWay == MirrorReflectionInsertWay.Symmetric)
@@ -672,11 +673,11 @@ namespace GuiElements.Dialogs.CustomDialogs
             // Подменю результата отражения
             MenuItem mirrorReflectionResultMenuItem = new MenuItem
             {
-                Header = Localization.Provider.Utils.LocText(Properties.Resources.Dialog_MirrorReflectionResult, "Braverio"),
+                Header = Utils.LocText(Properties.Resources.Dialog_MirrorReflectionResult, "Braverio"),
             };
             mirrorReflectionResultMenuItem.MenuItems.Add(new MenuItem
             {
-                Header = Localization.Provider.Utils.LocText(Properties.Resources.Dialog_ToolBar_CreateMirrorExecution, "Braverio"),
+                Header = Utils.LocText(Properties.Resources.Dialog_ToolBar_CreateMirrorExecution, "Braverio"),
                 Command = new WmCommandParams((uint)MirrorReflectionDlgCommand.ResultMirrorExecution),
                 CheckStyle = MenuItemStyleEnum.RadioButton,
                 IsChecked = (OperationResult == MirrorReflectionResult.MirrorExecution)
@@ -684,7 +685,7 @@ namespace GuiElements.Dialogs.CustomDialogs
 
             mirrorReflectionResultMenuItem.MenuItems.Add(new MenuItem
             {
-                Header = Localization.Provider.Utils.LocText(Properties.Resources.Dialog_ToolBar_SaveMirrorComponentInFile, "Braverio"),
+                Header = Utils.LocText(Properties.Resources.Dialog_ToolBar_SaveMirrorComponentInFile, "Braverio"),
                 Command = new WmCommandParams((uint)MirrorReflectionDlgCommand.ResultMirrorComponentInFile),
                 CheckStyle = MenuItemStyleEnum.RadioButton,
                 IsChecked = (OperationResult == MirrorReflectionResult.SaveToFile)
@@ -692,7 +693,7 @@ namespace GuiElements.Dialogs.CustomDialogs
 
             mirrorReflectionResultMenuItem.MenuItems.Add(new MenuItem
             {
-                Header = Localization.Provider.Utils.LocText(Properties.Resources.Dialog_ToolBar_ShowComponentInMirrorView, "Braverio"),
+                Header = Utils.LocText(Properties.Resources.Dialog_ToolBar_ShowComponentInMirrorView, "Braverio"),
                 Command = new WmCommandParams((uint)MirrorReflectionDlgCommand.ResultReflectComponentInMirrorView),
                 CheckStyle = MenuItemStyleEnum.RadioButton,
                 IsChecked = (OperationResult == MirrorReflectionResult.MirrorView)
@@ -703,30 +704,30 @@ namespace GuiElements.Dialogs.CustomDialogs
             // Подменю положения
             MenuItem positionMenuItem = new MenuItem
             {
-                Header = Localization.Provider.Utils.LocText(Properties.Resources.Dialog_ComponentLocationWhileSymmetry, "Braverio"),
+                Header = Utils.LocText(Properties.Resources.Dialog_ComponentLocationWhileSymmetry, "Braverio"),
             };
 
             positionMenuItem.MenuItems.Add(new MenuItem
             {
-                Header = Localization.Provider.Utils.LocText(Properties.Resources.Dialog_ToolBar_PreviousPosition, "Braverio"),
+                Header = Utils.LocText(Properties.Resources.Dialog_ToolBar_PreviousPosition, "Braverio"),
                 Command = new WmCommandParams((uint)MirrorReflectionDlgCommand.PositionPrevious),
             });
 
             positionMenuItem.MenuItems.Add(new MenuItem
             {
-                Header = Localization.Provider.Utils.LocText(Properties.Resources.Dialog_ToolBar_NextPosition, "Braverio"),
+                Header = Utils.LocText(Properties.Resources.Dialog_ToolBar_NextPosition, "Braverio"),
                 Command = new WmCommandParams((uint)MirrorReflectionDlgCommand.PositionNext),
             });
 
             positionMenuItem.MenuItems.Add(new MenuItem
             {
-                Header = Localization.Provider.Utils.LocText(Properties.Resources.Dialog_ToolBar_SetPlaneOrPointInComponent, "Braverio"),
+                Header = Utils.LocText(Properties.Resources.Dialog_ToolBar_SetPlaneOrPointInComponent, "Braverio"),
                 Command = new WmCommandParams((uint)MirrorReflectionDlgCommand.PositionSetPlaneOrPoint),
             });
 
             positionMenuItem.MenuItems.Add(new MenuItem
             {
-                Header = Localization.Provider.Utils.LocText(Properties.Resources.Dialog_ToolBar_SetBaseComponent, "Braverio"),
+                Header = Utils.LocText(Properties.Resources.Dialog_ToolBar_SetBaseComponent, "Braverio"),
                 Command = new WmCommandParams((uint)MirrorReflectionDlgCommand.PositionSetBaseComponent),
             });
 
@@ -737,7 +738,7 @@ namespace GuiElements.Dialogs.CustomDialogs
             // Both phantom items start unchecked, whatever the state of any tree item.
             _mirrorReflectionTree.ContextMenu.Items.Add(new MenuItem
             {
-                Header = Localization.Provider.Utils.LocText(Properties.Resources.Dialog_ShowPhantom, "Braverio"),
+                Header = Utils.LocText(Properties.Resources.Dialog_ShowPhantom, "Braverio"),
                 Command = new WmCommandParams((uint)MirrorReflectionDlgCommand.ShowPhantom),
                 CheckStyle = MenuItemStyleEnum.RadioButton,
                 IsChecked = false,
@@ -745,7 +746,7 @@ namespace GuiElements.Dialogs.CustomDialogs
 
             _mirrorReflectionTree.ContextMenu.Items.Add(new MenuItem
             {
-                Header = Localization.Provider.Utils.LocText(Properties.Resources.Dialog_HidePhantom, "Braverio"),
+                Header = Utils.LocText(Properties.Resources.Dialog_HidePhantom, "Braverio"),
                 Command = new WmCommandParams((uint)MirrorReflectionDlgCommand.HidePhantom),
                 CheckStyle = MenuItemStyleEnum.RadioButton,
                 IsChecked = false,

@@ -6,6 +6,7 @@ using System.Windows.Data;
 
 namespace GuiElements.Dialogs.CustomDialogs
 {
+    using Utils = GuiElements.Localization.Provider.Utils;
     [ValueConversion(typeof(ListParamDlg.NumberTypeEnum), typeof(string))]
     public class NumberTypeToStringConverter : IValueConverter
     {
@@ -21,7 +22,7 @@ namespace GuiElements.Dialogs.CustomDialogs
                     case ListParamDlg.NumberTypeEnum.None:
                         // None has no symbol, so an empty string is shown; the caption comes from
                         // localized resources rather than a literal.
-                        return isSymbolParam ? string.Empty : Localization.Provider.Utils.LocText(Resources.Dialog_DoNotUse, "Braverio");
+                        return isSymbolParam ? string.Empty : Utils.LocText(Resources.Dialog_DoNotUse, "Braverio");
                     case ListParamDlg.NumberTypeEnum.Arabic:
                         return isSymbolParam ? "1" : "1, 2, 3, 4, 5...";
                     case ListParamDlg.NumberTypeEnum.RomeHigh:

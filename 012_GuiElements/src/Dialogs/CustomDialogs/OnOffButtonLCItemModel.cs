@@ -8,6 +8,7 @@ using GuiElements.UIControls;
 
 namespace GuiElements.Dialogs.CustomDialogs
 {
+    using Utils = GuiElements.Localization.Provider.Utils;
     /// <summary>
     /// Row model for the connect/suspend/disconnect toggle; the constructor fixes the glyph, status
     /// text, link text, colour and popup menu once, and the plain properties raise no change
@@ -30,14 +31,14 @@ namespace GuiElements.Dialogs.CustomDialogs
             {
                 case ComponentConnectState.Connect:
                     CurrentStateGlyph = char.ConvertFromUtf32(0XF6C1);
-                    CurrentStateText = Localization.Provider.Utils.LocText(Resources.Dialog_Connected, "Braverio");
-                    LinkText = Localization.Provider.Utils.LocText(Resources.Dialog_Disconnect, "Braverio");
+                    CurrentStateText = Utils.LocText(Resources.Dialog_Connected, "Braverio");
+                    LinkText = Utils.LocText(Resources.Dialog_Disconnect, "Braverio");
                     LinkColor = LinkThemeEnum.Red;
                     break;
                 case ComponentConnectState.Disconnect:
                     CurrentStateGlyph = char.ConvertFromUtf32(0XF6C0);
-                    CurrentStateText = Localization.Provider.Utils.LocText(Resources.Dialog_Disconnected, "Braverio");
-                    LinkText = Localization.Provider.Utils.LocText(Resources.Dialog_Connect, "Braverio");
+                    CurrentStateText = Utils.LocText(Resources.Dialog_Disconnected, "Braverio");
+                    LinkText = Utils.LocText(Resources.Dialog_Connect, "Braverio");
                     LinkColor = LinkThemeEnum.Green;
                     break;
             }
@@ -55,8 +56,8 @@ namespace GuiElements.Dialogs.CustomDialogs
             {
                 case AppConnectState.Connect:
                     CurrentStateGlyph = char.ConvertFromUtf32(0XF6C1);
-                    CurrentStateText = Localization.Provider.Utils.LocText(Resources.Dialog_Connected, "Braverio");
-                    LinkText = Localization.Provider.Utils.LocText(Resources.Dialog_Suspend, "Braverio");
+                    CurrentStateText = Utils.LocText(Resources.Dialog_Connected, "Braverio");
+                    LinkText = Utils.LocText(Resources.Dialog_Suspend, "Braverio");
                     LinkColor = LinkThemeEnum.Red;
                     // Clicking the link while connected suspends rather than disconnects;
                     // disconnecting is reached only through the menu.
@@ -65,7 +66,7 @@ namespace GuiElements.Dialogs.CustomDialogs
                     // target as the row command, so items differ only in LParam.
                     _menuItems.Add(new Common.Models.MenuItem
                     {
-                        Header = Localization.Provider.Utils.LocText(Resources.Dialog_Suspend, "Braverio"),
+                        Header = Utils.LocText(Resources.Dialog_Suspend, "Braverio"),
                         Command = new CommandParams
                         {
                             WParam = Command.WParam,
@@ -76,7 +77,7 @@ namespace GuiElements.Dialogs.CustomDialogs
 
                     _menuItems.Add(new Common.Models.MenuItem
                     {
-                        Header = Localization.Provider.Utils.LocText(Resources.Dialog_Disconnect, "Braverio"),
+                        Header = Utils.LocText(Resources.Dialog_Disconnect, "Braverio"),
                         Command = new CommandParams
                         {
                             WParam = Command.WParam,
@@ -89,8 +90,8 @@ namespace GuiElements.Dialogs.CustomDialogs
                     // A disconnected application gets no menu items, so MenuItems stays empty and
                     // the only action is the Connect link.
                     CurrentStateGlyph = char.ConvertFromUtf32(0XF6C0);
-                    CurrentStateText = Localization.Provider.Utils.LocText(Resources.Dialog_Disconnected, "Braverio");
-                    LinkText = Localization.Provider.Utils.LocText(Resources.Dialog_Connect, "Braverio");
+                    CurrentStateText = Utils.LocText(Resources.Dialog_Disconnected, "Braverio");
+                    LinkText = Utils.LocText(Resources.Dialog_Connect, "Braverio");
                     LinkColor = LinkThemeEnum.Green;
                     Command.LParam = (long)CommandParams.ConnectType.Connect;
                     break;
@@ -98,13 +99,13 @@ namespace GuiElements.Dialogs.CustomDialogs
                 // distinguishes it, and the link resumes by sending Connect.
                 case AppConnectState.Suspend:
                     CurrentStateGlyph = char.ConvertFromUtf32(0XF6C0);
-                    LinkText = Localization.Provider.Utils.LocText(Resources.Dialog_Resume, "Braverio");
-                    CurrentStateText = Localization.Provider.Utils.LocText(Resources.Dialog_Suspended, "Braverio");
+                    LinkText = Utils.LocText(Resources.Dialog_Resume, "Braverio");
+                    CurrentStateText = Utils.LocText(Resources.Dialog_Suspended, "Braverio");
                     LinkColor = LinkThemeEnum.Green;
                     Command.LParam = (long)CommandParams.ConnectType.Connect;
                     _menuItems.Add(new Common.Models.MenuItem
                     {
-                        Header = Localization.Provider.Utils.LocText(Resources.Dialog_Resume, "Braverio"),
+                        Header = Utils.LocText(Resources.Dialog_Resume, "Braverio"),
                         Command = new CommandParams
                         {
                             WParam = Command.WParam,
@@ -114,7 +115,7 @@ namespace GuiElements.Dialogs.CustomDialogs
                     });
                     _menuItems.Add(new Common.Models.MenuItem
                     {
-                        Header = Localization.Provider.Utils.LocText(Resources.Dialog_Disconnect, "Braverio"),
+                        Header = Utils.LocText(Resources.Dialog_Disconnect, "Braverio"),
                         Command = new CommandParams
                         {
                             WParam = Command.WParam,

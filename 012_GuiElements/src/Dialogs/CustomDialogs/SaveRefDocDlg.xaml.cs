@@ -8,6 +8,7 @@ using System.Collections.ObjectModel;
 
 namespace GuiElements.Dialogs.CustomDialogs
 {
+    using Utils = GuiElements.Localization.Provider.Utils;
     /// <summary>
     ///特殊对话框。用来诉访问参考文档时，不保存模型的确认保存界面。
     /// </summary>
@@ -17,7 +18,7 @@ namespace GuiElements.Dialogs.CustomDialogs
         /// The default text is resolved once when the type initializes, so every instance shares
         /// that localized string until ErrorText is set.
         /// </summary>
-        public static readonly DependencyProperty ErrorTextProperty = DependencyProperty.Register("ErrorText", typeof(string), typeof(SaveRefDocDlg), new PropertyMetadata(Localization.Provider.Utils.LocText(Properties.Resources.Dialog_SaveDocAndChangedModels, "Braverio")));
+        public static readonly DependencyProperty ErrorTextProperty = DependencyProperty.Register("ErrorText", typeof(string), typeof(SaveRefDocDlg), new PropertyMetadata(Utils.LocText(Properties.Resources.Dialog_SaveDocAndChangedModels, "Braverio")));
         public static readonly DependencyProperty DocNameProperty = DependencyProperty.Register("DocName", typeof(string), typeof(SaveRefDocDlg), new PropertyMetadata(string.Empty));
 
         private ObservableCollection<string> _referenceCollection = null;

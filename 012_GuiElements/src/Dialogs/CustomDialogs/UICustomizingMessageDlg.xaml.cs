@@ -10,6 +10,7 @@ using GuiElements.GuiSettings;
 
 namespace GuiElements.Dialogs.CustomDialogs
 {
+    using Utils = GuiElements.Localization.Provider.Utils;
     public partial class UICustomizingMessageDlg : UserControl, IBaseDialogControl
     {
         /// <summary>
@@ -128,20 +129,20 @@ namespace GuiElements.Dialogs.CustomDialogs
 
             if (dlgType == DlgType.Reset)
             {
-                _builder.SetCaption(Localization.Provider.Utils.LocText(Properties.Resources.DialogCaption_Reset), true);
-                _builder.SetPositiveButton(Localization.Provider.Utils.LocText(Properties.Resources.DialogButton_Reset), true);
-                _message.Text = Localization.Provider.Utils.LocText(Properties.Resources.DialogText_UICustomizingReset);
+                _builder.SetCaption(Utils.LocText(Properties.Resources.DialogCaption_Reset), true);
+                _builder.SetPositiveButton(Utils.LocText(Properties.Resources.DialogButton_Reset), true);
+                _message.Text = Utils.LocText(Properties.Resources.DialogText_UICustomizingReset);
                 _icon.Text = Char.ConvertFromUtf32(Convert.ToInt32("f6c5", 16));
             }
             else if (dlgType == DlgType.Load)
             {
-                _builder.SetCaption(Localization.Provider.Utils.LocText(Properties.Resources.DialogCaption_Load), true);
-                _builder.SetPositiveButton(Localization.Provider.Utils.LocText(Properties.Resources.DialogButton_Load), true);
-                _message.Text = Localization.Provider.Utils.LocText(Properties.Resources.DialogText_UICustomizingLoad);
+                _builder.SetCaption(Utils.LocText(Properties.Resources.DialogCaption_Load), true);
+                _builder.SetPositiveButton(Utils.LocText(Properties.Resources.DialogButton_Load), true);
+                _message.Text = Utils.LocText(Properties.Resources.DialogText_UICustomizingLoad);
                 _icon.Text = Char.ConvertFromUtf32(Convert.ToInt32("f6c4", 16));
             }
 
-            _builder.SetCancelButton(Localization.Provider.Utils.LocText(Properties.Resources.DialogButton_Cancel), false, true);
+            _builder.SetCancelButton(Utils.LocText(Properties.Resources.DialogButton_Cancel), false, true);
             _builder.SetHelpButton(IDD_UI_CUSTOMIZING_DLG);
         }
 

@@ -5,6 +5,7 @@ using GuiElements.Properties;
 
 namespace GuiElements.Dialogs.InputDialogs
 {
+    using Utils = GuiElements.Localization.Provider.Utils;
     /// <summary>
     /// The returned builder is not shown yet; the caller shows it and reads the entered name from
     /// the content.
@@ -41,7 +42,7 @@ namespace GuiElements.Dialogs.InputDialogs
             dialogBuilder.SetPositiveButton(confirmButton, true, false);
             // Only the confirm caption comes from the caller; the Cancel caption is always the
             // localized resource.
-            dialogBuilder.SetCancelButton(Localization.Provider.Utils.LocText(Resources.DialogButton_Cancel, "Braverio"), false, true);
+            dialogBuilder.SetCancelButton(Utils.LocText(Resources.DialogButton_Cancel, "Braverio"), false, true);
             return dialogBuilder;
         }
     }

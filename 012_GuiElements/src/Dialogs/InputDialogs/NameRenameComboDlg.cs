@@ -5,6 +5,7 @@ using GuiElements.Properties;
 
 namespace GuiElements.Dialogs.InputDialogs
 {
+    using Utils = GuiElements.Localization.Provider.Utils;
     /// <summary>
     /// Name input that refuses empty text and warns, without refusing, when the trimmed text
     /// matches an existing item exactly.
@@ -30,7 +31,7 @@ namespace GuiElements.Dialogs.InputDialogs
             // check.
             if (string.IsNullOrEmpty(comboBox.Text))
             {
-                errorMessage = Localization.Provider.Utils.LocText(GuiElements.Properties.Resources.Dialog_Validation_NameEmpty, "Braverio");
+                errorMessage = Utils.LocText(GuiElements.Properties.Resources.Dialog_Validation_NameEmpty, "Braverio");
                 return false;
             }
 
@@ -39,7 +40,7 @@ namespace GuiElements.Dialogs.InputDialogs
             {
                 if (string.CompareOrdinal(str, comboBox.Text.Trim()) == 0)
                 {
-                    errorMessage = string.Format(Localization.Provider.Utils.LocText(GuiElements.Properties.Resources.Dialog_Validation_LayoutOverwrite, "Braverio"), str);
+                    errorMessage = string.Format(Utils.LocText(GuiElements.Properties.Resources.Dialog_Validation_LayoutOverwrite, "Braverio"), str);
                     break;
                 }
             }

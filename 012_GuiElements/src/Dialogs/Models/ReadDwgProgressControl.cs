@@ -9,6 +9,7 @@ using Threading = System.Windows.Threading;
 
 namespace GuiElements.Dialogs.Models
 {
+	using Utils = GuiElements.Localization.Provider.Utils;
 	/// <summary>
 	/// Same pattern as the print progress control, plus a help button and a cancel button whose
 	/// visibility follows the model.
@@ -135,7 +136,7 @@ namespace GuiElements.Dialogs.Models
 					_dialogBuilder.SetHelpButton(model.HelpId);
 					// The cancel button is added here, and its visibility is then driven by the
 					// model's СancelButtonIsVisible changes.
-					_dialogBuilder.SetCancelButton(Localization.Provider.Utils.LocText(Properties.Resources.DialogButton_Cancel, "Braverio"), false, true);
+					_dialogBuilder.SetCancelButton(Utils.LocText(Properties.Resources.DialogButton_Cancel, "Braverio"), false, true);
 					_dialogBuilder.SetSizeToContent(System.Windows.SizeToContent.Height);
 					_dialogBuilder.SetWidth(450);
 					_dialogBuilder.SetContent(_progressBarDlg);

@@ -11,6 +11,7 @@ using GuiElements.Localization.Provider;
 
 namespace GuiElements.Panels.Model
 {
+    using Utils = GuiElements.Localization.Provider.Utils;
     /// <summary>
     /// Toolbar of command buttons for a panel. It is visible only when it holds items or shows an
     /// extra process button.
@@ -200,7 +201,7 @@ namespace GuiElements.Panels.Model
             {
                 var cmd = ResourcesManager.ResourcesData.GetCommand(cmdId);
                 if (cmd == null || !cmd.IsAvailable) continue;
-                var header = Localization.Provider.Utils.LocText(cmd.Header, "Braverio");
+                var header = Utils.LocText(cmd.Header, "Braverio");
                 var fontBtn = new FontButtonModel
                 {
                     Header = header,

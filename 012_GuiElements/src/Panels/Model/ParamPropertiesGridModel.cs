@@ -1,5 +1,6 @@
 namespace GuiElements.Panels.Model
 {
+  using Utils = GuiElements.Localization.Provider.Utils;
   using GuiElements.Commands;
   using GuiElements.Common;
   using GuiElements.Common.Models;
@@ -659,8 +660,8 @@ namespace GuiElements.Panels.Model
 
       // The list holds exactly two localized strings. The true and false values are stored as
       // these display strings, not as bool.
-      AddToValuesList(Localization.Provider.Utils.LocText(Resources.Property_Bool_Yes, "Braverio"));
-      AddToValuesList(Localization.Provider.Utils.LocText(Resources.Property_Bool_No, "Braverio"));
+      AddToValuesList(Utils.LocText(Resources.Property_Bool_Yes, "Braverio"));
+      AddToValuesList(Utils.LocText(Resources.Property_Bool_No, "Braverio"));
     }
 
     /// <inheritdoc />
@@ -707,10 +708,10 @@ namespace GuiElements.Panels.Model
     {
       if (!value)
       {
-        return Localization.Provider.Utils.LocText(Resources.Property_Bool_No, "Braverio");
+        return Utils.LocText(Resources.Property_Bool_No, "Braverio");
       }
 
-      return Localization.Provider.Utils.LocText(Resources.Property_Bool_Yes, "Braverio");
+      return Utils.LocText(Resources.Property_Bool_Yes, "Braverio");
     }
 
     //Перевести строку в bool значение
@@ -718,7 +719,7 @@ namespace GuiElements.Panels.Model
     {
       // The comparison is exact and culture-bound. A value stored under a different UI language
       // than the current one is read as false.
-      return value == Localization.Provider.Utils.LocText(Resources.Property_Bool_Yes, "Braverio") ? true : false;
+      return value == Utils.LocText(Resources.Property_Bool_Yes, "Braverio") ? true : false;
     }
     #endregion
   }
@@ -1287,7 +1288,7 @@ namespace GuiElements.Panels.Model
       if (command != null)
       {
         ButtonModel.IconSymbol = command.IconSymbol;
-        ButtonModel.ToolTipDefinition = new ToolTipDefinition(Localization.Provider.Utils.LocText(command.Header, "Braverio"), null, null);
+        ButtonModel.ToolTipDefinition = new ToolTipDefinition(Utils.LocText(command.Header, "Braverio"), null, null);
         ButtonModel.Visibility = System.Windows.Visibility.Visible;
       }
       else
@@ -1542,7 +1543,7 @@ namespace GuiElements.Panels.Model
         FontButtonModel item = new FontButtonModel()
         {
           Command = new PropertyCommandParams(Id, (int)command.RealCommandId),
-          Header = Localization.Provider.Utils.LocText(command.Header, "Braverio"),
+          Header = Utils.LocText(command.Header, "Braverio"),
           IconFont = AppFontsFamilyUtil.CreateMonochrome(command),
           IconSymbol = command.IconSymbol
         };

@@ -11,6 +11,7 @@ using System.Globalization;
 
 namespace GuiElements.Panels.Model
 {
+    using Utils = GuiElements.Localization.Provider.Utils;
     ///
     /// Элемент модели расширенного поля ввода угловых значений.
     ///
@@ -146,7 +147,7 @@ namespace GuiElements.Panels.Model
             {
                 // Degrees are converted to radians here. For example, 180 gives π.
                 double valRad = value * Math.PI / 180;
-                result = $"{FormatValue.FormatDouble(valRad, false)} {Localization.Provider.Utils.LocText(Resources.String_RAD, "Braverio")}";
+                result = $"{FormatValue.FormatDouble(valRad, false)} {Utils.LocText(Resources.String_RAD, "Braverio")}";
             }
 
             return result;

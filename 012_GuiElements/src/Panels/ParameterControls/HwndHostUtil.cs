@@ -1,5 +1,4 @@
 using System;
-using System.Runtime.InteropServices;
 using System.Windows;
 using System.Windows.Media;
 
@@ -11,12 +10,6 @@ namespace GuiElements.Panels.ParameterControls
     /// </summary>
     internal static class HwndHostUtil
     {
-        [DllImport("gdi32.dll")]
-        private static extern IntPtr CreateRectRgn(int left, int top, int right, int bottom);
-
-        [DllImport("user32.dll")]
-        private static extern int SetWindowRgn(IntPtr hWnd, IntPtr hRgn, bool bRedraw);
-
         /// <summary>
         /// rect is the visible area in the ancestor's coordinates. The part of the host outside it
         /// is cut off; a host wholly inside gets no region.
@@ -35,7 +28,7 @@ namespace GuiElements.Panels.ParameterControls
             Rect visible = Rect.Intersect(bounds, rect);
             if (visible == bounds)
             {
-                SetWindowRgn(hwnd, IntPtr.Zero, true);
+                GuiUtils.WinAPI.SetWindowRgn(hwnd, IntPtr.Zero, true);
                 return;
             }
             if (visible.IsEmpty)
@@ -46,7 +39,7 @@ namespace GuiElements.Panels.ParameterControls
             Matrix toDevice = source?.CompositionTarget?.TransformToDevice ?? Matrix.Identity;
             Point topLeft = toDevice.Transform(new Point(visible.Left - bounds.Left, visible.Top - bounds.Top));
             Point bottomRight = toDevice.Transform(new Point(visible.Right - bounds.Left, visible.Bottom - bounds.Top));
-            SetWindowRgn(hwnd, CreateRectRgn((int)topLeft.X, (int)topLeft.Y, (int)bottomRight.X, (int)bottomRight.Y), true);
+            GuiUtils.WinAPI.SetWindowRgn(hwnd, GuiUtils.WinAPI.CreateRectRgn((int)topLeft.X, (int)topLeft.Y, (int)bottomRight.X, (int)bottomRight.Y), true);
         }
     }
 }

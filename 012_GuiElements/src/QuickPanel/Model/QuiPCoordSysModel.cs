@@ -7,6 +7,7 @@ using System.Linq;
 
 namespace GuiElements.QuickPanel.Model
 {
+    using Utils = GuiElements.Localization.Provider.Utils;
     /// <summary>
     /// Coordinate-system picker whose menu always ends with a separator, a create command and an
     /// options command; systems go in front of those three.
@@ -26,8 +27,8 @@ namespace GuiElements.QuickPanel.Model
         {
             _items = new ObservableCollection<MenuItem>();
             _items.Add(new Separator());
-            _items.Add(new MenuItem() { Header = Localization.Provider.Utils.LocText(Properties.Resources.QuickPanel_CoordSysCreate, "Braverio"), CheckStyle = MenuItemStyleEnum.PlainStyle, Command = new WmCommandParams(CoordinateSystemMessages.CM_SELECTUSERCOORDSYSTEM), ItemUid = "CM_SELECTUSERCOORDSYSTEM" });
-            _items.Add(new MenuItem() { Header = Localization.Provider.Utils.LocText(Properties.Resources.String_Config, "Braverio"), CheckStyle = MenuItemStyleEnum.PlainStyle, Command = new WmCommandParams(CoordinateSystemMessages.CM_CS_OPTIONS), ItemUid = "CM_CS_OPTIONS" });
+            _items.Add(new MenuItem() { Header = Utils.LocText(Properties.Resources.QuickPanel_CoordSysCreate, "Braverio"), CheckStyle = MenuItemStyleEnum.PlainStyle, Command = new WmCommandParams(CoordinateSystemMessages.CM_SELECTUSERCOORDSYSTEM), ItemUid = "CM_SELECTUSERCOORDSYSTEM" });
+            _items.Add(new MenuItem() { Header = Utils.LocText(Properties.Resources.String_Config, "Braverio"), CheckStyle = MenuItemStyleEnum.PlainStyle, Command = new WmCommandParams(CoordinateSystemMessages.CM_CS_OPTIONS), ItemUid = "CM_CS_OPTIONS" });
             _stub = new MenuItem();
             // -1 selects the stub unless an item carries that LParam.
             CurrrentCoordinateSystem = -1;

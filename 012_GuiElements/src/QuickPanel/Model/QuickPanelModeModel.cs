@@ -10,6 +10,7 @@ using GuiElements.Localization.Provider;
 
 namespace GuiElements.QuickPanel.Model
 {
+    using Utils = GuiElements.Localization.Provider.Utils;
     /// <summary>
     /// Mode button whose tools are shown only while the button is checked.
     /// </summary>
@@ -98,7 +99,7 @@ namespace GuiElements.QuickPanel.Model
                 Command = new WmCommandParams(description.RealCommandId),
                 IconSymbol = description.IconSymbol,
                 ButtonType = UIControls.ButtonTypeEnum.Check,
-                ToolTipDefinition = new ToolTipDefinition( Localization.Provider.Utils.LocText(description.Header, "Braverio"), string.Empty, description.Id),
+                ToolTipDefinition = new ToolTipDefinition( Utils.LocText(description.Header, "Braverio"), string.Empty, description.Id),
                 Visibility = IsChecked ? Visibility.Visible : Visibility.Collapsed,
                 HideDisabled = description.HideDisabledInQuickPanel
             };
@@ -190,7 +191,7 @@ namespace GuiElements.QuickPanel.Model
         {
             var model = new MenuItem
             {
-                Header = Localization.Provider.Utils.LocText(description.Header, "Braverio"),
+                Header = Utils.LocText(description.Header, "Braverio"),
                 IconSymbol = description.IconSymbol,
                 Command = new WmCommandParams(description.RealCommandId),
                 CheckStyle = description.MenuItemStyle,

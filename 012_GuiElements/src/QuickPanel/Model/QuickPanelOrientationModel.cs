@@ -12,6 +12,7 @@ using GuiElements.GuiSettings;
 
 namespace GuiElements.QuickPanel.Model
 {
+    using Utils = GuiElements.Localization.Provider.Utils;
     /// <summary>
     /// Orientation picker whose menu always ends with a separator and a settings command; user
     /// views are kept in front of those two entries.
@@ -32,7 +33,7 @@ namespace GuiElements.QuickPanel.Model
             _items.Add(new Separator() { Visibility = Visibility.Collapsed });
             _items.Add(new MenuItem()
             {
-                Header = Localization.Provider.Utils.LocText(Resources.MenuItem_Orientation_Settings, "Braverio"),
+                Header = Utils.LocText(Resources.MenuItem_Orientation_Settings, "Braverio"),
                 CheckStyle = MenuItemStyleEnum.IconDecorated,
                 IconSymbol = char.ConvertFromUtf32(63177),
                 Command = new WmCommandParams(ViewProjMessages.CM_VIEW_SETTINGS)

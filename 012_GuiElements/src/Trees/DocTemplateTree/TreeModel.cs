@@ -12,6 +12,7 @@ using System.Windows.Data;
 
 namespace GuiElements.Trees.DocTemplateTree
 {
+	using Utils = GuiElements.Localization.Provider.Utils;
 	public class TreeModel : BaseModel
 	{
 		#region ... Свойства для xaml ...
@@ -506,7 +507,7 @@ namespace GuiElements.Trees.DocTemplateTree
 		private bool _isFilterExpanded;
 		private string _searchQuery = string.Empty;
 		private TopDirectoryItemModel _configTemplatesNode = new TopDirectoryItemModel(string.Empty) { IsConfigTemplates = true };
-		private TopDirectoryItemModel _systemTemplatesNode = new TopDirectoryItemModel(Localization.Provider.Utils.LocText(Resources.String_SystemTemplates, "Braverio"),
+		private TopDirectoryItemModel _systemTemplatesNode = new TopDirectoryItemModel(Utils.LocText(Resources.String_SystemTemplates, "Braverio"),
 			"SystemTemplates")
 		{ IsSystemTemplates = true, IsExpanded = true };
 		private FavoriteItemModel _favoritesNode = new FavoriteItemModel();

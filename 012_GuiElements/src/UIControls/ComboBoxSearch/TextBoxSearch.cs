@@ -1,13 +1,11 @@
 using System;
 using System.Windows;
 using System.Windows.Controls;
-using System.Windows.Input;
 
 namespace GuiElements.UIControls.ComboBoxSearch
 {
     /// <summary>
-    /// Search text box: SearchQueryChanged reports the trimmed query whenever the text changes;
-    /// Escape clears the query.
+    /// Search text box: SearchQueryChanged reports the trimmed query whenever the text changes.
     /// </summary>
     public class TextBoxSearch : TextBoxControl
     {
@@ -36,16 +34,6 @@ namespace GuiElements.UIControls.ComboBoxSearch
         {
             base.OnTextChanged(e);
             SearchQueryChanged?.Invoke(this, SearchQuery);
-        }
-
-        protected override void OnPreviewKeyDown(KeyEventArgs e)
-        {
-            base.OnPreviewKeyDown(e);
-            if (!e.Handled && e.Key == Key.Escape && !string.IsNullOrEmpty(Text))
-            {
-                Text = string.Empty;
-                e.Handled = true;
-            }
         }
     }
 }

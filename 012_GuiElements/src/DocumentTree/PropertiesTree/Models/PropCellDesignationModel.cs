@@ -9,6 +9,7 @@ using GuiElements.ApplicationCommands;
 
 namespace GuiElements.DocumentTree.PropertiesTree.Models
 {
+	using Utils = GuiElements.Localization.Provider.Utils;
 	/// <summary>
 	/// Designation of a node, split into base text, number, additional number and document key. The
 	/// parts sit between three separators, and each has its own caption and visibility flag.
@@ -39,8 +40,8 @@ namespace GuiElements.DocumentTree.PropertiesTree.Models
 			// point from the icon font.
 			_buttonModel = new FontButtonModel()
 			{
-				Header = Localization.Provider.Utils.LocText(Resources.Designation_DocKey),
-				ToolTipDefinition = new Common.ToolTipDefinition(Localization.Provider.Utils.LocText(Resources.Designation_DocKey)),
+				Header = Utils.LocText(Resources.Designation_DocKey),
+				ToolTipDefinition = new Common.ToolTipDefinition(Utils.LocText(Resources.Designation_DocKey)),
 				IconSymbol = char.ConvertFromUtf32(0xE709)
 			};
 		}

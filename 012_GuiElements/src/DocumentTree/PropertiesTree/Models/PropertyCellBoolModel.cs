@@ -3,6 +3,7 @@ using GuiElements.Properties;
 
 namespace GuiElements.DocumentTree.PropertiesTree.Models
 {
+	using Utils = GuiElements.Localization.Provider.Utils;
 	/// <summary>
 	/// Yes/no cell stored as a two-item list: index 0 is yes, 1 is no, and -1 means no value.
 	/// </summary>
@@ -14,8 +15,8 @@ namespace GuiElements.DocumentTree.PropertiesTree.Models
 			_isChecked = null;
 			SelectedIndex = -1;
 			// Order matters: the index mapping depends on yes being added first.
-			Items.Add(Localization.Provider.Utils.LocText(Resources.Property_Bool_Yes));
-			Items.Add(Localization.Provider.Utils.LocText(Resources.Property_Bool_No));
+			Items.Add(Utils.LocText(Resources.Property_Bool_Yes));
+			Items.Add(Utils.LocText(Resources.Property_Bool_No));
 			// IsChecked and SelectedIndex set each other. The equality checks in both setters end
 			// the loop after one round.
 			PropertyChanged += PropertyCellBoolModel_PropertyChanged;
