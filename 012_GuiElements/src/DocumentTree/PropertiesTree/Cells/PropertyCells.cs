@@ -173,42 +173,14 @@ namespace GuiElements.DocumentTree.PropertiesTree.Cells
     }
 
     /// <summary>
-    /// Name cell of a node (DataContext: PropertiesTreeNodeModel): edits the node header in place;
-    /// a changed name goes to the host as NodeNameChanged. Escape restores the old name.
+    /// Text cell edited in place: it enters edit mode on focus, commits on Return or when it loses
+    /// focus, and Escape restores the text it had before the edit.
     /// </summary>
-    public class HeaderCell : TextBoxElementary, IPropertyCell
+    public abstract class EditableTextCell : TextBoxElementary, IPropertyCell
     {
-        private string _textBeforeEdit;
+        protected string _textBeforeEdit;
 
         public bool IsEditMode { get; set; }
-
-        private PropertiesTreeNodeModel Model
-        {
-            get { return DataContext as PropertiesTreeNodeModel; }
-        }
-
-        protected override void OnPropertyChanged(DependencyPropertyChangedEventArgs e)
-        {
-            base.OnPropertyChanged(e);
-
-            if (e.Property == DataContextProperty && !IsEditMode)
-                Text = Model?.Header;
-        }
-
-        protected override void OnGotKeyboardFocus(KeyboardFocusChangedEventArgs e)
-        {
-            base.OnGotKeyboardFocus(e);
-
-            PropertiesTreeNodeModel model = Model;
-            IsReadOnly = model == null || model.IsHeaderReadOnly || model.IsReadOnly || !model.IsHeaderEnabled;
-            if (!IsReadOnly && !IsEditMode)
-            {
-                IsEditMode = true;
-                _textBeforeEdit = model.Header;
-                Text = model.UnformattedHeader ?? model.Header;
-                SelectAll();
-            }
-        }
 
         protected override void OnLostKeyboardFocus(KeyboardFocusChangedEventArgs e)
         {
@@ -239,7 +211,44 @@ namespace GuiElements.DocumentTree.PropertiesTree.Cells
             Keyboard.Focus(this);
         }
 
-        public void CommitEdit()
+        public abstract void CommitEdit();
+    }
+
+    /// <summary>
+    /// Name cell of a node (DataContext: PropertiesTreeNodeModel): edits the node header in place;
+    /// a changed name goes to the host as NodeNameChanged. Escape restores the old name.
+    /// </summary>
+    public class HeaderCell : EditableTextCell
+    {
+        private PropertiesTreeNodeModel Model
+        {
+            get { return DataContext as PropertiesTreeNodeModel; }
+        }
+
+        protected override void OnPropertyChanged(DependencyPropertyChangedEventArgs e)
+        {
+            base.OnPropertyChanged(e);
+
+            if (e.Property == DataContextProperty && !IsEditMode)
+                Text = Model?.Header;
+        }
+
+        protected override void OnGotKeyboardFocus(KeyboardFocusChangedEventArgs e)
+        {
+            base.OnGotKeyboardFocus(e);
+
+            PropertiesTreeNodeModel model = Model;
+            IsReadOnly = model == null || model.IsHeaderReadOnly || model.IsReadOnly || !model.IsHeaderEnabled;
+            if (!IsReadOnly && !IsEditMode)
+            {
+                IsEditMode = true;
+                _textBeforeEdit = model.Header;
+                Text = model.UnformattedHeader ?? model.Header;
+                SelectAll();
+            }
+        }
+
+        public override void CommitEdit()
         {
             if (!IsEditMode)
                 return;
@@ -269,12 +278,8 @@ namespace GuiElements
     /// Designation cell of a node (DataContext: PropCellDesignationModel): edits the designation
     /// text in place and commits a changed text to the host.
     /// </summary>
-    public class DesignationCell : UIControls.TextBoxElementary, IPropertyCell
+    public class DesignationCell : EditableTextCell
     {
-        private string _textBeforeEdit;
-
-        public bool IsEditMode { get; set; }
-
         private PropCellDesignationModel Model
         {
             get { return DataContext as PropCellDesignationModel; }
@@ -301,36 +306,7 @@ namespace GuiElements
             }
         }
 
-        protected override void OnLostKeyboardFocus(KeyboardFocusChangedEventArgs e)
-        {
-            base.OnLostKeyboardFocus(e);
-            CommitEdit();
-        }
-
-        protected override void OnKeyDown(KeyEventArgs e)
-        {
-            if (IsEditMode && e.Key == Key.Return)
-            {
-                e.Handled = true;
-                CommitEdit();
-                return;
-            }
-            if (IsEditMode && e.Key == Key.Escape)
-            {
-                e.Handled = true;
-                IsEditMode = false;
-                Text = _textBeforeEdit;
-                return;
-            }
-            base.OnKeyDown(e);
-        }
-
-        public void FocusCell()
-        {
-            Keyboard.Focus(this);
-        }
-
-        public void CommitEdit()
+        public override void CommitEdit()
         {
             if (!IsEditMode)
                 return;
