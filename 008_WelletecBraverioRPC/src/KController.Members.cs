@@ -36,17 +36,13 @@ namespace Welletec.BraverioRPC
 			m_lastErrorMessage = null;
 			m_waitExitSec = waitExitSec;
 
-			var serverPathname = Path.Combine(AppContext.BaseDirectory, KServerName + ".dll");
+			var serverPathname = Path.Combine(AppContext.BaseDirectory, KServerName + ".exe");
 			if (!File.Exists(serverPathname))
 			{
 				m_lastErrorMessage = KServerName + ".exe is not found";
 				return false;
 			}
-			// The server is a .NET program, started through the host that runs this one (or the one on PATH).
-			var host = Environment.ProcessPath;
-			if (host == null || Path.GetFileNameWithoutExtension(host) != "dotnet")
-				host = Environment.GetEnvironmentVariable("DOTNET_HOST_PATH") ?? "dotnet";
-			var arguments = string.Format("exec \"{0}\"", serverPathname);
+			var arguments = "";
 			if (!string.IsNullOrEmpty(ksTraceLogPathname))
 				arguments += string.Format(" \"-trace={0}\"", ksTraceLogPathname);
 			if (traceBuffering)
@@ -55,7 +51,7 @@ namespace Welletec.BraverioRPC
 				arguments += " -uiTester";
 
 			m_rpcController = Module1.CreateRpcController(kcTraceLogPathname, traceBuffering);
-			if (!Module1.StartRpcServer(m_rpcController, host, arguments, waitStartSec))
+			if (!Module1.StartRpcServer(m_rpcController, serverPathname, arguments.TrimStart(), waitStartSec))
 			{
 				Module1.DeleteRpcController(m_rpcController);
 				m_rpcController = null;
