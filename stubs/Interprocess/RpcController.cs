@@ -46,6 +46,13 @@ namespace Interprocess
 				StandardOutputEncoding = new UTF8Encoding(false),
 				CreateNoWindow = true
 			};
+			// On Windows the server has no console, so the client's Ctrl+C does not reach it; elsewhere it starts in
+			// a session of its own (setsid), out of the terminal's process group, for the same effect.
+			if (!OperatingSystem.IsWindows())
+			{
+				info.FileName = "setsid";
+				info.Arguments = "\"" + fileName + "\" " + arguments;
+			}
 			Trace("start " + fileName + " " + arguments);
 			try
 			{
