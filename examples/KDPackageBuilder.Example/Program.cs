@@ -46,7 +46,17 @@ namespace KDPackageBuilder.Example
 				job.ToXml().Save(args[0]);
 			}
 
-			var parameters = new KDPackageBuildParameters(args[0]);
+			KDPackageBuildParameters parameters;
+			try
+			{
+				parameters = new KDPackageBuildParameters(args[0]);
+			}
+			catch (Exception e)
+			{
+				// The job file's own checks: unreadable, not a job, or no main document on disk.
+				Console.Error.WriteLine(e.Message);
+				return 1;
+			}
 			var settings = BuilderSettings.Load(Path.Combine(AppContext.BaseDirectory, "KDPackageBuilderSettings.xml"));
 			settings.ReportXSLTrasformation = File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "KDPackageBuilderReport.xslt"));
 			settings.NormallyExitMessagesTitles.Add("KDPackageBuilder_complete_normally");
