@@ -322,7 +322,7 @@ internal partial class Module1 {
     }
     internal static unsafe void SetBasePointAnchor(ParameterBasePoint* a, void* value) {
         if (value != null) {
-            // The anchor stays moveDefaultPoint for any code outside 0 to 8. It also stays the
+            // The anchor stays Undefined for any code outside 0 to 8. It also stays the
             // default for 8 when the model has no ninth apex.
             GuiElements.Panels.Model.ParamBasePointModel.BasePointAnchorEnum basePointAnchor = GuiElements.Panels.Model.ParamBasePointModel.BasePointAnchorEnum.Undefined;
             // Native codes 0 to 7 run through the lower, middle and upper rows, each left to
