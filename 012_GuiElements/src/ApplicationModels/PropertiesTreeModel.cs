@@ -183,7 +183,7 @@ namespace GuiElements.ApplicationModels
 
         public override FrameworkElement ProvideRoamingControl()
         {
-            return null;
+            return new PropertiesTree();
         }
     }
 }

@@ -48,7 +48,7 @@ namespace GuiElements.ApplicationModels
 
         public override FrameworkElement ProvideRoamingControl()
         {
-            return null;
+            return new SimpleTree();
         }
     }
 }

@@ -13,12 +13,9 @@ namespace GuiElements.DocumentTree
             return TreeItemType.cmpGrpNode;
         }
 
-        /// <summary>
-        /// Component group nodes are not dragged out of the panel.
-        /// </summary>
         public override FrameworkElement ProvideRoamingControl()
         {
-            return null;
+            return new DraggedNode();
         }
     }
 }

@@ -41,12 +41,9 @@ namespace GuiElements.Panels.Model
 
         public override bool IsFinLegit { get => false; set { } }
 
-        /// <summary>
-        /// A parameter tree lives inside its panel and has no roaming window.
-        /// </summary>
         public override FrameworkElement ProvideRoamingControl()
         {
-            return null;
+            return new ParameterControls.ParamTree();
         }
     }
 }
