@@ -45,10 +45,12 @@ namespace GuiElements.Common
         public DockingHub BottomHub { get; set; }
 
         /// <summary>
-        /// Creates the quick panel on first use and hands it the model of the current context.
+        /// Creates the quick panel on first use and hands it the model of the current context; the
+        /// mode buttons bind to the modes of that context.
         /// </summary>
         public void CreateQuickPanel(QuickPanelModel model)
         {
+            DataContext = model.ModelContext;
             if (QuickPanel == null)
             {
                 QuickPanel = new QuickPanelControl
