@@ -1,5 +1,6 @@
 using System.Windows;
 using System.Windows.Controls;
+using System.Windows.Controls.Primitives;
 using System.Windows.Data;
 using GuiElements.ApplicationCommands;
 using GuiElements.ApplicationModels;
@@ -249,13 +250,15 @@ namespace GuiElements.ContextPanel
 		}
 
 		/// <summary>
-		/// Picks the view of a panel item: a separator, a button list, or a tool button that
-		/// sends the item's command.
+		/// Picks the view of a panel item: a separator, a button list, an image or style combo, or
+		/// a tool button that sends the item's command.
 		/// </summary>
 		private class ItemSelector : DataTemplateSelector
 		{
 			private static DataTemplate _separator;
 			private static DataTemplate _list;
+			private static DataTemplate _imageCombo;
+			private static DataTemplate _styleCombo;
 			private static DataTemplate _button;
 
 			public override DataTemplate SelectTemplate(object item, DependencyObject container)
@@ -268,6 +271,34 @@ namespace GuiElements.ContextPanel
 				{
 					return _list ?? (_list = Create(new FrameworkElementFactory(typeof(ContextPanelButtonList))));
 				}
+				if (item is ContextPanelImageComboModel)
+				{
+					if (_imageCombo == null)
+					{
+						var combo = new FrameworkElementFactory(typeof(ComboBoxImage));
+						combo.SetValue(ItemsControl.DisplayMemberPathProperty, "Header");
+						combo.SetBinding(ItemsControl.ItemsSourceProperty, new Binding("Items"));
+						combo.SetBinding(Selector.SelectedIndexProperty, new Binding("SelectedIndex") { Mode = BindingMode.OneWay });
+						combo.AddHandler(Selector.SelectionChangedEvent, new SelectionChangedEventHandler(ImageCombo_SelectionChanged));
+						_imageCombo = Create(combo);
+					}
+					return _imageCombo;
+				}
+				if (item is ContextPanelStyleComboModel)
+				{
+					if (_styleCombo == null)
+					{
+						// Items before Value: the combo looks the current style up in its items.
+						var combo = new FrameworkElementFactory(typeof(CustomizingComboBoxStyle));
+						combo.SetValue(ItemsControl.DisplayMemberPathProperty, "Header");
+						combo.SetBinding(ItemsControl.ItemsSourceProperty, new Binding("Items"));
+						combo.SetBinding(CustomizingComboBoxStyle.ValueProperty, new Binding("CurrentStyleId") { Mode = BindingMode.OneWay });
+						combo.SetBinding(CustomizingComboBoxStyle.CreateStyleItemProviderProperty, new Binding("CreateStyleItemProvider"));
+						combo.AddHandler(Selector.SelectionChangedEvent, new SelectionChangedEventHandler(StyleCombo_SelectionChanged));
+						_styleCombo = Create(combo);
+					}
+					return _styleCombo;
+				}
 				if (_button == null)
 				{
 					var button = new FrameworkElementFactory(typeof(ToolButton));
@@ -279,6 +310,38 @@ namespace GuiElements.ContextPanel
 					_button = Create(button);
 				}
 				return _button;
+			}
+
+			/// <summary>
+			/// The user's choice in an image combo sends the chosen command; a selection that the
+			/// model already holds (set by the host) sends nothing.
+			/// </summary>
+			private static void ImageCombo_SelectionChanged(object sender, SelectionChangedEventArgs e)
+			{
+				var combo = (ComboBox)sender;
+				if (combo.DataContext is ContextPanelImageComboModel model && model.SelectedIndex != combo.SelectedIndex)
+				{
+					model.SelectedIndex = combo.SelectedIndex;
+					if (model.SelectedCommand != null)
+					{
+						combo.RaiseEvent(new RoutedEventArgs(Property.CommandExecutedEvent, model.SelectedCommand));
+					}
+				}
+			}
+
+			/// <summary>
+			/// The user's choice in a style combo becomes the model's current style and goes to the
+			/// host; a style that the model already holds sends nothing.
+			/// </summary>
+			private static void StyleCombo_SelectionChanged(object sender, SelectionChangedEventArgs e)
+			{
+				var combo = (ComboBox)sender;
+				if (combo.DataContext is ContextPanelStyleComboModel model
+					&& combo.SelectedItem is Panels.Model.ParameterStyleComboItemModel style && style.StyleId != model.CurrentStyleId)
+				{
+					model.CurrentStyleId = style.StyleId;
+					new ContextPanelStyleChangeCommand().Execute(model);
+				}
 			}
 
 			private static DataTemplate Create(FrameworkElementFactory root)
