@@ -21,6 +21,12 @@ namespace GuiElements.Common
 
         internal WorkareaControl WorkareaControl => Content as WorkareaControl;
 
+        static RoamingWorkareaWindow()
+        {
+            // The default style (Common/Common.Generic.xaml) holds the template part PART_UidInfo.
+            DefaultStyleKeyProperty.OverrideMetadata(typeof(RoamingWorkareaWindow), new FrameworkPropertyMetadata(typeof(RoamingWorkareaWindow)));
+        }
+
         private RoamingWorkareaWindow(LayoutManager.LayoutManager layoutManager, Point coordinates)
             : base(layoutManager, coordinates, true)
         {
