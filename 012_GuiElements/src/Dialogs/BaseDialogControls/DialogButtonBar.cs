@@ -95,16 +95,16 @@ namespace GuiElements.Dialogs.BaseDialogControls
 
         public DialogButtonBar()
         {
-            // The resources are loaded in the constructor because FindResource below needs
-            // ReadMoreTextBoxHeight before any template is applied.
+            // The style is loaded in the constructor, before any template is applied;
+            // ReadMoreTextBoxHeight comes from the application's base values (scaled with the UI).
             var dic = new ResourceDictionary();
             dic.Source = new Uri("/GuiElements;component/Dialogs/BaseDialogControls/DialogButtonBarDefaultStyle.xaml", UriKind.RelativeOrAbsolute);
             this.Resources = dic;
             this._postLoadingButtonsVisibilityUpdateList = new List<Tuple<Buttons, bool>>();
 
             double readMoreHeight = (double)FindResource("ReadMoreTextBoxHeight");
-            // Both animations share the same height from the style, so opening and closing cover
-            // the same range over 250 ms.
+            // Both animations share the same height, so opening and closing cover the same range
+            // over 250 ms.
             this._openReadMoreAnimation = new DoubleAnimation(0, readMoreHeight, new Duration(new TimeSpan(0, 0, 0, 0, 250)));
             this._closeReadMoreAnimation = new DoubleAnimation(readMoreHeight, 0, new Duration(new TimeSpan(0, 0, 0, 0, 250)));
 
