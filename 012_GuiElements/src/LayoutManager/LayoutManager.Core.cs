@@ -944,11 +944,16 @@ namespace GuiElements.LayoutManager
         #endregion
 
         /// <summary>
-        /// Switches every ribbon between monochrome and colour icons.
+        /// Switches every ribbon between monochrome and colour icons; with save the settings are
+        /// written to their files.
         /// </summary>
         public static void SetIconType(IconTypeEnum iconType, bool save)
         {
             Settings.IconType = iconType;
+            if (save)
+            {
+                Settings.Serialize();
+            }
             foreach (var manager in _allLayoutManagers.Values)
             {
                 if (manager._toolBarTray != null)
