@@ -64,6 +64,8 @@ namespace GuiElements.ApplicationModels
                 _masterModel = value;
                 if (_masterModel != null)
                     _masterModel.PropertyChanged += MasterModel_PropertyChanged;
+                if (_masterModel is ILayoutObject master)
+                    OnMasterModelIsAvailableChanged(master.IsAvailable);
                 NotifyPropertyChanged(nameof(MasterModel));
             }
         }

@@ -838,7 +838,7 @@ namespace GuiElements.LayoutManager
         /// </summary>
         public static void ShowReturnButton(uint cmd, string header)
         {
-            _returnCommand.Command = new WpfCommandParams(cmd, 0, "");
+            _returnCommand.Command = new WmCommandParams(cmd);
             _returnCommand.Header = header;
             _returnCommand.Visibility = string.IsNullOrEmpty(header) ? Visibility.Collapsed : Visibility.Visible;
         }
