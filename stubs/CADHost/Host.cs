@@ -1,8 +1,12 @@
 // Stand-in for the native CAD program: its side of the main window. It hands the window's
-// LayoutManager the data contexts (the start page, one per opened document, each with its main
-// menu and its feature tree panel), keeps the recent-files list, switches contexts as the document
-// tabs ask, runs the open, exit and object-properties commands, and answers every public event of
-// ChromeWindow with a log line. Host.Bridge.cs: the calls it makes into the bridge (017).
+// LayoutManager the data contexts (the start page, one per opened document), each filled from the
+// UI description (ribbon, quick panel, main menu), a document's with its feature tree in the
+// master/detail panel; keeps the recent-files list, switches contexts as the document tabs ask,
+// runs the open (from the test player while it plays), exit and object-properties commands, and
+// answers every public event of ChromeWindow and every GuiCommands hook with a log line; the hooks
+// of UI customizing, theme, highlight and scale, recent documents and main-menu changes also get
+// the host's answer. Host.Bridge.cs: the calls it makes into the bridge (017); Host.Data.cs: the
+// data it ships.
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
@@ -10,11 +14,15 @@ using System.IO;
 using System.Linq;
 using System.Linq.Expressions;
 using System.Reflection;
+using System.Runtime.InteropServices;
+using GuiElements;
+using GuiElements.ApplicationCommands;
 using GuiElements.ApplicationModels;
 using GuiElements.Commands;
-using GuiElements.Common.Models;
 using GuiElements.LayoutManager;
 using GuiMainWindow;
+using GuiResources;
+using GuiUtils.Test;
 
 namespace CADHost
 {
@@ -31,6 +39,8 @@ namespace CADHost
         private readonly Dictionary<int, string> _documents = new Dictionary<int, string>();
         private readonly Dictionary<int, DataContext> _contexts = new Dictionary<int, DataContext>();
         private int _nextContextId = 1;
+        private DataContext _customizing;
+        private DataContext _beforeCustomizing;
 
         public Host(ChromeWindow window)
         {
@@ -40,14 +50,19 @@ namespace CADHost
         }
 
         /// <summary>
-        /// Before the window is shown: every event gets its log line, the document events their
-        /// answers, and the start page becomes the current context.
+        /// Before the window is shown: every event and every GuiCommands hook gets its log line,
+        /// the document events and the hooks the host answers their answers, and the start page
+        /// becomes the current context.
         /// </summary>
         public void Start()
         {
             foreach (var info in typeof(ChromeWindow).GetEvents(BindingFlags.Public | BindingFlags.Instance | BindingFlags.DeclaredOnly))
             {
-                info.AddEventHandler(_window, LogHandler(info));
+                info.AddEventHandler(_window, LogHandler(info.Name, info.EventHandlerType));
+            }
+            foreach (var bind in typeof(GuiCommands).GetMethods(BindingFlags.Public | BindingFlags.Static).Where(m => m.Name.StartsWith("Bind")))
+            {
+                bind.Invoke(null, new object[] { LogHandler(bind.Name, bind.GetParameters()[0].ParameterType) });
             }
 
             _window.DragDropEvent += (files, _) => { foreach (var file in files) OpenDocument(file); };
@@ -59,6 +74,14 @@ namespace CADHost
             _window.ActivateStartPage += _ => Activate(_startPage);
             _window.QueryEndSession += (hwnd, wParam, lParam, e) => e.Cancel = false;
             _window.CommandExecuted += PostCommand;
+            _window.RecorderOpenFileEvent += OpenDocument;
+
+            GuiCommands.BindOnUICustomizing(Customize);
+            GuiCommands.BindOnChangeThemeEvent(theme => Redraw());
+            GuiCommands.BindOnChangeHighlightEvent(highlight => Redraw());
+            GuiCommands.BindOnScaleChangeEvent(scale => Redraw());
+            GuiCommands.Bind_DeleteRecentDocs(RemoveRecent);
+            GuiCommands.BindOnProcessMainMenuChangedEvent(FillMenus);
 
             _layoutManager.CurrentDataContext = _startPage;
             StartBridge();
@@ -89,13 +112,15 @@ namespace CADHost
         private void OpenDocument(string path)
         {
             var context = NewContext(DataContextModeEnum.Document, _nextContextId++);
-            context.StoreNewModel(new FeatureTreeModel { Header = Path.GetFileName(path) }, 0, ParamPanelsDockingMode.LeftInside);
+            // The feature tree is the master of master/detail panel 1, as the transparent tree expects.
+            context.SetMasterModel(1, new FeatureTreeModel { Header = Path.GetFileName(path) });
             _contexts[context.Id] = context;
             _documents[context.Id] = path;
             context.OpenDocumentsModel(_layoutManager.Id).Add(context.Id, path);
             context.RecentDocumentsModel.Add(path);
             Log("open", path + " as context " + context.Id);
             Activate(context);
+            Toast("Документ открыт: " + Path.GetFileName(path));
         }
 
         private void RunCommand(CommandParams command)
@@ -106,11 +131,20 @@ namespace CADHost
             }
             if (command.WParam == ID_FILE_OPEN)
             {
-                var dialog = new Microsoft.Win32.OpenFileDialog { Multiselect = true };
-                if (dialog.ShowDialog(_window) == true)
+                // While a test plays, the player hands over the files recorded for this step;
+                // otherwise the chosen files are recorded (when a recording runs).
+                List<string> files;
+                if (Player.Instance.Playing)
                 {
-                    foreach (var file in dialog.FileNames) OpenDocument(file);
+                    _window.SendRequestOfGetFilesToPlayer(out files, out _, out _);
                 }
+                else
+                {
+                    var dialog = new Microsoft.Win32.OpenFileDialog { Multiselect = true };
+                    files = dialog.ShowDialog(_window) == true ? dialog.FileNames.ToList() : new List<string>();
+                    _window.SendOpenFilePathsToRecorder(files, (int)ID_FILE_OPEN, string.Empty);
+                }
+                foreach (var file in files) OpenDocument(file);
             }
             else if (command.WParam == ID_APP_EXIT)
             {
@@ -123,17 +157,72 @@ namespace CADHost
             }
         }
 
-        /// <summary>A context with the main menu of the CAD program: File with Open, Object properties and Exit.</summary>
+        /// <summary>A context filled from the UI description as the CAD program fills each one: ribbon, quick panel, main menu.</summary>
         private static DataContext NewContext(DataContextModeEnum mode, int id)
         {
             var context = new DataContext(mode, id);
-            var file = new MenuItem { Header = "Файл" };
-            file.MenuItems.Add(new MenuItem { Header = "Открыть...", Command = new CommandParams(WM_COMMAND, ID_FILE_OPEN, 0, CommandParams.BraverioAppId, MessageTargetEnum.window) });
-            file.MenuItems.Add(new MenuItem { Header = "Свойства объекта...", Command = new CommandParams(WM_COMMAND, ID_OBJECT_PROPERTIES, 0, CommandParams.BraverioAppId, MessageTargetEnum.window) });
-            file.MenuItems.Add(new MenuItem { Header = "Выход", Command = new CommandParams(WM_COMMAND, ID_APP_EXIT, 0, CommandParams.BraverioAppId, MessageTargetEnum.window) });
-            context.MainMenuModel.MenuItems.Add(file);
+            context.InflateToolBarTray(RibbonId, null);
+            context.InflateQuickPanel(QuickPanelId);
+            ResourcesManager.InflateMenu(MainMenuId, context.MainMenuModel);
             return context;
         }
+
+        /// <summary>
+        /// The UI customizing mode, entered and left through the interface menu: a customizing
+        /// context with the working copy of the description (whose changes the undo stack records)
+        /// replaces the current context until the mode ends.
+        /// </summary>
+        private void Customize(bool start, int layoutManagerId)
+        {
+            if (start)
+            {
+                _beforeCustomizing = _layoutManager.CurrentDataContext;
+                _customizing = new DataContext(DataContextModeEnum.UICustomizing, _nextContextId++);
+                ResourcesManager.BeginCustomizeMode(_customizing);
+                _customizing.InflateToolBarTray(RibbonId, null);
+                _layoutManager.CurrentDataContext = _customizing;
+            }
+            else
+            {
+                ResourcesManager.EndCustomizeMode();
+                Activate(_beforeCustomizing);
+                _customizing.Free();
+            }
+        }
+
+        /// <summary>The main menus after the shortcuts changed, and the executable shortcuts map with them.</summary>
+        private void FillMenus()
+        {
+            foreach (var context in _contexts.Values.Append(_startPage))
+            {
+                ResourcesManager.InflateMenu(MainMenuId, context.MainMenuModel);
+            }
+            FillShortcuts();
+        }
+
+        /// <summary>Removes one entry of the recent-files list, or all of them for an empty path.</summary>
+        private void RemoveRecent(string path)
+        {
+            var recent = _startPage.RecentDocumentsModel;
+            var kept = recent.RecentItems.Select(item => item.PathName).Where(p => !string.IsNullOrEmpty(path) && p != path).ToList();
+            recent.Clear();
+            kept.ForEach(recent.Add);
+            Log("recent", string.Join(";", kept));
+        }
+
+        /// <summary>The CAD program redraws its document views in the new theme, highlight or scale.</summary>
+        private void Redraw()
+        {
+            Log("redraw", InvalidateRect(_window.MDIHost(), IntPtr.Zero, true).ToString());
+        }
+
+        private static async void Toast(string message)
+        {
+            Log("toast", message + ": " + await WindowsToastsManager.Instance.ShowAsync(message));
+        }
+
+        [DllImport("user32.dll")]
+        private static extern bool InvalidateRect(IntPtr hwnd, IntPtr rect, bool erase);
 
         private void CloseDocument(int id)
         {
@@ -161,15 +250,15 @@ namespace CADHost
             _layoutManager.CurrentDataContext = context;
         }
 
-        /// <summary>A handler of the event's own delegate type that logs its name and arguments.</summary>
-        private static Delegate LogHandler(EventInfo info)
+        /// <summary>A handler of the event's or hook's own delegate type that logs its name and arguments.</summary>
+        private static Delegate LogHandler(string name, Type handlerType)
         {
-            var parameters = info.EventHandlerType.GetMethod("Invoke").GetParameters()
+            var parameters = handlerType.GetMethod("Invoke").GetParameters()
                 .Select(p => Expression.Parameter(p.ParameterType, p.Name)).ToList();
             var args = Expression.NewArrayInit(typeof(object), parameters.Select(p => Expression.Convert(p, typeof(object))));
             var call = Expression.Call(typeof(Host).GetMethod(nameof(LogEvent), BindingFlags.NonPublic | BindingFlags.Static),
-                Expression.Constant(info.Name), args);
-            return Expression.Lambda(info.EventHandlerType, call, parameters).Compile();
+                Expression.Constant(name), args);
+            return Expression.Lambda(handlerType, call, parameters).Compile();
         }
 
         private static void LogEvent(string name, object[] args)

@@ -1,8 +1,10 @@
 // Stand-in for the native CAD program, which hosts the user interface through the C++/CLI bridge
-// (017). It starts the interface as that program does: GuiElements.App with its settings, theme and
-// scale; the main window (GuiMainWindow.ChromeWindow) with the host's callbacks and the MDI host;
-// the data contexts handed to the window's LayoutManager; every window event answered with a log
-// line. A document is "opened" as an empty document context; nothing is modelled or drawn.
+// (017). It starts the interface as that program does: its data (command numbers, descriptions,
+// dictionaries) and GuiElements.App with its settings, theme and scale; the splash; the UI
+// description; the main window (GuiMainWindow.ChromeWindow) with the host's callbacks and the MDI
+// host; the data contexts handed to the window's LayoutManager; every window event and host hook
+// answered with a log line. A document is "opened" as a document context with an empty feature
+// tree; nothing is modelled or drawn.
 //
 //   CADHost [--test <case folder> --out <report folder> [--filter <black filter xml>]]
 //
@@ -32,10 +34,10 @@ namespace CADHost
             options.TryGetValue("--filter", out filter);
 
             // Product and folders first: the settings (Settings) are read from the folder the
-            // product version names, and App.Init reads the command descriptions from SysPath.
+            // product version names, and App.Init reads the command descriptions from SysPath
+            // (mapped through the host's command numbers) and the dictionaries of the language.
             ProductInfo.SetInfo(ProductVersionEnum.Default, 1, 0, 0, testDir != null);
-            GuiSettings.Instance.SysPath = AppContext.BaseDirectory;
-            GuiSettings.Instance.CmdDescDbFileName = "CmdDesc.db";
+            Host.PrepareData();
 
             var app = new App();
             app.Init();
@@ -43,6 +45,8 @@ namespace CADHost
             app.ApplyThemeResources(Settings.Theme);
             app.SetTheme(Settings.Theme, false);
             ScaleHelper.SetScale((ScaleMode)Settings.StartScale);
+            Host.ShowSplash();
+            Host.LoadUIDescription();
 
             if (testDir != null)
             {
@@ -52,7 +56,9 @@ namespace CADHost
                 app.Test = TestCase.Load(app.TestDir);
             }
 
+            // The splash came first, so the main window is named as the application's own.
             var window = new ChromeWindow();
+            app.MainWindow = window;
             window.IsAppInit = true;
             ChromeWindow.CloseActiveForeignDialog = () => false;
             ChromeWindow.ActiveForeignDialogSnapshot = dir => false;
@@ -61,6 +67,7 @@ namespace CADHost
             window.EnsureMDIHost();
             host.Start();
 
+            window.ContentRendered += (s, e) => Host.CloseSplash();
             window.Closed += (s, e) => app.Shutdown();
             window.Show();
             return app.Run();
