@@ -49,6 +49,22 @@ namespace GuiElements.Tests
         }
 
         [Fact]
+        public void The_cached_description_takes_the_host_command_numbers_when_loaded()
+        {
+            string cache = Path.Combine(_env.Root, "cache", "ResourcesData.bin");
+            ResourcesManager.ResourcesData.Serialize(cache);
+            ResourcesManager.RealCommands["VIEW_ZOOM"] = new RealCommand { Id = "VIEW_ZOOM", Cmd = 103, IsAvailable = false };
+
+            ResourcesData loaded = null;
+            Assert.True(ResourcesData.LoadCustomized(ref loaded, cache));
+
+            CommandDescription zoom = loaded.GetCommand("VIEW_ZOOM");
+            Assert.Equal((103u, false), (zoom.RealCommandId, zoom.IsAvailable));
+            CommandDescription undo = loaded.GetCommand("SYS_UNDO");
+            Assert.Equal((0u, true), (undo.RealCommandId, undo.IsAvailable));
+        }
+
+        [Fact]
         public void Incomplete_resources_fail_the_parse()
         {
             string dir = Path.Combine(_env.Root, "broken");
