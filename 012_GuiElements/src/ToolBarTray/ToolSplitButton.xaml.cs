@@ -52,6 +52,9 @@ namespace GuiElements.ToolBarTray
                 // Lets subclasses decide where the popup opens by overriding
                 // DeterminePopupLocation.
                 _popup.CustomPopupPlacementCallback = DeterminePopupLocation;
+                // XAML cannot attach handlers to a template element of this assembly's own type.
+                _popup.Opened += Popup_Opened;
+                _popup.Closed += Popup_Closed;
             }
         }
 

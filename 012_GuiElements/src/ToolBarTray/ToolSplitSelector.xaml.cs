@@ -17,6 +17,9 @@ namespace GuiElements.ToolBarTray {
 			base.OnApplyTemplate();
 
 			_lineTextBlock = GetTemplateChild("PART_Txt") as TwoLineTextBlock;
+			if (popup != null) {
+				popup.Opened += Popup_Opened;
+			}
 		}
 
 
