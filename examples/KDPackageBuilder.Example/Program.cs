@@ -75,6 +75,8 @@ namespace KDPackageBuilder.Example
 			builder.RunWorkerCompleted += (s, e) =>
 			{
 				exitCode = e.Error == null ? 0 : 1;
+				if (e.Error != null)
+					Console.Error.WriteLine(e.Error.Message);
 				context.Queue.CompleteAdding();
 			};
 			Console.CancelKeyPress += (s, e) =>
