@@ -129,6 +129,23 @@ namespace GuiElements.ToolBarTray.Model
 		}
 
 		/// <summary>
+		/// The icons of IconsList as the items that give the set that icon: the context menu's
+		/// icon list and the icon popup of the set button.
+		/// </summary>
+		public List<MenuItem> IconsMenuItems
+		{
+			get
+			{
+				return IconsList.Select(icon => new MenuItem
+				{
+					Command = new WpfCommandParams(1, 0, UILayerCommands.CMUN_CUSTOMIZING_TOOLBAR_SET) { OParam = icon },
+					IconSymbol = icon,
+					CheckStyle = MenuItemStyleEnum.IconCheckBox,
+				}).ToList();
+			}
+		}
+
+		/// <summary>
 		/// WParam of CMUN_CUSTOMIZING_TOOLBAR_SET: 0 remove, 1 change icon (OParam the icon),
 		/// 2 show or hide, 3 rename.
 		/// </summary>
@@ -139,14 +156,9 @@ namespace GuiElements.ToolBarTray.Model
 				menu.Add(SetItem(0, "Удалить набор"));
 			}
 			var icons = SetItem(1, Localization.Provider.Utils.LocText(Properties.Resources.MenuItem_Icons, "Braverio"));
-			foreach (var icon in IconsList)
+			foreach (var item in IconsMenuItems)
 			{
-				icons.MenuItems.Add(new MenuItem
-				{
-					Command = new WpfCommandParams(1, 0, UILayerCommands.CMUN_CUSTOMIZING_TOOLBAR_SET) { OParam = icon },
-					IconSymbol = icon,
-					CheckStyle = MenuItemStyleEnum.IconCheckBox,
-				});
+				icons.MenuItems.Add(item);
 			}
 			if (icons.MenuItems.Count > 0)
 			{
