@@ -66,6 +66,8 @@ namespace GuiElements.Trees.DocTemplateTree
             _contextMenuControl.CommandExecuted += ContextMenu_CommandExecuted;
             ContextMenu = _contextMenuControl;
             _itemsPresenter = VisualTreeHelper.GetParent<ItemsPresenter>(this);
+            if (GetTemplateChild("PART_DeleteButton") is DeleteButton deleteButton)
+                deleteButton.Click += DeleteButton_Click;
         }
 
         protected override void OnMouseDoubleClick(MouseButtonEventArgs e)
