@@ -686,7 +686,7 @@ namespace GuiElements.LayoutManager
                 SubscribeToFloatingEvents(_floatingParams);
             }
 
-            _floatingParams.Child = new GroupHost { DataContext = model };
+            _floatingParams.Content = new GroupHost { DataContext = model };
             var cursor = ChromeWnd.PointToScreen(Mouse.GetPosition(ChromeWnd));
             var logical = GuiUtils.DPIAwareness.ScaleToLogical(cursor);
             _floatingParams.HorizontalOffset = logical.X;

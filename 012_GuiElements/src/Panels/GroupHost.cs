@@ -86,13 +86,15 @@ namespace GuiElements.Panels
     }
 
     /// <summary>
-    /// Host of the parameter groups of a panel: shows the Items of its GroupsPanelModel.
+    /// Host of the parameter groups of a panel: shows the tool bar and the Items of its
+    /// GroupsPanelModel.
     /// </summary>
     public class GroupHost : GroupHostBase
     {
         public GroupHost()
         {
             SetBinding(ItemsSourceProperty, new Binding("Items"));
+            Template = (ControlTemplate)Resources["GroupHostTemplate"];
         }
     }
 }
