@@ -29,6 +29,12 @@ namespace GuiElements.LayoutManager
     /// <summary> The basic class which implements common of programming of GUI</summary>
     public partial class LayoutManager
     {
+        /// <summary>
+        /// The UI customization dialog (its commands and panels tabs), open while a customizing
+        /// context is current.
+        /// </summary>
+        private RoamingWindow _customizingDlg;
+
         internal ILayoutObjectLateral GetHubActivePanel(ILayoutObjectLateral baseObj)
         {
             if (baseObj != null)
@@ -480,6 +486,8 @@ namespace GuiElements.LayoutManager
 
             ClearRoamingWindows();
             ClearHubPanels();
+            _customizingDlg?.Close();
+            _customizingDlg = null;
 
             if (currentContext.DataContextMode == DataContextModeEnum.Document)
             {
@@ -506,6 +514,14 @@ namespace GuiElements.LayoutManager
                 {
                     SwitchToolBarSet(currentContext.LastActiveToolBarSetId, true, true);
                 }
+                // Its close button leaves the mode as its exit button does.
+                _customizingDlg = RoamingWindow.CreateNearCursor(this, new RoamingContentControl
+                {
+                    DataContext = new ToolBarTray.CustomizingModeDlgContent(),
+                    Header = LocProvider.Utils.LocText(Properties.Resources.MenuItem_UICustomize, "Braverio"),
+                    CloseButtonClick = () => GuiCommands.UICustomizingEvent.Execute(false, _id),
+                });
+                _customizingDlg.Show();
             }
             else if (CurrentDataContext.DataContextMode == DataContextModeEnum.StartPage)
             {

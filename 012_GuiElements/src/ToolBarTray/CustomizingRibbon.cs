@@ -66,6 +66,12 @@ namespace GuiElements.ToolBarTray
 		/// </summary>
 		static CustomizingRibbon() => DefaultStyleKeyProperty.OverrideMetadata(typeof(CustomizingRibbon), new FrameworkPropertyMetadata(typeof(CustomizingRibbon)));
 
+		/// <summary>
+		/// Its set selector and segments are shown as the customizing ones (in place of the
+		/// selector the base tray sets).
+		/// </summary>
+		public CustomizingRibbon() => ItemTemplateSelector = new CustomizingRibbonItemTemplateSelector();
+
 		#endregion
 
 		#region Свойства
