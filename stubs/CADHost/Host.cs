@@ -4,9 +4,9 @@
 // master/detail panel; keeps the recent-files list, switches contexts as the document tabs ask,
 // runs the open (from the test player while it plays), exit and object-properties commands, and
 // answers every public event of ChromeWindow and every GuiCommands hook with a log line; the hooks
-// of UI customizing, theme, highlight and scale, recent documents and main-menu changes also get
-// the host's answer. Host.Bridge.cs: the calls it makes into the bridge (017); Host.Data.cs: the
-// data it ships.
+// of UI customizing, theme, highlight and scale, recent documents, main-menu changes and keyboard
+// settings also get the host's answer. Host.Bridge.cs: the calls it makes into the bridge (017);
+// Host.Data.cs: the data it ships.
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
@@ -15,11 +15,16 @@ using System.Linq;
 using System.Linq.Expressions;
 using System.Reflection;
 using System.Runtime.InteropServices;
+using System.Windows.Interop;
 using GuiElements;
 using GuiElements.ApplicationCommands;
 using GuiElements.ApplicationModels;
 using GuiElements.Commands;
+using GuiElements.Dialogs;
+using GuiElements.Dialogs.BaseDialogControls;
+using GuiElements.Dialogs.CustomDialogs;
 using GuiElements.LayoutManager;
+using GuiElements.UICustomization;
 using GuiMainWindow;
 using GuiResources;
 using GuiUtils.Test;
@@ -51,8 +56,8 @@ namespace CADHost
 
         /// <summary>
         /// Before the window is shown: every event and every GuiCommands hook gets its log line,
-        /// the document events and the hooks the host answers their answers, and the start page
-        /// becomes the current context.
+        /// the document events and the hooks the host answers their answers, the recent list its
+        /// header, and the start page becomes the current context.
         /// </summary>
         public void Start()
         {
@@ -82,7 +87,9 @@ namespace CADHost
             GuiCommands.BindOnScaleChangeEvent(scale => Redraw());
             GuiCommands.Bind_DeleteRecentDocs(RemoveRecent);
             GuiCommands.BindOnProcessMainMenuChangedEvent(FillMenus);
+            GuiCommands.BindOnKeyboardSettingsEvent(ShowKeyboardShortcuts);
 
+            _startPage.RecentDocumentsModel.Header = "Последние документы";
             _layoutManager.CurrentDataContext = _startPage;
             StartBridge();
         }
@@ -170,7 +177,7 @@ namespace CADHost
         /// <summary>
         /// The UI customizing mode, entered and left through the interface menu: a customizing
         /// context with the working copy of the description (whose changes the undo stack records)
-        /// replaces the current context until the mode ends.
+        /// and the customizing main menu replaces the current context until the mode ends.
         /// </summary>
         private void Customize(bool start, int layoutManagerId)
         {
@@ -180,6 +187,7 @@ namespace CADHost
                 _customizing = new DataContext(DataContextModeEnum.UICustomizing, _nextContextId++);
                 ResourcesManager.BeginCustomizeMode(_customizing);
                 _customizing.InflateToolBarTray(RibbonId, null);
+                CustomizingModeMenu.InflateMainMenu(_customizing.MainMenuModel);
                 _layoutManager.CurrentDataContext = _customizing;
             }
             else
@@ -198,6 +206,25 @@ namespace CADHost
                 ResourcesManager.InflateMenu(MainMenuId, context.MainMenuModel);
             }
             FillShortcuts();
+        }
+
+        /// <summary>
+        /// The keyboard-shortcuts dialog over the commands of the description, each with its
+        /// description; after OK the menus and the shortcuts map take the new shortcuts.
+        /// </summary>
+        private void ShowKeyboardShortcuts()
+        {
+            var dialog = new KeyboardShortcutsDlg();
+            dialog.Fill(_layoutManager.CurrentDataContext.MainMenuModel);
+            var builder = new DialogBuilder();
+            builder.SetContent(dialog);
+            builder.SetCaption("Сочетания клавиш");
+            builder.SetPositiveButton("OK", true);
+            builder.SetCancelButton("Отмена", false, true);
+            var result = builder.ShowDialog(new WindowInteropHelper(_window).Handle);
+            Log("KeyboardShortcutsDlg", result.ToString());
+            if (result == Buttons.Positive)
+                FillMenus();
         }
 
         /// <summary>Removes one entry of the recent-files list, or all of them for an empty path.</summary>
