@@ -283,6 +283,7 @@ namespace GuiElements.ApplicationModels
 				{
 					_showTreeButton = value;
 					NotifyPropertyChanged("ShowTreeButton");
+					NotifyPropertyChanged("ShowSeparator");
 				}
 			}
 		}
