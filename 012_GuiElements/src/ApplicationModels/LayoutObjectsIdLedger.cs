@@ -16,14 +16,14 @@ namespace GuiElements.ApplicationModels
         /// </summary>
         public enum PanelID : uint
         {
-            ProcessParamsModel = 1001,
-            ComponentsGroups = 1002,
-            EnumeratingObjectsModel = 1003,
-            NumericGroupsModel = 1004,
-            TransparentTree = 1005,
-            // 1007..1009: the properties master/detail and its two sub-models.
-            // MasterDetailModelPanel + 0, + 1 (feature tree), + 2 (draft tree).
-            MasterDetailModelPanel = 1010
+            // Master/detail panel N is MasterDetailModelPanel + N: + 1 the feature tree, 1007..1009
+            // the properties master/detail and its two sub-models.
+            MasterDetailModelPanel = 1001,
+            ProcessParamsModel = 1010,
+            ComponentsGroups = 1011,
+            EnumeratingObjectsModel = 1012,
+            NumericGroupsModel = 1013,
+            TransparentTree = 1014
         }
 
         private static readonly Dictionary<string, uint> _fixedKeys = new Dictionary<string, uint>

@@ -336,7 +336,7 @@ namespace GuiElements.Properties {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Get-StartApps.
+        ///   Looks up a localized string similar to powershell -NoProfile -Command &quot;Get-StartApps | Select-Object -ExpandProperty AppID&quot;.
         /// </summary>
         public static string GetStartAppsCommand {
             get {

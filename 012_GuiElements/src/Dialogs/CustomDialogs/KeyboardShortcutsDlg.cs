@@ -990,6 +990,7 @@ namespace GuiElements.Dialogs.CustomDialogs
             {
                 GuiSettings.GuiSettings.Instance.Shortcuts.SetCurrent(item.CommandId, item.Shortcut);
             }
+            GuiSettings.GuiSettings.Instance.Shortcuts.Save();
 
             return true;
         }
@@ -1015,6 +1016,7 @@ namespace GuiElements.Dialogs.CustomDialogs
             {
                 GuiSettings.GuiSettings.Instance.Shortcuts.SetCurrent(item.CommandId, item.Shortcut);
             }
+            GuiSettings.GuiSettings.Instance.Shortcuts.Save();
 
             return false;
         }
