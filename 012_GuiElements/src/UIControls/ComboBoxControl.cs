@@ -2,6 +2,7 @@ using GuiElements.Utils;
 using System;
 using System.Windows;
 using System.Windows.Controls;
+using System.Windows.Data;
 using System.Windows.Input;
 using System.Windows.Threading;
 using VisualTreeHelper = GuiUtils.VisualTreeHelper;
@@ -60,7 +61,10 @@ namespace GuiElements.UIControls
 				_popup.Opened += Popup_Opened;
 
 			if (null != _textBoxElement)
+			{
 				_textBoxElement.TextChanged += TextBoxElement_TextChanged;
+				_textBoxElement.SetBinding(TextBox.MaxLengthProperty, new Binding(nameof(MaxLength)) { Source = this });
+			}
 		}
 
 		/// <summary>
