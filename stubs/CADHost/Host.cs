@@ -4,9 +4,9 @@
 // master/detail panel; keeps the recent-files list, switches contexts as the document tabs ask,
 // runs the open (from the test player while it plays), exit and object-properties commands, and
 // answers every public event of ChromeWindow and every GuiCommands hook with a log line; the hooks
-// of UI customizing, theme, highlight and scale, recent documents, main-menu changes and keyboard
-// settings also get the host's answer. Host.Bridge.cs: the calls it makes into the bridge (017);
-// Host.Data.cs: the data it ships.
+// of UI customizing, theme, highlight and scale, recent documents, main-menu changes, keyboard
+// settings, dragged files and a dragged tab's preview also get the host's answer. Host.Bridge.cs:
+// the calls it makes into the bridge (017); Host.Data.cs: the data it ships.
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
@@ -23,7 +23,9 @@ using GuiElements.Commands;
 using GuiElements.Dialogs;
 using GuiElements.Dialogs.BaseDialogControls;
 using GuiElements.Dialogs.CustomDialogs;
+using GuiElements.DocumentTabControl;
 using GuiElements.LayoutManager;
+using GuiElements.Localization.Provider;
 using GuiElements.UICustomization;
 using GuiMainWindow;
 using GuiResources;
@@ -41,7 +43,7 @@ namespace CADHost
         private readonly ChromeWindow _window;
         private readonly LayoutManager _layoutManager;
         private readonly DataContext _startPage;
-        private readonly Dictionary<int, string> _documents = new Dictionary<int, string>();
+        private readonly Dictionary<int, Document> _documents = new Dictionary<int, Document>();
         private readonly Dictionary<int, DataContext> _contexts = new Dictionary<int, DataContext>();
         private int _nextContextId = 1;
         private DataContext _customizing;
@@ -70,7 +72,14 @@ namespace CADHost
                 bind.Invoke(null, new object[] { LogHandler(bind.Name, bind.GetParameters()[0].ParameterType) });
             }
 
-            _window.DragDropEvent += (files, _) => { foreach (var file in files) OpenDocument(file); };
+            // A drop on the overlay's insert choice goes into the current document; any other drop opens the files.
+            _window.DragDropEvent += (files, insert) =>
+            {
+                if (insert)
+                    Log("insert", string.Join(";", files) + " into context " + _layoutManager.CurrentDataContext.Id);
+                else
+                    foreach (var file in files) OpenDocument(file);
+            };
             _window.RecentFileOpened += OpenDocument;
             _window.RecentFileOpenedRecover += OpenDocument;
             _window.DocumentSelected += id => Activate(_contexts.TryGetValue(id, out var context) ? context : _startPage);
@@ -88,8 +97,16 @@ namespace CADHost
             GuiCommands.Bind_DeleteRecentDocs(RemoveRecent);
             GuiCommands.BindOnProcessMainMenuChangedEvent(FillMenus);
             GuiCommands.BindOnKeyboardSettingsEvent(ShowKeyboardShortcuts);
+            // The window asks only for dragged files: they may be dropped, and inserted while a document is current.
+            GuiCommands.BindOnDragDropRequest(args =>
+            {
+                args.CanDragDrop = args.FileNames != null;
+                args.CanInsert = _layoutManager.CurrentDataContext.DataContextMode == DataContextModeEnum.Document;
+            });
+            // Nothing is drawn: a dragged tab's preview is a blank placeholder.
+            GuiCommands.BindOnDocumentPreviewRequest(id => { if (_documents.TryGetValue(id, out var document)) document.Image ??= new System.Drawing.Bitmap(400, 300); });
 
-            _startPage.RecentDocumentsModel.Header = "Последние документы";
+            _startPage.RecentDocumentsModel.Header = "Последние документы".LocText();
             _layoutManager.CurrentDataContext = _startPage;
             StartBridge();
         }
@@ -103,7 +120,7 @@ namespace CADHost
             var saved = new Dictionary<int, string>();
             Directory.CreateDirectory(folder);
             int index = 0;
-            foreach (var path in _documents.Values)
+            foreach (var path in _documents.Values.Select(document => document.PathName))
             {
                 if (File.Exists(path))
                 {
@@ -122,8 +139,7 @@ namespace CADHost
             // The feature tree is the master of master/detail panel 1, as the transparent tree expects.
             context.SetMasterModel(1, new FeatureTreeModel { Header = Path.GetFileName(path) });
             _contexts[context.Id] = context;
-            _documents[context.Id] = path;
-            context.OpenDocumentsModel(_layoutManager.Id).Add(context.Id, path);
+            _documents[context.Id] = context.OpenDocumentsModel(_layoutManager.Id).Add(context.Id, path);
             context.RecentDocumentsModel.Add(path);
             Log("open", path + " as context " + context.Id);
             Activate(context);
