@@ -121,11 +121,21 @@ namespace System.Diagnostics
                 return;
             try
             {
-                foreach (string file in Directory.GetFiles(LogDirectory(Log), "*.evt").OrderBy(f => f))
+                var entries = new List<EventLogEntry>();
+                try
                 {
-                    if (seen.Add(file))
-                        EntryWritten?.Invoke(this, new EntryWrittenEventArgs(EventLogEntry.Read(file)));
+                    foreach (string file in Directory.GetFiles(LogDirectory(Log), "*.evt").OrderBy(f => f))
+                    {
+                        if (seen.Add(file))
+                            entries.Add(EventLogEntry.Read(file));
+                    }
                 }
+                catch (IOException e) when (e is DirectoryNotFoundException || e is FileNotFoundException)
+                {
+                    // The log folder or an entry file was removed: no new entry from it this round.
+                }
+                foreach (EventLogEntry entry in entries)
+                    EntryWritten?.Invoke(this, new EntryWrittenEventArgs(entry));
             }
             finally
             {
