@@ -79,8 +79,8 @@ namespace Welletec.AU.DiagnosticNotificationPlugin.Controls
         /// </summary>
         public string LocalPath = "";
         /// <summary>
-        /// Set only after SendToFtp returns without throwing; CloseSendWindow then marks the report
-        /// container as sent.
+        /// Set only after SendToFtp returns without throwing; closing the window then marks the
+        /// report container as sent.
         /// </summary>
         private bool ReportSended = false;
         /// <summary>
@@ -162,9 +162,8 @@ namespace Welletec.AU.DiagnosticNotificationPlugin.Controls
                 // Convert.ToInt32 turns a missing (null) value into 0, so an absent
                 // DestinationType means the server destination.
                 ServerType = Convert.ToInt32(RegistryData.GetLocalMachineReadOnly("DestinationType", "DiagnosticSettings"));
-                // If this value comes back null, ToString throws and the remaining setup is
-                // skipped into the catch below.
-                LocalPath = RegistryData.GetLocalMachineReadOnly("ReportsPath", "DiagnosticSettings").ToString();
+                // A missing value leaves LocalPath empty, so sending to disk asks for a folder.
+                LocalPath = RegistryData.GetLocalMachineReadOnly("ReportsPath", "DiagnosticSettings")?.ToString() ?? "";
                 // Unlike the two settings above, the e-mail is read with RegistryData.Get and may
                 // be null; it prefills the field and is written back after a successful send.
                 EMail = RegistryData.Get("EMail", "", Microsoft.Win32.RegistryValueKind.String, "DiagnosticSettings")?.ToString();
@@ -263,6 +262,7 @@ namespace Welletec.AU.DiagnosticNotificationPlugin.Controls
                 {
                     DiagnosticNotificationControl.ViewModel.UpdateReportSentFlag(dlgModel.ReportContainer);
                 }
+                ReportSended = false;
             }
 
             // Wrapped so a failing timer never prevents the window from closing.
@@ -454,13 +454,23 @@ namespace Welletec.AU.DiagnosticNotificationPlugin.Controls
         #endregion
 
         /// <summary>
-        /// Closing through the title bar bypasses CloseSendWindow, so the timer is stopped here;
-        /// the Enabled check skips a second Stop.
+        /// Closing through the title bar bypasses CloseSendWindow, so a completed send is recorded
+        /// and the timer is stopped here; the Enabled check skips a second Stop.
         /// </summary>
         private void Window_Closed(object sender, EventArgs e)
         {
             try
             {
+                if (ReportSended)
+                {
+                    ReportSended = false;
+                    dlgModel.ReportContainer.IsSent = true;
+                    dlgModel.ReportContainer.SendingDateTime = DateTime.Now;
+                    if (IsUponClick)
+                    {
+                        DiagnosticNotificationControl.ViewModel.UpdateReportSentFlag(dlgModel.ReportContainer);
+                    }
+                }
                 if (dlgModel.Timer.Enabled)
                 {
                     dlgModel.Timer.Stop();
