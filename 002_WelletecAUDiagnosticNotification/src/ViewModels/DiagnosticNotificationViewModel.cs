@@ -250,7 +250,14 @@ namespace Welletec.AU.DiagnosticNotificationPlugin.ViewModels
         {
             await Task.Run(() =>
             {
-                DxDiagInfoExternal.WriteDxDiagIntoFile();
+                try
+                {
+                    DxDiagInfoExternal.WriteDxDiagIntoFile();
+                }
+                catch (Exception ex)
+                {
+                    Logger.Error(ex.Message + ex.StackTrace);
+                }
                 Enabled = true;
             });
         }
@@ -296,26 +303,26 @@ namespace Welletec.AU.DiagnosticNotificationPlugin.ViewModels
                     loggers = [""Akka.Logger.NLog.NLogLogger, Akka.Logger.NLog""]
                     actor.provider = remote
                     remote 
-                    {{
+                    {
                         dot-netty.tcp 
-                        {{
+                        {
                             maximum-frame-size = 4000000b
                             hostname = localhost
                             port = 0         
-                        }}
-                    }}
+                        }
+                    }
                     actor
-                    {{
+                    {
                         debug 
-                        {{
+                        {
                             receive = on # log any received message
                             autoreceive= on # log automatically received messages, e.g. PoisonPill
                             lifecycle = on # log actor lifecycle changes
                             event-stream = on # log subscription changes for Akka.NET event stream
                             unhandled = on # log unhandled messages sent to actors
-                        }}
-                    }}
-                }}"));
+                        }
+                    }
+                }"));
                 // Actor names must be unique among siblings, so this supervisor can be created
                 // only once per actor system.
                 var supervisor = NotificationSystem.ActorOf(Props.Create(() => new NotificationSupervisor()), "NotificationSupervisor");
