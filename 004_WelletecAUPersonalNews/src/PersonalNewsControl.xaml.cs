@@ -118,7 +118,7 @@ namespace Welletec.AU.PersonalNews {
 
         //Сброс признака новизны новости при наведении
         private void UserControl_MouseEnter(object sender, MouseEventArgs e) {
-            (((UserControl) sender).DataContext as PersonalNewsModel).News.ToList().ForEach(c => { c.IsLatest = false; });
+            (((UserControl) sender).DataContext as PersonalNewsModel)?.News.ToList().ForEach(c => { c.IsLatest = false; });
         }
     }
 }
