@@ -369,8 +369,7 @@ namespace Welletec.AU.PersonalNews {
 
         /// <summary>
         /// The reply lists message paths relative to ServerAddress, separated by '*'. The body is
-        /// read only when the response declares a positive length; an unknown length or an empty
-        /// reply gives an empty list.
+        /// read unless the response declares a zero length; an empty reply gives an empty list.
         /// </summary>
         public List<string> GetNewsHeaders(string ServerAddress, string AgentID) {
             List<string> NewsHeaders = new List<string>();
@@ -394,11 +393,15 @@ namespace Welletec.AU.PersonalNews {
                     WebResponse WebResponse = WebRequest.GetResponse();
 
                     try {
-                        if (WebResponse.ContentLength > 0) {
+                        if (WebResponse.ContentLength != 0) {
                             using (Stream ResponcseStream = WebResponse.GetResponseStream()) {
                                 using (StreamReader reader = new StreamReader(ResponcseStream)) {
-                                    foreach (string newsfile in reader.ReadToEnd().Split('*')) {
-                                        NewsHeaders.Add(newsfile);
+                                    string reply = reader.ReadToEnd();
+                                    // An empty reply of unknown length lists no messages either.
+                                    if (reply.Length > 0) {
+                                        foreach (string newsfile in reply.Split('*')) {
+                                            NewsHeaders.Add(newsfile);
+                                        }
                                     }
                                 }
                             }
