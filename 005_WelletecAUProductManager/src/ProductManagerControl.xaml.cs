@@ -388,7 +388,7 @@ namespace Welletec.AU.ProductManager
                             Installer.SetInternalUI(InstallUIOptions.Full);
                             Installer.ConfigureProduct(product.ProductCode, 0, InstallState.Default, comLine);
                         }
-                        if (key == "/i" && product.IsInstalled)
+                        else if (key == "/i" && product.IsInstalled)
                         {
                             Installer.SetInternalUI(InstallUIOptions.Silent | InstallUIOptions.SourceResolutionOnly);
                             Installer.SetExternalUI(MyExternalUIHandler, InstallLogModes.FatalExit | InstallLogModes.Error | InstallLogModes.Warning | InstallLogModes.FilesInUse | InstallLogModes.Progress | InstallLogModes.RMFilesInUse);
