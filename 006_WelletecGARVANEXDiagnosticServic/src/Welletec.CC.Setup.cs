@@ -3,6 +3,7 @@ using System;
 using System.ComponentModel;
 using System.Drawing;
 using System.Drawing.Drawing2D;
+using System.Runtime.InteropServices;
 using System.Windows.Forms;
 
 namespace Welletec.GARVANEX.DiagnosticService.Setup
@@ -186,6 +187,8 @@ namespace Welletec.GARVANEX.DiagnosticService.Setup
 			}
 			catch (Exception ex)
 			{
+				InstallerException installerException = ex as InstallerException;
+				Program.ExitCode = (installerException != null && installerException.ErrorCode != 0) ? installerException.ErrorCode : Marshal.GetHRForException(ex);
 				MessageBox.Show(ex.Message, "Ошибка!", MessageBoxButtons.OK, MessageBoxIcon.Hand);
 				label_Progress.Text = "Установка завершена с ошибкой: " + ex.Message;
 				return false;
