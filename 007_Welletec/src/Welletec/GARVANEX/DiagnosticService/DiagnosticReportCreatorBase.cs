@@ -187,6 +187,7 @@ namespace Welletec.GARVANEX.DiagnosticService
             catch (Exception ex)
             {
                 DiagnosticServiceSystem.Logger.Error("Ошибка создания архива диагностики: " + ex.Message + "\n\r" + ex.StackTrace);
+                IsSDInfoComplete = true;
             }
             finally
             {
@@ -195,8 +196,8 @@ namespace Welletec.GARVANEX.DiagnosticService
                     if (!IsUponRequest)
                     {
                         // SD info is written into TempDir, so deletion waits for CollectSDInfo to
-                        // set the flag, checking once a second.
-                        while (!IsSDInfoComplete)
+                        // set the flag, checking once a second; only a first report (IsOnce) runs it.
+                        while (IsOnce && !IsSDInfoComplete)
                             System.Threading.Thread.Sleep(1000);
                         // The recursive delete removes everything gathered; only the archives in
                         // CurrentReportDir remain.
