@@ -19,7 +19,7 @@ namespace Welletec.GARVANEX.DiagnosticService
         {
             DirectoryInfo temp;
             // All three sources are merged into one Logs folder. A file name found in two of them
-            // makes File.Copy throw, which ends the collection in CreateReport.
+            // is copied only from the first source that has it.
             temp = new DirectoryInfo(Path.Combine(this.UserTempPath.FullName, "Polynom", "Logs"));
             if (temp.Exists)
             {
@@ -50,7 +50,7 @@ namespace Welletec.GARVANEX.DiagnosticService
             }
             foreach (var file in SourceDir.EnumerateFiles())
             {
-                if ((DateTime.Now - file.LastWriteTime) <= TimeSpan.FromDays(3))
+                if ((DateTime.Now - file.LastWriteTime) <= TimeSpan.FromDays(3) && !File.Exists(Path.Combine(DestinitionDir.FullName, file.Name)))
                 {
                     File.Copy(file.FullName, Path.Combine(DestinitionDir.FullName, file.Name));
                 }
