@@ -35,9 +35,9 @@ namespace KDPackageBuilder_MainApp.Localization
                     continue;
 
                 string[] lineData = line.Split(new string[] { delim }, StringSplitOptions.None);
-                // A second "=" delimiter on one line would make the split ambiguous, so the whole
-                // file is rejected.
-                if (lineData.Length > 2)
+                // A line without the "=" delimiter, or with a second one that would make the split
+                // ambiguous, gets the whole file rejected.
+                if (lineData.Length != 2)
                     throw new NonValidDictionaryException();
 
                 // Example: "Open"="Start" splits into "Open and Start" giving key Open and value
