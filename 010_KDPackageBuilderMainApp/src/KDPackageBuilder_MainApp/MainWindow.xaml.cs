@@ -157,7 +157,8 @@ namespace KDPackageBuilder_MainApp
 			// starts with the same choices.
 			Settings.Default.LastPackageFolder = packageFolderComboBox.Text;
 			Settings.Default.BuildParameters.KDPackageSettings.KDocFilenameStructureDelimiter = (string)packageFilenameDelimiter.SelectedItem;
-			Settings.Default.BuildParameters.KDPackageSettings.KDocFilenameStructureType = _packageFilenameStructureTypesIndexes[packageFilenameStructure.SelectedIndex];
+			if (packageFilenameStructure.SelectedIndex >= 0)
+				Settings.Default.BuildParameters.KDPackageSettings.KDocFilenameStructureType = _packageFilenameStructureTypesIndexes[packageFilenameStructure.SelectedIndex];
 			Settings.Default.Save();
 		}
 
@@ -451,7 +452,8 @@ namespace KDPackageBuilder_MainApp
 			}
 
 			KDPackageBuilder_MainApp.Properties.Settings.Default.BuildParameters.KDPackageSettings.KDocFilenameStructureDelimiter = (string)packageFilenameDelimiter.SelectedItem;
-			KDPackageBuilder_MainApp.Properties.Settings.Default.BuildParameters.KDPackageSettings.KDocFilenameStructureType = _packageFilenameStructureTypesIndexes[packageFilenameStructure.SelectedIndex];
+			if (packageFilenameStructure.SelectedIndex >= 0)
+				KDPackageBuilder_MainApp.Properties.Settings.Default.BuildParameters.KDPackageSettings.KDocFilenameStructureType = _packageFilenameStructureTypesIndexes[packageFilenameStructure.SelectedIndex];
 
 			KDPackageBuilder_MainApp.Properties.Settings.Default.BuildParameters.EnableTracer = mainHelpMenu.EnableTracer;
 			KDPackageBuilder_MainApp.Properties.Settings.Default.BuildParameters.TraceBufferingMode = mainHelpMenu.EnableTraceBufferingMode;
