@@ -93,12 +93,13 @@ namespace KDPackageBuilder_MainApp
 
             private void DragEventHandler__PreviewDrop(object sender, DragEventArgs e)
             {
-                // Every dropped path is added, including ones that failed the filter during
-                // drag-over, because Add does not check PathCanBeAdded.
+                // Only dropped paths that pass PathCanBeAdded are added, because Add does not
+                // check the filter itself.
                 string[] filePathnames = (string[])e.Data.GetData(DataFormats.FileDrop, true);
 
                 foreach( var pathname in filePathnames)
-                    Add(pathname);
+                    if (PathCanBeAdded(pathname))
+                        Add(pathname);
 
                 e.Handled = true;
             }
