@@ -274,11 +274,13 @@ namespace GuiElements.ApplicationModels
 			{
 				if (description != null)
 				{
-					// Returns the first model with a matching Id. If two descriptions share an Id,
-					// they both get the same instance, and adding it twice puts one object in two
-					// places. Separators made by ToggleSeparator have an empty Id, so any of them
-					// can match another separator description with an empty Id.
-					ContextPanelItemModel itemModel = itemsList.FirstOrDefault(n => n.ItemDescription.Id == description.Id);
+					// Returns the first unused model with a matching Id. A reused model is taken out
+					// of the list, so each instance is placed only once. Separators made by
+					// ToggleSeparator have an empty Id, so any of them can match another separator
+					// description with an empty Id.
+					ContextPanelItemModel itemModel = itemsList.FirstOrDefault(n => n.ItemDescription != null && n.ItemDescription.Id == description.Id);
+					if (itemModel != null)
+						itemsList.Remove(itemModel);
 					if (itemModel == null)
 						itemModel = CreateItem(description);
 					if (itemModel != null)
