@@ -153,6 +153,7 @@ namespace GuiElements.ApplicationModels
                     dataContext._layoutManagersId.Contains(id))
                 {
                     dataContext.Free();
+                    i--;
                 }
                 dataContext._layoutManagersId.Remove(id);
             }
@@ -1251,7 +1252,7 @@ namespace GuiElements.ApplicationModels
             uint key = 0;
 
 			var lateralModel = obj as Common.ILayoutObjectLateral;
-			if (lateralModel != null && lateralModel.PanelID == 0) // объект-вкладка PanelLib c автоматическим id
+			if (lateralModel != null) // объект-вкладка PanelLib c автоматическим id
 			{
 				if (lateralModel.PanelID == 0)
 				{
