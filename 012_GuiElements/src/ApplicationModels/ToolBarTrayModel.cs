@@ -365,9 +365,9 @@ namespace GuiElements.ApplicationModels
 			var comboBtn = setSelector.Items.Where(item => item is SetSelectorComboButtonModel).Cast<SetSelectorComboButtonModel>().FirstOrDefault();
 			// A set counts as visible when a selector button's command text equals the set id
 			// followed by "1", or when the combo button's active command text contains the set id.
-			// The combo button and its active item are used without a null check.
+			// A missing combo button counts as not visible; its active item is used without a null check.
 			return paramSelButtons.Where(btn => btn.Command.ToString() == (set.SetID + "1")).FirstOrDefault() != null
-				|| comboBtn.ActiveItem.Command.ToString().Contains(set.SetID);
+				|| (comboBtn != null && comboBtn.ActiveItem.Command.ToString().Contains(set.SetID));
 		}
 
 		private void AddSetToPath(ToolBarSetModel set, SetSelectorModel setSelector, List<string> path)
