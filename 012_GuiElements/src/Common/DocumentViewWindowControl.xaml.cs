@@ -128,9 +128,9 @@ namespace GuiElements.Common
             // закрываем перекрывающее окно
             if (_workareaWindow != null)
             {
-                // Unsubscribing needs the same owner window, so this must run while the control is
-                // still attached to it.
-                RoamingWindow ownerWindow = (RoamingWindow)Window.GetWindow(this);
+                // Unsubscribing needs the same owner window, which is taken from the overlay's
+                // Owner.
+                RoamingWindow ownerWindow = (RoamingWindow)_workareaWindow.Owner;
                 LayoutManager.LayoutManager lm = ownerWindow.WindowLayoutManager;
                 lm.UnSubscribeFromRoamingEvents(_workareaWindow);
                 ownerWindow.UnsubscribeChildActivated(_workareaWindow);
@@ -138,6 +138,7 @@ namespace GuiElements.Common
                 ownerWindow.LocationChanged -= Owner_LocationChanged;
                 ownerWindow.IsVisibleChanged -= Owner_IsVisibleChanged;
                 _workareaWindow.SourceInitialized -= OnWorkaAreaWindowSourceInitialized;
+                _workareaWindow.Content = null;
                 _workareaWindow.Close();
                 _workareaWindow = null;
             }
