@@ -170,16 +170,15 @@ namespace GuiElements.Common
         {
             if (!IsTabCaptured)
                 _dragMoveTimer.Stop();
-            // A button release while captured ends the drag and drops at the current cursor,
-            // converted to logical units.
+            // A button release while captured ends the drag and drops at the current cursor, in
+            // physical screen pixels like the drag moves.
             if (IsTabCaptured && Mouse.LeftButton == MouseButtonState.Released)
             {
                 _dragMoveTimer.Stop();
                 ReleaseCapture(false);
                 WinAPI.POINT mousePos;
                 WinAPI.GetCursorPos(out mousePos);
-                var cursorPoint = DPIAwareness.ScaleToLogical(new Point(mousePos.X, mousePos.Y));
-                ReleaseDrag(cursorPoint);
+                ReleaseDrag(new Point(mousePos.X, mousePos.Y));
             }
             // Runs even after a drop, so if focus left the application the window is also hidden
             // and feedback cancelled.
