@@ -69,7 +69,7 @@ namespace GuiElements.Common.Shortcuts
                 case System.Windows.Input.Key.Oem2:
                     key = @"/";
                     break;
-                // Oem5 is written as "\" too, but Parse reads "\" back as Oem102, so an Oem5
+                // Oem102 is written as "\" too, but Parse reads "\" back as Oem5, so an Oem102
                 // shortcut does not round-trip.
                 case System.Windows.Input.Key.Oem102:
                     key = @"\";
@@ -203,7 +203,7 @@ namespace GuiElements.Common.Shortcuts
                             Key = System.Windows.Input.Key.Oem2;
                             break;
                         case "\\":
-                            Key = System.Windows.Input.Key.Oem102;
+                            Key = System.Windows.Input.Key.Oem5;
                             break;
                         case ",":
                             Key = System.Windows.Input.Key.OemComma;
