@@ -555,6 +555,10 @@ namespace GuiElements.Common
             Keyboard.Focus(ElementToReturnFocus);
             ElementToReturnFocus = null;
             _draggedItem?.ClearValue(UIElement.OpacityProperty);
+            foreach (var item in _draggedGroup)
+            {
+                item.ClearValue(UIElement.OpacityProperty);
+            }
             _draggedGroup.Clear();
             _dragTrigger = null;
             _dragCandidate = null;
