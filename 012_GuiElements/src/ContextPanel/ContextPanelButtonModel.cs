@@ -146,9 +146,9 @@ namespace GuiElements.ContextPanel
                 // object" gives "mO", in the AutoIconFont.
                 if (string.IsNullOrEmpty(command.IconSymbol) && !string.IsNullOrEmpty(command.Header))
                 {
-                    // Splits the localized header, while the check above tests the raw one. A
-                    // leading or double space yields an empty word, and Substring then throws.
-                    var splittedHeader = result.Header.Split(' ');
+                    // Splits the localized header, while the check above tests the raw one. Empty
+                    // words from leading or repeated spaces are skipped.
+                    var splittedHeader = result.Header.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
                     if (splittedHeader.Length == 1)
                     {
                         result.IconSymbol = splittedHeader[0].Substring(0, 1);
