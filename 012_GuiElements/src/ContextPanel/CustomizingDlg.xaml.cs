@@ -132,8 +132,11 @@ namespace GuiElements.ContextPanel
             _redoButton.DataContext = redoFontButton;
             _saveButton.DataContext = saveFontButton;
 
+            _exitButton.Click -= ExitButton_Click;
             _exitButton.Click += ExitButton_Click;
+            _saveButton.Click -= SaveButton_Click;
             _saveButton.Click += SaveButton_Click;
+            _helpButton.Click -= HelpButton_Click;
             _helpButton.Click += HelpButton_Click;
 
             _commandCanExecuted = new RoutedEventHandler(CommandCanExecutedHandler);
