@@ -568,7 +568,14 @@ namespace GuiElements.Dialogs.BaseDialogControls
                 case Buttons.ReadMore:
                     if (!string.IsNullOrEmpty(ReadMoreCaption))
                     {
-                        _readMoreButton.Visibility = visible ? Visibility.Visible : Visibility.Collapsed;
+                        if (_readMoreButton != null)
+                        {
+                            _readMoreButton.Visibility = visible ? Visibility.Visible : Visibility.Collapsed;
+                        }
+                        else
+                        {
+                            AddPostLoadingButtonsVisibilityUpdate(button, visible);
+                        }
                         return true;
                     }
                     break;
@@ -727,16 +734,16 @@ namespace GuiElements.Dialogs.BaseDialogControls
                     // to the most "backing out" button that is visible.
                     default:
                         // by default set cancel button by first visible button - cancel, negative, positive, then additional
-                        if (this._cancelButton.IsVisible) // Cancel
+                        if (this._cancelButton.Visibility == Visibility.Visible) // Cancel
                             _cancelButton.IsCancel = true;
                         else
-                            if (_negativeButton.IsVisible) // Negative / No
+                            if (_negativeButton.Visibility == Visibility.Visible) // Negative / No
                             _negativeButton.IsCancel = true;
                         else
-                                if (_positiveButton.IsVisible) // _positiveButton / Yes
+                                if (_positiveButton.Visibility == Visibility.Visible) // _positiveButton / Yes
                             _positiveButton.IsCancel = true;
                         else
-                                    if (_additionalButton.IsVisible) // _additionalButton / Abort
+                                    if (_additionalButton.Visibility == Visibility.Visible) // _additionalButton / Abort
                             _additionalButton.IsCancel = true;
                         break;
                 }
