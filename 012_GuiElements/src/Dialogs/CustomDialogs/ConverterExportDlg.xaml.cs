@@ -889,7 +889,7 @@ namespace GuiElements.Dialogs.CustomDialogs
 			{
 				if (!EnableMaxLinearDeviation && !EnableMaxAngularDeviation)
 				{
-					_maxLinearDeviationCheckBox.IsEnabled = false;
+					_maxEdgeLengthCheckBox.IsEnabled = false;
 				}
 				else if (!EnableMaxLinearDeviation)
 				{
