@@ -86,12 +86,12 @@ namespace GuiElements.Dialogs.CustomDialogs
         #region Dependency Properties
 
         /// <summary>
-        /// WPF creates this default once per registration. Every dialog that never sets
-        /// ObjectsTreeModel therefore shares the same CheckBoxTreeModel instance.
+        /// Each dialog gets its own CheckBoxTreeModel in the constructor, so dialogs that never set
+        /// ObjectsTreeModel do not share one instance.
         /// </summary>
         public static readonly DependencyProperty ObjectsTreeModelProperty =
             DependencyProperty.Register("ObjectsTreeModel", typeof(BaseTreeModel), typeof(ExtendedSelectionDlg),
-            new PropertyMetadata(new CheckBoxTreeModel()));
+            new PropertyMetadata(null));
         public BaseTreeModel ObjectsTreeModel
         {
             get => (BaseTreeModel)GetValue(ObjectsTreeModelProperty);
@@ -147,6 +147,7 @@ namespace GuiElements.Dialogs.CustomDialogs
 
         public ExtendedSelectionDlg()
         {
+            SetCurrentValue(ObjectsTreeModelProperty, new CheckBoxTreeModel());
             InitializeComponent();
 
             // This handler is added once here rather than in Loaded, so it stays attached while
