@@ -8,6 +8,7 @@ using System;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
+using System.Windows.Media;
 
 namespace GuiElements.Dialogs.CustomDialogs
 {
@@ -24,8 +25,16 @@ namespace GuiElements.Dialogs.CustomDialogs
         /// </summary>
         public HandbookTreeItemModel ResultItem { get; private set; }
 
-        private MouseButtonEventHandler _treeItemDblClickEventHandler = null;
         private ContentDialog _dialog = null;
+
+        /// <summary>
+        /// A class handler cannot be removed, so it is registered once for all dialogs and passes
+        /// the double click to the dialog that holds the item.
+        /// </summary>
+        static HandbookDlg()
+        {
+            EventManager.RegisterClassHandler(typeof(HandbookTreeItem), MouseDoubleClickEvent, new MouseButtonEventHandler(TreeItem_ClassMouseDoubleClick));
+        }
 
         public HandbookDlg()
         {
@@ -35,7 +44,6 @@ namespace GuiElements.Dialogs.CustomDialogs
             ResultItem = null;
 
             Loaded += HandbookDlg_Loaded;
-            Unloaded += HandbookDlg_Unloaded;
         }
 
         private void HandbookDlg_Loaded(object sender, RoutedEventArgs e)
@@ -55,16 +63,19 @@ namespace GuiElements.Dialogs.CustomDialogs
                     AddSearchToken(item);
                 }
             }
-
-            _treeItemDblClickEventHandler = new MouseButtonEventHandler(TreeItem_MouseDoubleClick);
-            EventManager.RegisterClassHandler(typeof(HandbookTreeItem), MouseDoubleClickEvent, _treeItemDblClickEventHandler);
         }
 
-        private void HandbookDlg_Unloaded(object sender, RoutedEventArgs e)
+        private static void TreeItem_ClassMouseDoubleClick(object sender, MouseButtonEventArgs e)
         {
-            if (_treeItemDblClickEventHandler != null)
+            DependencyObject node = sender as DependencyObject;
+            while (node != null && !(node is HandbookDlg))
             {
-                RemoveHandler(MouseDoubleClickEvent, _treeItemDblClickEventHandler);
+                node = VisualTreeHelper.GetParent(node);
+            }
+            HandbookDlg dlg = node as HandbookDlg;
+            if (dlg != null)
+            {
+                dlg.TreeItem_MouseDoubleClick(sender, e);
             }
         }
 
