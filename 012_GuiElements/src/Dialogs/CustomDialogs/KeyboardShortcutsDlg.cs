@@ -664,7 +664,7 @@ namespace GuiElements.Dialogs.CustomDialogs
                         // A command without an icon gets its initials in the auto-icon font. For
                         // example, "Open file" becomes "OF": the first letter of the first word,
                         // plus the second word's first letter in upper case.
-                        string[] strGrr = cmdText.Split(' ');
+                        string[] strGrr = cmdText.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
                         if (strGrr.Length > 0)
                         {
                             if (strGrr.Length == 1)
