@@ -1007,9 +1007,12 @@ namespace GuiElements.Dialogs.CustomDialogs
 
         private void WayOfCalculation_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
-            // This assumes the selection is a WayOfCalculationItem. A null selection, such as an
-            // unmatched FirstOrDefault at load, throws here.
-            WayOfCalculation = (_wayOfCalculationCombo.SelectedItem as WayOfCalculationItem).WayOfCalculation;
+            // A selection that is not a WayOfCalculationItem, such as an unmatched FirstOrDefault
+            // at load, leaves WayOfCalculation as it is.
+            var selectedItem = _wayOfCalculationCombo.SelectedItem as WayOfCalculationItem;
+            if (selectedItem == null)
+                return;
+            WayOfCalculation = selectedItem.WayOfCalculation;
 
             WayOfCalculationChanged?.Invoke();
             RecalcDialogSize();
