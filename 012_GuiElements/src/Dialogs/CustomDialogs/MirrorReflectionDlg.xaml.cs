@@ -341,7 +341,7 @@ namespace GuiElements.Dialogs.CustomDialogs
                     _mirrorReflectionTree.DataContext = TreeModel;
                 }
             }
-            else if (e.Property == ComponentFilterProperty)
+            else if (e.Property == ComponentFilterProperty && this.IsLoaded)
             {
                 // Only the button matching the new value is checked here. A value outside the
                 // listed cases leaves the buttons as they are. The context menu items' IsChecked
@@ -361,7 +361,7 @@ namespace GuiElements.Dialogs.CustomDialogs
                         break;
                 }
             }
-            else if (e.Property == InsertWayProperty)
+            else if (e.Property == InsertWayProperty && this.IsLoaded)
             {
                 switch ((MirrorReflectionInsertWay)e.NewValue)
                 {
@@ -374,7 +374,7 @@ namespace GuiElements.Dialogs.CustomDialogs
                         break;
                 }
             }
-            else if (e.Property == OperationResultProperty)
+            else if (e.Property == OperationResultProperty && this.IsLoaded)
             {
                 switch ((MirrorReflectionResult)e.NewValue)
                 {
@@ -620,6 +620,7 @@ namespace GuiElements.Dialogs.CustomDialogs
             };
 
             // Добавление кнопок на панели и разделителей панелей
+            _filterToolBar.Items.Clear();
             _filterToolBar.Items.Add(_filterAllToolButton);
             _filterToolBar.Items.Add(_filterAllExceptLibToolButton);
             _filterToolBar.Items.Add(_filterLibToolButton);
@@ -627,10 +628,12 @@ namespace GuiElements.Dialogs.CustomDialogs
             // the toolbars side by side. The settings toolbar comes last and has none.
             _filterToolBar.Items.Add(new System.Windows.Controls.Separator());
 
+            _insertWayToolBar.Items.Clear();
             _insertWayToolBar.Items.Add(_insertWayMirrorToolButton);
             _insertWayToolBar.Items.Add(_insertWaySymmetricToolButton);
             _insertWayToolBar.Items.Add(new System.Windows.Controls.Separator());
 
+            _resultToolBar.Items.Clear();
             _resultToolBar.Items.Add(_resultMirrorExecutionToolButton);
             _resultToolBar.Items.Add(_resultMirrorComponentInFileToolButton);
             _resultToolBar.Items.Add(_resultReflectComponentInMirrorViewToolButton);
@@ -638,13 +641,16 @@ namespace GuiElements.Dialogs.CustomDialogs
 
             // The position group is split across two toolbars so that the position combo box,
             // declared between them in the XAML, sits after Previous and before Next.
+            _positionToolBar.Items.Clear();
             _positionToolBar.Items.Add(_positionPreviousToolButton);
 
+            _positionToolBar2.Items.Clear();
             _positionToolBar2.Items.Add(_positionNextToolButton);
             _positionToolBar2.Items.Add(_positionSetPlaneOrPointToolButton);
             _positionToolBar2.Items.Add(_positionSetBaseComponentToolButton);
             _positionToolBar2.Items.Add(new System.Windows.Controls.Separator());
 
+            _settingsToolBar.Items.Clear();
             _settingsToolBar.Items.Add(_settingsToolButton);
 
             // Контекстное меню дерева
