@@ -300,7 +300,12 @@ namespace GuiElements.Dialogs.CustomDialogs
 		/// </summary>
 		private void TableTypesComboBox_SelectionChanged(object sender, SelectionChangedEventArgs e)
 		{
-			string newTableType = (sender as GuiElements.UIControls.ComboBoxControl).SelectedItem.ToString();
+			var selectedItem = (sender as GuiElements.UIControls.ComboBoxControl).SelectedItem;
+			if (selectedItem == null)
+			{
+				return;
+			}
+			string newTableType = selectedItem.ToString();
 			TableTypeChanged?.Invoke(newTableType);
 		}
 
