@@ -233,6 +233,8 @@ namespace GuiElements.Dialogs.CustomDialogs
         private void SelectPatternItemByDiamAndStep()
         {
             var view = _patternDataGrid.ItemsSource as DataView;
+            if (view == null)
+                return;
 
             // FindRows searches on the view's sort keys, so the sort must list d then p in the
             // order of the values passed.
