@@ -1331,7 +1331,10 @@ namespace GuiElements.Dialogs.CustomDialogs
                 if (toleranceDictionary != null)
                 {
                     CurrentToleranceParams.ToleranceName = param.SParam;
-                    Tuple<double, double> tolerance = toleranceDictionary[param.SParam];
+                    Tuple<double, double> tolerance;
+                    // A name that is not in the fit table keeps the current deviations.
+                    if (!toleranceDictionary.TryGetValue(param.SParam, out tolerance))
+                        tolerance = new Tuple<double, double>(CurrentToleranceParams.HighDefect, CurrentToleranceParams.LowDefect);
 
                     // With a zero nominal, a fit from the library gives zero deviations instead of
                     // the values from the table.
@@ -1967,7 +1970,7 @@ namespace GuiElements.Dialogs.CustomDialogs
                 int upper = Convert.ToInt32(limits[1]);
 
                 if (_currentNominalRange == null ||
-                    (_currentNominalRange.Item1 != lower && _currentNominalRange.Item2 != upper))
+                    (_currentNominalRange.Item1 != lower || _currentNominalRange.Item2 != upper))
                 {
                     _currentNominalRange = new Tuple<int, int>(lower, upper);
                     // The reader fills all eight dictionaries through ref parameters. After this
