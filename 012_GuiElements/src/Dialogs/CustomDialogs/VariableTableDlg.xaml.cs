@@ -48,6 +48,7 @@ namespace GuiElements.Dialogs.CustomDialogs
             {
                 VariablesDataTable.Columns[_tableModel.TableData.Columns.IndexOf(column)].Visibility = Visibility.Collapsed;
             }
+            _columnsToHide.Clear();
         }
 
         void VariablesDataTable_SelectedCellChanged(DataGridCellInfo cell)
