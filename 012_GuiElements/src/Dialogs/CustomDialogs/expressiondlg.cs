@@ -947,7 +947,13 @@ namespace GuiElements.Dialogs.CustomDialogs
         /// </summary>
         private void VarTreeItem_MouseDoubleClick(object sender, RoutedEventArgs e)
         {
+            object ctx = (e.OriginalSource as FrameworkElement)?.DataContext ?? ((e.OriginalSource as FrameworkContentElement)?.Parent as FrameworkElement)?.DataContext;
+            if (!(ctx is VarTreeItemModel))
+            {
+                return;
+            }
             VarTreeNode_SelectionChanged(sender, e);
+            e.Handled = false;
             if (_lastFocus[0] == LinkedFocusedElement.varCompare)
             {
                 TextBoxElementary tb = ActiveCompareListBoxTB();
