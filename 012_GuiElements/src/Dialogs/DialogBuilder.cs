@@ -163,6 +163,8 @@ namespace GuiElements.Dialogs
             if (App.IsTesting || DialogInOtherThread)
             {
                 ((Window)_dialog).Show();
+                GuiCommands.DialogClosed.Execute(_dialog.TitleDlg.GetCaption(), _dialog.ResultButton.ToString());
+                return _dialog.ResultButton;
             }
 
             Window? w = HwndSource.FromHwnd(new WindowInteropHelper(_dialog).Owner)?.RootVisual as Window;
@@ -196,11 +198,12 @@ namespace GuiElements.Dialogs
         public Buttons ShowDialog(IntPtr owner)
         {
             DialogOpening.Execute(_dialog!.TitleDlg.GetCaption());
-            // In test runs the dialog is shown here and then a second time below after this branch
-            // falls through.
+            // In test runs the dialog is shown here without an owner and the method returns.
             if (App.IsTesting)
             {
                 ((Window)_dialog!).ShowDialog();
+                GuiCommands.DialogClosed.Execute(_dialog!.TitleDlg.GetCaption(), _dialog.ResultButton.ToString());
+                return _dialog.ResultButton;
             }
 
             // The owner must be set before ShowDialog; WPF rejects a change of Owner on a window
