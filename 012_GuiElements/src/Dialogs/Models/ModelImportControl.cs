@@ -77,6 +77,11 @@ namespace GuiElements.Dialogs.Models
                         // Positive result counts as true.
                         this.DialogResult = (_dialogBuilder.ShowDialog() == Buttons.Positive);
                         _completeEvent.Set();
+                        if (!_dialogModel.InProcess)
+                        {
+                            _completeEvent.Reset();
+                            _completeEvent.Dispose();
+                        }
                     }));
                 }
                 else
@@ -84,8 +89,6 @@ namespace GuiElements.Dialogs.Models
                     _dialogBuilder.Dispatcher.BeginInvoke(DispatcherPriority.Normal, new ThreadStart(delegate
                     {
                         _dialogBuilder.CloseDialog();
-                        _completeEvent.Reset();
-                        _completeEvent.Dispose();
                     }));
                     // The shutdown is queued after the close, so the close and the event disposal
                     // run before the dispatcher stops.
