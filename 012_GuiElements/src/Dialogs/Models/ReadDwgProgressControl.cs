@@ -116,6 +116,7 @@ namespace GuiElements.Dialogs.Models
 
 		void CreateProgressBarWindow(object progressBarModel)
 		{
+			bool initSignalled = false;
 			try
 			{
 				if (_progressBarDlg == null)
@@ -141,6 +142,7 @@ namespace GuiElements.Dialogs.Models
 					_dialogBuilder.SetWidth(450);
 					_dialogBuilder.SetContent(_progressBarDlg);
 					_initEvent.Set();
+					initSignalled = true;
 					// Blocks this thread in the message loop until BeginInvokeShutdown is called.
 					Threading.Dispatcher.Run();
 
@@ -148,6 +150,10 @@ namespace GuiElements.Dialogs.Models
 			}
 			catch (Exception ex)
 			{
+				if (!initSignalled)
+				{
+					_initEvent.Set();
+				}
 			}
 		}
 
