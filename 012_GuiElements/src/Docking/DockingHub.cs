@@ -506,7 +506,7 @@ namespace GuiElements.Docking
               hubModel.Items[i].Index = i / 2;
             }
           }
-          else if (layout == LayoutDockEnum.RightHub)
+          else if (layout == LayoutDockEnum.RightHub || layout == LayoutDockEnum.BottomHub)
           {
             hubModel.Add(tabModel);
             for (int i = 1; i <= hubModel.Items.Count - 1; i = i + 2)
@@ -537,7 +537,7 @@ namespace GuiElements.Docking
           {
             hubModel.Insert(0, trayModel);
           }
-          else if (layout == LayoutDockEnum.RightHub)
+          else if (layout == LayoutDockEnum.RightHub || layout == LayoutDockEnum.BottomHub)
           {
             hubModel.Add(trayModel);
           }
