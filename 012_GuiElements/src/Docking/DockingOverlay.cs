@@ -76,7 +76,9 @@ namespace GuiElements.Docking
 
 		private void DockingOverlay_Loaded(object sender, RoutedEventArgs e)
 		{
-			SubscribeDragDrop();
+			// An overlay collapsed by IsAvailable stays unsubscribed until it is made available.
+			if (Visibility == Visibility.Visible)
+				SubscribeDragDrop();
 		}
 
 		private void DockingOverlay_Unloaded(object sender, RoutedEventArgs e)
