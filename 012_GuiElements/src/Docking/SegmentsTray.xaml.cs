@@ -232,6 +232,11 @@ namespace GuiElements.Docking
 
         private void SegmentsTray_Loaded(object sender, RoutedEventArgs e)
         {
+            if (_model != null)
+            {
+                _model.CollectionChanged -= Model_CollectionChanged;
+                _model.CollectionChanged += Model_CollectionChanged;
+            }
             _adornerLayer = AdornerLayer.GetAdornerLayer(this);
             IWindow win = GetHub() != null ? Window.GetWindow(_hub) as IWindow : null;
             // While the window layout manager is suspended for a context switch, the tray stays
@@ -424,7 +429,7 @@ namespace GuiElements.Docking
                     if (_dropTargetIndex < 0)
                     {
                         _dropTargetIndex = ToolBars.Count;
-                        targetElement = ToolBars[ToolBars.Count - 1];
+                        targetElement = ToolBars.Count > 0 ? ToolBars[ToolBars.Count - 1] : null;
                         targetSide = Dock.Bottom;
                     }
 
