@@ -141,9 +141,9 @@ namespace GuiElements.DocumentTabControl
 					_documentModel.PropertyChanged -= DocumentModel_PropertyChanged;
 				}
 
-				if (DataContext != null)
+				_documentModel = DataContext as Document;
+				if (_documentModel != null)
 				{
-					_documentModel = DataContext as Document;
 					_documentModel.PropertyChanged += DocumentModel_PropertyChanged;
 				}
 			}
