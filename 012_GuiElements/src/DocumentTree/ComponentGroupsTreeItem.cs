@@ -291,6 +291,7 @@ namespace GuiElements.DocumentTree
                 _itemHeader.MouseLeave -= ItemHeader_MouseLeave;
             }
             ToolTipOpening -= Node_ToolTipOpening;
+            _isSubscribed = false;
         }
 
         private void TreeItem_Loaded(object sender, RoutedEventArgs e)
@@ -298,6 +299,7 @@ namespace GuiElements.DocumentTree
             // Loaded can run again after Unloaded, so the handler is re-added here to match its
             // removal there.
             ToolTipOpening += Node_ToolTipOpening;
+            Subscribe();
             if (ProductInfo.IsTestMode)
             {
                 // Test mode gives each container a unique Uid from a counter shared on the tree;
