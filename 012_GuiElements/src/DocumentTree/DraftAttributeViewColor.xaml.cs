@@ -117,8 +117,8 @@ namespace GuiElements.DocumentTree
 		}
 
 		/// <summary>
-		/// With no return after the first branch, a control nested in both item kinds raises
-		/// ColorPicked twice and selects both items.
+		/// The return after the first branch keeps a control nested in both item kinds from raising
+		/// ColorPicked twice and selecting both items.
 		/// </summary>
 		private void DraftAttributeViewColor_MouseLeftButtonUp(object sender, MouseButtonEventArgs e)
 		{
@@ -132,6 +132,7 @@ namespace GuiElements.DocumentTree
 					// clicked row.
 					treeItem.IsSelected = true;
 					RaiseEvent(new DraftAttributeEventArgs(ColorPickedEvent, treeItem.DataContext as BaseTreeItem, attrModel.Attribute, attrModel.Value));
+					return;
 				}
 
 				var layerTreeItem = this.GetParent<LayersTreeItem>();
