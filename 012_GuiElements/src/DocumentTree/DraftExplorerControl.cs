@@ -48,6 +48,7 @@ namespace GuiElements.DocumentTree
         private ComboBoxSearch _locator;
         private SearchFilter _filter;
         private RoutedEventHandler _commandExecutedHandler;
+        private double _popupBaseMaxHeight = double.NaN;
 
         /// <summary>
         /// All six routed events bubble, so a window above this control can handle them for every
@@ -392,6 +393,11 @@ namespace GuiElements.DocumentTree
         private void SearchPopup_Closed(object sender, EventArgs e)
         {
             GuiCommands.UnbindOnClosePopup(CloseSearchPopup);
+            if (!double.IsNaN(_popupBaseMaxHeight) && _locator != null && _locator.SearchPopup != null)
+            {
+                _locator.SearchPopup.MaxHeight = _popupBaseMaxHeight;
+                _popupBaseMaxHeight = double.NaN;
+            }
         }
         private void CloseSearchPopup()
         {
@@ -407,8 +413,10 @@ namespace GuiElements.DocumentTree
                 _locator.SetValue(Property.AdornKbdFocusProperty, false);
                 // With the filter shown over an open popup, the popup height shrinks by the filter
                 // height plus the popup offset, rounded up. Example: filter 37.4 and offset 2 take
-                // 40 off MaxHeight. Each toggle subtracts again.
-                _locator.SearchPopup.MaxHeight -= Math.Ceiling(_filter.DesiredSize.Height + _locator.SearchPopup.VerticalOffset);
+                // 40 off MaxHeight. The reduction is taken from the original height each time.
+                if (double.IsNaN(_popupBaseMaxHeight))
+                    _popupBaseMaxHeight = _locator.SearchPopup.MaxHeight;
+                _locator.SearchPopup.MaxHeight = _popupBaseMaxHeight - Math.Ceiling(_filter.DesiredSize.Height + _locator.SearchPopup.VerticalOffset);
             }
             if (_model != null && _model.IsEnableEvent())
                 GuiCommands.TreeFilterOnOff.Execute(_model.ID);
