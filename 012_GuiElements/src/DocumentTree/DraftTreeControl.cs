@@ -386,12 +386,20 @@ namespace GuiElements.DocumentTree
                                 level = path.Pop();
 
                                 ItemsControl container = null;
-                                // Repeats until the generator yields a container for the index; if
-                                // the index never gets one, this loop does not end.
-                                while (container == null)
+                                // Asks the generator for a container for the index, laying out once
+                                // more if needed; if the index still gets none, the walk stops.
+                                vsp.BringIndexIntoViewPublic(level);
+                                container = parentContainer.ItemContainerGenerator.ContainerFromIndex(level) as ItemsControl;
+                                if (container == null)
                                 {
+                                    parentContainer.UpdateLayout();
                                     vsp.BringIndexIntoViewPublic(level);
                                     container = parentContainer.ItemContainerGenerator.ContainerFromIndex(level) as ItemsControl;
+                                }
+                                if (container == null)
+                                {
+                                    succeed = false;
+                                    break;
                                 }
 
                                 if (path.Count > 0)
