@@ -380,9 +380,9 @@ namespace GuiElements.DocumentTree
                             var firstNode = this._model.GetTopVisibleNode();
                             // The node is scrolled into view before selection so its container
                             // exists when selection and focus are applied.
-                            BringIntoView(firstNode);
                             if (firstNode != null)
                             {
+                                BringIntoView(firstNode);
                                 firstNode.SetIsSelected(true, true);
                                 // Keyboard selection raises the same NodeSelected event as a
                                 // click, with no modifiers, so listeners handle both the same way.
@@ -394,9 +394,9 @@ namespace GuiElements.DocumentTree
                         {
                             e.Handled = true;
                             var lastNode = this._model.GetLastNode();
-                            BringIntoView(lastNode);
                             if (lastNode != null)
                             {
+                                BringIntoView(lastNode);
                                 lastNode.SetIsSelected(true, true);
                                 RaiseEvent(new TreeSelectionEventArgs(LayersTreeItem.NodeSelectedEvent, lastNode, this._model.PreviouslySelectedNode, ModifierKeys.None, 0));
                             }
@@ -479,10 +479,10 @@ namespace GuiElements.DocumentTree
                         {
                             if (nodeModel.ParentNode == null)
                             {
-                                // Only reached when the loop starts on a node without a parent.
-                                // With the outer check this branch does not run on the first pass,
-                                // and later passes stop once the parent is null.
-                                indexNodePath.Push(0);
+                                // Reached for the top-level ancestor, whose index is taken from
+                                // the tree's own items.
+                                int rootIdx = Items.IndexOf(nodeModel);
+                                indexNodePath.Push(rootIdx >= 0 ? rootIdx : 0);
                             }
                             else
                             {
