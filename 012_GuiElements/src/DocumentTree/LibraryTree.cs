@@ -297,12 +297,19 @@ namespace GuiElements.DocumentTree {
                 dataIndex = itemsToFocus.Pop();
 
                 item = null;
-                // Repeats until the virtualizing panel has generated the container; spins for good
-                // if the index never realizes.
+                bool layoutUpdated = false;
+                // Repeats until the virtualizing panel has generated the container; stops if the
+                // index still does not realize after a layout pass.
                 while (item == null) { // virtualized tree, need to repeat here since ItemContainerGenerator.ContainerFromIndex(dataIndex); doesn't wait for element to load
                   nodesPanel.BringIndexIntoViewPublic(dataIndex);
                   item = curItemsContainer.ItemContainerGenerator.ContainerFromIndex(dataIndex) as ItemsControl;
+                  if (item == null) {
+                    if (layoutUpdated) { break; }
+                    curItemsContainer.UpdateLayout();
+                    layoutUpdated = true;
+                  }
                 }
+                if (item == null) { break; }
 
                 if (itemsToFocus.Count <= 0) { break; } // its done, we are focused on the right element, escape loop
 
