@@ -415,8 +415,10 @@ namespace GuiElements.DocumentTree.PropertiesTree.Cells
         
         public void CommitEdit()
         {
-            // Leaving edit mode first hides the input field; the committed event then reads the
-            // model's final text.
+            // The typed text is pushed to the model, leaving edit mode then hides the input field;
+            // the committed event then reads the model's final text.
+            if (GetBindingExpression(TextProperty) is BindingExpression b)
+                b.UpdateSource();
             IsEditMode = false;
             TriggerEditCommittedEvent();
         }
