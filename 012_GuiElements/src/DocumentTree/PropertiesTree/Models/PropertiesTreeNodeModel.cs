@@ -232,6 +232,7 @@ namespace GuiElements.DocumentTree.PropertiesTree.Models
 				// current.
 				base.Indentation = value;
 				ReportIndentation();
+				AdjustIndentation();
 			}
 		}
 
