@@ -700,16 +700,16 @@ namespace GuiElements.DocumentTree
                                 while (offsets.Count > 0)
                                 {
                                     curOffset = offsets.Pop();
-                                    currentTreeViewItem = null;
 
                                     // Each level's container only exists after its index has been
-                                    // brought into view. The loop keeps realizing until the
-                                    // generator returns it.
-                                    while (currentTreeViewItem == null)
+                                    // brought into view. If the generator does not return it, the
+                                    // walk stops at this level.
+                                    virtualizingPanel.BringIndexIntoViewPublic(curOffset);
+                                    currentTreeViewItem = currentItemControl.ItemContainerGenerator.ContainerFromIndex(curOffset) as
+                                        ItemsControl;
+                                    if (currentTreeViewItem == null)
                                     {
-                                        virtualizingPanel.BringIndexIntoViewPublic(curOffset);
-                                        currentTreeViewItem = currentItemControl.ItemContainerGenerator.ContainerFromIndex(curOffset) as
-                                            ItemsControl;
+                                        break;
                                     }
 
                                     if (offsets.Count <= 0)
@@ -729,6 +729,11 @@ namespace GuiElements.DocumentTree
                             }
                             catch (InvalidOperationException)
                             { }
+                            finally
+                            {
+                                IsGenerating = false;
+                                _model.LockBringIntoView = true;
+                            }
                         }
                         IsGenerating = false; 
                         SetFinSplitter();
