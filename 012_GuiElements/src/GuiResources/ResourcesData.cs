@@ -255,6 +255,14 @@ namespace GuiResources
             {
                 AddQuickPanel(kvp.Value);
             }
+
+            if (mergedData.ContextPanels != null && _contextPanels != null)
+            {
+                foreach (KeyValuePair<string, ContextPanelDescription> kvp in mergedData.ContextPanels)
+                {
+                    AddContextPanel(kvp.Value);
+                }
+            }
         }
 
         public CommandDescription GetCommand(string id)
