@@ -71,7 +71,7 @@ namespace GuiResources
                             case ToolBarItemTypeEnum.MenuButton:
                                 MenuButtonDescription menuBtnDescript = item.Item as MenuButtonDescription;
                                 CommandDescription commandDescription = ResourcesData.GetCommand(menuBtnDescript.Id);
-                                if (commandDescription.IsAvailable)
+                                if (commandDescription != null && commandDescription.IsAvailable)
                                 {
                                     PanelToolBarMenuButtonModel menuButton = new PanelToolBarMenuButtonModel
                                     {
@@ -614,9 +614,8 @@ namespace GuiResources
                 {
                     CommandDescription command = _resourcesData.GetCommand((string)item.Item3);
 
-                    // Unlike the other branches, a command id missing from the data is not checked
-                    // for null here.
-                    if (command.IsAvailable)
+                    // As in the other branches, a command id missing from the data is skipped.
+                    if (command != null && command.IsAvailable)
                         quickPanelCollection.Add(command);
                 }
                 else if ((QuickPanelItemType)item.Item1 == QuickPanelItemType.CommandsGroup)
@@ -628,7 +627,7 @@ namespace GuiResources
                         {
                             CommandDescription command = _resourcesData.GetCommand(commandId);
 
-                            if (command.IsAvailable)
+                            if (command != null && command.IsAvailable)
                                 quickPanelCollection.Add(command);
                         }
                     }
