@@ -100,12 +100,13 @@ namespace GuiElements.LayoutManager
             this.SetBinding(IsOpenProperty, isOpenOneWayBinding);
 
             // A hook is added on every open. The shared HwndSource is reused for repeated
-            // openings, which may attach WndProc more than once.
+            // openings, so any earlier WndProc hook is removed first.
+            source.RemoveHook(WndProc);
             source.AddHook(WndProc);
 
             // In test mode, separators are added to element Uids: a trailing one on groups and a
-            // leading one on buttons and controls, so that full Uid paths are marked. Repeated
-            // openings add further separators.
+            // leading one on buttons and controls, so that full Uid paths are marked. An element
+            // that already carries its separator is left as it is.
             if (GuiSettings.ProductInfo.IsTestMode)
             {
                 var window = TestUtil.FindPopup(true);
@@ -113,22 +114,26 @@ namespace GuiElements.LayoutManager
 
                 foreach (GroupExpanding child in window.GetChildren<GroupExpanding>())
                 {
-                    child.Uid += "|";
+                    if (!(child.Uid ?? string.Empty).EndsWith("|"))
+                        child.Uid += "|";
                 }
 
                 foreach (MultiButtonElement child in window.GetChildren<MultiButtonElement>())
                 {
-                    child.Uid = "|" + child.Uid;
+                    if (!(child.Uid ?? string.Empty).StartsWith("|"))
+                        child.Uid = "|" + child.Uid;
                 }
 
                 foreach (ParamControl child in window.GetChildren<ParamControl>())
                 {
-                    child.Uid = "|" + child.Uid;
+                    if (!(child.Uid ?? string.Empty).StartsWith("|"))
+                        child.Uid = "|" + child.Uid;
                 }
 
                 foreach (ParamLeverSwitch child in window.GetChildren<ParamLeverSwitch>())
                 {
-                    child.Uid = "|" + child.Uid;
+                    if (!(child.Uid ?? string.Empty).StartsWith("|"))
+                        child.Uid = "|" + child.Uid;
                 }
             }
         }
@@ -199,8 +204,8 @@ namespace GuiElements.LayoutManager
                 }
                 else
                 {
-                    // This throws if the original source is not a FrameworkElement.
-                    stateAware = (e.OriginalSource as FrameworkElement).DataContext as IStateAware;
+                    // A source that is not a FrameworkElement yields no state model.
+                    stateAware = (e.OriginalSource as FrameworkElement)?.DataContext as IStateAware;
                 }
 
                 if (stateAware != null)
