@@ -410,7 +410,7 @@ namespace GuiElements.LayoutManager
 				{
 					// Only every second hub item is visited. Items that are not TabControlModel
 					// are skipped here.
-					for (var i = _hub.Items.Count - 2; i >= 0; i -= 2)
+					for (var i = _hub.Items.Count - (_hub == _leftHub ? 2 : 1); i >= 0; i -= 2)
 					{
 						var collectionTab = _hub.Items[i] as TabControlModel;
 						if (collectionTab != null)
