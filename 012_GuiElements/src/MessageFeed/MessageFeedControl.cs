@@ -23,7 +23,7 @@ namespace GuiElements.MessageFeed
         static MessageFeedControl()
         {
             IsStartPageProperty = DependencyProperty.Register("IsStartPage", typeof(bool),
-                typeof(BaseMessage), new UIPropertyMetadata(false));
+                typeof(MessageFeedControl), new UIPropertyMetadata(false));
             // The control takes its default style keyed by its own type; that template must
             // contain a Button named PART_DemoLink.
             DefaultStyleKeyProperty.OverrideMetadata(typeof(MessageFeedControl), new FrameworkPropertyMetadata(typeof(MessageFeedControl)));
