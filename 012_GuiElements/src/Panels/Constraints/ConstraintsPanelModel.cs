@@ -64,16 +64,16 @@ namespace GuiElements.Panels.Constraints
 		public ObservableCollection<CurrentConstraintsButtonModel> CurrentConstraintsMenu => _currentConstraintsMenu;
 
 		/// <summary>
-		/// Indexes used by the Set, Remove and Uid methods count only enabled items, row first then
-		/// menu, so disabling an item shifts the index of every later one.
+		/// Indexes used by the Set, Remove and Uid methods count every item, enabled or not, row
+		/// first then menu.
 		/// </summary>
 		public List<CurrentConstraintsButtonModel> CurrentConstraints
 		{
 			get
 			{
 				var result = new List<CurrentConstraintsButtonModel>();
-				result.AddRange(_currentConstraintsRow.Where(n => n.IsEnabled));
-				result.AddRange(_currentConstraintsMenu.Where(n => n.IsEnabled));
+				result.AddRange(_currentConstraintsRow);
+				result.AddRange(_currentConstraintsMenu);
 				return result;
 			}
 		}
@@ -118,9 +118,7 @@ namespace GuiElements.Panels.Constraints
 				_currentConstraintsMenu.Add(model);
 			}
 
-			// The index is taken after insertion from the enabled-only list; with a disabled item
-			// ahead of it, the Uid number differs from the position, and an added item that is
-			// itself disabled would get -1.
+			// The index is taken after insertion from the combined row and menu list.
 			model.Uid = $"|CurrentConstraint_{CurrentConstraints.IndexOf(model)}";
 		}
 
