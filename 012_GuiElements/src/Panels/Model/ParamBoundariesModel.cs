@@ -153,7 +153,7 @@ namespace GuiElements.Panels.Model
         }
         public void SelectInternal()
         {
-            SelectedBoundaries |= BoundariesEnum.MidVertical | BoundariesEnum.MidHorizontal;
+            SelectedBoundaries |= (BoundariesEnum.MidVertical | BoundariesEnum.MidHorizontal) & ~HiddenBoundaries;
         }
         public void DeselectAll()
         {
