@@ -27,7 +27,8 @@ namespace GuiElements.Panels.Model
                 _items = new List<ParamPropCellComboItem>(items);
             }
             // Runs a selection lookup over the items already supplied.
-            SelectedId = selectedId;
+            _selectedId = selectedId;
+            UpdateCurrentSelected();
         }
         #endregion
 
