@@ -89,7 +89,7 @@ namespace GuiElements.Panels.Model
             return new ParamPropCellDesignation(_designationText, _base, _number, _additionalNumber, _key,
                 _baseCaption, _numberCaption, _additionalNumberCaption, _keyCaption,
                 _separatorF, _separatorM, _separatorL,
-                _buttonModel.Command.WParam, _buttonResId, (uint)_buttonModel.Command.LParam,
+                _buttonModel?.Command.WParam ?? 0, _buttonResId, (uint)(_buttonModel?.Command.LParam ?? 0),
                 _baseVisibility, _numberVisibility, _additionalNumberVisibility, _keyVisibility,
                 _separatorFVisibility, _separatorMVisibility, _separatorLVisibility);
         }
