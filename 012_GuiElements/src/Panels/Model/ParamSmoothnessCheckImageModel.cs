@@ -252,7 +252,7 @@ namespace GuiElements.Panels.Model
                     // The path is turned into an absolute file Uri. Load failures of type
                     // NotSupportedException are logged, not rethrown. Other exception types still
                     // propagate.
-                    ImageBmp = new Imaging.BitmapImage(new Uri(filename));
+                    ImageBmp = new Imaging.BitmapImage(new Uri(Path.GetFullPath(filename)));
                 }
                 catch (NotSupportedException ex)
                 {
