@@ -228,6 +228,12 @@ namespace GuiElements.Panels.Model
                     }
 
                     seconds = 0.0;
+
+                    if (System.Math.Abs(minutes) == 60)
+                    {
+                        degrees += minutes / 60;
+                        minutes = 0;
+                    }
                 }
 
                 // Сформируем строку градусов
