@@ -151,6 +151,7 @@ namespace GuiElements.Panels.Model
                 // selection change.
                 DisableEvent();
                 _items.Clear();
+                SelectedIndex = -1;
                 EnableEvent();
             }
         }
