@@ -388,13 +388,13 @@ namespace GuiElements.Panels.Model
       /// </summary>
       private void UpdateXYCopyState()
       {
-         // Both on gives true, exactly one on gives null (mixed), and otherwise false, including
-         // when both are null.
+         // Both on gives true, both off gives false, and any other combination, including null
+         // (mixed), gives null.
          if (_copyingXCoordinateState == true && _copyingYCoordinateState == true)
          {
             CopyingPropertyState = true;
          }
-         else if (_copyingXCoordinateState == true || _copyingYCoordinateState == true)
+         else if (_copyingXCoordinateState != false || _copyingYCoordinateState != false)
          {
             CopyingPropertyState = null;
          }
