@@ -363,9 +363,10 @@ namespace GuiElements.Panels.ParameterControls
                         {
                             if (nodeModel.ParentNode == null)
                             {
-                                // A node without a parent is a top-level node and is recorded as
-                                // index 0, not by its position in Items.
-                                path.Push(0);
+                                // A node without a parent is a top-level node and is recorded by
+                                // its position in Items, or as index 0 when it is not found there.
+                                int topIndex = Items.IndexOf(nodeModel);
+                                path.Push(topIndex >= 0 ? topIndex : 0);
                             }
                             else
                             {
