@@ -652,8 +652,8 @@ namespace GuiElements.Panels.ParameterControls
                 this.RemoveHandler(Property.CommandExecutedEvent, _commandExecuted);
                 this.AddHandler(Property.CommandExecutedEvent, _commandExecuted);
 
-                // FeedbackDrag events are static. Unsubscribe does not detach these three
-                // handlers, so an unloaded item stays subscribed and is reached through them.
+                // FeedbackDrag events are static. Unsubscribe detaches these three handlers, so
+                // an unloaded item is no longer reached through them.
                 FeedbackDrag.DragMove -= FeedbackDrag_DragMove;
                 FeedbackDrag.DragMove += FeedbackDrag_DragMove;
                 FeedbackDrag.Drop -= FeedbackDrag_Drop;
@@ -686,6 +686,10 @@ namespace GuiElements.Panels.ParameterControls
             }
             if (_commandExecuted != null)
                 this.RemoveHandler(Property.CommandExecutedEvent, _commandExecuted);
+
+            FeedbackDrag.DragMove -= FeedbackDrag_DragMove;
+            FeedbackDrag.Drop -= FeedbackDrag_Drop;
+            FeedbackDrag.DragInterrupted -= FeedbackDrag_DragInterrupted;
 
             this.ToolTipOpening -= Node_ToolTipOpening;
 
