@@ -124,6 +124,10 @@ namespace GuiElements.Panels.ParameterControls
                 // height is recomputed whenever it resizes.
                 if (_model.AutoSize)
                 {
+                    if (_host != null)
+                    {
+                        _host.SizeChanged -= Host_SizeChanged;
+                    }
                     _host = VisualTreeHelper.GetParent<DockingTabControl>(this, null) ??
                            (ItemsControl)VisualTreeHelper.GetParent<GroupHostBase>(this, null);
                     _host.SizeChanged += Host_SizeChanged;
@@ -157,6 +161,11 @@ namespace GuiElements.Panels.ParameterControls
             _model.Destroyed = false;
             _model.ActiveXCtrl = null;
             _model.PropertyChanged -= Model_PropertyChanged;
+            if (_host != null)
+            {
+                _host.SizeChanged -= Host_SizeChanged;
+                _host = null;
+            }
         }
 
         /// <summary>
