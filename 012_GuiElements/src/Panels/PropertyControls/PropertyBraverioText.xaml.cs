@@ -87,6 +87,7 @@ namespace GuiElements.Panels.PropertyControls
         {
             if (_model != null && _wndHost != null)
             {
+                _contentControl.Content = null;
                 _model.RegisterUnusedWndHost(_wndHost);
                 // The host goes back to the model's pool and may be reused by another control, so
                 // its clicks must stop raising commands from this one.
