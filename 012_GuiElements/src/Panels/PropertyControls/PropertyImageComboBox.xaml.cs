@@ -31,7 +31,7 @@ namespace GuiElements.Panels.PropertyControls
     {
       base.OnMouseLeave(e);
       var model = (PropertyControlModel)DataContext;
-      if (model.NeedMouseEnterLeaveMessage)
+      if (model != null && model.NeedMouseEnterLeaveMessage)
       {
         RaiseEvent(new RoutedEventArgs(Property.CommandExecutedEvent, new MessageCommandParams(BraverioMessages.WM_PROPERTY_MOUSELEAVE, 0, model.PropId, MessageTargetEnum.window)));
       }
