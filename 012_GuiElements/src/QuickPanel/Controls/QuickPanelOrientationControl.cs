@@ -134,6 +134,12 @@ namespace GuiElements.QuickPanel.Controls
       _commandCanExecute = Command_CanExecute;
       AddHandler(Property.CommandCanExecuteEvent, _commandCanExecute);
 
+      if(_customViewsMenu != null)
+      {
+        _customViewsMenu.MouseMove -= CustomViewsMenu_MouseMove;
+        _customViewsMenu.MouseMove += CustomViewsMenu_MouseMove;
+      }
+
       _viewOrientation.SetCmdTop(new WmCommandParams(ViewProjMessages.VIEWPROJ_UP));
       _viewOrientation.SetCmdLeft(new WmCommandParams(ViewProjMessages.VIEWPROJ_LEFT));
       _viewOrientation.SetCmdFront(new WmCommandParams(ViewProjMessages.VIEWPROJ_FRONT));
