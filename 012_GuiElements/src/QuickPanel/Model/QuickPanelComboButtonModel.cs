@@ -53,7 +53,7 @@ namespace GuiElements.QuickPanel.Model
 
             // The first added item becomes the default, so the button has a command before any
             // entry is checked.
-            if (_currentItem == null)
+            if (_currentItem == null || !MenuItems.Contains(_currentItem))
                 SetCurrentCommand(item.Command);
         }
 
