@@ -167,9 +167,9 @@ namespace GuiElements.TestControls
                 // not defined; that case is logged separately from write errors.
                 AppDataFileExtension ext = new AppDataFileExtension(FindResource("SettingsPath") as string);
                 var uri = ext.ProvideValue(null) as System.Uri;
-                // For an absolute URI AbsolutePath is used, which drops the drive letter of a
-                // Windows file URI and keeps spaces escaped as %20.
-                xmlDocument.Save(uri.IsAbsoluteUri ? uri.AbsolutePath : uri.OriginalString);
+                // For an absolute URI LocalPath is used, which keeps the drive letter of a
+                // Windows file URI and unescapes characters such as %20.
+                xmlDocument.Save(uri.IsAbsoluteUri ? uri.LocalPath : uri.OriginalString);
             }
             catch (System.Windows.ResourceReferenceKeyNotFoundException)
             {
