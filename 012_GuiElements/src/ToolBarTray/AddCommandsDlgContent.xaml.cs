@@ -143,8 +143,13 @@ namespace GuiElements.ToolBarTray
 				{
 					_sourceList.SelectedIndex = 0;
 				}
+				_sourceList.ScrollIntoView(_sourceList.SelectedItem);
+				_sourceList.UpdateLayout();
 				ListBoxItem item = _sourceList.ItemContainerGenerator.ContainerFromItem(_sourceList.SelectedItem) as ListBoxItem;
-				item.Focus();
+				if (item != null)
+				{
+					item.Focus();
+				}
 			}
 		}
 
@@ -166,8 +171,13 @@ namespace GuiElements.ToolBarTray
 				{
 					_targetList.SelectedIndex = 0;
 				}
+				_targetList.ScrollIntoView(_targetList.SelectedItem);
+				_targetList.UpdateLayout();
 				ListBoxItem item = _targetList.ItemContainerGenerator.ContainerFromItem(_targetList.SelectedItem) as ListBoxItem;
-				item.Focus();
+				if (item != null)
+				{
+					item.Focus();
+				}
 			}
 		}
 
