@@ -240,6 +240,7 @@ namespace GuiElements.ToolBarTray
 							var last = selectorModel.Items.OfType<CustomizingSetSelectorButtonModel>().LastOrDefault(n => !n.IsHiddenSet);
 							if (!ReferenceEquals(model, last))
 							{
+								selectorModel.Remove(model);
 								var idx = selectorModel.Items.IndexOf(last);
 								fDrag.NewIndex = idx + 1;
 								selectorModel.Insert(fDrag.NewIndex, model);
