@@ -324,6 +324,12 @@ namespace GuiElements.ToolBarTray
 
 			ManageCmdHeaders();
 
+			if (_thumb != null)
+			{
+				_thumb.DragDelta -= Thumb_DragDelta;
+				_thumb.DragDelta += Thumb_DragDelta;
+			}
+
 			// Context menu
 			_contextMenuControl = new ContextMenuControl();
 			ContextMenu = _contextMenuControl;
