@@ -323,14 +323,14 @@ namespace GuiElements.ToolBarTray.Model
 
 		/// <summary>
 		/// Swaps in another set's segments while reusing this set's segments where it can. Index 0
-		/// is kept, as it may hold the set selector.
+		/// is kept when it holds the set selector.
 		/// </summary>
 		public void QuickSetReplacement(ToolBarSetModel externalToolBarSetModel)
 		{
 			var selectorModel = this.Items.Count > 0 ? this.Items[0] as SetSelectorModel : null;
 			// Counts down so removals do not shift the indexes still to visit; stops before index
-			// 0.
-			for (int i = this.Items.Count - 1; i > 0; i--)
+			// 0 only when it holds the selector.
+			for (int i = this.Items.Count - 1; i >= (selectorModel != null ? 1 : 0); i--)
 				if (this.Items[i].IsContainsControl)
 					this.Items.Remove(this.Items[i]);
 
