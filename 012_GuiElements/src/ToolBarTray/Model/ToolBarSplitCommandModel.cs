@@ -331,11 +331,14 @@ namespace GuiElements.ToolBarTray.Model
 			item.PropertyChanged += MenuItem_PropertyChanged;
 			if (latestItem == null)
 			{
-				// Only the first added item triggers a restore; RestoreLatestCommand returns false
+				// The first added item triggers a restore; RestoreLatestCommand returns false
 				// when it cannot look up a stored pick, and then this item becomes the face.
 				if (!Settings.SaveLatestCommand || !RestoreLatestCommand())
 					SetLatestCommand(item.Command);
 			}
+			// While the first item stands in, a stored pick added later still becomes the face.
+			else if (Settings.SaveLatestCommand && latestItem == _items[0])
+				RestoreLatestCommand();
 			DetermineIsEnabled();
 		}
 		/// <summary>
@@ -457,7 +460,7 @@ namespace GuiElements.ToolBarTray.Model
 			if (_latestDocCommands.ContainsKey(baseDocType))
 			{
 				Dictionary<string, CommandParams> latestCmd = _latestDocCommands[baseDocType];
-				if (latestCmd.ContainsKey(ResourceId))
+				if (latestCmd.ContainsKey(ResourceId) && _items.Any(n => n.Command == latestCmd[ResourceId]))
 				{
 					SetLatestCommand(latestCmd[ResourceId]);
 					isCommandFromSerializedLatest = true;
@@ -467,8 +470,8 @@ namespace GuiElements.ToolBarTray.Model
 			if (isCommandFromSerializedLatest)
 				return isCommandFromSerializedLatest;
 
-			// No stored pick for this type falls back to the first item but still reports true, so
-			// Add does not override it.
+			// No stored pick for this type, or one that is not among the items, falls back to the
+			// first item but still reports true, so Add does not override it.
 			SetLatestCommand(_items.First().Command);
 			isCommandFromSerializedLatest = true;
 
