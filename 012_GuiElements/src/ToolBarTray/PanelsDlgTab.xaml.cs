@@ -282,7 +282,7 @@ namespace GuiElements.ToolBarTray
                     for (int i = TreeItems.Count - 1; i >= 0; i--)
                     {
                         var setModel = TreeItems[i];
-                        if (!trayDescription.Contains(setModel.Id))
+                        if (trayDescription == null || !trayDescription.Contains(setModel.Id))
                             TreeItems.Remove(setModel);
                         else
                         {
@@ -456,7 +456,7 @@ namespace GuiElements.ToolBarTray
 
             // Segments that hold controls are dropped, not reused. The loop runs backwards so that
             // a removal does not shift entries it has yet to visit.
-            for (int i = PreviewList.Count - 1; i > 0; i--)
+            for (int i = PreviewList.Count - 1; i >= 0; i--)
             {
                 if (PreviewList[i].IsContainsControl)
                     PreviewList.Remove(PreviewList[i]);
