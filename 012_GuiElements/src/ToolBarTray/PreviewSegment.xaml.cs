@@ -136,6 +136,8 @@ namespace GuiElements.ToolBarTray
                     element.MaxWidth = element.MinWidth;
                     // A column is created by the first active child that reaches it, sized from
                     // that child's MinWidth.
+                    while (col > m_ItemsGrid.ColumnDefinitions.Count)
+                        m_ItemsGrid.ColumnDefinitions.Add(new ColumnDefinition { Width = GridLength.Auto });
                     if (col >= m_ItemsGrid.ColumnDefinitions.Count)
                     {
                         m_ItemsGrid.ColumnDefinitions.Add(new ColumnDefinition
@@ -144,6 +146,11 @@ namespace GuiElements.ToolBarTray
                             MinWidth = element.MinWidth,
                             MaxWidth = element.MaxWidth
                         });
+                    }
+                    else if (double.IsPositiveInfinity(m_ItemsGrid.ColumnDefinitions[col].MaxWidth))
+                    {
+                        m_ItemsGrid.ColumnDefinitions[col].MinWidth = element.MinWidth;
+                        m_ItemsGrid.ColumnDefinitions[col].MaxWidth = element.MaxWidth;
                     }
 
                     if (row >= m_ItemsGrid.RowDefinitions.Count)
