@@ -259,6 +259,7 @@ namespace GuiElements.Trees.DocTemplateTree
 					if (found != null)
 					{
 						IsExpanded = true;
+						item.IsExpanded = true;
 						break;
 					}
 				}
