@@ -88,7 +88,10 @@ namespace GuiElements.Trees
                     if (nodeModel.ParentNode == null)
                     {
                         index = _model.TreeCollectionView.IndexOf(nodeModel);
-                        indexStack.Push(index);
+                        if (index >= 0)
+                            indexStack.Push(index);
+                        else
+                            indexStack = new Stack<int>();
                     }
                     else
                     {
