@@ -90,12 +90,11 @@ namespace GuiElements.Trees
                         i = containerStack.Pop();
                         container = null;
                         // The container may not exist until the panel has realized that index, so
-                        // scrolling is repeated until it does.
-                        while (container == null)
-                        {
-                            vsp.BringIndexIntoViewPublic(i);
-                            container = itemsControl.ItemContainerGenerator.ContainerFromIndex(i) as ItemsControl;
-                        }
+                        // the index is scrolled to first; if it still has none, the walk stops.
+                        vsp.BringIndexIntoViewPublic(i);
+                        container = itemsControl.ItemContainerGenerator.ContainerFromIndex(i) as ItemsControl;
+                        if (container == null)
+                            break;
 
                         // The last index is the target, so there is no deeper panel to look for.
                         if (containerStack.Count <= 0)
