@@ -180,9 +180,9 @@ namespace GuiElements.Trees
 
         private void SimpleTreeItem_RequestBringIntoView(object sender, RequestBringIntoViewEventArgs e)
         {
-            // _tree must have been found in Loaded; the first request after keyboard focus enters
+            // _tree is null until Loaded has found it; the first request after keyboard focus enters
             // the tree is swallowed once, and the lock then clears.
-            if(_tree.LockBringIntoView == true)
+            if(_tree != null && _tree.LockBringIntoView == true)
             {
                 _tree.LockBringIntoView = false;
                 e.Handled = true;
