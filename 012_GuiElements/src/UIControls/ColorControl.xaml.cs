@@ -175,7 +175,10 @@ namespace GuiElements.UIControls
                 {
                     if (IsColorDefault)
                     {
+                        ColorControlState previousState = State;
+                        State = ColorControlState.Selecting;
                         IsColorDefault = false;
+                        State = previousState;
                     }
 
                     // In Selecting state the palettes already show the color, and syncing again
