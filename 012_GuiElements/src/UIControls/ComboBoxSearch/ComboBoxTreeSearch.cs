@@ -142,8 +142,8 @@ namespace GuiElements.UIControls.ComboBoxSearch
             // Space from the control's bottom edge to the working-area bottom, in device pixels.
             // When the working area does not start at the screen top, the strip above it is added
             // back because the point's Y already includes it.
-            double maxHeight = screen.WorkingArea.Height - (absolutePoint.Y);
-            if (screen.WorkingArea.Y != 0)
+            double maxHeight = screen.WorkingArea.Height - (absolutePoint.Y - screen.Bounds.Y);
+            if (screen.WorkingArea.Y != screen.Bounds.Y)
             {
                 maxHeight += (screen.Bounds.Height - screen.WorkingArea.Height);
             }
