@@ -309,7 +309,8 @@ namespace GuiElements.UIControls
             {
                 if (e.Property == ValueProperty)
                 {
-                    DrawCurrentValue();
+                    if (ItemsSource != null)
+                        DrawCurrentValue();
                     return;
                 }
                 if (e.Property == ItemsSourceProperty)
