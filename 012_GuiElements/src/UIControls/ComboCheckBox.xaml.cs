@@ -351,7 +351,7 @@ namespace GuiElements.UIControls
 			// one reverts Text to the last accepted value. TextChanged fires only while loaded.
 			if (string.CompareOrdinal(_textBoxElement.Text, Text) != 0)
 			{
-				if (Validator == null || Validator.Validate(Text, false))
+				if (Validator == null || Validator.Validate(_textBoxElement.Text, false))
 				{
 					Text = _textBoxElement.Text;
 					_validValue = Text;
