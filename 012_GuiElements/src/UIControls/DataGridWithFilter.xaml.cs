@@ -57,13 +57,18 @@ namespace GuiElements.UIControls
             // subscribers are notified.
             FilterControls.Clear();
             _filters.Clear();
-            base.OnItemsSourceChanged(oldValue, newValue);
-
             PropertyDescriptor pd = DependencyPropertyDescriptor.FromProperty(DataGridColumn.ActualWidthProperty, typeof(DataGridColumn));
             foreach (DataGridColumn column in Columns)
             {
-                // Width listeners are added for every column each time the source changes, and
-                // none are removed.
+                pd.RemoveValueChanged(column, OnColumnWidthPropertyChanged);
+            }
+
+            base.OnItemsSourceChanged(oldValue, newValue);
+
+            foreach (DataGridColumn column in Columns)
+            {
+                // Width listeners from the previous source are removed, and one listener is added
+                // for every column each time the source changes.
                 pd.AddValueChanged(column, OnColumnWidthPropertyChanged);
             }
 
