@@ -31,7 +31,7 @@ namespace GuiElements.UIControls.DataTableControl
                     CellModel cellModel = this.DataContext as CellModel;
                     if (cellModel != null)
                     {
-                        if (cellModel.RowOwner.GetRowIndex() >= 0)
+                        if (cellModel.RowOwner.GetRowIndex() > 0)
                         {
                             this.MoveFocus(new TraversalRequest(FocusNavigationDirection.Up));
                         }
