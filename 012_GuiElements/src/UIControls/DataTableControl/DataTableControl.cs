@@ -70,6 +70,10 @@ namespace GuiElements.UIControls.DataTableControl
             {
                 this.RemoveHandler(ButtonBase.ClickEvent, _buttonCellClickHandler);
             }
+            if (_model != null)
+            {
+                _model.PropertyChanged -= Model_PropertyChanged;
+            }
         }
 
         private void DataTableControl_Loaded(object sender, RoutedEventArgs e)
