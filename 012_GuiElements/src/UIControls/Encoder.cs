@@ -320,6 +320,16 @@ namespace GuiElements.UIControls
         }
 
         /// <summary>
+        /// Перезаписанный метод - отпускание кнопки мыши над контролом освобождает мышку
+        /// </summary>
+        /// <param name="e"></param>
+        protected override void OnPreviewMouseUp(MouseButtonEventArgs e)
+        {
+            base.OnPreviewMouseUp(e);
+            Encoder_FreeMouse();
+        }
+
+        /// <summary>
         /// Перезаписанный метод - получить из ресурсов необходимые шаблоны
         /// </summary>
         public override void OnApplyTemplate()
