@@ -99,14 +99,14 @@ namespace GuiElements.UIControls
                         ExtSelGrid parent = GuiUtils.VisualTreeHelper.GetParent<ExtSelGrid>(this, null);
                         if (parent != null)
                         {
-                            // Up searches the rows above for one that is not a Group. Because this
-                            // row reports Group, other rows also skip it when moving with the
-                            // arrows.
+                            // Up searches the rows above for one that is not a Group, or is a check
+                            // box row. Because this row reports Group, other rows also skip it when
+                            // moving with the arrows.
                             for (int i = parent.Items.IndexOf(this); i > 0; )
                             {
                                 i--;
                                 ExtSelItem item = parent.Items[i] as ExtSelItem;
-                                if (item != null && item.GetItemType() != ExtSelItemTypeEnum.Group)
+                                if (item != null && (item.GetItemType() != ExtSelItemTypeEnum.Group || item is ExtSelCheckBoxItem))
                                 {
                                     item.Focus();
                                     break;
@@ -126,7 +126,7 @@ namespace GuiElements.UIControls
                             {
                                 i++;
                                 ExtSelItem item = parent2.Items[i] as ExtSelItem;
-                                if (item != null && item.GetItemType() != ExtSelItemTypeEnum.Group)
+                                if (item != null && (item.GetItemType() != ExtSelItemTypeEnum.Group || item is ExtSelCheckBoxItem))
                                 {
                                     item.Focus();
                                     break;
