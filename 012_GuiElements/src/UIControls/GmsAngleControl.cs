@@ -216,8 +216,9 @@ namespace GuiElements.UIControls {
 
             valGrad += spin;
             Double newVal;
-            // The minutes and seconds follow the sign of the new degree value.
-            if ( valGrad > 0 )
+            // The minutes and seconds follow the sign of the new degree value; at zero they keep
+            // the sign the degrees had before the step.
+            if ( valGrad > 0 || ( valGrad == 0 && spin < 0 ) )
                 newVal = valGrad + valMin / 60 + valSec / 3600;
             else
                 newVal = valGrad - ( valMin / 60 + valSec / 3600 );
