@@ -58,9 +58,9 @@ namespace GuiElements.UIControls
             var button = e.OriginalSource as ToggleButtonBase;
             if (button != null && button.ButtonType == ButtonTypeEnum.Radio)
             {
-                // A null DataContext is taken to mean buttons were placed directly; any
-                // DataContext means items were generated from StateAwareModel data.
-                if (DataContext == null)
+                // A button that is itself one of the items means buttons were placed directly;
+                // otherwise items were generated from StateAwareModel data.
+                if (Items.Contains(button))
                 {
                     // Items here are the buttons themselves; the cast throws InvalidCastException
                     // if any item is not a ToggleButtonBase.
