@@ -60,7 +60,10 @@ namespace GuiElements.UIControls
                 }
 
                 this.model = this.DataContext as ParamPropertiesGridModel;
-                this.model.PropertyChanged += Model_PropertyChanged;
+                if (this.model != null)
+                {
+                    this.model.PropertyChanged += Model_PropertyChanged;
+                }
 
             }
             else if (e.Property == HeightProperty)
@@ -93,7 +96,11 @@ namespace GuiElements.UIControls
                 // The header text doubles as the DataTable column name, which is also how
                 // OnAutoGeneratingColumn finds the stored width.
                 collectionView.GroupDescriptions.Add(new PropertyGroupDescription(this.Columns[model.GroupColumn].Header.ToString(), new CellConverter()));
-                // Columns become visible again only when GroupColumn is negative.
+                // Only the grouped column stays hidden; a column hidden by an earlier grouping is shown again.
+                foreach (DataGridColumn column in this.Columns)
+                {
+                    column.Visibility = Visibility.Visible;
+                }
                 this.Columns[model.GroupColumn].Visibility = Visibility.Collapsed;
                 
             }
@@ -389,7 +396,7 @@ namespace GuiElements.UIControls
                 else if (iect.IsAddingNew == true)
                 {
                     CommitEdit();
-                    iect.CommitEdit();
+                    iect.CommitNew();
                 }
             }
         }
