@@ -87,7 +87,7 @@ namespace GuiElements.UIControls
 			if (AnchorItem != null)
 			{
 			    var prop = AnchorItem.GetType().GetProperty("Index", BindingFlags.Instance | BindingFlags.NonPublic);
-			    prop?.SetValue(AnchorItem, MultiSelectAnchorIndex);
+			    prop?.SetValue(AnchorItem, (int)MultiSelectAnchorIndex);
 			}
 		}
 
@@ -159,11 +159,11 @@ namespace GuiElements.UIControls
 		protected override void OnItemsChanged(NotifyCollectionChangedEventArgs e)
 		{
 		    // Indices are recomputed before the base call so item handlers see current Index
-		    // values. Assumes DataContext is a ParameterListModel; any other value throws here.
+		    // values. When DataContext is not a ParameterListModel, only the base call runs.
 		    ParameterListModel model = DataContext as ParameterListModel;
-		    model.ComputeItemsIndices();
+		    model?.ComputeItemsIndices();
 			base.OnItemsChanged(e);
-			if (model.ListType == ParameterListTypeEnum.CheckBoxList)
+			if (model?.ListType == ParameterListTypeEnum.CheckBoxList)
 				this.DetermineMasterCheckBox(model);
 		}
 
