@@ -28,6 +28,7 @@ namespace GuiElements.UIControls
             // control after it leaves the tree. A later reload subscribes again.
             Loaded += ReportDataSortControl_Loaded;
             Unloaded += ReportDataSortControl_Unloaded;
+            DataContextChanged += ReportDataSortControl_DataContextChanged;
         }
 
         /// <summary>
@@ -47,6 +48,16 @@ namespace GuiElements.UIControls
             SortDataModel dataModel = DataContext as SortDataModel;
             if (dataModel != null)
                 dataModel.PropertyChanged += ReportDataSortControl_PropertyChanged;
+        }
+
+        private void ReportDataSortControl_DataContextChanged(object sender, DependencyPropertyChangedEventArgs e)
+        {
+            SortDataModel oldModel = e.OldValue as SortDataModel;
+            if (oldModel != null)
+                oldModel.PropertyChanged -= ReportDataSortControl_PropertyChanged;
+            SortDataModel newModel = e.NewValue as SortDataModel;
+            if (newModel != null && IsLoaded)
+                newModel.PropertyChanged += ReportDataSortControl_PropertyChanged;
         }
 
         private void ReportDataSortControl_PropertyChanged(object sender, PropertyChangedEventArgs e)
