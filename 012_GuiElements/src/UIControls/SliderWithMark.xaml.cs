@@ -83,14 +83,14 @@ namespace GuiElements.UIControls
                 var point = Mouse.GetPosition(_track);
                 if (IsDirectionReversed)
                 {
-                    // The clicked fraction of the track width is scaled by Maximum alone, so
-                    // Minimum is not added; e.g. clicking at 30% of a 0..10 track gives 3, or 7
+                    // The clicked fraction of the track width is scaled across the Minimum to
+                    // Maximum range; e.g. clicking at 30% of a 0..10 track gives 3, or 7
                     // when reversed.
-                    Value = Math.Round(Maximum * (1 - point.X / _track.ActualWidth));
+                    Value = Math.Round(Minimum + (Maximum - Minimum) * (1 - point.X / _track.ActualWidth));
                 }
                 else
                 {
-                    Value = Math.Round(Maximum * (point.X / _track.ActualWidth));
+                    Value = Math.Round(Minimum + (Maximum - Minimum) * (point.X / _track.ActualWidth));
                 }
                 Keyboard.Focus(this);
                 // Handling the event stops the repeat button from also paging the value.
@@ -106,11 +106,11 @@ namespace GuiElements.UIControls
                 var point = Mouse.GetPosition(_track);
                 if (IsDirectionReversed)
                 {
-                    Value = Math.Round(Maximum * (1 - point.X / _track.ActualWidth));
+                    Value = Math.Round(Minimum + (Maximum - Minimum) * (1 - point.X / _track.ActualWidth));
                 }
                 else
                 {
-                    Value = Math.Round(Maximum * (point.X / _track.ActualWidth));
+                    Value = Math.Round(Minimum + (Maximum - Minimum) * (point.X / _track.ActualWidth));
                 }
                 Keyboard.Focus(this);
                 e.Handled = true;
