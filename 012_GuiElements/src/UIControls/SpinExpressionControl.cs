@@ -385,14 +385,14 @@ namespace GuiElements.UIControls
                         text = text.Substring(pos + 1);
                     }
 
-                    // Throws if the control is not in an IWindow, since the result is dereferenced
-                    // without a null check.
+                    // Outside an IWindow the model is null and the text is treated as a failed
+                    // parse.
                     var paramsPanelModel = (Window.GetWindow(this) as IWindow)?.WindowLayoutManager.CurrentDataContext.ParametersPanelModel;
 
                     // The parser starts from the current value, or 0 when Value is NaN.
                     intermediateValue = GetDefaultValue();
                     ExpressionTypeEnum expressionType = ExpressionTypeEnum.numericValue;
-                    bool expressionIsOk = paramsPanelModel.ParseParamExpression(text, ref intermediateValue, ref expressionType);
+                    bool expressionIsOk = paramsPanelModel?.ParseParamExpression(text, ref intermediateValue, ref expressionType) == true;
                     if (expressionIsOk)
                     {
                         _expressionType = expressionType;
