@@ -111,7 +111,10 @@ namespace GuiElements.UIControls.StyleLibObserver
 
 		var groupDescription = new PropertyGroupDescription("GroupName");
 
-		cv.GroupDescriptions.Add(groupDescription);
+		if (!cv.GroupDescriptions.OfType<PropertyGroupDescription>().Any(g => g.PropertyName == groupDescription.PropertyName))
+		{
+		  cv.GroupDescriptions.Add(groupDescription);
+		}
 
 		// The HashSet drops duplicate group names so each group is listed once in the combo box.
 		var table = new HashSet<string>();
@@ -176,7 +179,12 @@ namespace GuiElements.UIControls.StyleLibObserver
 
 	private void FilterComboBox_SelectionChanged(object sender, SelectionChangedEventArgs e)
 	{
-	  CurrentGroup = (sender as ComboBox).SelectedItem.ToString();
+	  var selected = (sender as ComboBox).SelectedItem;
+	  if (selected == null)
+	  {
+		return;
+	  }
+	  CurrentGroup = selected.ToString();
 
 	  ApplyFilter();
 	}
