@@ -233,6 +233,7 @@ namespace GuiElements.UIControls
             _scroll = GetTemplateChild("PART_ContentHost") as ScrollViewer;
             _textScroll = GetTemplateChild("PART_TextOverlayScroll") as ScrollViewer;
             _textOverlay = GetTemplateChild("PART_TextOverlay") as TextBlock;
+            SetValidator();
         }
 
         /// <summary>
@@ -442,7 +443,7 @@ namespace GuiElements.UIControls
         /// <summary>
         /// Only acts when IndicateError is true. A validator with an external UI element keeps its
         /// own target. If the validator is set before the template is applied, the indicator
-        /// assigned here is null.
+        /// is assigned again when the template is applied.
         /// </summary>
         private void SetValidator()
         {
