@@ -17,15 +17,18 @@ namespace GuiElements.UIControls.UltraCombo
                 UltraComboItemModel ytag = ygroup.Name as UltraComboItemModel;
                 if (xtag != null && ytag != null)
                 {
-                    // Only y's DoNotSort flag is checked, so the result depends on argument order
-                    // and is not symmetric.
-                    if (!ytag.DoNotSort)
+                    // Groups flagged DoNotSort come before the others and compare as equal among themselves.
+                    if (!xtag.DoNotSort && !ytag.DoNotSort)
                     {
                         return xtag.Header.CompareTo(ytag.Header);
                     }
                     else
                     {
-                        return 1;
+                        if (xtag.DoNotSort == ytag.DoNotSort)
+                        {
+                            return 0;
+                        }
+                        return xtag.DoNotSort ? -1 : 1;
                     }
                     
                 }
