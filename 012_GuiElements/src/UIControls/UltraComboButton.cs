@@ -258,8 +258,12 @@ namespace GuiElements.UIControls
                     }
                 }
 
-                // A null ItemsSource is not handled here; setting it to null would throw at this
-                // line.
+                // A null ItemsSource leaves nothing to subscribe to or sort.
+                if (this.ItemsSource == null)
+                {
+                    return;
+                }
+
                 this.ItemsSource.CollectionChanged += this.ItemsSource_CollectionChanged;
 
                 foreach (var item in this.ItemsSource)
@@ -406,6 +410,12 @@ namespace GuiElements.UIControls
             if (this._popup != null)
             {
                 this._popup.Opened += this.Popup_Opened;
+            }
+
+            if (this.ItemsSource != null)
+            {
+                this.ItemsSource.CollectionChanged -= this.ItemsSource_CollectionChanged;
+                this.ItemsSource.CollectionChanged += this.ItemsSource_CollectionChanged;
             }
 
             this.UpdateSeparatorData();
@@ -561,12 +571,15 @@ namespace GuiElements.UIControls
                 // The default view is shared by everyone binding to the same collection, so its
                 // grouping and filter apply there too.
                 this._itemsView = System.Windows.Data.CollectionViewSource.GetDefaultView(this.ItemsSource) as CollectionView;
-                // A group description is added every time this runs, so repeated calls stack
-                // several identical descriptions.
-                this._itemsView.GroupDescriptions.Add(new System.Windows.Data.PropertyGroupDescription
+                // The group description is added only once, so repeated calls do not stack
+                // identical descriptions.
+                if (!this._itemsView.GroupDescriptions.OfType<System.Windows.Data.PropertyGroupDescription>().Any(g => g.CustomSort is UltraComboComparer))
                 {
-                    CustomSort = new UltraComboComparer()
-                });
+                    this._itemsView.GroupDescriptions.Add(new System.Windows.Data.PropertyGroupDescription
+                    {
+                        CustomSort = new UltraComboComparer()
+                    });
+                }
 
                 if (this._itemsList != null)
                 {
@@ -650,6 +663,7 @@ namespace GuiElements.UIControls
                         {
                             this.ItemsSource.Move(i, separator);
                             separator--;
+                            i--;
                         }
                     }
                 }
