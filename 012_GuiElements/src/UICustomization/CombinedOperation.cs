@@ -33,9 +33,9 @@ namespace GuiElements.UICustomization
 
 		public override void Undo()
 		{
-			// Children are undone in the order they were added, not in reverse.
-			foreach (var operation in _operationsList)
-				operation.Undo();
+			// Children are undone in reverse of the order they were added.
+			for (int i = _operationsList.Count - 1; i >= 0; i--)
+				_operationsList[i].Undo();
 			
 			if (!IsNestedOperation)
 			{
