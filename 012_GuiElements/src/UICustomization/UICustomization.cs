@@ -310,6 +310,7 @@ namespace GuiElements.UICustomization
                             warningDlg.ShowDialog(wih.Handle);
                         }
 
+                        using (zipArchive)
                         if (zipArchive != null)
                         {
                             var resourcesData = zipArchive.GetEntry(ResourcesData_FileName);
