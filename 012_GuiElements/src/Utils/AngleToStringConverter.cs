@@ -50,12 +50,18 @@ namespace GuiElements.Utils
                             if (d2 > 0.0)
                             {
                                 // Rounding seconds up to a whole minute can leave min at 60 or
-                                // -60; it is not carried into the degrees.
+                                // -60; it is carried into the degrees below.
                                 min = min + 1;
                             }
                             else
                             {
                                 min = min - 1;
+                            }
+
+                            if (Math.Abs(min) == 60)
+                            {
+                                dgr = dgr + (min / 60);
+                                min = 0;
                             }
 
                             d2 = 0.0;
