@@ -207,7 +207,7 @@ namespace GuiElements.Utils
         private static void SelectText(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
             // Every attached property shares this callback, so changing any of them re-renders the
-            // text; disabling highlight leaves the current Inlines as they are.
+            // text; disabling highlight restores plain text.
             if (d != null && (bool)d.GetValue(IsHighlightEnabledProperty))
             {
                 if (!(d is TextBlock))
@@ -232,7 +232,7 @@ namespace GuiElements.Utils
                 bool onlyFirtsMatch = (bool)d.GetValue(OnlyFirstMatchProperty);
 
                 // Empty text, empty search text or a start index outside the text skip the update
-                // and leave previous inlines in place.
+                // and restore plain text if it was highlighted.
                 if (!string.IsNullOrEmpty(txt) && !string.IsNullOrEmpty(highlight) && (startIndex >= 0) && (startIndex < txt.Length))
                 {
                     // Позиция первого вхождения строки.
@@ -291,6 +291,28 @@ namespace GuiElements.Utils
                         txtBlock.Inlines.Add(new Run(txt));
                     }
                 }
+                else
+                {
+                    ClearHighlight(txtBlock);
+                }
+            }
+            else
+            {
+                ClearHighlight(d as TextBlock);
+            }
+        }
+
+        /// <summary>
+        /// Вернуть текст без подсветки, если он был разбит на части.
+        /// </summary>
+        /// <param name="txtBlock">Текстовый блок.</param>
+        private static void ClearHighlight(TextBlock txtBlock)
+        {
+            if (txtBlock != null && txtBlock.Inlines.Count > 1)
+            {
+                string plain = txtBlock.Text;
+                txtBlock.Inlines.Clear();
+                txtBlock.Inlines.Add(new Run(plain));
             }
         }
     }
