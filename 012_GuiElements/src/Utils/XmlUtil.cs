@@ -26,8 +26,8 @@ namespace GuiElements.Utils
                 // Reading path errors, missing files and malformed XML all go to the catch.
                 using (XmlReader xmlReader = XmlReader.Create(path, settings))
                 {
-                    // If Load fails after this line, the partly built document is still returned,
-                    // not null.
+                    // If Load fails after this line, the partly built document is discarded
+                    // and null is returned.
                     resultDocument = new XmlDocument();
                     resultDocument.Load(xmlReader);
                 }
@@ -35,6 +35,7 @@ namespace GuiElements.Utils
             catch (Exception e)
             {
                 // Failure is logged as critical and swallowed; callers must handle a null result.
+                resultDocument = null;
                 Logger.Instance.Log(
                     System.Diagnostics.TraceEventType.Critical,
                     string.Format("Не удалось прочитать xml файл {0}; Exception: {1}", path, e));
