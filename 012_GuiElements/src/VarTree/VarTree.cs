@@ -443,12 +443,14 @@ namespace GuiElements.VarTree
                         {
                             index = stackIndexes.Pop();
                             result = null;
-                            // Repeats until the generator yields a container for the index; this
-                            // loop has no limit.
-                            while (result == null)
+                            // Asks the panel to realise the index; when the generator yields no
+                            // container the walk stops and the request stays pending.
+                            vitem.BringIndexIntoViewPublic(index);
+                            result = item.ItemContainerGenerator.ContainerFromIndex(index) as ItemsControl;
+                            if (result == null)
                             {
-                                vitem.BringIndexIntoViewPublic(index);
-                                result = item.ItemContainerGenerator.ContainerFromIndex(index) as ItemsControl;
+                                bRet = false;
+                                break;
                             }
                             // The last index has been reached, so result holds the target
                             // container.
