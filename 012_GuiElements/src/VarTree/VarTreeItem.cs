@@ -759,6 +759,7 @@ namespace GuiElements.VarTree
                 // Set tolerance flag
                 IsToleranceVar = (_model.ParentNode != null && !((VarTreeItemModel)_model.ParentNode).IsCaption);
 
+                _tree.ScrollChanged -= Tree_ScrollChanged;
                 _tree.ScrollChanged += Tree_ScrollChanged;
             }
         }
@@ -909,6 +910,8 @@ namespace GuiElements.VarTree
             // Prevent binding error messsages and detached items
             if (BindingOperations.DisconnectedSource != DataContext && _model != null)
             {
+                _model.PropertyChanged -= Model_PropertyChanged;
+                _model.PropertyChanged += Model_PropertyChanged;
                 // Get tree
                 if (_model.ParentNode == null)
                 {
