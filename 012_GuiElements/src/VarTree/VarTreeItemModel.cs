@@ -385,14 +385,18 @@ namespace GuiElements.VarTree
             {
                 SearchVarTreeToken searchVarInfo = SearchToken as SearchVarTreeToken;
                 searchVarInfo.VarInfo = Header;
-                // Without a parent, Text is not reset here and the fields below append to whatever
-                // it already holds.
+                // Without a parent, Text starts from the row header alone and the fields below
+                // append to it.
                 if (ParentNode != null)
                 {
                     searchVarInfo.ParentHeader = ParentNode.Header;
                     // Text is the parent header and row fields run together without separators,
                     // e.g. "Эскиз 0" + "v_0_1" + "1" + "1" + "1" + "no comment".
                     SearchToken.Text = ParentNode.Header + Header;
+                }
+                else
+                {
+                    SearchToken.Text = Header;
                 }
                 if (!String.IsNullOrEmpty(Expression))
                 {
