@@ -136,7 +136,7 @@ namespace GuiThemes
             // is read, and Themes can be null.
             AppSettings.Proxy.InternalTheme = theme;
 
-            if (!Themes.ContainsKey(theme.ToString()))
+            if (Themes?.ContainsKey(theme.ToString()) != true)
             {
                 return;
             }
