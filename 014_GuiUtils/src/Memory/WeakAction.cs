@@ -44,7 +44,7 @@ namespace GuiUtils.Memory
 
         public override void Invoke(T arg)
         {
-            _Invoke(arg);
+            base.Invoke(new object[] { arg });
         }
 
         protected override void _Invoke(params object[] args)
