@@ -32,7 +32,7 @@ namespace GuiUtils.Memory
 
         public void Raise(params object[] args)
         {
-            _invocationList.ForEach(method => method.Invoke(args));
+            new List<WeakAction>(_invocationList).ForEach(method => method.Invoke(args));
             // Pruning runs after every call, so entries that died during this raise are removed at
             // once.
             _invocationList.RemoveAll(m => m.IsAlive == false);
