@@ -15,9 +15,10 @@ namespace GuiUtils.Test
         public static CompoundUid GetCompositiveUid(string uid)
         {
             CompoundUid compoundUid = new CompoundUid();
-            // The outer part keeps its trailing separator; with no separator IndexOf is -1, so the
-            // outer part is empty.
-            string outerUid = uid.Substring(0, uid.IndexOf(Separator) + 1);
+            // The outer part keeps its trailing separator; with no separator the whole Uid is the
+            // outer part.
+            int separatorIndex = uid.IndexOf(Separator);
+            string outerUid = separatorIndex < 0 ? uid : uid.Substring(0, separatorIndex + 1);
             compoundUid.Add(outerUid);
             if (outerUid == uid)
             {
