@@ -98,16 +98,16 @@ namespace GuiUtils.Test
                 }
                 if (!isNotFoundElementWarning)
                 {
-                    // A Run is a text element, not a UIElement, so the walk climbs Run parents
+                    // A Run is a text element, not a UIElement, so the walk climbs logical parents
                     // until the first UIElement.
                     if (e is Run)
                     {
-                        Run run = e as Run;
                         UIElement parent = null;
-                        while (parent == null)
+                        DependencyObject node = e as Run;
+                        while (parent == null && node != null)
                         {
-                            parent = run.Parent as UIElement;
-                            run = run.Parent as Run;
+                            node = LogicalTreeHelper.GetParent(node);
+                            parent = node as UIElement;
                         }
                         e = parent as IInputElement;
                     }
