@@ -90,15 +90,15 @@ namespace GuiUtils.Test
                 }
                 UIElement element;
                 // Hit testing over text returns a Run, which is not a UIElement. The loop climbs
-                // nested Runs until the first UIElement parent.
+                // parent content elements until the first UIElement parent.
                 if (controlUnderMouse is Run)
                 {
-                    var run = controlUnderMouse as Run;
+                    FrameworkContentElement run = controlUnderMouse as Run;
                     UIElement parent = null;
-                    while (parent == null)
+                    while (parent == null && run != null)
                     {
                         parent = run.Parent as UIElement;
-                        run = run.Parent as Run;
+                        run = run.Parent as FrameworkContentElement;
                     }
                     controlUnderMouse = parent;
                 }
