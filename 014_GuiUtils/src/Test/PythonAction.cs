@@ -80,6 +80,9 @@ namespace GuiUtils.Test
             // UseShellExecute must be false for stdout and stderr to be redirected.
             pythonInfo.UseShellExecute = false;
             var process = Process.Start(pythonInfo);
+            // оба потока читаются сразу, чтобы скрипт не блокировался на заполненном канале
+            var stdOutTask = process.StandardOutput.ReadToEndAsync();
+            var stdErrTask = process.StandardError.ReadToEndAsync();
             // EnableRaisingEvents must be set, or Exited never fires and the player never resumes.
             process.EnableRaisingEvents = true;
             // назначаем обработчик события завершения процесса
@@ -89,7 +92,7 @@ namespace GuiUtils.Test
                 if (process.ExitCode == 0)
                 {
                     // список сообщений об ошибках, которые вернет скрипт
-                    var groups = ParseStandardOutput(process.StandardOutput.ReadToEnd());
+                    var groups = ParseStandardOutput(stdOutTask.Result);
                     HandleProcessResult(groups);
                     // Playback resumes on the UI thread, like the termination below.
                     Application.Current.Dispatcher.Invoke(new Action(() => { Player.Instance.Resume(); }));
@@ -97,7 +100,7 @@ namespace GuiUtils.Test
                 // если код возврата не ноль, считываем поток ошибок, логируем их и завершаем тест
                 else
                 {
-                    var groups = ParseStandardError(process.StandardError.ReadToEnd());
+                    var groups = ParseStandardError(stdErrTask.Result);
                     HandleProcessResult(groups);
                     Player.Instance.Stop(false);
                     // завершение выполняется в диспатчере приложения
