@@ -58,7 +58,7 @@ namespace GuiUtils.Test
             try
             {
                 // получаем элемент с заданным uid
-                FrameworkElement testedElement = TestUtil.FindElementEverywhere(_dragUid) as FrameworkElement;
+                UIElement testedElement = TestUtil.FindElementEverywhere(_dragUid);
                 // получаем и наводим курсор на центр элемента
                 WinAPI.POINT center = testedElement.GetCenter();
                 WinAPI.SetCursorPos(center.X, center.Y);
