@@ -59,8 +59,11 @@ namespace GuiUtils.Test
             FindApiErrors();
             FindErrorsOfSnapshots(_recSnapshotPath, _playSnapshotPath);
             LogErrors();
-            // The pass flag is overwritten on every snapshot action from this action's error list.
-            Player.Instance.Test.IsPassed = _allTestErrors.Count == 0;
+            // The pass flag is cleared when this action's error list is not empty.
+            if (_allTestErrors.Count != 0)
+            {
+                Player.Instance.Test.IsPassed = false;
+            }
             TestUtil.AdornAllErrors(_allTestErrors);
             // This screenshot is taken with the adorners shown, so it marks the differing
             // controls; the adorners are removed afterwards.
