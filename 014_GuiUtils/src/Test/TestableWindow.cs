@@ -105,7 +105,7 @@ namespace GuiUtils.Test
                 Player.Instance.Test.GetNext();
                 // A pending MouseAction is taken to be one half of a down/up pair, so the action
                 // after it is removed as well.
-                if (next is MouseAction)
+                if (next is MouseAction && index < Player.Instance.SlowMotionActions.Count)
                 {
                     Player.Instance.SlowMotionActions.RemoveAt(index);
                     Player.Instance.Test.GetNext();
