@@ -591,9 +591,17 @@ namespace GuiMainWindow
             // The wheel message goes to the window under the cursor rather than the focused one.
             // When that window is this one, the message is left unhandled for WPF.
             IntPtr whwnd = WinAPI.WindowFromPoint(p);
-            if (whwnd != windowHandle)
+            if (whwnd != windowHandle && !_forwardingMouseWheel)
             {
-              WinAPI.SendMessage(whwnd, (uint)msg, wParam, lParam);
+              _forwardingMouseWheel = true;
+              try
+              {
+                WinAPI.SendMessage(whwnd, (uint)msg, wParam, lParam);
+              }
+              finally
+              {
+                _forwardingMouseWheel = false;
+              }
               handled = true;
             }
             break;
@@ -695,6 +703,8 @@ namespace GuiMainWindow
       }
       return IntPtr.Zero;
     }
+
+    private bool _forwardingMouseWheel;
 
     private RecordData ReadRecordData()
     {
