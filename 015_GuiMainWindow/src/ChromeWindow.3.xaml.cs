@@ -544,8 +544,10 @@ namespace GuiMainWindow {
                             }
                         }));
 
-                        ContextPresenter.AdoptProgressBarPlaceholder(Visibility.Visible);
-                        PositionProgressBarWindow();
+                        this.Dispatcher.Invoke(new Action(() => {
+                            ContextPresenter.AdoptProgressBarPlaceholder(Visibility.Visible);
+                            PositionProgressBarWindow();
+                        }));
                     }
                 } else {
                     if (_progressBarWindow != null) {
