@@ -530,22 +530,22 @@ namespace GuiMainWindow {
 
         /// <summary>
         /// Run is a text element, not a Visual, so VisualTreeHelper.GetParent cannot start from it.
-        /// This climbs the logical Parent chain through nested Runs until it reaches a UIElement,
+        /// This climbs the logical Parent chain through nested text elements until it reaches a UIElement,
         /// then returns that element's visual parent. Any other object goes straight to
         /// VisualTreeHelper.
         /// </summary>
         private DependencyObject GetVisualParent(DependencyObject startObject)
         {
-            Run r = startObject as Run;
+            TextElement r = startObject as TextElement;
             if (r != null) {
                 UIElement parentToReturn = null;
 
                 // The loop ends only when some ancestor in the chain is a UIElement. If a parent
-                // is neither a Run nor a UIElement, r becomes null on the next pass.
+                // is neither a text element nor a UIElement, r becomes null on the next pass.
                 while (parentToReturn == null) {
                     parentToReturn = r.Parent as UIElement;
 
-                    r = r.Parent as Run;
+                    r = r.Parent as TextElement;
                 }
 
                 return VisualTreeHelper.GetParent(parentToReturn);
