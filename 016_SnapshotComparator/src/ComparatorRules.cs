@@ -23,6 +23,8 @@ namespace SnapshotComparator
         internal bool IgnoreTrayButtonText { get; set; }
         internal bool IgnoreSelectorButtonText { get; set; }
         internal bool IgnoreGroupHostLabel { get; set; }
+
+        private bool[] _defaultSwitches;
         /// <summary>
         /// Files are loaded in list order into the default lists; missing files are skipped without
         /// error.
@@ -37,6 +39,25 @@ namespace SnapshotComparator
                     Load(AttributeDiffRules, ReferenceRules, defaultFile);
                 }
             }
+            _defaultSwitches = GetSwitches();
+        }
+
+        private bool[] GetSwitches()
+        {
+            return new[] { IgnoreProcessBarButtonGlyph, IgnoreGroupHostButtonGlyph, IgnoreQuickPanelButtonGlyph,
+                IgnoreTrayButtonGlyph, IgnoreSelectorButtonGlyph, IgnoreTrayButtonText, IgnoreSelectorButtonText, IgnoreGroupHostLabel };
+        }
+
+        private void SetSwitches(bool[] s)
+        {
+            IgnoreProcessBarButtonGlyph = s[0];
+            IgnoreGroupHostButtonGlyph = s[1];
+            IgnoreQuickPanelButtonGlyph = s[2];
+            IgnoreTrayButtonGlyph = s[3];
+            IgnoreSelectorButtonGlyph = s[4];
+            IgnoreTrayButtonText = s[5];
+            IgnoreSelectorButtonText = s[6];
+            IgnoreGroupHostLabel = s[7];
         }
 
         public void ReadSnapshotRules(string snapshotPath)
@@ -55,6 +76,7 @@ namespace SnapshotComparator
         {
             SnapshotAttributeRules.Clear();
             SnapshotReferenceRules.Clear();
+            SetSwitches(_defaultSwitches);
         }
 
         private void Load(List<AttributeDiffRule> attrRules, List<ReferenceRule> refRules, string fileName)
@@ -67,7 +89,7 @@ namespace SnapshotComparator
                 XmlElement root = rulesDocument.DocumentElement;
                 // Each switch is set only when its attribute is present, so a later file overrides
                 // an earlier one and an absent attribute keeps the previous value. Snapshot rule
-                // files set these same switches, and ClearSnapshotRules does not reset them.
+                // files set these same switches, and ClearSnapshotRules restores the default values.
                 if (root.Attributes["IgnoreTrayButtonGlyph"] != null)
                 {
                     IgnoreTrayButtonGlyph = bool.Parse(root.Attributes["IgnoreTrayButtonGlyph"].Value);
