@@ -163,11 +163,13 @@ namespace SnapshotComparator
                 }
                 else if (processResult.Contains("EXCEPTION"))
                 {
-                    // If the output ends with neither marker, the method still reports success.
                     return (false, processResult);
                 }
                 processResult = breader.ReadLine();
             }
+            // If the output ends with neither marker, the method reports failure.
+            if (processResult == null)
+                return (false, "Rules process output ended without DONE or EXCEPTION.");
             return (true, string.Empty);
         }
 
