@@ -62,6 +62,48 @@ namespace Welletec.AU.PersonalNews.Tests
             Directory.Delete(root, true);
         }
 
+        [Fact]
+        public void HeadersAreReadFromAReplyWithoutDeclaredLength()
+        {
+            using (var server = new ChunkedReplyServer("/personalnews/n1.json*/personalnews/n2.json"))
+            {
+                var headers = new PersonalNewsModel().GetNewsHeaders(server.Address + "personalnews.php", "agent");
+                Assert.Equal(new[] { "/personalnews/n1.json", "/personalnews/n2.json" }, headers);
+            }
+        }
+
+        /// <summary>
+        /// Answers every request with the given body, sent chunked, so the reply declares no length.
+        /// </summary>
+        private sealed class ChunkedReplyServer : IDisposable
+        {
+            private readonly HttpListener listener = new HttpListener();
+            public readonly string Address = "http://127.0.0.1:" + FreePort() + "/";
+
+            public ChunkedReplyServer(string body)
+            {
+                listener.Prefixes.Add(Address);
+                listener.Start();
+                System.Threading.Tasks.Task.Run(() =>
+                {
+                    while (listener.IsListening)
+                    {
+                        HttpListenerContext context;
+                        try { context = listener.GetContext(); } catch { return; }
+                        byte[] bytes = System.Text.Encoding.UTF8.GetBytes(body);
+                        context.Response.SendChunked = true;
+                        context.Response.OutputStream.Write(bytes, 0, bytes.Length);
+                        context.Response.Close();
+                    }
+                });
+            }
+
+            public void Dispose()
+            {
+                listener.Close();
+            }
+        }
+
         private static int FreePort()
         {
             TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
