@@ -199,8 +199,7 @@ namespace Welletec.AU.DiagnosticNotificationPlugin.ViewModels
                 // folder, not this assembly's folder.
                 var location = Path.GetDirectoryName(Assembly.GetEntryAssembly().Location);
                 FileVersionInfo ver = FileVersionInfo.GetVersionInfo(Path.Combine(location, @"Plugins\DiagnosticServicePlugin\Welletec.GARVANEX.DiagnosticService.exe"));
-                string assemblyVersion = ver.FileVersion;
-                AssemblyVersion = "Версия службы: " + assemblyVersion;
+                AssemblyVersion = "Версия службы: " + ver.FileVersion;
             }
             catch (Exception ex)
             {
@@ -214,8 +213,7 @@ namespace Welletec.AU.DiagnosticNotificationPlugin.ViewModels
             {
                 var location = Path.GetDirectoryName(Assembly.GetEntryAssembly().Location);
                 FileVersionInfo ver = FileVersionInfo.GetVersionInfo(Path.Combine(location, @"Plugins\DiagnosticServicePlugin\Welletec.AU.DiagnosticNotificationPlugin.dll"));
-                string pluginVersion = ver.FileVersion;
-                PluginVersion = "Версия плагина: " + pluginVersion;
+                PluginVersion = "Версия плагина: " + ver.FileVersion;
             }
             catch (Exception ex)
             {
@@ -325,7 +323,7 @@ namespace Welletec.AU.DiagnosticNotificationPlugin.ViewModels
                 }"));
                 // Actor names must be unique among siblings, so this supervisor can be created
                 // only once per actor system.
-                var supervisor = NotificationSystem.ActorOf(Props.Create(() => new NotificationSupervisor()), "NotificationSupervisor");
+                NotificationSystem.ActorOf(Props.Create(() => new NotificationSupervisor()), "NotificationSupervisor");
                 return true;
             }
             catch (Exception ex)
