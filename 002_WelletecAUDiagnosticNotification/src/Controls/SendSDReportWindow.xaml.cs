@@ -442,7 +442,7 @@ namespace Welletec.AU.DiagnosticNotificationPlugin.Controls
             {
                 // An empty or malformed address makes the MailAddress constructor throw, which
                 // marks the field invalid.
-                MailAddress ma = new MailAddress(((TextBox)sender).Text);
+                new MailAddress(((TextBox)sender).Text);
                 EMailValid = true;
             }
             catch
