@@ -425,9 +425,8 @@ namespace Welletec.AU.ProductManager
                     InstallerExceptionHandler(ex, null);
                     return;
                 }
-                catch (Exception e)
+                catch (Exception)
                 {
-                    string errMessage = e.Message;
                     return;
                 }
                 finally
