@@ -239,6 +239,7 @@ namespace Welletec.KDPackageBuilder
 	                message.Cast(MessageType.KDPackageBuilder_complete_abnormally);
 	                message["str_What"] = e.Message;
 	                ReportProgress(2, message.XmlString);
+	                kController.TerminateKServer();
 	                throw new SystemException("");
                 }
 	            finally
