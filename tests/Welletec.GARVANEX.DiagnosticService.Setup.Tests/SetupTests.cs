@@ -172,5 +172,27 @@ namespace Welletec.GARVANEX.DiagnosticService.Setup.Tests
 				}
 			}
 		}
+
+		[Fact]
+		public void Cancelled_uninstall_returns_the_installer_error_code()
+		{
+			Assert.Equal(0, Run("ok").ExitCode);
+			using (Process holder = Process.Start("sh", new[] { "-c", "exec 3<\"$0\"; exec sleep 60", InstalledFile }))
+			{
+				try
+				{
+					System.Threading.Thread.Sleep(300);
+					var run = Run("cancel", null, "/uninstall");
+					Assert.Contains("InstallCanceledException", run.Output);
+					// 1602: the user cancelled the installation (ERROR_INSTALL_USEREXIT).
+					AssertExitCode(1602, run);
+					Assert.True(File.Exists(Registration(ProductCode)));
+				}
+				finally
+				{
+					holder.Kill();
+				}
+			}
+		}
 	}
 }
