@@ -56,9 +56,9 @@ namespace Welletec.GARVANEX.DiagnosticService.Tests
         /// <summary>
         /// A running process with a listed product name (a copy of sleep named MEditor).
         /// </summary>
-        public Process StartProductProcess()
+        public Process StartProductProcess(string name = "MEditor")
         {
-            string exe = Path.Combine(Root, "bin", "MEditor");
+            string exe = Path.Combine(Root, "bin", name);
             if (!File.Exists(exe))
             {
                 Directory.CreateDirectory(Path.GetDirectoryName(exe));
@@ -130,6 +130,52 @@ namespace Welletec.GARVANEX.DiagnosticService.Tests
             finally
             {
                 crashed.Kill();
+            }
+        }
+
+        [Fact]
+        public void PolynomCrashReportKeepsLogsFoundInTwoSourceFolders()
+        {
+            using Process crashed = service.StartProductProcess("Polynom");
+            // Two of the folders the Polynom creator merges into one Logs folder (the owner's TEMP and
+            // the machine's TEMP under the Windows folder) hold a recent log of the same name.
+            string[] sources = { Path.Combine(Path.GetTempPath(), "Polynom"),
+                                 Path.GetFullPath(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Windows), "TEMP", "Polynom")) };
+            string dumps = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), "WELLETEC", "Polynom", "Dumps");
+            string dump = Path.Combine(dumps, $"Polynom.exe.{crashed.Id}.dmp");
+            string[] created = sources.Append(Path.GetDirectoryName(dumps)).Where(d => !Directory.Exists(d)).ToArray();
+            // the client port becomes known from any plug-in message; the destination settings stay
+            service.Watcher.Tell(new DeleteDirectory { Path = new DirectoryInfo(Path.Combine(service.Root, "none")) }, service.ClientActor);
+            try
+            {
+                foreach (string source in sources)
+                {
+                    Directory.CreateDirectory(Path.Combine(source, "Logs"));
+                    File.WriteAllText(Path.Combine(source, "Logs", "Polynom.log"), source);
+                }
+                // the dump the creator waits for
+                Directory.CreateDirectory(dumps);
+                File.WriteAllText(dump, "dump");
+
+                EventLog.WriteEvent("Application Error", new EventInstance(1000, 100, EventLogEntryType.Error),
+                                    "Polynom.exe", "1.0.0.0", "00000000", "Polynom.exe", "1.0.0.0", "00000000", "c0000005", "00001234",
+                                    "0x" + crashed.Id.ToString("x"));
+
+                SendReportData report = service.WaitFor<SendReportData>(r => r.ProcessName == "Polynom");
+                Assert.True(report.IsReportCollected);
+                using (ZipArchive logs = ZipFile.OpenRead(Path.Combine(report.ReportPath, "Logs.zip")))
+                using (StreamReader log = new StreamReader(logs.GetEntry("Logs/Polynom.log").Open()))
+                    Assert.Equal(sources[0], log.ReadToEnd());
+                Directory.Delete(report.ReportPath, true);
+            }
+            finally
+            {
+                crashed.Kill();
+                foreach (string source in sources)
+                    File.Delete(Path.Combine(source, "Logs", "Polynom.log"));
+                File.Delete(dump);
+                foreach (string folder in created)
+                    Directory.Delete(folder, true);
             }
         }
 
