@@ -226,14 +226,13 @@ namespace Welletec.GARVANEX.DiagnosticService.Setup
 
 		private void ProgressBarPerformStepUI(int ticks)
 		{
-			int num = 0;
 			// Step's sign only picks the direction; its size is never used. A result outside
 			// 0..Maximum is dropped, not clamped: Value 90, Maximum 100 and 20 ticks give 110, so
 			// the bar stays at 90.
-			int num2 = ((progressBar.Step <= 0) ? (progressBar.Value - ticks) : (progressBar.Value + ticks));
-			if (num2 >= num && num2 <= progressBar.Maximum)
+			int value = ((progressBar.Step <= 0) ? (progressBar.Value - ticks) : (progressBar.Value + ticks));
+			if (value >= 0 && value <= progressBar.Maximum)
 			{
-				progressBar.Value = num2;
+				progressBar.Value = value;
 			}
 		}
 
