@@ -252,7 +252,7 @@ namespace Welletec.GARVANEX.DiagnosticService
                         ManagementObjectSearcher searcher2 = new ManagementObjectSearcher(sq2);
                         foreach (ManagementObject mo2 in searcher2.Get())
                         {
-                            foreach (PropertyData pr in ((ManagementObject)mo2).Properties)
+                            foreach (PropertyData pr in mo2.Properties)
                             {
                                 if (pr.Name.Equals("LocalPath", StringComparison.InvariantCultureIgnoreCase))
                                 {
