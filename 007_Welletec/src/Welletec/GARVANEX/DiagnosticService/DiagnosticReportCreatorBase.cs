@@ -315,7 +315,7 @@ namespace Welletec.GARVANEX.DiagnosticService
                 WindowsIdentity windowsIdentity;
                 // IsInDomain throws if the join status cannot be read. The general catch below
                 // then leaves only the empty file.
-                if (Test.IsInDomain())
+                if (DomainMembership.IsInDomain())
                 {                                       
                     // On a domain machine the owner is impersonated by the user@domain name.
                     // Otherwise the service's own token is used.
@@ -492,7 +492,7 @@ namespace Welletec.GARVANEX.DiagnosticService
         }
     }
 
-    public class Test
+    public class DomainMembership
     {
         /// <summary>
         /// Returns whether the machine is joined to a domain. The buffer is freed whatever the
