@@ -68,7 +68,7 @@ namespace GuiUtils.Memory
         {
             // The argument goes through the params Invoke, so the wrapper casts it back; a
             // mismatched type is swallowed per subscriber.
-            _invocationList.ForEach(method => method.Invoke(arg));
+            new List<T>(_invocationList).ForEach(method => method.Invoke(arg));
             _invocationList.RemoveAll(m => m.IsAlive == false);
         }
     }
