@@ -49,7 +49,7 @@ namespace GuiUtils.Test
         public TestOptions Options { get; set; }
 
         /// <summary>
-        /// Cleared by every logged scenario error and set from each snapshot comparison.
+        /// Cleared by every logged scenario error and by each snapshot comparison that finds differences.
         /// </summary>
         public bool IsPassed { get; set; }
 
