@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Diagnostics;
 using System.IO;
 using System.IO.Compression;
 using System.Linq;
@@ -117,6 +118,24 @@ namespace SnapshotComparator.Tests
             Assert.Equal("Tray", loaded.ReferenceRules.Single().Uid);
             Assert.Equal("Height", loaded.SnapshotAttributeRules.Single().AttributeName);
             Assert.Empty(new ComparatorRules(new List<string> { rules, broken }).AttributeDiffRules);
+        }
+
+        private static Process StartRulesScript(string script)
+        {
+            var info = new ProcessStartInfo("/bin/sh") { RedirectStandardInput = true, RedirectStandardOutput = true, UseShellExecute = false };
+            info.ArgumentList.Add("-c");
+            info.ArgumentList.Add(script);
+            return Process.Start(info);
+        }
+
+        [Fact]
+        public void ApplyRules_ReportsFailureWhenTheOutputEndsWithoutDoneOrException()
+        {
+            using var done = StartRulesScript("read log; echo checked; echo DONE");
+            Assert.True(TestUtil.ApplyRules(done, "errors.log").succeded);
+
+            using var ended = StartRulesScript("read log; echo checked");
+            Assert.False(TestUtil.ApplyRules(ended, "errors.log").succeded);
         }
     }
 }
