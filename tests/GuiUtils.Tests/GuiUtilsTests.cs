@@ -6,6 +6,7 @@ using System.Linq;
 using System.Text;
 using System.Xml;
 using System.Xml.Linq;
+using GuiUtils.Memory;
 using GuiUtils.Test;
 using GuiUtils.WhatsWrongDataBaseReader;
 using SnapshotComparator;
@@ -227,6 +228,37 @@ namespace GuiUtils.Tests
                 Assert.Contains("          Реальное значение: 5", lines);
                 Assert.DoesNotContain(lines, l => l.Contains("Ошибки сценария") || l.Contains("[NO_ELEMENT]"));
             }
+        }
+    }
+
+    public class WeakTargetEventTests
+    {
+        private class Subscriber
+        {
+            public WeakTargetEvent Event;
+            public int Calls;
+
+            public void Handle()
+            {
+                Calls++;
+                Event -= (Action)Handle;
+            }
+        }
+
+        [Fact]
+        public void HandlerThatUnsubscribesItselfDuringRaiseDoesNotStopTheOthers()
+        {
+            var ev = new WeakTargetEvent();
+            var first = new Subscriber { Event = ev };
+            var second = new Subscriber { Event = ev };
+            ev += (Action)first.Handle;
+            ev += (Action)second.Handle;
+
+            ev.Raise();
+            ev.Raise();
+
+            Assert.Equal(1, first.Calls);
+            Assert.Equal(1, second.Calls);
         }
     }
 }
