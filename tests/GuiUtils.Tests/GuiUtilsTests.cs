@@ -260,5 +260,33 @@ namespace GuiUtils.Tests
             Assert.Equal(1, first.Calls);
             Assert.Equal(1, second.Calls);
         }
+
+        private class PointSubscriber
+        {
+            public WeakTargetEvent<WeakAction<int>> Event;
+            public int Calls;
+
+            public void Handle(int point)
+            {
+                Calls++;
+                Event -= (Action<int>)Handle;
+            }
+        }
+
+        [Fact]
+        public void TypedHandlerThatUnsubscribesItselfDuringRaiseDoesNotStopTheOthers()
+        {
+            var ev = new WeakTargetEvent<WeakAction<int>>();
+            var first = new PointSubscriber { Event = ev };
+            var second = new PointSubscriber { Event = ev };
+            ev += (Action<int>)first.Handle;
+            ev += (Action<int>)second.Handle;
+
+            ev.Raise(1);
+            ev.Raise(2);
+
+            Assert.Equal(1, first.Calls);
+            Assert.Equal(1, second.Calls);
+        }
     }
 }
