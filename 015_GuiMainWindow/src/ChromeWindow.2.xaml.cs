@@ -434,7 +434,7 @@ namespace GuiMainWindow
       // WndProc runs before the Logitech hook, and once a hook sets handled the later hooks are
       // skipped. DragAcceptFiles enables WM_DROPFILES, which HandleDropFiles processes.
       hwndSource.AddHook(WndProc);
-      hwndSource.AddHook(Issue35105LogitechProc);
+      hwndSource.AddHook(LogitechHitTestProc);
       WinAPI.DragAcceptFiles(_windowHandle, true);
       
       Keyboard.Focus(this);
@@ -687,8 +687,8 @@ namespace GuiMainWindow
       return IntPtr.Zero;
     }
 
-    /// Debug issue for Logitech driver See #35105 
-    private IntPtr Issue35105LogitechProc(IntPtr hwnd, int msg, IntPtr wParam, IntPtr lParam, ref bool handled)
+    /// Marks as handled a WM_NCHITTEST from the Logitech driver whose lParam does not fit 32 bits.
+    private IntPtr LogitechHitTestProc(IntPtr hwnd, int msg, IntPtr wParam, IntPtr lParam, ref bool handled)
     {
       if (msg == WinAPI.WM_NCHITTEST)
       {
