@@ -652,9 +652,9 @@ namespace GuiMainWindow
 
         case WinAPI.WM_QUERYENDSESSION:
           var cea = new CancelEventArgs(false);
-          var action = QueryEndSession;
-          if (action != null)
-            action(hwnd, wParam, lParam, cea);
+          var queryEndSession = QueryEndSession;
+          if (queryEndSession != null)
+            queryEndSession(hwnd, wParam, lParam, cea);
 
           // End of session is refused only if a QueryEndSession subscriber set Cancel; with no
           // subscribers it is left unhandled.
@@ -662,9 +662,9 @@ namespace GuiMainWindow
           break;
 
         case WinAPI.WM_ENDSESSION:
-          var action1 = EndSession;
-          if (action1 != null)
-            action1(hwnd, wParam, lParam);
+          var endSession = EndSession;
+          if (endSession != null)
+            endSession(hwnd, wParam, lParam);
           break;
 
         case WinAPI.WM_KEYDOWN:
