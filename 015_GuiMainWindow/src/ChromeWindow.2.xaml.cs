@@ -694,7 +694,7 @@ namespace GuiMainWindow
       {
         try
         {
-          var x = lParam.ToInt32();
+          lParam.ToInt32();
         }
         catch (System.OverflowException)
         {
