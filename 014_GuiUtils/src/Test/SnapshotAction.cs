@@ -25,7 +25,7 @@ namespace GuiUtils.Test
         {
             XmlNode snapNode = doc.CreateNode(XmlNodeType.Element, GetType().Name, string.Empty);
             XmlAttribute snapAttr = doc.CreateAttribute("SnapshotPath");
-            snapAttr.Value = _snapshotPath.ToString();
+            snapAttr.Value = _snapshotPath;
             snapNode.Attributes.Append(snapAttr);
             XmlElement actionsNode = doc.DocumentElement;
             actionsNode.AppendChild(snapNode);
