@@ -63,5 +63,14 @@ namespace GuiElements.Tests
 
             Assert.Equal("Ctrl+Shift+NumPad+", new KeyShortcut("Shift+Ctrl+NumPad+").ToString());
         }
+
+        [Fact]
+        public void A_backslash_shortcut_is_read_back_as_the_same_key()
+        {
+            var saved = new KeyShortcut(System.Windows.Input.Key.Oem5, System.Windows.Input.ModifierKeys.Control);
+
+            Assert.Equal("Ctrl+\\", saved.ToString());
+            Assert.Equal(saved, new KeyShortcut(saved.ToString()));
+        }
     }
 }
