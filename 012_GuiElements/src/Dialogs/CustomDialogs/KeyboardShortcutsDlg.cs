@@ -664,15 +664,15 @@ namespace GuiElements.Dialogs.CustomDialogs
                         // A command without an icon gets its initials in the auto-icon font. For
                         // example, "Open file" becomes "OF": the first letter of the first word,
                         // plus the second word's first letter in upper case.
-                        string[] strGrr = cmdText.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
-                        if (strGrr.Length > 0)
+                        string[] headerWords = cmdText.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
+                        if (headerWords.Length > 0)
                         {
-                            if (strGrr.Length == 1)
-                                item.CommandIcon = strGrr[0].Substring(0, 1);
-                            if (strGrr.Length > 1)
+                            if (headerWords.Length == 1)
+                                item.CommandIcon = headerWords[0].Substring(0, 1);
+                            if (headerWords.Length > 1)
                             {
-                                item.CommandIcon = strGrr[0].Substring(0, 1);
-                                item.CommandIcon += strGrr[1].Substring(0, 1).ToUpper();
+                                item.CommandIcon = headerWords[0].Substring(0, 1);
+                                item.CommandIcon += headerWords[1].Substring(0, 1).ToUpper();
                             }
 
                             item.CommandIconFont = (FontFamily)Application.Current.Resources["AutoIconFont"];
