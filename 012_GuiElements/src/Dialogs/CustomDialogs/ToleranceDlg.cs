@@ -1940,13 +1940,13 @@ namespace GuiElements.Dialogs.CustomDialogs
 
                      // The nominal is rounded to 6 decimals so that a value such as 6.0000000001
                      // still falls into the range that ends at 6.
-                     double nomninalNormalize = Math.Round(nominal ?? CurrentToleranceParams.Nominal, 6);
+                     double normalizedNominal = Math.Round(nominal ?? CurrentToleranceParams.Nominal, 6);
 
-                     if (nomninalNormalize == lower &&
-                         nomninalNormalize == upper)
+                     if (normalizedNominal == lower &&
+                         normalizedNominal == upper)
                          return true;
-                     return (nomninalNormalize > lower &&
-                             nomninalNormalize <= upper);
+                     return (normalizedNominal > lower &&
+                             normalizedNominal <= upper);
                  }
              );
             // No matching range, or an empty range list, clears all eight dictionaries. The range
