@@ -100,6 +100,7 @@ namespace GuiElements.Dialogs.Models
 
 		void CreateProgressBarWindow(object progressBarModel)
 		{
+			bool initSignalled = false;
 			try
 			{
 				if (_progressBarDlg == null)
@@ -122,6 +123,7 @@ namespace GuiElements.Dialogs.Models
 					_dialogBuilder.SetMaxWidth(600);
 					_dialogBuilder.SetContent(_progressBarDlg);
 					_initEvent.Set();
+					initSignalled = true;
 					// Runs the message loop for this thread's dialog, and stays here until the
 					// dispatcher shuts down.
 					Threading.Dispatcher.Run();
@@ -130,6 +132,10 @@ namespace GuiElements.Dialogs.Models
 			}
 			catch (Exception ex)
 			{
+				if (!initSignalled)
+				{
+					_initEvent.Set();
+				}
 			}
 		}
 
