@@ -255,9 +255,9 @@ namespace GuiElements.DocumentTree
                         var topVisibleNode = _model.GetTopVisibleNode();
                         // The node is scrolled into view before it is selected so its container
                         // exists when selection is applied.
-                        BringIntoView(topVisibleNode);
                         if (topVisibleNode != null)
                         {
+                            BringIntoView(topVisibleNode);
                             topVisibleNode.SetIsSelected(true, true);
                             // Selection from Home and End is raised as a plain click without
                             // modifiers, so any range selection is replaced.
@@ -268,9 +268,9 @@ namespace GuiElements.DocumentTree
                     case Key.End:
                         e.Handled = true;
                         var lastNode = _model.GetLastNode();
-                        BringIntoView(lastNode);
                         if (lastNode != null)
                         {
+                            BringIntoView(lastNode);
                             lastNode.SetIsSelected(true, true);
                             RaiseEvent(new TreeSelectionEventArgs(DraftTreeItem.NodeSelectedEvent, lastNode, _model.PreviouslySelectedNode, ModifierKeys.None, 0));
                         }
