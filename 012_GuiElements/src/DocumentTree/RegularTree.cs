@@ -573,9 +573,9 @@ namespace GuiElements.DocumentTree
                             var firstItemModel = _model.GetTopVisibleNode();
                             // Brought into view before selecting so the container exists when the
                             // selection is applied.
-                            BringIntoView(firstItemModel);
                             if (firstItemModel != null)
                             {
+                                BringIntoView(firstItemModel);
                                 firstItemModel.SetIsSelected(true, true);
                                 this.RaiseEvent(new TreeSelectionEventArgs(RegularTreeItem.NodeSelectedEvent, firstItemModel,
                                     _model.PreviouslySelectedNode, ModifierKeys.None, 0));
@@ -586,9 +586,9 @@ namespace GuiElements.DocumentTree
                         {
                             e.Handled = true;
                             var lastItemModel = _model.GetLastNode();
-                            BringIntoView(lastItemModel);
                             if (lastItemModel != null)
                             {
+                                BringIntoView(lastItemModel);
                                 lastItemModel.SetIsSelected(true, true);
                                 this.RaiseEvent(new TreeSelectionEventArgs(RegularTreeItem.NodeSelectedEvent, lastItemModel,
                                     _model.PreviouslySelectedNode, ModifierKeys.None, 0));
