@@ -655,16 +655,17 @@ namespace GuiElements.DocumentTree
                     {
                         // Builds the index path from the root down. Each level pushes the node's
                         // index in its parent and expands that parent. A node without a parent
-                        // pushes 0, so the top of the path is always item 0 of the tree. For
-                        // example, a grandchild at index 5 under a child at index 2 pushes 5, 2,
-                        // 0, and is popped as 0, 2, 5.
+                        // pushes its index among the tree's own items. For example, a grandchild
+                        // at index 5 under a child at index 2 of the first root pushes 5, 2, 0,
+                        // and is popped as 0, 2, 5.
                         Stack<int> offsets = new Stack<int>();
                         int offset = -1;
                         do
                         {
                             if (nodeModel.ParentNode == null)
                             {
-                                offsets.Push(0);
+                                int rootOffset = Items.IndexOf(nodeModel);
+                                offsets.Push(rootOffset >= 0 ? rootOffset : 0);
                             }
                             else
                             {
