@@ -519,15 +519,11 @@ namespace GuiElements.DocumentTree
                                 while (indexNodePath.Count > 0)
                                 {
                                     i = indexNodePath.Pop();
-                                    icic = null;
-                                    // Repeats until the generator yields a container at index i.
-                                    // The loop only ends once ContainerFromIndex returns an
-                                    // ItemsControl for that index.
-                                    while (icic == null)
-                                    {
-                                        vsp.BringIndexIntoViewPublic(i);
-                                        icic = ic.ItemContainerGenerator.ContainerFromIndex(i) as ItemsControl;
-                                    }
+                                    // The generator yields a container at index i once it has been
+                                    // brought into view; if it yields none, the walk stops here.
+                                    vsp.BringIndexIntoViewPublic(i);
+                                    icic = ic.ItemContainerGenerator.ContainerFromIndex(i) as ItemsControl;
+                                    if (icic == null) break;
                                     // Only the next level down needs that container's panel. At
                                     // the last index the loop ends with the target's container
                                     // realized.
