@@ -91,6 +91,7 @@ namespace GuiElements.DocumentTree
 
         private RoutedEventHandler _commandExecutedHandler;
         private RoutedEventHandler _commandCanExecuteHandler;
+        private double _popupBaseMaxHeight = double.NaN;
         public event RoutedEventHandler TreeCompositionChanged
         {
             add { AddHandler(TreeCompositionChangedEvent, value); }
@@ -696,6 +697,11 @@ namespace GuiElements.DocumentTree
         private void SearchPopup_Closed(object sender, EventArgs e)
         {
             GuiCommands.UnbindOnClosePopup(CloseSearchPopup);
+            if (!double.IsNaN(_popupBaseMaxHeight) && _locator != null && _locator.SearchPopup != null)
+            {
+                _locator.SearchPopup.MaxHeight = _popupBaseMaxHeight;
+                _popupBaseMaxHeight = double.NaN;
+            }
         }
 
         private void CloseSearchPopup()
@@ -715,8 +721,10 @@ namespace GuiElements.DocumentTree
                 _locator.SetValue(Property.AdornKbdFocusProperty, false);
                 // Shrinks the popup's height limit by the filter's height plus the popup offset,
                 // rounded up. For example, a limit of 300, a filter 24.4 high and an offset of 2
-                // give 300 - 27 = 273. The limit shrinks again on each such toggle.
-                _locator.SearchPopup.MaxHeight = _locator.SearchPopup.MaxHeight - Math.Ceiling(_filter.DesiredSize.Height + _locator.SearchPopup.VerticalOffset);
+                // give 300 - 27 = 273. The reduction is taken from the original limit each time.
+                if (double.IsNaN(_popupBaseMaxHeight))
+                    _popupBaseMaxHeight = _locator.SearchPopup.MaxHeight;
+                _locator.SearchPopup.MaxHeight = _popupBaseMaxHeight - Math.Ceiling(_filter.DesiredSize.Height + _locator.SearchPopup.VerticalOffset);
             }
             if (_model != null && _model.IsEnableEvent())
                 GuiCommands.TreeFilterOnOff.Execute(_model.ID);
