@@ -512,9 +512,9 @@ namespace GuiElements.DocumentTree
                         VirtualizingStackPanel vsp = VisualTreeHelper.GetChild<VirtualizingStackPanel>(this);
                         if (vsp != null)
                         {
-                            ItemsControl ic = this;
+                            ItemsControl parentContainer = this;
                             int i = -1;
-                            ItemsControl icic = null;
+                            ItemsControl container = null;
                             try
                             {
                                 while (indexNodePath.Count > 0)
@@ -523,18 +523,18 @@ namespace GuiElements.DocumentTree
                                     // The generator yields a container at index i once it has been
                                     // brought into view; if it yields none, the walk stops here.
                                     vsp.BringIndexIntoViewPublic(i);
-                                    icic = ic.ItemContainerGenerator.ContainerFromIndex(i) as ItemsControl;
-                                    if (icic == null) break;
+                                    container = parentContainer.ItemContainerGenerator.ContainerFromIndex(i) as ItemsControl;
+                                    if (container == null) break;
                                     // Only the next level down needs that container's panel. At
                                     // the last index the loop ends with the target's container
                                     // realized.
                                     if (indexNodePath.Count > 0)
                                     {
-                                        vsp = VisualTreeHelper.GetChild<VirtualizingStackPanel>(icic);
+                                        vsp = VisualTreeHelper.GetChild<VirtualizingStackPanel>(container);
                                         // A child container without a VirtualizingStackPanel ends
                                         // the descent early, leaving the deeper levels unrealized.
                                         if (vsp == null) break;
-                                        ic = icic;
+                                        parentContainer = container;
                                     }
                                 }
                             }
