@@ -256,10 +256,10 @@ namespace GuiElements.DocumentTree
             {
                 _isSubscribed = true;
                 _expanderButton.Click += ExpanderButton_Click;
-                _expanderButton.MouseRightButtonDown += RegularTreeItem_MouseRightButtonDown;
-                _expanderButton.MouseRightButtonUp += RegulartreeItem_MouseRightButtonUp;
-                _itemHeader.MouseRightButtonDown += RegularTreeItem_MouseRightButtonDown;
-                _itemHeader.MouseRightButtonUp += RegulartreeItem_MouseRightButtonUp;
+                _expanderButton.MouseRightButtonDown += TreeItem_MouseRightButtonDown;
+                _expanderButton.MouseRightButtonUp += TreeItem_MouseRightButtonUp;
+                _itemHeader.MouseRightButtonDown += TreeItem_MouseRightButtonDown;
+                _itemHeader.MouseRightButtonUp += TreeItem_MouseRightButtonUp;
                 _itemHeader.MouseLeftButtonDown += ItemHeader_MouseLeftButtonDown;
                 _itemHeader.MouseEnter += ItemHeader_MouseEnter;
                 _itemHeader.MouseLeave += ItemHeader_MouseLeave;
@@ -276,16 +276,16 @@ namespace GuiElements.DocumentTree
             if (_expanderButton != null)
             {
                 _expanderButton.Click -= ExpanderButton_Click;
-                _expanderButton.MouseRightButtonDown -= RegularTreeItem_MouseRightButtonDown;
-                _expanderButton.MouseRightButtonUp -= RegulartreeItem_MouseRightButtonUp;
+                _expanderButton.MouseRightButtonDown -= TreeItem_MouseRightButtonDown;
+                _expanderButton.MouseRightButtonUp -= TreeItem_MouseRightButtonUp;
                 _expanderButton.MouseEnter -= ItemHeader_MouseEnter;
                 _expanderButton.MouseLeave -= ItemHeader_MouseLeave;
             }
 
             if (_itemHeader != null)
             {
-                _itemHeader.MouseRightButtonDown -= RegularTreeItem_MouseRightButtonDown;
-                _itemHeader.MouseRightButtonUp -= RegulartreeItem_MouseRightButtonUp;
+                _itemHeader.MouseRightButtonDown -= TreeItem_MouseRightButtonDown;
+                _itemHeader.MouseRightButtonUp -= TreeItem_MouseRightButtonUp;
                 _itemHeader.MouseLeftButtonDown -= ItemHeader_MouseLeftButtonDown;
                 _itemHeader.MouseEnter -= ItemHeader_MouseEnter;
                 _itemHeader.MouseLeave -= ItemHeader_MouseLeave;
@@ -360,7 +360,7 @@ namespace GuiElements.DocumentTree
             }
         }
 
-        private void RegularTreeItem_MouseRightButtonDown(object sender, MouseButtonEventArgs e)
+        private void TreeItem_MouseRightButtonDown(object sender, MouseButtonEventArgs e)
         {
             // Right-click selects so a context action applies to the clicked node; accented nodes
             // keep their current selection.
@@ -370,7 +370,7 @@ namespace GuiElements.DocumentTree
             }
         }
 
-        private void RegulartreeItem_MouseRightButtonUp(object sender, MouseButtonEventArgs e)
+        private void TreeItem_MouseRightButtonUp(object sender, MouseButtonEventArgs e)
         {
         }
     }
