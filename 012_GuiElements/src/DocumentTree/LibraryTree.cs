@@ -142,8 +142,8 @@ namespace GuiElements.DocumentTree {
         case Key.Home:
           e.Handled = true;
           _scrollViewer.ScrollToHome();
-          var firtsItem = _model.GetTopVisibleNode();
-          firtsItem?.SetIsSelected(true, false);
+          var firstItem = _model.GetTopVisibleNode();
+          firstItem?.SetIsSelected(true, false);
           break;
 
         case Key.End:
