@@ -143,7 +143,7 @@ namespace GuiElements.DocumentTree.PropertiesTree
             base.OnPreviewMouseDown(e);
         }
 
-        private void OnMouseDown(object sneder, MouseButtonEventArgs e)
+        private void OnMouseDown(object sender, MouseButtonEventArgs e)
         {
             // True both when the source is a CheckBox and when it is neither kind; only a
             // ToggleButton that is not a CheckBox skips selection.
