@@ -340,7 +340,7 @@ namespace GuiElements.Docking
       _basementMinGap = 2 * (double)Application.Current.Resources["ResizeWidgetDefaultSize"];
 
       // A docking tab control is preferred as the container. Any parent element is the fallback.
-      _container = (DockingTabControl)this.GetParent<DockingTabControl>(null);
+      _container = this.GetParent<DockingTabControl>(null);
       _container = _container != null ? _container : this.GetParent<FrameworkElement>(null);
 
       // At this point _model may still be null from an earlier data-context change, but
