@@ -195,7 +195,7 @@ namespace GuiElements.ToolBarTray
                         element.Measure(new Size(double.PositiveInfinity, double.PositiveInfinity));
                         element.Visibility = Visibility.Visible;
                         element.MaxWidth = maxColumnWidth;
-                        if (col >= m_ItemsGrid.ColumnDefinitions.Count)
+                        while (col >= m_ItemsGrid.ColumnDefinitions.Count)
                         {
                             m_ItemsGrid.ColumnDefinitions.Add(new ColumnDefinition
                             {
