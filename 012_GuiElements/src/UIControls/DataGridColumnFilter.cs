@@ -79,9 +79,9 @@ namespace GuiElements.UIControls
              if (DataGrid != null && ColumnOwner != null)
              {
                  TextBox filterTextBox = sender as TextBox;
-                 // Sends DisplayIndex, so the grid gets the column's current on-screen position,
-                 // which changes if columns are reordered.
-                 DataGrid.OnFilterChanged(ColumnOwner.DisplayIndex, filterTextBox.Text);
+                 // Sends the column's own index, which stays with its table column when columns
+                 // are reordered on screen.
+                 DataGrid.OnFilterChanged(DataGrid.Columns.IndexOf(ColumnOwner), filterTextBox.Text);
              }
          }
      }
