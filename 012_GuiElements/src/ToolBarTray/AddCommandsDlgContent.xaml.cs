@@ -31,10 +31,10 @@ namespace GuiElements.ToolBarTray
         {
             base.OnInitialized(e);
 
-            this.Loaded += AddCommmandsDlgContent_Loaded;
+            this.Loaded += AddCommandsDlgContent_Loaded;
         }
 
-		private void AddCommmandsDlgContent_Loaded(object sender, RoutedEventArgs e)
+		private void AddCommandsDlgContent_Loaded(object sender, RoutedEventArgs e)
 		{
 			// A fresh tray model is built from the ID, and every set and segment in it is scanned.
 			ToolBarTrayModel model = GuiResources.ResourcesManager.CreateToolBarTrayModel(_toolBarTrayModelID, null);
