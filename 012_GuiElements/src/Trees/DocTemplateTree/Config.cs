@@ -76,8 +76,8 @@ namespace GuiElements.Trees.DocTemplateTree
 
                     // Walks backwards so RemoveAt does not shift the indices still to visit. Only
                     // rooted paths are checked against the disk; unrooted entries such as document
-                    // ids are kept as they are. A file without a FavoriteTemplates element leaves
-                    // the list null, which throws here and takes the catch path.
+                    // ids are kept as they are. A file without a FavoriteTemplates element gives
+                    // an empty list.
                     for (int i = conf.FavoriteTemplates.Count - 1; i >= 0; i--)
                     {
                         if (Path.IsPathRooted(conf.FavoriteTemplates[i]) && !File.Exists(conf.FavoriteTemplates[i]))
