@@ -217,14 +217,14 @@ namespace GuiElements.Trees
         }
 
         /// <summary>
-        /// _tree is dereferenced without a check, so this relies on Loaded having found the owning
-        /// tree before any bring-into-view request.
+        /// _tree is null until Loaded has found the owning tree; a request before that is not
+        /// swallowed.
         /// </summary>
         private void CheckBoxTreeItem_RequestBringIntoView(object sender, RequestBringIntoViewEventArgs e)
         {
             // The tree sets the lock when keyboard focus is about to move; the first request after
             // that is swallowed so focus alone does not scroll, and the lock clears itself.
-            if (_tree.LockBringIntoView == true)
+            if (_tree != null && _tree.LockBringIntoView == true)
             {
                 _tree.LockBringIntoView = false;
                 e.Handled = true;
