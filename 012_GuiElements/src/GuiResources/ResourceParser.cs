@@ -563,6 +563,7 @@ namespace GuiResources
             }
             catch (Exception e)
             {
+                xmlDocument = null;
                 Logger.Instance.Log(System.Diagnostics.TraceEventType.Critical,
                                     $"Не удалось прочитать xml файл {path}; Exception: {e}");
             }
