@@ -79,5 +79,16 @@ namespace GuiElements.Tests
             Assert.False(ResourceParser.ParseApplicationResource(Path.ChangeExtension(app, "rtw"), data));
             Assert.Null(data.GetCommand("untitled_1"));
         }
+
+        [Fact]
+        public void An_application_description_with_a_damaged_tail_is_not_loaded()
+        {
+            string dir = Path.Combine(_env.Root, "damaged");
+            string app = GuiEnvironment.Write(dir, "damaged.xml", "<app id='damaged' title='D'><appCommand id='1' title='A'/></app><app");
+            var data = new ResourcesData();
+
+            Assert.False(ResourceParser.ParseApplicationResource(Path.ChangeExtension(app, "rtw"), data));
+            Assert.Null(data.GetCommand("damaged_1"));
+        }
     }
 }
