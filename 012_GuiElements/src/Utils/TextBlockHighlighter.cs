@@ -229,7 +229,7 @@ namespace GuiElements.Utils
                 // Позиция, с которой необходимо начинать подсветку.
                 int startIndex = (int)d.GetValue(StartIndexProperty);
 
-                bool onlyFirtsMatch = (bool)d.GetValue(OnlyFirstMatchProperty);
+                bool onlyFirstMatch = (bool)d.GetValue(OnlyFirstMatchProperty);
 
                 // Empty text, empty search text or a start index outside the text skip the update
                 // and restore plain text if it was highlighted.
@@ -270,7 +270,7 @@ namespace GuiElements.Utils
                             // are relative to it and StartIndex applies only to the first match.
                             txt = txt.Substring(pos1 + highlight.Length);
 
-                            if (onlyFirtsMatch)
+                            if (onlyFirstMatch)
                             {
                                 pos1 = -1;
                             }
