@@ -32,15 +32,15 @@ namespace GuiElements.Utils.ColorUtils
             for (int i = 0; i < bitmap.PixelHeight; i++)
             {
                 // Every row has one colour, so it is computed once per row rather than per pixel.
-                Color j = ColorFromHSB(hue, saturation, dBrightness);
+                Color rowColor = ColorFromHSB(hue, saturation, dBrightness);
                 for (int l = 0; l < bitmap.PixelWidth; l++)
                 {
                     int index = (int)(i * bitmap.PixelWidth * 3) + (int)(l * 3);
                     // Bytes are written B, G, R, so the bitmap must use a 24-bit blue-first pixel
                     // format.
-                    colors[index] = j.B;
-                    colors[index + 1] = j.G;
-                    colors[index + 2] = j.R;
+                    colors[index] = rowColor.B;
+                    colors[index + 1] = rowColor.G;
+                    colors[index + 2] = rowColor.R;
                 }
                 dBrightness -= dBeta;
             }

@@ -27,14 +27,14 @@ namespace GuiElements.Utils.ColorUtils
             for (int i = 0; i < bitmap.PixelHeight; i++)
             {
                 // One colour per row, computed once and copied across the row.
-                Color Cdummy = ColorFromHSB(hue, 1, 1);
+                Color rowColor = ColorFromHSB(hue, 1, 1);
                 for (int j = 0; j < bitmap.PixelWidth; j++)
                 {
                     int index = (int)(i * bitmap.PixelWidth * 3) + (int)(j * 3);
                     // Bytes are written B, G, R to match a blue-first 24-bit pixel format.
-                    colors[index] = Cdummy.B;
-                    colors[index + 1] = Cdummy.G;
-                    colors[index + 2] = Cdummy.R;
+                    colors[index] = rowColor.B;
+                    colors[index + 1] = rowColor.G;
+                    colors[index + 2] = rowColor.R;
                 }
                 hue -= dBeta;
             }
