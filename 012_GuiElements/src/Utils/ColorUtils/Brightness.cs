@@ -35,7 +35,7 @@ namespace GuiElements.Utils.ColorUtils
                 Color rowColor = ColorFromHSB(hue, saturation, dBrightness);
                 for (int l = 0; l < bitmap.PixelWidth; l++)
                 {
-                    int index = (int)(i * bitmap.PixelWidth * 3) + (int)(l * 3);
+                    int index = i * bitmap.PixelWidth * 3 + l * 3;
                     // Bytes are written B, G, R, so the bitmap must use a 24-bit blue-first pixel
                     // format.
                     colors[index] = rowColor.B;
@@ -146,7 +146,7 @@ namespace GuiElements.Utils.ColorUtils
                         }
                     }
 
-                    int index = (int)(i * bitmap.PixelWidth * 3) + (int)(j * 3);
+                    int index = i * bitmap.PixelWidth * 3 + j * 3;
                     // Convert.ToByte rounds to nearest and throws on values below zero or above
                     // 255.
                     colors[index] = Convert.ToByte(tempG * 255);

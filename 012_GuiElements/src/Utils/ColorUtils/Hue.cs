@@ -30,7 +30,7 @@ namespace GuiElements.Utils.ColorUtils
                 Color rowColor = ColorFromHSB(hue, 1, 1);
                 for (int j = 0; j < bitmap.PixelWidth; j++)
                 {
-                    int index = (int)(i * bitmap.PixelWidth * 3) + (int)(j * 3);
+                    int index = i * bitmap.PixelWidth * 3 + j * 3;
                     // Bytes are written B, G, R to match a blue-first 24-bit pixel format.
                     colors[index] = rowColor.B;
                     colors[index + 1] = rowColor.G;
@@ -84,7 +84,7 @@ namespace GuiElements.Utils.ColorUtils
                     {
                         // The integer part picks one of six 60-degree sectors, and f is the
                         // position within that sector.
-                        double fHTemp = h / (double)60;
+                        double fHTemp = h / 60;
                         int i1 = (int)Math.Floor(fHTemp);
                         double f = fHTemp - i1;
                         double p = v * (1 - s);
@@ -137,7 +137,7 @@ namespace GuiElements.Utils.ColorUtils
                         }
                     }
 
-                    int index = (int)(i * bitmap.PixelWidth * 3) + (int)(j * 3);
+                    int index = i * bitmap.PixelWidth * 3 + j * 3;
                     // Convert.ToByte rounds to nearest and throws on values below zero or above
                     // 255.
                     colors[index] = Convert.ToByte(tempG * 255);
