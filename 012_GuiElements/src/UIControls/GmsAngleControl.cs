@@ -155,7 +155,7 @@ namespace GuiElements.UIControls {
             if ( !Double.IsNaN( _value ) ) {
                 // Keeps the Int32 casts from overflowing. A value outside this range leaves the
                 // fields unchanged.
-                if ( _value >= -2147483648 && _value <= 2147483647 ) {
+                if ( _value >= Int32.MinValue && _value <= Int32.MaxValue ) {
                     Int32 iGrad = (Int32) Math.Truncate( _value );
                     Double tmp = (_value - iGrad) * 60;
                     Int32 iMin = (Int32) Math.Truncate( tmp );
