@@ -58,8 +58,8 @@ namespace GuiElements.UIControls.StyleLibObserver
 
 	  // Handlers are attached on Loaded rather than in OnApplyTemplate because Loaded and Unloaded
 	  // can run several times, and Unloaded removes them again.
-	  Loaded += ListBoxEx_Loaded;
-	  Unloaded += ListBoxEx_Unloaded;
+	  Loaded += StyleLibObserver_Loaded;
+	  Unloaded += StyleLibObserver_Unloaded;
 	}
 
 	#endregion // Constructors
@@ -84,7 +84,7 @@ namespace GuiElements.UIControls.StyleLibObserver
 	}
 
 
-	private void ListBoxEx_Loaded(object sender, RoutedEventArgs e)
+	private void StyleLibObserver_Loaded(object sender, RoutedEventArgs e)
 	{
 	  if (_stylesGrid != null)
 	  {
@@ -143,7 +143,7 @@ namespace GuiElements.UIControls.StyleLibObserver
 	  }
 	}
 
-	private void ListBoxEx_Unloaded(object sender, RoutedEventArgs e)
+	private void StyleLibObserver_Unloaded(object sender, RoutedEventArgs e)
 	{
 	  if (_stylesGrid != null)
 	  {
