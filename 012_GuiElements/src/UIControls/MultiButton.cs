@@ -64,11 +64,11 @@ namespace GuiElements.UIControls
                 {
                     // Items here are the buttons themselves; the cast throws InvalidCastException
                     // if any item is not a ToggleButtonBase.
-                    foreach (ToggleButtonBase checkBox in Items)
+                    foreach (ToggleButtonBase itemButton in Items)
                     {
-                        if (checkBox != button)
+                        if (itemButton != button)
                         {
-                            checkBox.IsChecked = false;
+                            itemButton.IsChecked = false;
                         }
                     }
                 }
@@ -78,11 +78,11 @@ namespace GuiElements.UIControls
                     // Items here are the data models; the cast throws if any item is not a
                     // StateAwareModel. Clearing the model's IsChecked, not the button's, unchecks
                     // the generated sibling.
-                    foreach (StateAwareModel checkBox in Items)
+                    foreach (StateAwareModel itemModel in Items)
                     {
-                        if (checkBox != model)
+                        if (itemModel != model)
                         {
-                            checkBox.IsChecked = false;
+                            itemModel.IsChecked = false;
                         }
                     }
                 }
