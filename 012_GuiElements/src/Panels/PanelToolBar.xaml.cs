@@ -286,12 +286,14 @@ namespace GuiElements.Panels {
                         if (f.Parent is LayoutManager.FloatingParamsPopup)
                         {
                             // In test mode inside a floating parameters popup, element Uids get a
-                            // separator prefix.
+                            // separator prefix once; a later load leaves it as it is.
                             this.Uid = "PanelToolBar|";
                             foreach (var button in VisualTreeHelper.GetChildren<ToolButton>(this))
-                                button.Uid = "|" + button.Uid;
+                                if (!(button.Uid ?? string.Empty).StartsWith("|"))
+                                    button.Uid = "|" + button.Uid;
                             var stopbtn = VisualTreeHelper.GetChild<StopButton>(this);
-                            stopbtn.Uid = "|" + stopbtn.Uid;
+                            if (!(stopbtn.Uid ?? string.Empty).StartsWith("|"))
+                                stopbtn.Uid = "|" + stopbtn.Uid;
                         }
         }
 
