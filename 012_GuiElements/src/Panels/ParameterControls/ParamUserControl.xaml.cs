@@ -118,6 +118,7 @@ namespace GuiElements.Panels.ParameterControls
                     }
                 }
 
+                _model.PropertyChanged -= Model_PropertyChanged;
                 _model.PropertyChanged += Model_PropertyChanged;
 
                 // _host is the nearest DockingTabControl, or else the nearest GroupHostBase. The
