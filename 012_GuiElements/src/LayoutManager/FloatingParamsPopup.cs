@@ -89,15 +89,14 @@ namespace GuiElements.LayoutManager
 
             Keyboard.Focus(groupHost);
 
-            // Despite its name, the binding is TwoWay. When the host's IsOpen changes, the popup
-            // opens or closes too.
-            var isOpenOneWayBinding = new Binding(nameof(IsOpen))
+            // The binding is TwoWay. When the host's IsOpen changes, the popup opens or closes too.
+            var isOpenBinding = new Binding(nameof(IsOpen))
             {
                 Source = groupHost,
                 Mode = BindingMode.TwoWay
             };
 
-            this.SetBinding(IsOpenProperty, isOpenOneWayBinding);
+            this.SetBinding(IsOpenProperty, isOpenBinding);
 
             // A hook is added on every open. The shared HwndSource is reused for repeated
             // openings, so any earlier WndProc hook is removed first.
