@@ -725,13 +725,12 @@ namespace GuiElements.Panels.ParameterControls
                     // a doubled separator when the Uids are joined into a path.
                     if (string.IsNullOrEmpty(this.Uid))
                     {
-                        string demiliter;
+                        string delimiter;
                         if (this.IsNeedFirstSeparator())
-                            demiliter = "|";
+                            delimiter = "|";
                         else
-                            demiliter = string.Empty;
-                        string ui_uid = $"{demiliter}TreeItem{_tree.NextItemUid}|";
-                        this.Uid = ui_uid;
+                            delimiter = string.Empty;
+                        this.Uid = $"{delimiter}TreeItem{_tree.NextItemUid}|";
                     }
 
                     this.Subscribe();
