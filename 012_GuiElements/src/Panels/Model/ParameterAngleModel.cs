@@ -209,14 +209,14 @@ namespace GuiElements.Panels.Model
                 double seconds = (minutesDouble - minutes) * 60;
 
                 // Проведем округление оставшихся секунд
-                double TineEps = 0.001;
+                double secondsEps = 0.001;
                 // Seconds within 0.001 of 0 or of 60 are snapped, so 10.9999999 becomes 11 minutes
                 // 0 seconds instead of 10 minutes 60 seconds.
-                if (System.Math.Abs(seconds) <= TineEps)
+                if (System.Math.Abs(seconds) <= secondsEps)
                 {
                     seconds = 0.0;
                 }
-                else if (System.Math.Abs(60.0 - System.Math.Abs(seconds)) <= TineEps)
+                else if (System.Math.Abs(60.0 - System.Math.Abs(seconds)) <= secondsEps)
                 {
                     if (seconds > 0)
                     {
