@@ -918,11 +918,11 @@ namespace GuiResources
                 ResourceId = commandDescription.Id
             };
             // An automatic icon is built from the localized header: the first letter, plus the
-            // capitalized first letter of the second word. Example: "line arc" gives "lA". An
-            // empty first word, as in a header that starts with a space, would fail in Substring.
+            // capitalized first letter of the second word. Example: "line arc" gives "lA". Empty
+            // words from leading or repeated spaces are skipped.
             if (string.IsNullOrEmpty(commandDescription.IconSymbol) && !string.IsNullOrEmpty(commandDescription.Header))
             {
-                var piecesOfHeader = header.Split(' ');
+                var piecesOfHeader = header.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
                 if (piecesOfHeader.Length > 0)
                 {
                     if (piecesOfHeader.Length == 1)
