@@ -130,13 +130,11 @@ namespace GuiElements.Trees
                         container = null;
 
                         // The virtualizing panel creates a container only once its index has been
-                        // scrolled into view, so this repeats until ContainerFromIndex returns
-                        // one.
-                        while (container == null)
-                        {
-                            vsp.BringIndexIntoViewPublic(pos);
-                            container = item.ItemContainerGenerator.ContainerFromIndex(pos) as ItemsControl;
-                        }
+                        // scrolled into view; if it still has none, the walk stops.
+                        vsp.BringIndexIntoViewPublic(pos);
+                        container = item.ItemContainerGenerator.ContainerFromIndex(pos) as ItemsControl;
+                        if (container == null)
+                            break;
 
                         if(indexStack.Count<=0)
                             break;
