@@ -169,10 +169,10 @@ namespace GuiElements.Panels.ParameterControls
                     e.Handled = true;
 
                     BaseTreeItem selectedItem7 = _model.GetTopVisibleNode();
-                    BringIntoView(selectedItem7);
 
                     if (selectedItem7 != null)
                     {
+                        BringIntoView(selectedItem7);
                         selectedItem7.SetIsSelected(true, true);
                         RaiseEvent(new TreeSelectionEventArgs(ParamTreeItem.NodeSelectedEvent, selectedItem7, _model.PreviouslySelectedNode, ModifierKeys.None, 0));
                     }
@@ -406,15 +406,13 @@ namespace GuiElements.Panels.ParameterControls
                                 {
                                     index = path.Pop();
 
-                                    prtItem = null;
-                                    // The inner loop has no exit other than a realized container;
-                                    // if ContainerFromIndex keeps returning null for an index, it
-                                    // never ends. The loop relies on BringIndexIntoViewPublic
-                                    // having generated the container for that index.
-                                    while (prtItem == null)
+                                    // BringIndexIntoViewPublic generates the container for that
+                                    // index; if it yields none, the walk stops here.
+                                    p.BringIndexIntoViewPublic(index);
+                                    prtItem = c.ItemContainerGenerator.ContainerFromIndex(index) as ItemsControl;
+                                    if (prtItem == null)
                                     {
-                                        p.BringIndexIntoViewPublic(index);
-                                        prtItem = c.ItemContainerGenerator.ContainerFromIndex(index) as ItemsControl;
+                                        break;
                                     }
 
                                     if (path.Count <= 0)
