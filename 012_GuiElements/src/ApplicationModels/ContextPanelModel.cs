@@ -231,7 +231,7 @@ namespace GuiElements.ApplicationModels
 					addItem(description, ContextPanelCollectionEnum.Bottom);
 			}
 
-			void addItem(ContextPanelItemDescription description, ContextPanelCollectionEnum targetСollection)
+			void addItem(ContextPanelItemDescription description, ContextPanelCollectionEnum targetCollection)
 			{
 				if (description != null)
 				{
@@ -241,7 +241,7 @@ namespace GuiElements.ApplicationModels
 						// Each item's starting visibility comes from the description's visibility
 						// flag.
 						itemModel.Visibility = description.IsVisible ? Visibility.Visible : Visibility.Collapsed;
-						AddItem(itemModel, targetСollection);
+						AddItem(itemModel, targetCollection);
 					}
 				}
 			}
@@ -270,7 +270,7 @@ namespace GuiElements.ApplicationModels
 					addItem(description, ContextPanelCollectionEnum.Bottom);
 			}
 
-			void addItem(ContextPanelItemDescription description, ContextPanelCollectionEnum targetСollection)
+			void addItem(ContextPanelItemDescription description, ContextPanelCollectionEnum targetCollection)
 			{
 				if (description != null)
 				{
@@ -286,7 +286,7 @@ namespace GuiElements.ApplicationModels
 					if (itemModel != null)
 					{
 						itemModel.Visibility = description.IsVisible ? Visibility.Visible : Visibility.Collapsed;
-						AddItem(itemModel, targetСollection);
+						AddItem(itemModel, targetCollection);
 					}
 				}
 			}
@@ -308,14 +308,14 @@ namespace GuiElements.ApplicationModels
 		/// В случае, если параметр TargetCollection имеет значеник ContextPanelCollectionEnum.Undefined, элемент добавлен не будет
 		/// </summary>
 		/// <param name="item"></param>
-		/// <param name="targetСollection"></param>
-		public void AddItem(ContextPanelItemModel item, ContextPanelCollectionEnum targetСollection)
+		/// <param name="targetCollection"></param>
+		public void AddItem(ContextPanelItemModel item, ContextPanelCollectionEnum targetCollection)
 		{
 			if (item != null)
 			{
-				if (targetСollection == ContextPanelCollectionEnum.Top)
+				if (targetCollection == ContextPanelCollectionEnum.Top)
 					_topItems.Add(item);
-				else if (targetСollection == ContextPanelCollectionEnum.Bottom)
+				else if (targetCollection == ContextPanelCollectionEnum.Bottom)
 					_bottomItems.Add(item);
 			}
 		}
@@ -324,22 +324,22 @@ namespace GuiElements.ApplicationModels
 		/// В случае, если параметр TargetCollection имеет значеник ContextPanelCollectionEnum.Undefined, элемент добавлен не будет 
 		/// </summary>
 		/// <param name="item"></param>
-		/// <param name="targetСollection"></param>
+		/// <param name="targetCollection"></param>
 		/// <param name="index"></param>
-		public void InsertItem(ContextPanelItemModel item, ContextPanelCollectionEnum targetСollection, int index)
+		public void InsertItem(ContextPanelItemModel item, ContextPanelCollectionEnum targetCollection, int index)
 		{
 			// A negative index adds nothing. An index past the end appends instead of throwing. A
 			// target of Undefined is ignored.
 			if (item != null && index >= 0)
 			{
-				if (targetСollection == ContextPanelCollectionEnum.Top)
+				if (targetCollection == ContextPanelCollectionEnum.Top)
 				{
 					if (index <= _topItems.Count)
 						_topItems.Insert(index, item);
 					else
 						_topItems.Add(item);
 				}
-				else if (targetСollection == ContextPanelCollectionEnum.Bottom)
+				else if (targetCollection == ContextPanelCollectionEnum.Bottom)
 				{
 					if (index <= _bottomItems.Count)
 						_bottomItems.Insert(index, item);
@@ -352,12 +352,12 @@ namespace GuiElements.ApplicationModels
 		/// Перемещает элемент в указанную контекстную панель, по указанному индексу
 		/// </summary>
 		/// <param name="item">Перемещаемый элемент</param>
-		/// <param name="targetСollection">Коллекция панели, в которую необходимо переместить элемент</param>
+		/// <param name="targetCollection">Коллекция панели, в которую необходимо переместить элемент</param>
 		/// <param name="index">Индекс элемента для перемещения</param>
-		public void MoveItem(ContextPanelItemModel item, ContextPanelCollectionEnum targetСollection, int index)
+		public void MoveItem(ContextPanelItemModel item, ContextPanelCollectionEnum targetCollection, int index)
 		{
 			RemoveItem(item);
-			InsertItem(item, targetСollection, index);
+			InsertItem(item, targetCollection, index);
 			RemoveSeparators();
 		}
 		public void RemoveItem(ContextPanelItemModel item)
