@@ -90,7 +90,7 @@ namespace GuiMainWindow
                             _workareaWindow.Owner = _chromeWnd;
                             // The WndProc hook needs an HWND, which exists only after
                             // SourceInitialized.
-                            _workareaWindow.SourceInitialized += OnWorkaAreaWindowSourceInitialized;
+                            _workareaWindow.SourceInitialized += OnWorkAreaWindowSourceInitialized;
 
                             // The work-area window follows the main window's enabled state, for
                             // example while a modal dialog disables the main window.
@@ -275,7 +275,7 @@ namespace GuiMainWindow
 
         #region Private functions
 
-        private void OnWorkaAreaWindowSourceInitialized(object sender, EventArgs e)
+        private void OnWorkAreaWindowSourceInitialized(object sender, EventArgs e)
         {
             var source = PresentationSource.FromVisual(_workareaWindow) as System.Windows.Interop.HwndSource;
             source.AddHook(WndProc);
@@ -368,7 +368,7 @@ namespace GuiMainWindow
             if (_workareaWindow != null)
             {
                 _layoutManager.UnSubscribeFromRoamingEvents(_workareaWindow);
-                _workareaWindow.SourceInitialized -= OnWorkaAreaWindowSourceInitialized;
+                _workareaWindow.SourceInitialized -= OnWorkAreaWindowSourceInitialized;
             }
 
             _chromeWnd.StateChanged -= ChromeWnd_StateChanged;
@@ -423,7 +423,7 @@ namespace GuiMainWindow
             if (_workareaWindow != null)
             {
                 _layoutManager.SubscribeToRoamingEvents(_workareaWindow);
-                _workareaWindow.SourceInitialized += OnWorkaAreaWindowSourceInitialized;
+                _workareaWindow.SourceInitialized += OnWorkAreaWindowSourceInitialized;
             }
 
             AddHandler(GuiElements.Utils.Events.RoutedEvents.FocusMDIHostEvent, new RoutedEventHandler(LayoutPresenter_FocusMDIHost));

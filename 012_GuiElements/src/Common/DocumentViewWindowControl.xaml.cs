@@ -103,7 +103,7 @@ namespace GuiElements.Common
                 _workareaWindow.Height = rect.Height;
                 // The hook needs the window handle, so it is attached on SourceInitialized, which
                 // runs during Show below; subscribing after Show would miss it.
-                _workareaWindow.SourceInitialized += OnWorkaAreaWindowSourceInitialized;
+                _workareaWindow.SourceInitialized += OnWorkAreaWindowSourceInitialized;
                 _host.SizeChanged += HwndHost_SizeChanged;
                 ownerWindow.LocationChanged += Owner_LocationChanged;
                 ownerWindow.IsVisibleChanged += Owner_IsVisibleChanged;
@@ -137,7 +137,7 @@ namespace GuiElements.Common
                 ownerWindow.UnsubscribeChildDeactivated(_workareaWindow);
                 ownerWindow.LocationChanged -= Owner_LocationChanged;
                 ownerWindow.IsVisibleChanged -= Owner_IsVisibleChanged;
-                _workareaWindow.SourceInitialized -= OnWorkaAreaWindowSourceInitialized;
+                _workareaWindow.SourceInitialized -= OnWorkAreaWindowSourceInitialized;
                 _workareaWindow.Content = null;
                 _workareaWindow.Close();
                 _workareaWindow = null;
@@ -215,7 +215,7 @@ namespace GuiElements.Common
         /// <summary>
         /// Добавляем механику акстивации при нажатии кнопки мыши
         /// </summary>
-        private void OnWorkaAreaWindowSourceInitialized(object sender, EventArgs e)
+        private void OnWorkAreaWindowSourceInitialized(object sender, EventArgs e)
         {
             (PresentationSource.FromVisual(_workareaWindow) as HwndSource).AddHook(new HwndSourceHook(WndProc));
         }
