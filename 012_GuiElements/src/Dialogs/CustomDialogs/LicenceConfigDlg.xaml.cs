@@ -609,7 +609,7 @@ namespace GuiElements.Dialogs.CustomDialogs
 
       public virtual void HelpButtonClick()
       {
-         // Do not call method because no implementation. BUG 847.
+         // Do not call method because no implementation.
       }
 
       public virtual object GetData()

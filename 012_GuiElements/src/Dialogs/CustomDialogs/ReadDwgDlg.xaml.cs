@@ -148,7 +148,7 @@ namespace GuiElements.Dialogs.CustomDialogs
         /// </summary>
         private void DialogWindow_Deactivated(object sender, EventArgs e)
         {
-            //bug 82778 - при Deactivated окна в DwgNetPlugin бекап не восстанавливается, сохраняя введенное значение, нужно проверить и восстановить бекап
+            //при Deactivated окна в DwgNetPlugin бекап не восстанавливается, сохраняя введенное значение, нужно проверить и восстановить бекап
             if (Keyboard.FocusedElement is TextBox textBox)
             {
                 var combo = GuiUtils.VisualTreeHelper.GetParent<DoubleComboBox>(textBox, null);
@@ -177,7 +177,6 @@ namespace GuiElements.Dialogs.CustomDialogs
         /// </summary>
         private void DoubleCombo_PreviewLostKeyboardFocus(object sender, KeyboardFocusChangedEventArgs e)
         {
-            //bug 76250
             //при потере фокуса не нужно мгновенно восстанавливать бекап, иначе не работает поиск по комбику
             DoubleComboBox combo = sender as DoubleComboBox;
 
