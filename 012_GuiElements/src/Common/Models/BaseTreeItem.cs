@@ -455,10 +455,10 @@ namespace GuiElements.Common.Models
 			// has no lower node.
 			if (BasisModel != null)
 			{
-				int num2 = BasisModel.Items.IndexOf(this);
-				if (num2 < BasisModel.Items.Count - 1)
+				int index = BasisModel.Items.IndexOf(this);
+				if (index < BasisModel.Items.Count - 1)
 				{
-					return BasisModel.Items[num2 + 1];
+					return BasisModel.Items[index + 1];
 				}
 			}
 			return null;
