@@ -616,8 +616,8 @@ internal unsafe partial class Module1
     /// Tests whether segment line1 (start to end) and segment line2 cross. It solves line1_start +
     /// t·(line1_end − line1_start) = line2_start + u·(line2_end − line2_start) for t and u using 2D
     /// cross products. The segments cross only when both t and u lie in [0, 1]; touching at an
-    /// endpoint counts as crossing. Example: line1 (0,0)-(2,2) and line2 (0,2)-(2,0) give num1 = 8,
-    /// num2 = 4/8 = 0.5 and num3 = 4/8 = 0.5, so the result is true.
+    /// endpoint counts as crossing. Example: line1 (0,0)-(2,2) and line2 (0,2)-(2,0) give denominator = 8,
+    /// t = 4/8 = 0.5 and u = 4/8 = 0.5, so the result is true.
     /// </summary>
     [return: MarshalAs(UnmanagedType.U1)]
     internal static bool SegmentsIntersect(
@@ -628,28 +628,22 @@ internal unsafe partial class Module1
     {
         System.Windows.Vector vector1 = MakeVectorFromPoints(ref line2_start, ref line2_end);
         System.Windows.Vector vector2 = MakeVectorFromPoints(ref line1_end, ref line1_start);
-        System.Windows.Vector windowsVector1 = vector1;
-        System.Windows.Vector windowsVector2 = vector2;
-        // num1 is the cross product of line1's direction and line2's reversed direction, the
+        // denominator is the cross product of line1's direction and line2's reversed direction, the
         // shared denominator for both parameters. For parallel or collinear segments it is 0. The
         // divisions below then give NaN or ±Infinity, one of the range comparisons fails, and the
         // result is false even when collinear segments overlap.
-        double num1 = windowsVector2.X * windowsVector1.Y - windowsVector2.Y * windowsVector1.X;
+        double denominator = vector2.X * vector1.Y - vector2.Y * vector1.X;
         System.Windows.Vector vector3 = MakeVectorFromPoints(ref line2_start, ref line2_end);
         System.Windows.Vector vector4 = MakeVectorFromPoints(ref line2_start, ref line1_start);
-        System.Windows.Vector windowsVector3 = vector3;
-        System.Windows.Vector windowsVector4 = vector4;
-        // num2 is the parameter along line1 (t). The operand order of each cross product matters:
+        // t is the parameter along line1. The operand order of each cross product matters:
         // swapping any pair flips the sign and moves valid hits outside [0, 1].
-        double num2 = (windowsVector4.X * windowsVector3.Y - windowsVector4.Y * windowsVector3.X) / num1;
+        double t = (vector4.X * vector3.Y - vector4.Y * vector3.X) / denominator;
         System.Windows.Vector vector5 = MakeVectorFromPoints(ref line2_start, ref line1_start);
         System.Windows.Vector vector6 = MakeVectorFromPoints(ref line1_end, ref line1_start);
-        System.Windows.Vector windowsVector5 = vector5;
-        System.Windows.Vector windowsVector6 = vector6;
-        // num3 is the parameter along line2 (u), computed with the same denominator as num2 so
+        // u is the parameter along line2, computed with the same denominator as t so
         // both keep a consistent sign.
-        double num3 = (windowsVector6.X * windowsVector5.Y - windowsVector6.Y * windowsVector5.X) / num1;
-        return num2 >= 0.0 && num3 >= 0.0 && num2 <= 1.0 && num3 <= 1.0;
+        double u = (vector6.X * vector5.Y - vector6.Y * vector5.X) / denominator;
+        return t >= 0.0 && u >= 0.0 && t <= 1.0 && u <= 1.0;
     }
 
     [SecuritySafeCritical]
