@@ -3,6 +3,7 @@ using System;
 using System.ComponentModel;
 using System.Drawing;
 using System.Drawing.Drawing2D;
+using System.Runtime.InteropServices;
 using System.Windows.Forms;
 
 namespace Welletec.GARVANEX.DiagnosticService.Setup
@@ -186,6 +187,8 @@ namespace Welletec.GARVANEX.DiagnosticService.Setup
 			}
 			catch (Exception ex)
 			{
+				InstallerException installerException = ex as InstallerException;
+				Program.ExitCode = (installerException != null && installerException.ErrorCode != 0) ? installerException.ErrorCode : Marshal.GetHRForException(ex);
 				MessageBox.Show(ex.Message, "Ошибка!", MessageBoxButtons.OK, MessageBoxIcon.Hand);
 				label_Progress.Text = "Установка завершена с ошибкой: " + ex.Message;
 				return false;
@@ -223,14 +226,13 @@ namespace Welletec.GARVANEX.DiagnosticService.Setup
 
 		private void ProgressBarPerformStepUI(int ticks)
 		{
-			int num = 0;
 			// Step's sign only picks the direction; its size is never used. A result outside
 			// 0..Maximum is dropped, not clamped: Value 90, Maximum 100 and 20 ticks give 110, so
 			// the bar stays at 90.
-			int num2 = ((progressBar.Step <= 0) ? (progressBar.Value - ticks) : (progressBar.Value + ticks));
-			if (num2 >= num && num2 <= progressBar.Maximum)
+			int value = ((progressBar.Step <= 0) ? (progressBar.Value - ticks) : (progressBar.Value + ticks));
+			if (value >= 0 && value <= progressBar.Maximum)
 			{
-				progressBar.Value = num2;
+				progressBar.Value = value;
 			}
 		}
 

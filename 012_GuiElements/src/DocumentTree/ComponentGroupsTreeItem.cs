@@ -256,10 +256,10 @@ namespace GuiElements.DocumentTree
             {
                 _isSubscribed = true;
                 _expanderButton.Click += ExpanderButton_Click;
-                _expanderButton.MouseRightButtonDown += RegularTreeItem_MouseRightButtonDown;
-                _expanderButton.MouseRightButtonUp += RegulartreeItem_MouseRightButtonUp;
-                _itemHeader.MouseRightButtonDown += RegularTreeItem_MouseRightButtonDown;
-                _itemHeader.MouseRightButtonUp += RegulartreeItem_MouseRightButtonUp;
+                _expanderButton.MouseRightButtonDown += TreeItem_MouseRightButtonDown;
+                _expanderButton.MouseRightButtonUp += TreeItem_MouseRightButtonUp;
+                _itemHeader.MouseRightButtonDown += TreeItem_MouseRightButtonDown;
+                _itemHeader.MouseRightButtonUp += TreeItem_MouseRightButtonUp;
                 _itemHeader.MouseLeftButtonDown += ItemHeader_MouseLeftButtonDown;
                 _itemHeader.MouseEnter += ItemHeader_MouseEnter;
                 _itemHeader.MouseLeave += ItemHeader_MouseLeave;
@@ -276,21 +276,22 @@ namespace GuiElements.DocumentTree
             if (_expanderButton != null)
             {
                 _expanderButton.Click -= ExpanderButton_Click;
-                _expanderButton.MouseRightButtonDown -= RegularTreeItem_MouseRightButtonDown;
-                _expanderButton.MouseRightButtonUp -= RegulartreeItem_MouseRightButtonUp;
+                _expanderButton.MouseRightButtonDown -= TreeItem_MouseRightButtonDown;
+                _expanderButton.MouseRightButtonUp -= TreeItem_MouseRightButtonUp;
                 _expanderButton.MouseEnter -= ItemHeader_MouseEnter;
                 _expanderButton.MouseLeave -= ItemHeader_MouseLeave;
             }
 
             if (_itemHeader != null)
             {
-                _itemHeader.MouseRightButtonDown -= RegularTreeItem_MouseRightButtonDown;
-                _itemHeader.MouseRightButtonUp -= RegulartreeItem_MouseRightButtonUp;
+                _itemHeader.MouseRightButtonDown -= TreeItem_MouseRightButtonDown;
+                _itemHeader.MouseRightButtonUp -= TreeItem_MouseRightButtonUp;
                 _itemHeader.MouseLeftButtonDown -= ItemHeader_MouseLeftButtonDown;
                 _itemHeader.MouseEnter -= ItemHeader_MouseEnter;
                 _itemHeader.MouseLeave -= ItemHeader_MouseLeave;
             }
             ToolTipOpening -= Node_ToolTipOpening;
+            _isSubscribed = false;
         }
 
         private void TreeItem_Loaded(object sender, RoutedEventArgs e)
@@ -298,6 +299,7 @@ namespace GuiElements.DocumentTree
             // Loaded can run again after Unloaded, so the handler is re-added here to match its
             // removal there.
             ToolTipOpening += Node_ToolTipOpening;
+            Subscribe();
             if (ProductInfo.IsTestMode)
             {
                 // Test mode gives each container a unique Uid from a counter shared on the tree;
@@ -358,7 +360,7 @@ namespace GuiElements.DocumentTree
             }
         }
 
-        private void RegularTreeItem_MouseRightButtonDown(object sender, MouseButtonEventArgs e)
+        private void TreeItem_MouseRightButtonDown(object sender, MouseButtonEventArgs e)
         {
             // Right-click selects so a context action applies to the clicked node; accented nodes
             // keep their current selection.
@@ -368,7 +370,7 @@ namespace GuiElements.DocumentTree
             }
         }
 
-        private void RegulartreeItem_MouseRightButtonUp(object sender, MouseButtonEventArgs e)
+        private void TreeItem_MouseRightButtonUp(object sender, MouseButtonEventArgs e)
         {
         }
     }

@@ -255,9 +255,9 @@ namespace GuiElements.DocumentTree
                         var topVisibleNode = _model.GetTopVisibleNode();
                         // The node is scrolled into view before it is selected so its container
                         // exists when selection is applied.
-                        BringIntoView(topVisibleNode);
                         if (topVisibleNode != null)
                         {
+                            BringIntoView(topVisibleNode);
                             topVisibleNode.SetIsSelected(true, true);
                             // Selection from Home and End is raised as a plain click without
                             // modifiers, so any range selection is replaced.
@@ -268,9 +268,9 @@ namespace GuiElements.DocumentTree
                     case Key.End:
                         e.Handled = true;
                         var lastNode = _model.GetLastNode();
-                        BringIntoView(lastNode);
                         if (lastNode != null)
                         {
+                            BringIntoView(lastNode);
                             lastNode.SetIsSelected(true, true);
                             RaiseEvent(new TreeSelectionEventArgs(DraftTreeItem.NodeSelectedEvent, lastNode, _model.PreviouslySelectedNode, ModifierKeys.None, 0));
                         }
@@ -386,12 +386,20 @@ namespace GuiElements.DocumentTree
                                 level = path.Pop();
 
                                 ItemsControl container = null;
-                                // Repeats until the generator yields a container for the index; if
-                                // the index never gets one, this loop does not end.
-                                while (container == null)
+                                // Asks the generator for a container for the index, laying out once
+                                // more if needed; if the index still gets none, the walk stops.
+                                vsp.BringIndexIntoViewPublic(level);
+                                container = parentContainer.ItemContainerGenerator.ContainerFromIndex(level) as ItemsControl;
+                                if (container == null)
                                 {
+                                    parentContainer.UpdateLayout();
                                     vsp.BringIndexIntoViewPublic(level);
                                     container = parentContainer.ItemContainerGenerator.ContainerFromIndex(level) as ItemsControl;
+                                }
+                                if (container == null)
+                                {
+                                    succeed = false;
+                                    break;
                                 }
 
                                 if (path.Count > 0)

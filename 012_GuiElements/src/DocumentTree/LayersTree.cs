@@ -91,6 +91,7 @@ namespace GuiElements.DocumentTree
 
         private RoutedEventHandler _commandExecutedHandler;
         private RoutedEventHandler _commandCanExecuteHandler;
+        private double _popupBaseMaxHeight = double.NaN;
         public event RoutedEventHandler TreeCompositionChanged
         {
             add { AddHandler(TreeCompositionChangedEvent, value); }
@@ -380,9 +381,9 @@ namespace GuiElements.DocumentTree
                             var firstNode = this._model.GetTopVisibleNode();
                             // The node is scrolled into view before selection so its container
                             // exists when selection and focus are applied.
-                            BringIntoView(firstNode);
                             if (firstNode != null)
                             {
+                                BringIntoView(firstNode);
                                 firstNode.SetIsSelected(true, true);
                                 // Keyboard selection raises the same NodeSelected event as a
                                 // click, with no modifiers, so listeners handle both the same way.
@@ -394,9 +395,9 @@ namespace GuiElements.DocumentTree
                         {
                             e.Handled = true;
                             var lastNode = this._model.GetLastNode();
-                            BringIntoView(lastNode);
                             if (lastNode != null)
                             {
+                                BringIntoView(lastNode);
                                 lastNode.SetIsSelected(true, true);
                                 RaiseEvent(new TreeSelectionEventArgs(LayersTreeItem.NodeSelectedEvent, lastNode, this._model.PreviouslySelectedNode, ModifierKeys.None, 0));
                             }
@@ -479,10 +480,10 @@ namespace GuiElements.DocumentTree
                         {
                             if (nodeModel.ParentNode == null)
                             {
-                                // Only reached when the loop starts on a node without a parent.
-                                // With the outer check this branch does not run on the first pass,
-                                // and later passes stop once the parent is null.
-                                indexNodePath.Push(0);
+                                // Reached for the top-level ancestor, whose index is taken from
+                                // the tree's own items.
+                                int rootIdx = Items.IndexOf(nodeModel);
+                                indexNodePath.Push(rootIdx >= 0 ? rootIdx : 0);
                             }
                             else
                             {
@@ -511,33 +512,29 @@ namespace GuiElements.DocumentTree
                         VirtualizingStackPanel vsp = VisualTreeHelper.GetChild<VirtualizingStackPanel>(this);
                         if (vsp != null)
                         {
-                            ItemsControl ic = this;
+                            ItemsControl parentContainer = this;
                             int i = -1;
-                            ItemsControl icic = null;
+                            ItemsControl container = null;
                             try
                             {
                                 while (indexNodePath.Count > 0)
                                 {
                                     i = indexNodePath.Pop();
-                                    icic = null;
-                                    // Repeats until the generator yields a container at index i.
-                                    // The loop only ends once ContainerFromIndex returns an
-                                    // ItemsControl for that index.
-                                    while (icic == null)
-                                    {
-                                        vsp.BringIndexIntoViewPublic(i);
-                                        icic = ic.ItemContainerGenerator.ContainerFromIndex(i) as ItemsControl;
-                                    }
+                                    // The generator yields a container at index i once it has been
+                                    // brought into view; if it yields none, the walk stops here.
+                                    vsp.BringIndexIntoViewPublic(i);
+                                    container = parentContainer.ItemContainerGenerator.ContainerFromIndex(i) as ItemsControl;
+                                    if (container == null) break;
                                     // Only the next level down needs that container's panel. At
                                     // the last index the loop ends with the target's container
                                     // realized.
                                     if (indexNodePath.Count > 0)
                                     {
-                                        vsp = VisualTreeHelper.GetChild<VirtualizingStackPanel>(icic);
+                                        vsp = VisualTreeHelper.GetChild<VirtualizingStackPanel>(container);
                                         // A child container without a VirtualizingStackPanel ends
                                         // the descent early, leaving the deeper levels unrealized.
                                         if (vsp == null) break;
-                                        ic = icic;
+                                        parentContainer = container;
                                     }
                                 }
                             }
@@ -700,6 +697,11 @@ namespace GuiElements.DocumentTree
         private void SearchPopup_Closed(object sender, EventArgs e)
         {
             GuiCommands.UnbindOnClosePopup(CloseSearchPopup);
+            if (!double.IsNaN(_popupBaseMaxHeight) && _locator != null && _locator.SearchPopup != null)
+            {
+                _locator.SearchPopup.MaxHeight = _popupBaseMaxHeight;
+                _popupBaseMaxHeight = double.NaN;
+            }
         }
 
         private void CloseSearchPopup()
@@ -719,8 +721,10 @@ namespace GuiElements.DocumentTree
                 _locator.SetValue(Property.AdornKbdFocusProperty, false);
                 // Shrinks the popup's height limit by the filter's height plus the popup offset,
                 // rounded up. For example, a limit of 300, a filter 24.4 high and an offset of 2
-                // give 300 - 27 = 273. The limit shrinks again on each such toggle.
-                _locator.SearchPopup.MaxHeight = _locator.SearchPopup.MaxHeight - Math.Ceiling(_filter.DesiredSize.Height + _locator.SearchPopup.VerticalOffset);
+                // give 300 - 27 = 273. The reduction is taken from the original limit each time.
+                if (double.IsNaN(_popupBaseMaxHeight))
+                    _popupBaseMaxHeight = _locator.SearchPopup.MaxHeight;
+                _locator.SearchPopup.MaxHeight = _popupBaseMaxHeight - Math.Ceiling(_filter.DesiredSize.Height + _locator.SearchPopup.VerticalOffset);
             }
             if (_model != null && _model.IsEnableEvent())
                 GuiCommands.TreeFilterOnOff.Execute(_model.ID);

@@ -573,9 +573,9 @@ namespace GuiElements.DocumentTree
                             var firstItemModel = _model.GetTopVisibleNode();
                             // Brought into view before selecting so the container exists when the
                             // selection is applied.
-                            BringIntoView(firstItemModel);
                             if (firstItemModel != null)
                             {
+                                BringIntoView(firstItemModel);
                                 firstItemModel.SetIsSelected(true, true);
                                 this.RaiseEvent(new TreeSelectionEventArgs(RegularTreeItem.NodeSelectedEvent, firstItemModel,
                                     _model.PreviouslySelectedNode, ModifierKeys.None, 0));
@@ -586,9 +586,9 @@ namespace GuiElements.DocumentTree
                         {
                             e.Handled = true;
                             var lastItemModel = _model.GetLastNode();
-                            BringIntoView(lastItemModel);
                             if (lastItemModel != null)
                             {
+                                BringIntoView(lastItemModel);
                                 lastItemModel.SetIsSelected(true, true);
                                 this.RaiseEvent(new TreeSelectionEventArgs(RegularTreeItem.NodeSelectedEvent, lastItemModel,
                                     _model.PreviouslySelectedNode, ModifierKeys.None, 0));
@@ -655,16 +655,17 @@ namespace GuiElements.DocumentTree
                     {
                         // Builds the index path from the root down. Each level pushes the node's
                         // index in its parent and expands that parent. A node without a parent
-                        // pushes 0, so the top of the path is always item 0 of the tree. For
-                        // example, a grandchild at index 5 under a child at index 2 pushes 5, 2,
-                        // 0, and is popped as 0, 2, 5.
+                        // pushes its index among the tree's own items. For example, a grandchild
+                        // at index 5 under a child at index 2 of the first root pushes 5, 2, 0,
+                        // and is popped as 0, 2, 5.
                         Stack<int> offsets = new Stack<int>();
                         int offset = -1;
                         do
                         {
                             if (nodeModel.ParentNode == null)
                             {
-                                offsets.Push(0);
+                                int rootOffset = Items.IndexOf(nodeModel);
+                                offsets.Push(rootOffset >= 0 ? rootOffset : 0);
                             }
                             else
                             {
@@ -700,16 +701,16 @@ namespace GuiElements.DocumentTree
                                 while (offsets.Count > 0)
                                 {
                                     curOffset = offsets.Pop();
-                                    currentTreeViewItem = null;
 
                                     // Each level's container only exists after its index has been
-                                    // brought into view. The loop keeps realizing until the
-                                    // generator returns it.
-                                    while (currentTreeViewItem == null)
+                                    // brought into view. If the generator does not return it, the
+                                    // walk stops at this level.
+                                    virtualizingPanel.BringIndexIntoViewPublic(curOffset);
+                                    currentTreeViewItem = currentItemControl.ItemContainerGenerator.ContainerFromIndex(curOffset) as
+                                        ItemsControl;
+                                    if (currentTreeViewItem == null)
                                     {
-                                        virtualizingPanel.BringIndexIntoViewPublic(curOffset);
-                                        currentTreeViewItem = currentItemControl.ItemContainerGenerator.ContainerFromIndex(curOffset) as
-                                            ItemsControl;
+                                        break;
                                     }
 
                                     if (offsets.Count <= 0)
@@ -729,6 +730,11 @@ namespace GuiElements.DocumentTree
                             }
                             catch (InvalidOperationException)
                             { }
+                            finally
+                            {
+                                IsGenerating = false;
+                                _model.LockBringIntoView = true;
+                            }
                         }
                         IsGenerating = false; 
                         SetFinSplitter();

@@ -31,10 +31,10 @@ namespace GuiElements.ToolBarTray
         {
             base.OnInitialized(e);
 
-            this.Loaded += AddCommmandsDlgContent_Loaded;
+            this.Loaded += AddCommandsDlgContent_Loaded;
         }
 
-		private void AddCommmandsDlgContent_Loaded(object sender, RoutedEventArgs e)
+		private void AddCommandsDlgContent_Loaded(object sender, RoutedEventArgs e)
 		{
 			// A fresh tray model is built from the ID, and every set and segment in it is scanned.
 			ToolBarTrayModel model = GuiResources.ResourcesManager.CreateToolBarTrayModel(_toolBarTrayModelID, null);
@@ -143,8 +143,13 @@ namespace GuiElements.ToolBarTray
 				{
 					_sourceList.SelectedIndex = 0;
 				}
+				_sourceList.ScrollIntoView(_sourceList.SelectedItem);
+				_sourceList.UpdateLayout();
 				ListBoxItem item = _sourceList.ItemContainerGenerator.ContainerFromItem(_sourceList.SelectedItem) as ListBoxItem;
-				item.Focus();
+				if (item != null)
+				{
+					item.Focus();
+				}
 			}
 		}
 
@@ -166,8 +171,13 @@ namespace GuiElements.ToolBarTray
 				{
 					_targetList.SelectedIndex = 0;
 				}
+				_targetList.ScrollIntoView(_targetList.SelectedItem);
+				_targetList.UpdateLayout();
 				ListBoxItem item = _targetList.ItemContainerGenerator.ContainerFromItem(_targetList.SelectedItem) as ListBoxItem;
-				item.Focus();
+				if (item != null)
+				{
+					item.Focus();
+				}
 			}
 		}
 

@@ -155,7 +155,7 @@ namespace GuiElements.UIControls {
             if ( !Double.IsNaN( _value ) ) {
                 // Keeps the Int32 casts from overflowing. A value outside this range leaves the
                 // fields unchanged.
-                if ( _value >= -2147483648 && _value <= 2147483647 ) {
+                if ( _value >= Int32.MinValue && _value <= Int32.MaxValue ) {
                     Int32 iGrad = (Int32) Math.Truncate( _value );
                     Double tmp = (_value - iGrad) * 60;
                     Int32 iMin = (Int32) Math.Truncate( tmp );
@@ -216,8 +216,9 @@ namespace GuiElements.UIControls {
 
             valGrad += spin;
             Double newVal;
-            // The minutes and seconds follow the sign of the new degree value.
-            if ( valGrad > 0 )
+            // The minutes and seconds follow the sign of the new degree value; at zero they keep
+            // the sign the degrees had before the step.
+            if ( valGrad > 0 || ( valGrad == 0 && spin < 0 ) )
                 newVal = valGrad + valMin / 60 + valSec / 3600;
             else
                 newVal = valGrad - ( valMin / 60 + valSec / 3600 );

@@ -58,17 +58,17 @@ namespace GuiElements.UIControls
             var button = e.OriginalSource as ToggleButtonBase;
             if (button != null && button.ButtonType == ButtonTypeEnum.Radio)
             {
-                // A null DataContext is taken to mean buttons were placed directly; any
-                // DataContext means items were generated from StateAwareModel data.
-                if (DataContext == null)
+                // A button that is itself one of the items means buttons were placed directly;
+                // otherwise items were generated from StateAwareModel data.
+                if (Items.Contains(button))
                 {
                     // Items here are the buttons themselves; the cast throws InvalidCastException
                     // if any item is not a ToggleButtonBase.
-                    foreach (ToggleButtonBase checkBox in Items)
+                    foreach (ToggleButtonBase itemButton in Items)
                     {
-                        if (checkBox != button)
+                        if (itemButton != button)
                         {
-                            checkBox.IsChecked = false;
+                            itemButton.IsChecked = false;
                         }
                     }
                 }
@@ -78,11 +78,11 @@ namespace GuiElements.UIControls
                     // Items here are the data models; the cast throws if any item is not a
                     // StateAwareModel. Clearing the model's IsChecked, not the button's, unchecks
                     // the generated sibling.
-                    foreach (StateAwareModel checkBox in Items)
+                    foreach (StateAwareModel itemModel in Items)
                     {
-                        if (checkBox != model)
+                        if (itemModel != model)
                         {
-                            checkBox.IsChecked = false;
+                            itemModel.IsChecked = false;
                         }
                     }
                 }

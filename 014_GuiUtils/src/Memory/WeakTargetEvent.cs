@@ -32,7 +32,7 @@ namespace GuiUtils.Memory
 
         public void Raise(params object[] args)
         {
-            _invocationList.ForEach(method => method.Invoke(args));
+            new List<WeakAction>(_invocationList).ForEach(method => method.Invoke(args));
             // Pruning runs after every call, so entries that died during this raise are removed at
             // once.
             _invocationList.RemoveAll(m => m.IsAlive == false);
@@ -68,7 +68,7 @@ namespace GuiUtils.Memory
         {
             // The argument goes through the params Invoke, so the wrapper casts it back; a
             // mismatched type is swallowed per subscriber.
-            _invocationList.ForEach(method => method.Invoke(arg));
+            new List<T>(_invocationList).ForEach(method => method.Invoke(arg));
             _invocationList.RemoveAll(m => m.IsAlive == false);
         }
     }

@@ -1331,7 +1331,10 @@ namespace GuiElements.Dialogs.CustomDialogs
                 if (toleranceDictionary != null)
                 {
                     CurrentToleranceParams.ToleranceName = param.SParam;
-                    Tuple<double, double> tolerance = toleranceDictionary[param.SParam];
+                    Tuple<double, double> tolerance;
+                    // A name that is not in the fit table keeps the current deviations.
+                    if (!toleranceDictionary.TryGetValue(param.SParam, out tolerance))
+                        tolerance = new Tuple<double, double>(CurrentToleranceParams.HighDefect, CurrentToleranceParams.LowDefect);
 
                     // With a zero nominal, a fit from the library gives zero deviations instead of
                     // the values from the table.
@@ -1937,13 +1940,13 @@ namespace GuiElements.Dialogs.CustomDialogs
 
                      // The nominal is rounded to 6 decimals so that a value such as 6.0000000001
                      // still falls into the range that ends at 6.
-                     double nomninalNormalize = Math.Round(nominal ?? CurrentToleranceParams.Nominal, 6);
+                     double normalizedNominal = Math.Round(nominal ?? CurrentToleranceParams.Nominal, 6);
 
-                     if (nomninalNormalize == lower &&
-                         nomninalNormalize == upper)
+                     if (normalizedNominal == lower &&
+                         normalizedNominal == upper)
                          return true;
-                     return (nomninalNormalize > lower &&
-                             nomninalNormalize <= upper);
+                     return (normalizedNominal > lower &&
+                             normalizedNominal <= upper);
                  }
              );
             // No matching range, or an empty range list, clears all eight dictionaries. The range
@@ -1967,7 +1970,7 @@ namespace GuiElements.Dialogs.CustomDialogs
                 int upper = Convert.ToInt32(limits[1]);
 
                 if (_currentNominalRange == null ||
-                    (_currentNominalRange.Item1 != lower && _currentNominalRange.Item2 != upper))
+                    (_currentNominalRange.Item1 != lower || _currentNominalRange.Item2 != upper))
                 {
                     _currentNominalRange = new Tuple<int, int>(lower, upper);
                     // The reader fills all eight dictionaries through ref parameters. After this

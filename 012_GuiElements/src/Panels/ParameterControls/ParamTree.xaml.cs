@@ -169,10 +169,10 @@ namespace GuiElements.Panels.ParameterControls
                     e.Handled = true;
 
                     BaseTreeItem selectedItem7 = _model.GetTopVisibleNode();
-                    BringIntoView(selectedItem7);
 
                     if (selectedItem7 != null)
                     {
+                        BringIntoView(selectedItem7);
                         selectedItem7.SetIsSelected(true, true);
                         RaiseEvent(new TreeSelectionEventArgs(ParamTreeItem.NodeSelectedEvent, selectedItem7, _model.PreviouslySelectedNode, ModifierKeys.None, 0));
                     }
@@ -363,9 +363,10 @@ namespace GuiElements.Panels.ParameterControls
                         {
                             if (nodeModel.ParentNode == null)
                             {
-                                // A node without a parent is a top-level node and is recorded as
-                                // index 0, not by its position in Items.
-                                path.Push(0);
+                                // A node without a parent is a top-level node and is recorded by
+                                // its position in Items, or as index 0 when it is not found there.
+                                int topIndex = Items.IndexOf(nodeModel);
+                                path.Push(topIndex >= 0 ? topIndex : 0);
                             }
                             else
                             {
@@ -405,15 +406,13 @@ namespace GuiElements.Panels.ParameterControls
                                 {
                                     index = path.Pop();
 
-                                    prtItem = null;
-                                    // The inner loop has no exit other than a realized container;
-                                    // if ContainerFromIndex keeps returning null for an index, it
-                                    // never ends. The loop relies on BringIndexIntoViewPublic
-                                    // having generated the container for that index.
-                                    while (prtItem == null)
+                                    // BringIndexIntoViewPublic generates the container for that
+                                    // index; if it yields none, the walk stops here.
+                                    p.BringIndexIntoViewPublic(index);
+                                    prtItem = c.ItemContainerGenerator.ContainerFromIndex(index) as ItemsControl;
+                                    if (prtItem == null)
                                     {
-                                        p.BringIndexIntoViewPublic(index);
-                                        prtItem = c.ItemContainerGenerator.ContainerFromIndex(index) as ItemsControl;
+                                        break;
                                     }
 
                                     if (path.Count <= 0)

@@ -118,12 +118,17 @@ namespace GuiElements.Panels.ParameterControls
                     }
                 }
 
+                _model.PropertyChanged -= Model_PropertyChanged;
                 _model.PropertyChanged += Model_PropertyChanged;
 
                 // _host is the nearest DockingTabControl, or else the nearest GroupHostBase. The
                 // height is recomputed whenever it resizes.
                 if (_model.AutoSize)
                 {
+                    if (_host != null)
+                    {
+                        _host.SizeChanged -= Host_SizeChanged;
+                    }
                     _host = VisualTreeHelper.GetParent<DockingTabControl>(this, null) ??
                            (ItemsControl)VisualTreeHelper.GetParent<GroupHostBase>(this, null);
                     _host.SizeChanged += Host_SizeChanged;
@@ -157,6 +162,11 @@ namespace GuiElements.Panels.ParameterControls
             _model.Destroyed = false;
             _model.ActiveXCtrl = null;
             _model.PropertyChanged -= Model_PropertyChanged;
+            if (_host != null)
+            {
+                _host.SizeChanged -= Host_SizeChanged;
+                _host = null;
+            }
         }
 
         /// <summary>

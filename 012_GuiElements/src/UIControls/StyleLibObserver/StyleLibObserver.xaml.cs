@@ -58,8 +58,8 @@ namespace GuiElements.UIControls.StyleLibObserver
 
 	  // Handlers are attached on Loaded rather than in OnApplyTemplate because Loaded and Unloaded
 	  // can run several times, and Unloaded removes them again.
-	  Loaded += ListBoxEx_Loaded;
-	  Unloaded += ListBoxEx_Unloaded;
+	  Loaded += StyleLibObserver_Loaded;
+	  Unloaded += StyleLibObserver_Unloaded;
 	}
 
 	#endregion // Constructors
@@ -84,7 +84,7 @@ namespace GuiElements.UIControls.StyleLibObserver
 	}
 
 
-	private void ListBoxEx_Loaded(object sender, RoutedEventArgs e)
+	private void StyleLibObserver_Loaded(object sender, RoutedEventArgs e)
 	{
 	  if (_stylesGrid != null)
 	  {
@@ -111,7 +111,10 @@ namespace GuiElements.UIControls.StyleLibObserver
 
 		var groupDescription = new PropertyGroupDescription("GroupName");
 
-		cv.GroupDescriptions.Add(groupDescription);
+		if (!cv.GroupDescriptions.OfType<PropertyGroupDescription>().Any(g => g.PropertyName == groupDescription.PropertyName))
+		{
+		  cv.GroupDescriptions.Add(groupDescription);
+		}
 
 		// The HashSet drops duplicate group names so each group is listed once in the combo box.
 		var table = new HashSet<string>();
@@ -140,7 +143,7 @@ namespace GuiElements.UIControls.StyleLibObserver
 	  }
 	}
 
-	private void ListBoxEx_Unloaded(object sender, RoutedEventArgs e)
+	private void StyleLibObserver_Unloaded(object sender, RoutedEventArgs e)
 	{
 	  if (_stylesGrid != null)
 	  {
@@ -176,7 +179,12 @@ namespace GuiElements.UIControls.StyleLibObserver
 
 	private void FilterComboBox_SelectionChanged(object sender, SelectionChangedEventArgs e)
 	{
-	  CurrentGroup = (sender as ComboBox).SelectedItem.ToString();
+	  var selected = (sender as ComboBox).SelectedItem;
+	  if (selected == null)
+	  {
+		return;
+	  }
+	  CurrentGroup = selected.ToString();
 
 	  ApplyFilter();
 	}

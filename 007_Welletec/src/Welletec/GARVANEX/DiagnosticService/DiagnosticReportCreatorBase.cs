@@ -187,6 +187,7 @@ namespace Welletec.GARVANEX.DiagnosticService
             catch (Exception ex)
             {
                 DiagnosticServiceSystem.Logger.Error("Ошибка создания архива диагностики: " + ex.Message + "\n\r" + ex.StackTrace);
+                IsSDInfoComplete = true;
             }
             finally
             {
@@ -195,8 +196,8 @@ namespace Welletec.GARVANEX.DiagnosticService
                     if (!IsUponRequest)
                     {
                         // SD info is written into TempDir, so deletion waits for CollectSDInfo to
-                        // set the flag, checking once a second.
-                        while (!IsSDInfoComplete)
+                        // set the flag, checking once a second; only a first report (IsOnce) runs it.
+                        while (IsOnce && !IsSDInfoComplete)
                             System.Threading.Thread.Sleep(1000);
                         // The recursive delete removes everything gathered; only the archives in
                         // CurrentReportDir remain.
@@ -251,7 +252,7 @@ namespace Welletec.GARVANEX.DiagnosticService
                         ManagementObjectSearcher searcher2 = new ManagementObjectSearcher(sq2);
                         foreach (ManagementObject mo2 in searcher2.Get())
                         {
-                            foreach (PropertyData pr in ((ManagementObject)mo2).Properties)
+                            foreach (PropertyData pr in mo2.Properties)
                             {
                                 if (pr.Name.Equals("LocalPath", StringComparison.InvariantCultureIgnoreCase))
                                 {
@@ -314,7 +315,7 @@ namespace Welletec.GARVANEX.DiagnosticService
                 WindowsIdentity windowsIdentity;
                 // IsInDomain throws if the join status cannot be read. The general catch below
                 // then leaves only the empty file.
-                if (Test.IsInDomain())
+                if (DomainMembership.IsInDomain())
                 {                                       
                     // On a domain machine the owner is impersonated by the user@domain name.
                     // Otherwise the service's own token is used.
@@ -491,7 +492,7 @@ namespace Welletec.GARVANEX.DiagnosticService
         }
     }
 
-    public class Test
+    public class DomainMembership
     {
         /// <summary>
         /// Returns whether the machine is joined to a domain. The buffer is freed whatever the

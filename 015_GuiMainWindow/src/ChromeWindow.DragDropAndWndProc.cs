@@ -434,7 +434,7 @@ namespace GuiMainWindow
       // WndProc runs before the Logitech hook, and once a hook sets handled the later hooks are
       // skipped. DragAcceptFiles enables WM_DROPFILES, which HandleDropFiles processes.
       hwndSource.AddHook(WndProc);
-      hwndSource.AddHook(Issue35105LogitechProc);
+      hwndSource.AddHook(LogitechHitTestProc);
       WinAPI.DragAcceptFiles(_windowHandle, true);
       
       Keyboard.Focus(this);
@@ -591,9 +591,17 @@ namespace GuiMainWindow
             // The wheel message goes to the window under the cursor rather than the focused one.
             // When that window is this one, the message is left unhandled for WPF.
             IntPtr whwnd = WinAPI.WindowFromPoint(p);
-            if (whwnd != windowHandle)
+            if (whwnd != windowHandle && !_forwardingMouseWheel)
             {
-              WinAPI.SendMessage(whwnd, (uint)msg, wParam, lParam);
+              _forwardingMouseWheel = true;
+              try
+              {
+                WinAPI.SendMessage(whwnd, (uint)msg, wParam, lParam);
+              }
+              finally
+              {
+                _forwardingMouseWheel = false;
+              }
               handled = true;
             }
             break;
@@ -644,9 +652,9 @@ namespace GuiMainWindow
 
         case WinAPI.WM_QUERYENDSESSION:
           var cea = new CancelEventArgs(false);
-          var action = QueryEndSession;
-          if (action != null)
-            action(hwnd, wParam, lParam, cea);
+          var queryEndSession = QueryEndSession;
+          if (queryEndSession != null)
+            queryEndSession(hwnd, wParam, lParam, cea);
 
           // End of session is refused only if a QueryEndSession subscriber set Cancel; with no
           // subscribers it is left unhandled.
@@ -654,9 +662,9 @@ namespace GuiMainWindow
           break;
 
         case WinAPI.WM_ENDSESSION:
-          var action1 = EndSession;
-          if (action1 != null)
-            action1(hwnd, wParam, lParam);
+          var endSession = EndSession;
+          if (endSession != null)
+            endSession(hwnd, wParam, lParam);
           break;
 
         case WinAPI.WM_KEYDOWN:
@@ -679,14 +687,14 @@ namespace GuiMainWindow
       return IntPtr.Zero;
     }
 
-    /// Debug issue for Logitech driver See #35105 
-    private IntPtr Issue35105LogitechProc(IntPtr hwnd, int msg, IntPtr wParam, IntPtr lParam, ref bool handled)
+    /// Marks as handled a WM_NCHITTEST from the Logitech driver whose lParam does not fit 32 bits.
+    private IntPtr LogitechHitTestProc(IntPtr hwnd, int msg, IntPtr wParam, IntPtr lParam, ref bool handled)
     {
       if (msg == WinAPI.WM_NCHITTEST)
       {
         try
         {
-          var x = lParam.ToInt32();
+          lParam.ToInt32();
         }
         catch (System.OverflowException)
         {
@@ -695,6 +703,8 @@ namespace GuiMainWindow
       }
       return IntPtr.Zero;
     }
+
+    private bool _forwardingMouseWheel;
 
     private RecordData ReadRecordData()
     {
