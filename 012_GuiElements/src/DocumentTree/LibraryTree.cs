@@ -296,18 +296,14 @@ namespace GuiElements.DocumentTree {
               while (itemsToFocus.Count > 0) {
                 dataIndex = itemsToFocus.Pop();
 
-                item = null;
-                bool layoutUpdated = false;
-                // Repeats until the virtualizing panel has generated the container; stops if the
-                // index still does not realize after a layout pass.
-                while (item == null) { // virtualized tree, need to repeat here since ItemContainerGenerator.ContainerFromIndex(dataIndex); doesn't wait for element to load
+                // The virtualizing panel generates the container once the index is in view; one
+                // more layout pass is tried, and if the index still does not realize, the walk stops.
+                nodesPanel.BringIndexIntoViewPublic(dataIndex);
+                item = curItemsContainer.ItemContainerGenerator.ContainerFromIndex(dataIndex) as ItemsControl;
+                if (item == null) {
+                  curItemsContainer.UpdateLayout();
                   nodesPanel.BringIndexIntoViewPublic(dataIndex);
                   item = curItemsContainer.ItemContainerGenerator.ContainerFromIndex(dataIndex) as ItemsControl;
-                  if (item == null) {
-                    if (layoutUpdated) { break; }
-                    curItemsContainer.UpdateLayout();
-                    layoutUpdated = true;
-                  }
                 }
                 if (item == null) { break; }
 

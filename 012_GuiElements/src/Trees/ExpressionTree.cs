@@ -127,7 +127,6 @@ namespace GuiElements.Trees
                     while (indexStack.Count > 0)
                     {
                         pos = indexStack.Pop();
-                        container = null;
 
                         // The virtualizing panel creates a container only once its index has been
                         // scrolled into view; if it still has none, the walk stops.

@@ -88,7 +88,6 @@ namespace GuiElements.Trees
                     while (containerStack.Count > 0)
                     {
                         i = containerStack.Pop();
-                        container = null;
                         // The container may not exist until the panel has realized that index, so
                         // the index is scrolled to first; if it still has none, the walk stops.
                         vsp.BringIndexIntoViewPublic(i);

@@ -442,7 +442,6 @@ namespace GuiElements.VarTree
                         while (stackIndexes.Count > 0)
                         {
                             index = stackIndexes.Pop();
-                            result = null;
                             // Asks the panel to realise the index; when the generator yields no
                             // container the walk stops and the request stays pending.
                             vitem.BringIndexIntoViewPublic(index);
