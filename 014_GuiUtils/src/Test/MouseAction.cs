@@ -102,14 +102,7 @@ namespace GuiUtils.Test
                     // until the first UIElement.
                     if (e is Run)
                     {
-                        UIElement parent = null;
-                        DependencyObject node = e as Run;
-                        while (parent == null && node != null)
-                        {
-                            node = LogicalTreeHelper.GetParent(node);
-                            parent = node as UIElement;
-                        }
-                        e = parent as IInputElement;
+                        e = VisualTreeHelper.GetParent<UIElement>(e as Run);
                     }
                     var namedParent = (e as UIElement).FindNamedParent();
                     // The click is only valid when the named parent of the hit element is the

@@ -89,18 +89,11 @@ namespace GuiUtils.Test
                     return false;
                 }
                 UIElement element;
-                // Hit testing over text returns a Run, which is not a UIElement. The loop climbs
-                // parent content elements until the first UIElement parent.
+                // Hit testing over text returns a Run, which is not a UIElement. The walk climbs
+                // its logical parents until the first UIElement parent.
                 if (controlUnderMouse is Run)
                 {
-                    FrameworkContentElement run = controlUnderMouse as Run;
-                    UIElement parent = null;
-                    while (parent == null && run != null)
-                    {
-                        parent = run.Parent as UIElement;
-                        run = run.Parent as FrameworkContentElement;
-                    }
-                    controlUnderMouse = parent;
+                    controlUnderMouse = VisualTreeHelper.GetParent<UIElement>(controlUnderMouse as Run);
                 }
                 // The named ancestor of the control under the cursor must be the tested element
                 // itself. If it is anything else, some other element covers the target.
