@@ -252,18 +252,7 @@ namespace Welletec.AU.DiagnosticNotificationPlugin.Controls
         private void CloseSendWindow()
         {
             LogManager.GetCurrentClassLogger().Info("Закрытие окна оправки отчета...");
-            if (ReportSended)
-            {
-                // Because these are set here, SendingDateTime is the moment the window closes, not
-                // the moment the send finished.
-                dlgModel.ReportContainer.IsSent = true;
-                dlgModel.ReportContainer.SendingDateTime = DateTime.Now;
-                if (IsUponClick)
-                {
-                    DiagnosticNotificationControl.ViewModel.UpdateReportSentFlag(dlgModel.ReportContainer);
-                }
-                ReportSended = false;
-            }
+            RecordCompletedSend();
 
             // Wrapped so a failing timer never prevents the window from closing.
             try
@@ -454,6 +443,25 @@ namespace Welletec.AU.DiagnosticNotificationPlugin.Controls
         #endregion
 
         /// <summary>
+        /// Marks the report container as sent after a completed send, once: the flag is cleared.
+        /// </summary>
+        private void RecordCompletedSend()
+        {
+            if (ReportSended)
+            {
+                // Because these are set here, SendingDateTime is the moment the window closes, not
+                // the moment the send finished.
+                dlgModel.ReportContainer.IsSent = true;
+                dlgModel.ReportContainer.SendingDateTime = DateTime.Now;
+                if (IsUponClick)
+                {
+                    DiagnosticNotificationControl.ViewModel.UpdateReportSentFlag(dlgModel.ReportContainer);
+                }
+                ReportSended = false;
+            }
+        }
+
+        /// <summary>
         /// Closing through the title bar bypasses CloseSendWindow, so a completed send is recorded
         /// and the timer is stopped here; the Enabled check skips a second Stop.
         /// </summary>
@@ -461,16 +469,7 @@ namespace Welletec.AU.DiagnosticNotificationPlugin.Controls
         {
             try
             {
-                if (ReportSended)
-                {
-                    ReportSended = false;
-                    dlgModel.ReportContainer.IsSent = true;
-                    dlgModel.ReportContainer.SendingDateTime = DateTime.Now;
-                    if (IsUponClick)
-                    {
-                        DiagnosticNotificationControl.ViewModel.UpdateReportSentFlag(dlgModel.ReportContainer);
-                    }
-                }
+                RecordCompletedSend();
                 if (dlgModel.Timer.Enabled)
                 {
                     dlgModel.Timer.Stop();
