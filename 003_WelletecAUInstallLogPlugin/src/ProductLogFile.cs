@@ -344,7 +344,7 @@ namespace Welletec.AU.InstallLogPlugin
         public void SearchStatus(string s)
         {
             bool removeKey = Regex.IsMatch(s, "REMOVE(=| = )ALL");
-            bool removeComponents = Regex.IsMatch(s, @"REMOVE=((?!ALL)).*( |$)");
+            bool removeComponents = Regex.IsMatch(s, @"REMOVE=((?!ALL)).*( |$)", RegexOptions.Multiline);
             bool recoveryapp = Regex.IsMatch(s, "Attempting to recache package via ProductCode");
             bool changeestate = Regex.IsMatch(s, @"Absent;\s*Request: Local;\s*Action: Local");
             bool exist = Regex.IsMatch(s, "is installed");
@@ -359,7 +359,7 @@ namespace Welletec.AU.InstallLogPlugin
 
             if (fixstate & deletepatch)
             {
-                string updatename = Regex.Match(s, @"(?<=PatchRegister)(.+?)$").ToString();
+                string updatename = Regex.Match(s, @"(?<=PatchRegister)(.+?)$", RegexOptions.Multiline).ToString();
                 if (updatename.Contains("NewState=1,OldState=2"))
                 {
                     updatename = Regex.Match(updatename, @"(?<=v)(.+?) ").ToString();
@@ -384,11 +384,11 @@ namespace Welletec.AU.InstallLogPlugin
             if ((fixstate == true && securitypol == true) || (fixstate == true && securitypol == false))
             {
                 string matchingString, matchingString1, matchingString2;
-                matchingString1 = Regex.Match(s, @"(?<=Найден продукт:)(.*)$").ToString();
+                matchingString1 = Regex.Match(s, @"(?<=Найден продукт:)(.*)$", RegexOptions.Multiline).ToString();
                 matchingString = Regex.Match(matchingString1, @"((?<=V)(.*)$)").ToString().Replace("\n", "");
                 if (string.IsNullOrEmpty(matchingString))
                 {
-                    matchingString2 = Regex.Match(s, @"(?<=PatchRegister)(.*)$").ToString();
+                    matchingString2 = Regex.Match(s, @"(?<=PatchRegister)(.*)$", RegexOptions.Multiline).ToString();
 
                     if (matchingString2.Contains("NewState=5,OldState=2"))
                     {
@@ -430,7 +430,7 @@ namespace Welletec.AU.InstallLogPlugin
         {
             string matchingString, matchingString1, matchingString2;
             matchingString = Regex.Match(s, @"(?<=VersionString=)(.+?),|(?<=ProductVersion =).*|(?<=Версия:)(.+?) ").ToString();
-            matchingString1 = Regex.Match(s, @"(?<=Найден продукт:)(.+?)$").ToString();
+            matchingString1 = Regex.Match(s, @"(?<=Найден продукт:)(.+?)$", RegexOptions.Multiline).ToString();
             matchingString2 = Regex.Match(matchingString1, @"(?<=V)(.+?)$").ToString().Trim();
             // A "Найден продукт:" line with a V-prefixed version comes first. Otherwise the first
             // VersionString, ProductVersion or Версия value is used. Status must be set, or

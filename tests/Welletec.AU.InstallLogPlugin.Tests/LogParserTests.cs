@@ -85,6 +85,59 @@ MSI (s) (A0:B4) [09:01:00:000]: MainEngineThread is returning 0
             Assert.Equal("22.0.5", log.Version);
         }
 
+        [Theory]
+        [InlineData("\n")]
+        [InlineData("\r\n")]
+        public void FoundProductLineInsideTheLogGivesTheVersion(string newline)
+        {
+            // An installation log, read as it is on disk: the found product line is not the last.
+            string text = string.Join(newline,
+                "=== Verbose logging started: 12.03.2024  10:00:00  Build type: SHIP UNICODE 5.00.10011.00 ===",
+                "Найден продукт: Test Product V22.0.1",
+                "Property(S): ProductVersion = 22.0.5",
+                "=== Verbose logging stopped: 12.03.2024  10:01:00 ===",
+                "");
+            var log = new ProductLogFile();
+
+            log.SearchStatus(text);
+            log.SearchVersion(text);
+
+            Assert.Equal("Installation", log.Status);
+            Assert.Equal("22.0.1", log.Version);
+        }
+
+        [Fact]
+        public void RemovalOfComponentsInsideTheLogIsFound()
+        {
+            string text = string.Join("\r\n",
+                "=== Verbose logging started: 12.03.2024  10:00:00  Build type: SHIP UNICODE 5.00.10011.00 ===",
+                "MSI (s) (A0:B4) [10:00:01:000]: Command Line: REMOVE=Feature1",
+                "=== Verbose logging stopped: 12.03.2024  10:01:00 ===",
+                "");
+            var log = new ProductLogFile();
+
+            log.SearchStatus(text);
+
+            Assert.Equal("Removing components", log.Status);
+        }
+
+        [Fact]
+        public void RemovedUpdateInsideTheLogIsNamed()
+        {
+            string text = string.Join("\r\n",
+                "=== Verbose logging started: 12.03.2024  10:00:00  Build type: SHIP UNICODE 5.00.10011.00 ===",
+                "MSI (s) (A0:B4) [10:00:01:000]: Command Line: MSIPATCHREMOVE=C:\\Update.msp",
+                "MSI (s) (A0:B4) [10:00:02:000]: SequencePatches starts.",
+                "MSI (s) (A0:B4) [10:00:03:000]: PatchRegister: Update v22.0.5 NewState=1,OldState=2",
+                "=== Verbose logging stopped: 12.03.2024  10:01:00 ===",
+                "");
+            var log = new ProductLogFile();
+
+            log.SearchStatus(text);
+
+            Assert.Equal("Removing an update 22.0.5", log.Status.TrimEnd());
+        }
+
         [Fact]
         public async Task LogOfAnotherProductIsSkipped()
         {

@@ -4,6 +4,7 @@ using System.Diagnostics;
 using System.IO;
 using System.IO.Compression;
 using System.Linq;
+using System.Threading.Tasks;
 using Akka.Actor;
 using Akka.Configuration;
 using Welletec.GARVANEX.DiagnosticService;
@@ -200,6 +201,45 @@ namespace Welletec.GARVANEX.DiagnosticService.Tests
             finally
             {
                 running.Kill();
+            }
+        }
+
+        [Fact]
+        public void RequestDuringAnEarlierRequestsCollectionStillGetsCommonReport()
+        {
+            // The first request's creator reads its log from a pipe, so it stays in CollectLogs,
+            // its SDInfo written, until the pipe is closed.
+            string logs = Path.Combine(Path.GetTempPath(), "Polynom", "Logs");
+            string pipe = Path.Combine(logs, "Polynom.log");
+            bool created = !Directory.Exists(Path.GetDirectoryName(logs));
+            Directory.CreateDirectory(logs);
+            Process.Start("mkfifo", pipe).WaitForExit();
+            using Process running = service.StartProductProcess("Polynom");
+            Task<FileStream> log = null;
+            try
+            {
+                service.Watcher.Tell(new CollectMinidumps(), service.ClientActor);
+                log = Task.Run(() => new FileStream(pipe, FileMode.Open, FileAccess.Write));
+                Assert.True(log.Wait(TimeSpan.FromSeconds(30)));
+                // a second request, handled after that creator's IsSDInfoComplete, before its CreatorCompleted
+                while (service.Received.TryTake(out _)) { }
+                service.Watcher.Tell(new CollectMinidumps(), service.ClientActor);
+                Assert.True(service.WaitFor<ServiceTimerData>(t => true).HasTimerStarted);
+                log.Result.Dispose();
+
+                SendReportData report = service.WaitFor<SendReportData>(r => true, 30);
+                Assert.True(report.IsReportCollected);
+                Assert.True(File.Exists(Path.Combine(report.ReportPath, "SDInfo.zip")));
+                Directory.Delete(report.ReportPath, true);
+            }
+            finally
+            {
+                if (log != null && log.IsCompletedSuccessfully)
+                    log.Result.Dispose();
+                running.Kill();
+                File.Delete(pipe);
+                if (created)
+                    Directory.Delete(Path.GetDirectoryName(logs), true);
             }
         }
 

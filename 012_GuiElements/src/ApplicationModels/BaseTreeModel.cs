@@ -759,9 +759,9 @@ namespace GuiElements.ApplicationModels
             get { return (!_disableSendEvent); }
             set
             {
-                if (_disableSendEvent != value)
+                if (_disableSendEvent != !value)
                 {
-                    _disableSendEvent = value;
+                    _disableSendEvent = !value;
                     NotifyPropertyChanged("EventsAllowed");
                 }
             }
@@ -769,13 +769,13 @@ namespace GuiElements.ApplicationModels
 
         public void DisableEvent()
         {
-            EventsAllowed = true;
+            EventsAllowed = false;
             FilterModel.DisableEvent();
         }
 
         public void EnableEvent()
         {
-            EventsAllowed = false;
+            EventsAllowed = true;
             FilterModel.EnableEvent();
         }
 

@@ -334,13 +334,13 @@ namespace GuiElements.ApplicationModels
             {
                 return !_disableSendEvent;
             }
-            // The assigned value is stored directly into _disableSendEvent. The getter returns the
-            // negation of that field.
+            // The negation of the assigned value is stored into _disableSendEvent. The getter returns
+            // the negation of that field.
             set
             {
-                if (_disableSendEvent != value)
+                if (_disableSendEvent != !value)
                 {
-                    _disableSendEvent = value;
+                    _disableSendEvent = !value;
                     NotifyPropertyChanged("EventsAllowed");
                 }
             }
@@ -399,17 +399,17 @@ namespace GuiElements.ApplicationModels
         }
 
         /// <summary>
-        /// Sets EventsAllowed to true, which is stored in _disableSendEvent as described at the
+        /// Sets EventsAllowed to false, which is stored in _disableSendEvent as described at the
         /// setter.
         /// </summary>
         public void DisableEvent()
         {
-            EventsAllowed = true;
+            EventsAllowed = false;
         }
 
         public void EnableEvent()
         {
-            EventsAllowed = false;
+            EventsAllowed = true;
         }
 
         public bool IsEnableEvent()

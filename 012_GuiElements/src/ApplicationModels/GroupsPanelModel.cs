@@ -529,9 +529,9 @@ namespace GuiElements.ApplicationModels
 			get { return !_disableSendEvent; }
 			set
 			{
-				if (_disableSendEvent != value)
+				if (_disableSendEvent != !value)
 				{
-					_disableSendEvent = value;
+					_disableSendEvent = !value;
 					NotifyPropertyChanged("EventsAllowed");
 				}
 			}
@@ -1472,14 +1472,14 @@ namespace GuiElements.ApplicationModels
 		/// </summary>
 		public void DisableEvent()
 		{
-			this.EventsAllowed = true;
+			this.EventsAllowed = false;
 		}
 		/// <summary>
 		/// Назначает признак того, что посылка событий разрешена
 		/// </summary>
 		public void EnableEvent()
 		{
-			this.EventsAllowed = false;
+			this.EventsAllowed = true;
 		}
 		#endregion
 		#region Settings

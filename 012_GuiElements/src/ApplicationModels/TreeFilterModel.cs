@@ -111,10 +111,10 @@ namespace GuiElements.ApplicationModels
             get => !_disableSendEvent;
             set
             {
-                if (_disableSendEvent == value)
+                if (_disableSendEvent == !value)
                     return;
 
-                _disableSendEvent = value;
+                _disableSendEvent = !value;
                 NotifyPropertyChanged(nameof(EventsAllowed));
             }
         }
@@ -124,7 +124,7 @@ namespace GuiElements.ApplicationModels
         /// </summary>
         public void DisableEvent()
         {
-            EventsAllowed = true;
+            EventsAllowed = false;
         }
 
         /// <summary>
@@ -132,7 +132,7 @@ namespace GuiElements.ApplicationModels
         /// </summary>
         public void EnableEvent()
         {
-            EventsAllowed = false;
+            EventsAllowed = true;
         }
 
         /// <summary>

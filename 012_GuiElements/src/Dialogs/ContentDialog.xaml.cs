@@ -75,6 +75,8 @@ namespace GuiElements.Dialogs
             DialogMenuModel = new MenuModel();
 
             Loaded += new RoutedEventHandler(ContentDialog_Loaded);
+            // SourceInitialized is raised before Loaded, so the message hook is subscribed here.
+            SourceInitialized += ContentDialog_SourceInitialized;
             Closing += new CancelEventHandler(ContentDialog_Closing);
         }
 
@@ -145,8 +147,6 @@ namespace GuiElements.Dialogs
 
             _commandCanExecute = new RoutedEventHandler(ContentDialog_CommandCanExecute);
             AddHandler(Property.CommandCanExecuteEvent, _commandCanExecute);
-
-            SourceInitialized += ContentDialog_SourceInitialized;
 
             if (_mainMenu != null)
             {

@@ -34,13 +34,13 @@ namespace GuiElements.DocumentTree
             isCurrentChangedHandler = _colorAttr.IsCurrentChanged;
             numberChangedHandler = _colorAttr.NumberChanged;
 
-            // Columns: visibility, activity, print, empty, colour; five cells like the other
+            // Columns: visibility, activity, print, colour, empty; five cells like the other
             // items.
             attributes.Add(_visibilityAttr);
             attributes.Add(_activityAttribute);
             attributes.Add(_printAttribute);
-            attributes.Add(new EmptyAttributeModel());
             attributes.Add(_colorAttr);
+            attributes.Add(new EmptyAttributeModel());
         }
 
         #endregion Constructors 

@@ -93,14 +93,14 @@ namespace GuiElements.DocumentTree
         /// </summary>
         public bool EventsAllowed
 		{
-			// EventsAllowed returns the inverse of the stored field, while its setter writes the
-			// value straight into that field.
+			// EventsAllowed returns the inverse of the stored field, and its setter writes the
+			// inverse of the value into that field.
 			get { return !_disableSendEvent; }
 			set
 			{
-				if (_disableSendEvent != value)
+				if (_disableSendEvent != !value)
 				{
-					_disableSendEvent = value;
+					_disableSendEvent = !value;
 					NotifyPropertyChanged("EventsAllowed");
 				}
 			}
@@ -108,16 +108,16 @@ namespace GuiElements.DocumentTree
 
 		/// <summary>
 		/// DisableEvent and EnableEvent act through the EventsAllowed setter, which stores the
-		/// value without inverting it.
+		/// inverted value.
 		/// </summary>
 		public void DisableEvent()
 		{
-			EventsAllowed = true;
+			EventsAllowed = false;
 		}
 
 		public void EnableEvent()
 		{
-			EventsAllowed = false;
+			EventsAllowed = true;
 		}
 
 		public bool IsEnableEvent()

@@ -584,7 +584,8 @@ namespace GuiElements.DocumentTree
 
         public static BaseTreeModel CreateCmpGrpTree(DataContext dc)
         {
-            BaseTreeModel _root = null;
+            TreeID id = Forest.Instance.PlantTree(dc.Id, TreeKindEnum.ComponentsTree);
+            BaseTreeModel _root = Forest.Instance.GetTreeModel(id);
             _root.Header = "Кмп.грп.";
 
             ExplorerTreeItemModel child0_1_0 = new ComponentGroupsItemModel() { Header = "Branch 0.0.0" };
@@ -600,7 +601,7 @@ namespace GuiElements.DocumentTree
             child0_1.Add(child0_1_2);
 
 
-            return null;
+            return _root;
         }
 
         public static void CreatePropertiesTree(DataContext dc)

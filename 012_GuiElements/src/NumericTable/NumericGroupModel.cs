@@ -50,9 +50,9 @@ namespace GuiElements.NumericTable
             get { return !_disableSendEvent; }
             set 
             {
-                if (_disableSendEvent != value)
+                if (_disableSendEvent != !value)
                 {
-                    _disableSendEvent = value;
+                    _disableSendEvent = !value;
                     NotifyPropertyChanged("EventsAllowed");
                 }
             }
@@ -60,12 +60,12 @@ namespace GuiElements.NumericTable
 
         public void DisableEvent()
         {
-            EventsAllowed = true;
+            EventsAllowed = false;
         }
 
         public void EnableEvent()
         {
-            EventsAllowed = false;
+            EventsAllowed = true;
         }
 
         public bool IsEnableEvent()

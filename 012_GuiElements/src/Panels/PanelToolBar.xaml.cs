@@ -212,11 +212,11 @@ namespace GuiElements.Panels {
             // The checked overflow button changes places with the last visible button so it stays
             // on screen; with no visible buttons nothing is swapped.
             if(checkedOverflowButton != null && OverflowItems.Contains(checkedOverflowButton)) {
-                _isTempSwapped = true;
                 VisibleItems.SuspendNotifications();
                 OverflowItems.SuspendNotifications();
                 var lastVisible = VisibleItems.LastOrDefault();
                 if(lastVisible != null) {
+                    _isTempSwapped = true;
                     _tempHiddenItem = lastVisible;
                     _tempVisibleItem = checkedOverflowButton;
                     OverflowItems.Remove(_tempVisibleItem);

@@ -28,7 +28,7 @@ namespace GuiElements.ToolBarTray
          resource.Source = new Uri("/GuiElements;component/ToolBarTray/LateralSegmentStyle.xaml", UriKind.RelativeOrAbsolute);
 
          _commandTemplate = resource["OverflowCommandTemplate"] as DataTemplate;
-         _splitCommandTemplate = resource["OverflowCommandTemplate"] as DataTemplate;
+         _splitCommandTemplate = resource["SplitCommandTemplate"] as DataTemplate;
       }
 
       #endregion ~Ctor

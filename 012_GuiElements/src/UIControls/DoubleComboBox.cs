@@ -146,7 +146,12 @@ namespace GuiElements.UIControls
 
         private void DoubleComboBox_LostFocus(object sender, RoutedEventArgs e)
         {
-            UpdateTextByValue();
+            if (_changeSource == ValueChangeSource.None)
+            {
+                _changeSource = ValueChangeSource.Set;
+                UpdateTextByValue();
+                _changeSource = ValueChangeSource.None;
+            }
         }
 
         protected override void OnPreviewKeyDown(KeyEventArgs e)

@@ -117,14 +117,14 @@ namespace GuiElements.UIControls
                             ExtSelGrid parent = GuiUtils.VisualTreeHelper.GetParent<ExtSelGrid>(this);
                             if (parent != null)
                             {
-                                // Move up past non-row items and Empty rows. At the first row
+                                // Move up past non-row items and Group rows. At the first row
                                 // focus stays put but the key is still marked handled.
                                 int i = parent.Items.IndexOf(this);
                                 while (i > 0)
                                 {
                                     i--;
                                     ExtSelItem item = parent.Items[i] as ExtSelItem;
-                                    if (item != null && item.GetItemType() != (ExtSelItemTypeEnum.Empty))
+                                    if (item != null && item.GetItemType() != (ExtSelItemTypeEnum.Group))
                                     {
                                         item.Focus();
                                         break;
@@ -145,7 +145,7 @@ namespace GuiElements.UIControls
                                 {
                                     i++;
                                     ExtSelItem item = parent.Items[i] as ExtSelItem;
-                                    if (item != null && item.GetItemType() != (ExtSelItemTypeEnum.Empty))
+                                    if (item != null && item.GetItemType() != (ExtSelItemTypeEnum.Group))
                                     {
                                         item.Focus();
                                         break;

@@ -151,7 +151,7 @@ namespace GuiElements.UIControls
                             {
                                 index--;
                                 ExtSelItem item = grid.Items[index] as ExtSelItem;
-                                if (item != null && item.GetItemType() != ExtSelItemTypeEnum.Header)
+                                if (item != null && item.GetItemType() != ExtSelItemTypeEnum.Group)
                                 {
                                     item.Focus();
                                     break;
@@ -173,7 +173,7 @@ namespace GuiElements.UIControls
                             {
                                 index++;
                                 ExtSelItem item = grid.Items[index] as ExtSelItem;
-                                if (item != null && item.GetItemType() != ExtSelItemTypeEnum.Header)
+                                if (item != null && item.GetItemType() != ExtSelItemTypeEnum.Group)
                                 {
                                     item.Focus();
                                     break;

@@ -190,7 +190,7 @@ namespace GuiElements.UIControls
                             {
                                 index--;
                                 ExtSelItem item = grid.Items[index] as ExtSelItem;
-                                if (item != null && item.GetItemType() != ExtSelItemTypeEnum.Header)
+                                if (item != null && item.GetItemType() != ExtSelItemTypeEnum.Group)
                                 {
                                     item.Focus();
                                     break;
@@ -211,7 +211,7 @@ namespace GuiElements.UIControls
                             {
                                 index++;
                                 ExtSelItem item = grid.Items[index] as ExtSelItem;
-                                if (item != null && item.GetItemType() != ExtSelItemTypeEnum.Header)
+                                if (item != null && item.GetItemType() != ExtSelItemTypeEnum.Group)
                                 {
                                     item.Focus();
                                     break;

@@ -127,14 +127,14 @@ namespace GuiElements.UIControls
                             ExtSelGrid parent = GuiUtils.VisualTreeHelper.GetParent<ExtSelGrid>(this);
                             if (parent != null)
                             {
-                                // Skip non-row items and Empty rows going up. At the top nothing
+                                // Skip non-row items and Group rows going up. At the top nothing
                                 // moves, yet the key is still consumed.
                                 int i = parent.Items.IndexOf(this);
                                 while (i > 0)
                                 {
                                     i--;
                                     ExtSelItem item = parent.Items[i] as ExtSelItem;
-                                    if (item != null && item.GetItemType() != (ExtSelItemTypeEnum.Empty))
+                                    if (item != null && item.GetItemType() != (ExtSelItemTypeEnum.Group))
                                     {
                                         item.Focus();
                                         break;
@@ -155,7 +155,7 @@ namespace GuiElements.UIControls
                                 {
                                     i++;
                                     ExtSelItem item = parent.Items[i] as ExtSelItem;
-                                    if (item != null && item.GetItemType() != (ExtSelItemTypeEnum.Empty))
+                                    if (item != null && item.GetItemType() != (ExtSelItemTypeEnum.Group))
                                     {
                                         item.Focus();
                                         break;

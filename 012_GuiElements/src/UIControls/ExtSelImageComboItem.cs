@@ -176,7 +176,7 @@ namespace GuiElements.UIControls
                             {
                                 index--;
                                 ExtSelItem item = grid.Items[index] as ExtSelItem;
-                                if (item != null && item.GetItemType() != ExtSelItemTypeEnum.Header)
+                                if (item != null && item.GetItemType() != ExtSelItemTypeEnum.Group)
                                 {
                                     item.Focus();
                                     break;
@@ -198,7 +198,7 @@ namespace GuiElements.UIControls
                             {
                                 index++;
                                 ExtSelItem item = grid.Items[index] as ExtSelItem;
-                                if (item != null && item.GetItemType() != ExtSelItemTypeEnum.Header)
+                                if (item != null && item.GetItemType() != ExtSelItemTypeEnum.Group)
                                 {
                                     item.Focus();
                                     break;

@@ -192,7 +192,7 @@ namespace GuiElements.UIControls
                             {
                                 index--;
                                 ExtSelItem item = grid.Items[index] as ExtSelItem;
-                                if (item != null && item.GetItemType() != ExtSelItemTypeEnum.Header)
+                                if (item != null && item.GetItemType() != ExtSelItemTypeEnum.Group)
                                 {
                                     item.Focus();
                                     break;
@@ -213,7 +213,7 @@ namespace GuiElements.UIControls
                             {
                                 index++;
                                 ExtSelItem item = grid.Items[index] as ExtSelItem;
-                                if (item != null && item.GetItemType() != ExtSelItemTypeEnum.Header)
+                                if (item != null && item.GetItemType() != ExtSelItemTypeEnum.Group)
                                 {
                                     item.Focus();
                                     break;

@@ -129,7 +129,7 @@ namespace GuiElements.UIControls
                             ExtSelGrid parent = GuiUtils.VisualTreeHelper.GetParent<ExtSelGrid>(this);
                             if (parent != null)
                             {
-                                // Step back over non-row items and Empty rows to the nearest
+                                // Step back over non-row items and Group rows to the nearest
                                 // usable one. The key counts as handled even when nothing earlier
                                 // qualifies.
                                 int i = parent.Items.IndexOf(this);
@@ -137,7 +137,7 @@ namespace GuiElements.UIControls
                                 {
                                     i--;
                                     ExtSelItem item = parent.Items[i] as ExtSelItem;
-                                    if (item != null && item.GetItemType() != (ExtSelItemTypeEnum.Empty))
+                                    if (item != null && item.GetItemType() != (ExtSelItemTypeEnum.Group))
                                     {
                                         item.Focus();
                                         break;
@@ -158,7 +158,7 @@ namespace GuiElements.UIControls
                                 {
                                     i++;
                                     ExtSelItem item = parent.Items[i] as ExtSelItem;
-                                    if (item != null && item.GetItemType() != (ExtSelItemTypeEnum.Empty))
+                                    if (item != null && item.GetItemType() != (ExtSelItemTypeEnum.Group))
                                     {
                                         item.Focus();
                                         break;

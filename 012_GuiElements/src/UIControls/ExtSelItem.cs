@@ -6,7 +6,7 @@ namespace GuiElements.UIControls
     /// <summary>
     /// Base row of the search filter. Subclasses supply Value, the item type and the string value.
     /// This base reports Empty, and Up/Down navigation in the rows skips any row whose GetItemType
-    /// is Empty.
+    /// is Group.
     /// </summary>
     public class ExtSelItem : System.Windows.Controls.Control, IExtSelItem
     {
@@ -108,7 +108,7 @@ namespace GuiElements.UIControls
         }
 
         /// <summary>
-        /// Empty marks a row that Up/Down navigation passes over.
+        /// Empty marks a row that has no item type of its own.
         /// </summary>
         public virtual ExtSelItemTypeEnum GetItemType()
         {

@@ -145,15 +145,15 @@ namespace GuiElements.UIControls
                         {
                             int index = parent.Items.IndexOf(this);
 
-                            // Walks upward past non-ExtSelItem entries and Original rows. For rows
-                            // [Style, Original, Style], Up from index 2 focuses index 0. If
+                            // Walks upward past non-ExtSelItem entries and Group rows. For rows
+                            // [Style, Group, Style], Up from index 2 focuses index 0. If
                             // nothing is found, focus stays put, but the key is still marked
                             // handled.
                             while (index > 0)
                             {
                                 index--;
                                 ExtSelItem item = parent.Items[index] as ExtSelItem;
-                                if (item != null && item.GetItemType() != ExtSelItemTypeEnum.Original)
+                                if (item != null && item.GetItemType() != ExtSelItemTypeEnum.Group)
                                 {
                                     item.Focus();
                                     break;
@@ -176,7 +176,7 @@ namespace GuiElements.UIControls
                             {
                                 index++;
                                 ExtSelItem item = parent.Items[index] as ExtSelItem;
-                                if (item != null && item.GetItemType() != ExtSelItemTypeEnum.Original)
+                                if (item != null && item.GetItemType() != ExtSelItemTypeEnum.Group)
                                 {
                                     item.Focus();
                                     break;

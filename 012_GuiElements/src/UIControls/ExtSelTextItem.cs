@@ -97,15 +97,15 @@ namespace GuiElements.UIControls
                             ExtSelGrid parent = GuiUtils.VisualTreeHelper.GetParent<ExtSelGrid>(this);
                             if (parent != null)
                             {
-                                // Walk upward past non-row items and Empty rows. With rows [A,
-                                // Empty, B], Up on B focuses A. At the first row nothing moves,
+                                // Walk upward past non-row items and Group rows. With rows [A,
+                                // Group, B], Up on B focuses A. At the first row nothing moves,
                                 // but the key is still handled.
                                 int i = parent.Items.IndexOf(this);
                                 while (i > 0)
                                 {
                                     i--;
                                     ExtSelItem item = parent.Items[i] as ExtSelItem;
-                                    if (item != null && item.GetItemType() != (ExtSelItemTypeEnum.Empty))
+                                    if (item != null && item.GetItemType() != (ExtSelItemTypeEnum.Group))
                                     {
                                         item.Focus();
                                         break;
@@ -126,7 +126,7 @@ namespace GuiElements.UIControls
                                 {
                                     i++;
                                     ExtSelItem item = parent.Items[i] as ExtSelItem;
-                                    if (item != null && item.GetItemType() != (ExtSelItemTypeEnum.Empty))
+                                    if (item != null && item.GetItemType() != (ExtSelItemTypeEnum.Group))
                                     {
                                         item.Focus();
                                         break;

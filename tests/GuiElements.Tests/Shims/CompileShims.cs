@@ -105,8 +105,11 @@ namespace GuiElements.ToolBarTray.Model
 
 namespace GuiElements.Common.Models
 {
-    // PanelSettingsSerializer: a panel model with a settings menu.
-    public abstract class BaseModel { }
+    // PanelSettingsSerializer: a panel model with a settings menu; NumericGroupModel: its change notices.
+    public abstract class BaseModel
+    {
+        protected void NotifyPropertyChanged(string propertyName = "") { }
+    }
 
     public class MenuItem
     {
@@ -125,5 +128,14 @@ namespace GuiElements.Common
     public interface ILayoutObject
     {
         string LayoutObjectID { get; set; }
+    }
+
+    // NumericGroupModel.
+    public interface ISuspendableEvent
+    {
+        void DisableEvent();
+        void EnableEvent();
+        bool IsEnableEvent();
+        bool EventsAllowed { get; set; }
     }
 }

@@ -340,16 +340,16 @@ namespace GuiElements.Panels.Model
         }
 
         ///
-        /// Получить или задать признак отключения событий.
+        /// Получить или задать признак разрешения событий.
         ///
         public bool EventsAllowed
         {
             get => !_disableSendEvent;
             set
             {
-                if (_disableSendEvent != value)
+                if (_disableSendEvent != !value)
                 {
-                    _disableSendEvent = value;
+                    _disableSendEvent = !value;
                     NotifyPropertyChanged("EventsAllowed");
                 }
             }
@@ -397,7 +397,7 @@ namespace GuiElements.Panels.Model
         ///
         public void DisableEvent()
         {
-            EventsAllowed = true;
+            EventsAllowed = false;
         }
 
         ///
@@ -405,7 +405,7 @@ namespace GuiElements.Panels.Model
         ///
         public void EnableEvent()
         {
-            EventsAllowed = false;
+            EventsAllowed = true;
         }
 
         ///

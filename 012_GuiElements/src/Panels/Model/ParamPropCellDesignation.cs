@@ -84,12 +84,12 @@ namespace GuiElements.Panels.Model
         /// <returns></returns>
         public override object Clone()
         {
-            // Rebuilds from the button command: WParam carries commandId and LParam carries
-            // paramID, as set in SetButton. The popup position is not copied.
+            // Rebuilds from the button command: WParam carries paramID and LParam carries
+            // commandId, as set in SetButton. The popup position is not copied.
             return new ParamPropCellDesignation(_designationText, _base, _number, _additionalNumber, _key,
                 _baseCaption, _numberCaption, _additionalNumberCaption, _keyCaption,
                 _separatorF, _separatorM, _separatorL,
-                _buttonModel?.Command.WParam ?? 0, _buttonResId, (uint)(_buttonModel?.Command.LParam ?? 0),
+                (uint)(_buttonModel?.Command.LParam ?? 0), _buttonResId, _buttonModel?.Command.WParam ?? 0,
                 _baseVisibility, _numberVisibility, _additionalNumberVisibility, _keyVisibility,
                 _separatorFVisibility, _separatorMVisibility, _separatorLVisibility);
         }

@@ -29,10 +29,11 @@ namespace GuiElements.Panels.Model
         }
         public ParamSliderModel(Double min, Double max)
         {
+            // The validator is created first: the Min and Max setters copy their bounds into it.
+            _validator = new NumericRangeValidator(0, 100, @"[0-9]{1,3}", @".*");
             Min = min;
             Max = max;
             Mask = @"-?\d*(\.|,)?\d*";
-            _validator = new NumericRangeValidator(0, 100, @"[0-9]{1,3}", @".*");
         }
 
         public Double Value

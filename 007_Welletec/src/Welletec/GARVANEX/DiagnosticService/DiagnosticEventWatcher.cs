@@ -260,6 +260,10 @@ namespace Welletec.GARVANEX.DiagnosticService
                         dirCommonReport.Create();
                     ReportTime = new DateTime();
 
+                    // All creators have completed, the first one after its CollectSDInfo, so SDInfo is written. Its
+                    // IsSDInfoComplete message may have come before a later request cleared the flag, and no message
+                    // can set it while this wait blocks the actor.
+                    IsSDInfoComplete = true;
                     while (!IsSDInfoComplete)
                         System.Threading.Thread.Sleep(1000);
 

@@ -32,6 +32,7 @@ namespace GuiElements.DocumentTree.PropertiesTree.Models
                         SelectedIndex = -1;
                     else
                         SelectedIndex = (bool)value ? 0 : 1;
+                    NotifyPropertyChanged(nameof(IsChecked));
                 }
             }
         }
