@@ -158,9 +158,8 @@ namespace Welletec.GARVANEX.DiagnosticService
 
                 string reason = "Получен запрос на создание минидампов и сбор информации";
                 DiagnosticServiceSystem.Logger.Info(reason);
-                // Both describe the request being served, not an earlier one.
+                // Describes the request being served, not an earlier one.
                 IsProcessBRAVERIO = false;
-                IsSDInfoComplete = false;
 
                 using (GARVANEXMiniDump dumpCreator = new GARVANEXMiniDump())
                 {
@@ -260,9 +259,9 @@ namespace Welletec.GARVANEX.DiagnosticService
                         dirCommonReport.Create();
                     ReportTime = new DateTime();
 
-                    // All creators have completed, the first one after its CollectSDInfo, so SDInfo is written. Its
-                    // IsSDInfoComplete message may have come before a later request cleared the flag, and no message
-                    // can set it while this wait blocks the actor.
+                    // All creators have completed, the first one after its CollectSDInfo, so SDInfo is written. A
+                    // creator that failed before reporting it sends no IsSDInfoComplete, and no message can set the
+                    // flag while this wait blocks the actor.
                     IsSDInfoComplete = true;
                     while (!IsSDInfoComplete)
                         System.Threading.Thread.Sleep(1000);
