@@ -25,8 +25,8 @@ namespace Welletec.AU.InstallLogPlugin
         bool m_isAutoColl;
         string m_basicinfo;
         /// <summary>
-        /// Set only by the mask search in SearchUpgrade. It keeps the last mask tried even when
-        /// none matched, and SearchCode reuses it.
+        /// Set only by the mask search in SearchUpgrade, to the mask that matched, and SearchCode
+        /// reuses it.
         /// </summary>
         string maskCode;
         [System.Xml.Serialization.XmlElement]
@@ -214,7 +214,7 @@ namespace Welletec.AU.InstallLogPlugin
             // Only whole lines with "Error" plus a space and digit, or "Error:", are counted, and
             // each needs a newline on both sides. Lines with "Note:" are dropped and duplicates
             // removed.
-            Error = Regex.Matches(s, @"\n.*Error( \d|:).*\n").Cast<Match>().Select(m => m.Value.Trim()).Where(m => !m.Contains("Note:")).Distinct().ToList();
+            Error = Regex.Matches(s, @"\n.*Error( \d|:).*(?=\n)").Cast<Match>().Select(m => m.Value.Trim()).Where(m => !m.Contains("Note:")).Distinct().ToList();
         }
         public void SearchRecordingTime(string s)
         {
@@ -287,10 +287,11 @@ namespace Welletec.AU.InstallLogPlugin
                     // Characters 19 to 22, the fourth GUID group, become four wildcards, so a code
                     // differing only there still matches. Every key must be at least 23 characters
                     // long.
-                    maskCode = code.Key.Remove(19, 4).Insert(19, "....");
-                    matchingString = Regex.Match(s, maskCode).Value;
+                    string mask = code.Key.Remove(19, 4).Insert(19, "....");
+                    matchingString = Regex.Match(s, mask).Value;
                     if (matchingString != "")
                     {
+                        maskCode = mask;
                         UpgradeCode = code.Key;
                         ProductFamily = code.Value;
                         break;

@@ -341,11 +341,10 @@ namespace Welletec.AU.ProductManager
         bool m_isCancelFurtherInstallations = false;
 
         /// <summary>
-        /// Only the Setup.exe branch awaits, so it returns to the caller at the await, before
-        /// Setup.exe exits. The installer branch has no await and runs to the end on the calling
-        /// thread.
+        /// Only the Setup.exe branch awaits, so its task completes when Setup.exe exits. The
+        /// installer branch has no await and runs to the end on the calling thread.
         /// </summary>
-        private async void Start(MasterProductInstallation product, string key, bool isSetup = false, string comLine = "")
+        private async Task Start(MasterProductInstallation product, string key, bool isSetup = false, string comLine = "")
         {
             if (isSetup)
             {
@@ -511,7 +510,7 @@ namespace Welletec.AU.ProductManager
         /// Логика продуктов
         /// </summary>
         /// <param name="key"></param>
-        private void ProcessMaster(string key, string comLine = "")
+        private async Task ProcessMaster(string key, string comLine = "")
         {
             bool mod = false;
             if (key == "/i" || key == "/modify") { CurrentModifyProduct.Action = "Изменение"; }
@@ -532,7 +531,7 @@ namespace Welletec.AU.ProductManager
             // exists. Repair and remove always go through the installer.
             if (File.Exists(CurrentModifyProduct.InstallLocation + "Setup.exe") && key == "/i" && string.IsNullOrWhiteSpace(comLine)) //запуск Setup.exe
             {
-                Start(CurrentModifyProduct, key, true);
+                await Start(CurrentModifyProduct, key, true);
             }
             else //стандартный процесс установки
             {
@@ -554,7 +553,7 @@ namespace Welletec.AU.ProductManager
                             CurrentModulesProduct.ActionProduct = module.ShortName;
                         }
 
-                        Start(module, key);
+                        await Start(module, key);
                         // Cleared after each module so that only the module being processed shows
                         // an action.
                         module.Action = "";
@@ -562,7 +561,7 @@ namespace Welletec.AU.ProductManager
                     }
                 }
                 CurrentModifyProduct.ActionProduct = CurrentModifyProduct.ProductName;
-                Start(CurrentModifyProduct, key, false, comLine);
+                await Start(CurrentModifyProduct, key, false, comLine);
             }
             if (mod)
             {
@@ -577,7 +576,7 @@ namespace Welletec.AU.ProductManager
         /// A product that is not installed returns here. It skips the flag resets and does not
         /// recreate the supervisor below.
         /// </summary>
-        public void StartInstallCommand(string key, string comLine = "")
+        public async void StartInstallCommand(string key, string comLine = "")
         {
             try
             {
@@ -597,7 +596,7 @@ namespace Welletec.AU.ProductManager
                 // The supervisor is disposed for the duration of the run and a new one is created
                 // after it.
                 eventSupervisor.Dispose();
-                ProcessMaster(key, comLine);
+                await ProcessMaster(key, comLine);
                 // After a cancel or failure the list is left as it was, without a refresh.
                 if (!IsCancelFurtherInstallations)
                 {
@@ -611,6 +610,7 @@ namespace Welletec.AU.ProductManager
 
             // Cleared after every finished run, so the next command starts without a carried-over
             // cancel.
+            IsCancel = false;
             IsCancelFurtherInstallations = false;
             MainPage.IsCancelButton = false;
 

@@ -634,8 +634,8 @@ namespace GuiElements
         private static void ToolTipMaterialOpening(object sender, ToolTipEventArgs e)
         {
             var templates = GetToolTipMaterial(sender as FrameworkElement);
-            // This assumes a ToolTipMaterial value is set. A null value would throw here.
-            e.Handled = !templates.IsNeedToolTip;
+            // Without a ToolTipMaterial value there is nothing to show.
+            e.Handled = (templates == null) || !templates.IsNeedToolTip;
 
         }
 
@@ -1031,7 +1031,7 @@ namespace GuiElements
         private static ToolTip _toolTip;
         private static DispatcherTimer _timer;
         private static ToolTipDefinitionEx _dbTipDefinitionEx;
-        private static Task _dbAccessorTask;
+        private static Task<ToolTipDefinitionEx> _dbAccessorTask;
         private static CancellationTokenSource _cancellationTokenSource;
 
         private static void ToolTippedTargetMouseEnter(object sender, MouseEventArgs e)
@@ -1179,8 +1179,8 @@ namespace GuiElements
 
         private static void AcquireToolTipExFromDB() {
             // A task that is still running is cancelled before a new one is started. The token
-            // only stops a task that has not begun, and a lookup already running still overwrites
-            // _dbTipDefinitionEx.
+            // only stops a task that has not begun; a lookup already running still completes, and
+            // AfterDbToolTipAcquired drops its result.
             if ((_dbAccessorTask != null) && (_dbAccessorTask.Status != TaskStatus.Faulted) 
                 && (_dbAccessorTask.Status != TaskStatus.Canceled) && (_dbAccessorTask.Status != TaskStatus.RanToCompletion) 
                 && (!_cancellationTokenSource.IsCancellationRequested)) {
@@ -1201,16 +1201,13 @@ namespace GuiElements
 
             _dbTipDefinitionEx = new ToolTipDefinitionEx();
             _cancellationTokenSource = new CancellationTokenSource();
-            // The query runs on the thread pool. The result is shared through the static field,
-            // not through the task's return value.
-            _dbAccessorTask = new Task(() => {
-                _dbTipDefinitionEx = GetToolTipExByCommandID(appID, commandID);
-            }, _cancellationTokenSource.Token);
+            // The query runs on the thread pool and returns its result through the task.
+            _dbAccessorTask = new Task<ToolTipDefinitionEx>(() => GetToolTipExByCommandID(appID, commandID), _cancellationTokenSource.Token);
 
             _dbAccessorTask.Start();
-            // The continuation is not marshalled to the UI thread, so it updates the provider and
-            // the timer from a pool thread.
-            _dbAccessorTask.ContinueWith(AfterDbToolTipAcquired);
+            // The continuation runs on the UI thread (this runs from the timer's tick), where the
+            // provider and the timer are used.
+            _dbAccessorTask.ContinueWith(AfterDbToolTipAcquired, TaskScheduler.FromCurrentSynchronizationContext());
         }
 
         private static ToolTipDefinitionEx GetToolTipExByCommandID(string appID, uint commandID) {
@@ -1247,10 +1244,11 @@ namespace GuiElements
             return new ToolTipDefinitionEx();
         }
 
-        private static void AfterDbToolTipAcquired(Task dbAccessorTask) {
-            // A cancelled task leaves the provider unchanged. A task that ran to completion merges
-            // the database fields into a new definition.
-            if (dbAccessorTask.Status != TaskStatus.Canceled) {
+        private static void AfterDbToolTipAcquired(Task<ToolTipDefinitionEx> dbAccessorTask) {
+            // A lookup that was cancelled or replaced by a newer one leaves the provider unchanged.
+            // The latest lookup merges the database fields into a new definition.
+            if ((dbAccessorTask == _dbAccessorTask) && !_cancellationTokenSource.IsCancellationRequested) {
+                _dbTipDefinitionEx = dbAccessorTask.Result;
                 _toolTipProvider.ToolTipDefinition = new ToolTipDefinition(_toolTipProvider.ToolTipDefinition, _dbTipDefinitionEx);
                 if (!_toolTipProvider.ToolTipDefinition.ToolTipEx.IsDefined)
                 {

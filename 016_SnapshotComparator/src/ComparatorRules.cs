@@ -81,6 +81,7 @@ namespace SnapshotComparator
 
         private void Load(List<AttributeDiffRule> attrRules, List<ReferenceRule> refRules, string fileName)
         {
+            int attrCount = attrRules.Count, refCount = refRules.Count;
             try
             {
                 // Read rules from xml file.
@@ -148,11 +149,11 @@ namespace SnapshotComparator
             }
             catch (Exception)
             {
-                // Any failure, including a bad bool on the root, clears the target lists entirely,
-                // not just this file's rules. Glyph and text switches set before the failure stay
-                // set.
-                attrRules.Clear();
-                refRules.Clear();
+                // Any failure, including a bad bool on the root, drops only the rules this file
+                // added; earlier files' rules stay. Glyph and text switches set before the failure
+                // stay set.
+                attrRules.RemoveRange(attrCount, attrRules.Count - attrCount);
+                refRules.RemoveRange(refCount, refRules.Count - refCount);
             }
         }
 

@@ -108,7 +108,7 @@ namespace SnapshotComparator.Tests
             var rules = Path.Combine(_dir, "rules.xml");
             File.WriteAllText(rules, "<Rules IgnoreTrayButtonGlyph='true'><AttributeName Value='Width' Control='Button'/><AttributeName/><ReferenceRule File='ref.zip' Uid='Tray' IgnoreButtonCheck='false'/></Rules>");
             var broken = Path.Combine(_dir, "broken.xml");
-            File.WriteAllText(broken, "<Rules><ReferenceRule File='x.zip'/></Rules>");
+            File.WriteAllText(broken, "<Rules><AttributeName Value='Left'/><ReferenceRule File='x.zip'/></Rules>");
             File.WriteAllText(Path.Combine(_dir, "3Rules.xml"), "<Rules><AttributeName Value='Height'/></Rules>");
 
             var loaded = new ComparatorRules(new List<string> { rules, Path.Combine(_dir, "missing.xml") });
@@ -117,7 +117,9 @@ namespace SnapshotComparator.Tests
             Assert.Equal(("Width", "Button"), (loaded.AttributeDiffRules.Single().AttributeName, loaded.AttributeDiffRules.Single().ControlName));
             Assert.Equal("Tray", loaded.ReferenceRules.Single().Uid);
             Assert.Equal("Height", loaded.SnapshotAttributeRules.Single().AttributeName);
-            Assert.Empty(new ComparatorRules(new List<string> { rules, broken }).AttributeDiffRules);
+            // A broken later file drops only its own rules, not those of earlier files.
+            var kept = new ComparatorRules(new List<string> { rules, broken });
+            Assert.Equal(("Width", "Tray"), (kept.AttributeDiffRules.Single().AttributeName, kept.ReferenceRules.Single().Uid));
         }
 
         private static Process StartRulesScript(string script)

@@ -139,6 +139,37 @@ MSI (s) (A0:B4) [09:01:00:000]: MainEngineThread is returning 0
         }
 
         [Fact]
+        public void AdjacentErrorLinesAreAllCollected()
+        {
+            var log = new ProductLogFile();
+
+            log.SearchErrorMessages(string.Join("\n",
+                "=== Verbose logging started: 12.03.2024  10:00:00 ===",
+                "MSI (s) (A0:B4) [10:00:01:000]: Product: Test Product -- Error 1311. Source file not found",
+                "MSI (s) (A0:B4) [10:00:02:000]: Product: Test Product -- Error 1335. Cabinet file is corrupt",
+                "MSI (s) (A0:B4) [10:00:03:000]: Product: Test Product -- Error 1603.",
+                ""));
+
+            Assert.Equal(3, log.Error.Count);
+        }
+
+        [Fact]
+        public void ProductCodeIsFoundWithoutUpgradeCode()
+        {
+            // No upgrade code line and no masked table code in the log.
+            string text = string.Join("\n",
+                "=== Verbose logging started: 12.03.2024  10:00:00 ===",
+                "Property(S): ProductCode = {11111111-2222-3333-4444-555555555555}",
+                "");
+            var log = new ProductLogFile();
+
+            log.SearchUpgrade(text);
+            log.SearchCode(text);
+
+            Assert.Equal("11111111-2222-3333-4444-555555555555", log.ProductCode);
+        }
+
+        [Fact]
         public async Task LogOfAnotherProductIsSkipped()
         {
             var products = await Parse(

@@ -205,6 +205,28 @@ namespace Welletec.GARVANEX.DiagnosticService.Tests
         }
 
         [Fact]
+        public void RequestWithAConfiguratorOfNoKnownModuleStillGetsCommonReport()
+        {
+            // no creator is made for this configurator (its command line names no known module; here
+            // it can't even be read), so it must not be waited for
+            using Process configurator = service.StartProductProcess("Configurator");
+            using Process running = service.StartProductProcess();
+            try
+            {
+                service.Watcher.Tell(new CollectMinidumps(), service.ClientActor);
+
+                SendReportData report = service.WaitFor<SendReportData>(r => true, 30);
+                Assert.True(report.IsReportCollected);
+                Directory.Delete(report.ReportPath, true);
+            }
+            finally
+            {
+                configurator.Kill();
+                running.Kill();
+            }
+        }
+
+        [Fact]
         public void RequestDuringAnEarlierRequestsCollectionStillGetsCommonReport()
         {
             // The first request's creator reads its log from a pipe, so it stays in CollectLogs,

@@ -152,7 +152,10 @@ namespace GuiElements.DocumentTree
         {
             // Every scroll, including the ones made in code, is stored in the model, so the
             // position comes back when this document is shown again.
-            _model.VerticalScrollOffset = e.VerticalOffset;
+            if (_model != null)
+            {
+                _model.VerticalScrollOffset = e.VerticalOffset;
+            }
         }
     }
 }

@@ -191,14 +191,14 @@ namespace GuiElements.UIControls
         #region Dependency properties methods
 
         /// <summary>
-        /// The cast assumes every item is a boxed double; a null SelectedItem after the selection
-        /// is cleared throws here.
+        /// The cast assumes every item is a boxed double. A cleared selection (null SelectedItem)
+        /// keeps Value, as a Value not in the list does.
         /// </summary>
         protected override void OnSelectionChanged(SelectionChangedEventArgs e)
         {
             base.OnSelectionChanged(e);
 
-            if (_changeSource == ValueChangeSource.None)
+            if ((_changeSource == ValueChangeSource.None) && (SelectedItem != null))
             {
                 _changeSource = ValueChangeSource.Selection; 
                 Value = (double)SelectedItem;
@@ -358,8 +358,7 @@ namespace GuiElements.UIControls
 
         /// <summary>
         /// Before the template exists, the validator is held and moved onto the text box in
-        /// OnApplyTemplate. Once the text box exists, the setter dereferences the new validator, so
-        /// setting null then throws.
+        /// OnApplyTemplate. Setting null removes the validator.
         /// </summary>
         public Validator Validator
         {
@@ -378,7 +377,8 @@ namespace GuiElements.UIControls
                 if (_textBoxElement != null)
                 {
                     _textBoxElement.Validator = value;
-                    _textBoxElement.Validator.UIElement = this;
+                    if (_textBoxElement.Validator != null)
+                        _textBoxElement.Validator.UIElement = this;
                 }
                 else
                 {

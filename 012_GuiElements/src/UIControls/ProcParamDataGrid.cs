@@ -1053,6 +1053,9 @@ namespace GuiElements.UIControls
             var dpd = DependencyPropertyDescriptor.FromProperty(DataGridColumn.ActualWidthProperty, typeof(DataGridColumn));
             foreach (var dataGridColumn in Columns)
             {
+                // Removing first keeps a single subscription where the header lookup above has
+                // regenerated the columns and already attached it.
+                dpd.RemoveValueChanged(dataGridColumn, ColumnWidthPropertyChanged);
                 dpd.AddValueChanged(dataGridColumn, ColumnWidthPropertyChanged);
             }
 
@@ -1238,11 +1241,14 @@ namespace GuiElements.UIControls
                                     }
                                 }
                             }
-                            // The column's validator is attached to the spin control and rerun on
-                            // its text so the control reflects the current validation state.
+                            // The column's validator (if any) is attached to the spin control and
+                            // rerun on its text so the control reflects the current validation state.
                             spinControl.Validator = paramGridColumnNumeric.Validator;
-                            spinControl.Validator.UIElement = spinControl;
-                            spinControl.Validator.Validate(spinControl.Text, false);
+                            if (spinControl.Validator != null)
+                            {
+                                spinControl.Validator.UIElement = spinControl;
+                                spinControl.Validator.Validate(spinControl.Text, false);
+                            }
                         }
                     }
                 }
@@ -1405,11 +1411,25 @@ namespace GuiElements.UIControls
             // header containers before they are collected again.
             if (headerCollection.Count != (this.DataContext as ParamGridModel)?.TableData.Columns.Count)
             {
+                // Width tracking moves from the replaced columns to the regenerated ones once they
+                // are laid out, as in Loaded, while the grid is loaded.
+                var dpd = DependencyPropertyDescriptor.FromProperty(DataGridColumn.ActualWidthProperty, typeof(DataGridColumn));
+                foreach (var dataGridColumn in Columns)
+                {
+                    dpd.RemoveValueChanged(dataGridColumn, ColumnWidthPropertyChanged);
+                }
                 ItemsSource = null;
                 this.SetBinding(ItemsSourceProperty, new Binding(nameof(ParamGridModel.TableData)));
                 // Forcing layout makes the regenerated headers available to the search that
                 // follows.
                 UpdateLayout();
+                if (IsLoaded)
+                {
+                    foreach (var dataGridColumn in Columns)
+                    {
+                        dpd.AddValueChanged(dataGridColumn, ColumnWidthPropertyChanged);
+                    }
+                }
                 headerCollection = VisualTreeHelper.GetChildren<DataGridColumnHeader>(this);
                 RemoveHeadersWithoutColumns(headerCollection);
             }

@@ -200,8 +200,7 @@ namespace GuiElements.UIControls
 
         /// <summary>
         /// Before the template exists, the validator is held and moved onto the text box in
-        /// OnApplyTemplate. Once the text box exists, the setter dereferences the new validator, so
-        /// setting null then throws.
+        /// OnApplyTemplate. Setting null removes the validator.
         /// </summary>
         public Validator Validator
         {
@@ -220,7 +219,8 @@ namespace GuiElements.UIControls
                 if (_textBoxElement != null)
                 {
                     _textBoxElement.Validator = value;
-                    _textBoxElement.Validator.UIElement = this;
+                    if (_textBoxElement.Validator != null)
+                        _textBoxElement.Validator.UIElement = this;
                 }
                 else
                 {

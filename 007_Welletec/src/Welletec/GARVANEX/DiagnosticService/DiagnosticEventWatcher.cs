@@ -659,14 +659,20 @@ namespace Welletec.GARVANEX.DiagnosticService
         }
         private string GetProcessDisplayName(int ProcessId)
         {
-            Process process = Process.GetProcessById(ProcessId);
             string DisplayName = "";
-            FileVersionInfo vi = process.MainModule?.FileVersionInfo;
-
-            if (vi != null)
+            try
             {
-                DisplayName = vi.ProductName + " " + vi.ProductVersion;
+                Process process = Process.GetProcessById(ProcessId);
+                FileVersionInfo vi = process.MainModule?.FileVersionInfo;
+
+                if (vi != null)
+                {
+                    DisplayName = vi.ProductName + " " + vi.ProductVersion;
+                }
             }
+            catch (ArgumentException) { }                              // процесс уже завершился
+            catch (InvalidOperationException) { }                      // процесс завершился до чтения MainModule
+            catch (System.ComponentModel.Win32Exception) { }           // нет доступа к MainModule
             return DisplayName;
         }
         private string IsWelletecProcess(string Message)
